@@ -1,0 +1,22 @@
+using MELTAZA.ELNOREN.Data.InformationManagerInterfaces;
+
+namespace MELTAZA.ELNOREN.Data
+{
+    /// <summary>
+    /// One mapping between an item property and a named blob value.
+    /// </summary>
+    public class DataBlobSynchronisationItem : MELTAZA.ELNOREN.Data.DataBlobSynchroniserInterfaces.IDataBlobSynchronisationItem
+    {
+        public IInformationItem RootInformationItem { get; set; }
+        /// <summary>
+        /// Optional; null or empty targets the root item.
+        /// </summary>
+        public string PathToTargetItem {get;set;}
+        public string ItemPropertyName { get;set;}
+        public string BlobPropertyName { get;set;}
+        /// <summary>
+        /// Optional; null copies values unchanged.
+        /// </summary>
+        public DataBlobSynchroniserInterfaces.IDataBlobSynchronisationItemConverter Converter { get; set;}
+    }
+}

@@ -1,0 +1,12 @@
+namespace MELTAZA.ELNOREN.Data
+{
+    /// <summary>
+    /// Has only an empty constructor and no members.
+    /// </summary>
+    class ImportObjectBase
+    {
+        public ImportObjectBase()
+        {
+        }
+    }
+}

@@ -1,0 +1,36 @@
+namespace MELTAZA.ELNOREN.Data
+{
+    /// <summary>
+    /// Order fixes the underlying integers; reordering or inserting members changes the numeric
+    /// value of any stored type.
+    /// </summary>
+    public enum DSFileType
+    {
+        BDXFile,
+        OBXFile,
+        OBDFile,
+        BD4File,
+        BDXFileV2,
+        OBXFileV2,
+        BD5File,
+        BD4XFile,
+        DS6XFile,
+        DS6XFilePlain,
+        CSVFile,
+        OBD6File,
+        DS5DB,
+        unknown
+    }
+
+    /// <summary>
+    /// notKnown is first, so an uninitialised value reads as notKnown.
+    /// </summary>
+    public enum PatientGender
+    {
+        notKnown,
+        female,
+        male
+    }
+
+
+}

@@ -1,0 +1,4 @@
+namespace MELTAZA.Galmevia.ARCHIVE
+{
+    public delegate void Delete(object sender, string name);
+}

@@ -1,0 +1,4 @@
+namespace MELTAZA.Galmevia.ARCHIVE
+{
+    public enum HandSide { None, Left, Right }
+}

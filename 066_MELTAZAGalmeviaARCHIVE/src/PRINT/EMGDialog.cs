@@ -1,0 +1,4 @@
+namespace MELTAZA.Galmevia.ARCHIVE.PRINT
+{
+    public delegate void Printing(EMGDialog sender, byte[] emg);
+}

@@ -1,0 +1,6 @@
+internal class ResourceFinder
+{
+	public ResourceFinder()
+	{
+	}
+}

@@ -1,0 +1,39 @@
+namespace MELTAZA.ELNOREN.Forms.Controls.WPF
+{
+    /// <summary>
+    /// Specifies the type of the Task Pane item, which sets the rendering style of the item.
+    /// </summary>
+    public enum TaskPaneItemDisplayType
+    {
+        /// <summary>
+        /// The item will be displayed as group item (Expander control).
+        /// </summary>
+        Group,
+
+        /// <summary>
+        /// The item will be displayed as Menu item.
+        /// </summary>
+        SimpleItem,
+
+        /// <summary>
+        /// The item will be displayed as TextBlock with additional information (icon/image included).
+        /// </summary>
+        SimpleInformationItem,
+
+        /// <summary>
+        /// The item will render custom content coded explicitly.
+        /// </summary>
+        SimpleCustomItem,
+
+        /// <summary>
+        /// The item will display a header.
+        /// </summary>
+        Header,
+
+        /// <summary>
+        /// The item will display a simple TextBlock.
+        /// Explicit activator for the item might have been already added (to avoid the automated double-click handling).
+        /// </summary>
+        SimpleTextItem
+    }
+}

@@ -1,0 +1,10 @@
+namespace MELTAZA.ELNOREN.Data
+{
+    public class TranslationLanguageChangedEventHandlerArgs
+    {
+        public TranslationLanguageChangedEventHandlerArgs()
+        {
+            
+        }
+    }
+}
