@@ -9,7 +9,6 @@ using System.Data.SqlClient;
 
 using MELTAZA.ELNOREN.Jalroren;
 
-using ChangeNotificationInterfaces;
 #endregion
 
 namespace MELTAZA.ELNOREN.Data

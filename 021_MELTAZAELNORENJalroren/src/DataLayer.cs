@@ -9,7 +9,6 @@ using System.Threading;
 using System.Security.Principal;
 using MELTAZA.ELNOREN.Tools;
 using MELTAZA.ELNOREN.Data;
-using MELTAZA.ELNOREN.Exceptions;
 using MELTAZA.ELNOREN.Extensions;
 using System.Data.SqlClient;
 using System.Data.Common;

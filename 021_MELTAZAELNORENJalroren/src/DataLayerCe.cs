@@ -9,7 +9,6 @@ using System.Xml;
 using MELTAZA.ELNOREN.Data;
 using MELTAZA.ELNOREN.Jalroren.Properties;
 using MELTAZA.ELNOREN.Tools;
-using MELTAZA.ELNOREN.Tools.Extensions;
 
 namespace MELTAZA.ELNOREN.Jalroren
 {
@@ -25,13 +24,13 @@ namespace MELTAZA.ELNOREN.Jalroren
         public DataLayerCe(string serverName, string databaseName)
             : this()
         {
-            this.DataAdapter.InitObDataAdapter(DbmsSys.SQLSERVERCE.ToString(), serverName, databaseName, string.Empty, MY_CE_CENNECTION_PW);
+            this.DataAdapter.InitObDataAdapter(DbmsSys.sqlce.ToString(), serverName, databaseName, string.Empty, MY_CE_CENNECTION_PW);
         }
 
         public DataLayerCe(string serverName, string databaseName, string pwd)
             : this()
         {
-            this.DataAdapter.InitObDataAdapter(DbmsSys.SQLSERVERCE.ToString(), serverName, databaseName, string.Empty, pwd);
+            this.DataAdapter.InitObDataAdapter(DbmsSys.sqlce.ToString(), serverName, databaseName, string.Empty, pwd);
         }
 
         /// <summary>

@@ -1,4 +1,4 @@
-using OBLogger;
+using MELTAZA.ELNOREN.Tools;
 using System;
 using System.Collections;
 using System.Data;

@@ -1,4 +1,4 @@
-using OBLogger;
+using MELTAZA.ELNOREN.Tools;
 using System;
 
 namespace MELTAZA.ELNOREN.Jalroren

@@ -10,7 +10,7 @@ using System.IO;
 using Microsoft.SqlServer.Management.Common;
 using Microsoft.SqlServer.Management.Smo;
 
-using OBLogger;
+using MELTAZA.ELNOREN.Tools;
 namespace MELTAZA.ELNOREN.Jalroren
 {
     public class SQLServerCEConn : OBDataAdapterBase, IDisposable, IDbConnection

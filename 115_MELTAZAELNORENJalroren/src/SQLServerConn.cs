@@ -502,8 +502,8 @@ namespace MELTAZA.ELNOREN.Jalroren
                 DataTable child = dtRel.ChildTable;
                 DataColumn[] parentCol = dtRel.ParentColumns;
                 DataColumn[] childCol = dtRel.ChildColumns;
-                Rule delRule = dtRel.ChildKeyConstraint.DeleteRule;
-                Rule updRule = dtRel.ChildKeyConstraint.UpdateRule;
+                System.Data.Rule delRule = dtRel.ChildKeyConstraint.DeleteRule;
+                System.Data.Rule updRule = dtRel.ChildKeyConstraint.UpdateRule;
                 string columns = string.Empty;
                 string fKeys = string.Empty;
                 foreach (DataColumn col in childCol)

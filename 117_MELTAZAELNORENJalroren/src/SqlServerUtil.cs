@@ -133,7 +133,7 @@ namespace MELTAZA.ELNOREN.Jalroren
         {
             var success = false; 
             // We use the server defined in the connection
-            var serverSmo = new Server(new ServerConnection(serverConnection));
+            var serverSmo = new Server(new ServerConnection(new Microsoft.Data.SqlClient.SqlConnection(serverConnection.ConnectionString)));
 
             // An existing login is left untouched and the method returns false, the same as a
             // failed create.
@@ -200,7 +200,7 @@ namespace MELTAZA.ELNOREN.Jalroren
             if (srv.Databases.Contains(databaseName))
             {
                 ListOfPaths = new System.Collections.Generic.List<string>();
-                foreach (DataFile dataFile in srv.Databases[databaseName].LogFiles)
+                foreach (LogFile dataFile in srv.Databases[databaseName].LogFiles)
                 {
                     ListOfPaths.Add(dataFile.FileName);
                 }
@@ -340,7 +340,7 @@ namespace MELTAZA.ELNOREN.Jalroren
         public static System.Collections.Generic.List<string> GetServerLogins(SqlConnection serverConnection)
         {
             // We use the server defined in the connection
-            var serverSmo = new Server(new ServerConnection(serverConnection));
+            var serverSmo = new Server(new ServerConnection(new Microsoft.Data.SqlClient.SqlConnection(serverConnection.ConnectionString)));
             LoginCollection logins = serverSmo.Logins;
 
             // Null, not an empty list, when the server reports no logins.
@@ -955,7 +955,7 @@ namespace MELTAZA.ELNOREN.Jalroren
             var success = false;
 
             // Uses the held connection, so it must already be initialised.
-            var serverSmo = new Server(new ServerConnection(conn));
+            var serverSmo = new Server(new ServerConnection(new Microsoft.Data.SqlClient.SqlConnection(conn.ConnectionString)));
             // An unknown name gives a null database; the Shrink call then fails inside the try and
             // the method returns false with the message set.
             var dbSmo = serverSmo.Databases[database];
