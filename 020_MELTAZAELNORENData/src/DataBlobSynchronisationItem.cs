@@ -1,11 +1,10 @@
-using MELTAZA.ELNOREN.Data.InformationManagerInterfaces;
 
 namespace MELTAZA.ELNOREN.Data
 {
     /// <summary>
     /// One mapping between an item property and a named blob value.
     /// </summary>
-    public class DataBlobSynchronisationItem : MELTAZA.ELNOREN.Data.DataBlobSynchroniserInterfaces.IDataBlobSynchronisationItem
+    public class DataBlobSynchronisationItem : IDataBlobSynchronisationItem
     {
         public IInformationItem RootInformationItem { get; set; }
         /// <summary>
@@ -17,6 +16,6 @@ namespace MELTAZA.ELNOREN.Data
         /// <summary>
         /// Optional; null copies values unchanged.
         /// </summary>
-        public DataBlobSynchroniserInterfaces.IDataBlobSynchronisationItemConverter Converter { get; set;}
+        public IDataBlobSynchronisationItemConverter Converter { get; set;}
     }
 }

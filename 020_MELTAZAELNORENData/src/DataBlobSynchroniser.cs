@@ -1,7 +1,4 @@
-using MELTAZA.ELNOREN.Data.DataBlobSynchroniserInterfaces;
 using System.Collections.Generic;
-using MELTAZA.ELNOREN.Data.DataBlobProxyInterfaces;
-using MELTAZA.ELNOREN.Data.InformationManagerInterfaces;
 
 namespace MELTAZA.ELNOREN.Data
 {
@@ -64,7 +61,7 @@ namespace MELTAZA.ELNOREN.Data
                         // A null value, whether read or produced by the converter, leaves the blob
                         // value unchanged rather than clearing it.
                         if(value!=null)
-                            DataBlob.SetJobValue(item.BlobPropertyName, value, DataBlobProxyInterfaces.Category.Data, "Synchroniser");
+                            DataBlob.SetJobValue(item.BlobPropertyName, value, Category.Data, "Synchroniser");
                     }
                 }
             }

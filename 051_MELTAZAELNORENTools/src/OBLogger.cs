@@ -6,7 +6,7 @@ namespace MELTAZA.ELNOREN.Tools
     using System.Security.Principal;
     using System.Windows.Forms;
 
-    public static class OBLogger
+    public static partial class OBLogger
     {
         private static int logSeverityLevel = 1;
         private static string overridingLogPath = null;

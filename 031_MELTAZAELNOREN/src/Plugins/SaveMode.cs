@@ -21,7 +21,18 @@ namespace MELTAZA.ELNOREN.Plugins
         smUserInteract = 0x20,
         smChangJobRef = 0x40,
         smSavePrint = 0x80,
-        smSaveManufacture = 0x100
+        smSaveManufacture = 0x100,
+
+        /// <summary>
+        /// No flag set: a plain save without the sent-for-manufacture check.
+        /// </summary>
+        Normal = 0,
+        Save = smSaveNormal,
+        CopyToNew = smSaveAsNew,
+        SaveAllServersOff = smDsShutDown,
+        SaveAsRequiredForManufacturedJobs = smSaveManufacture,
+        DoNotSaveIfNew = 0x200,
+        LegacyAutoDetect = 0x400
     }
    
 }

@@ -5,7 +5,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using DSPluginInterfaces;
 using MELTAZA.ELNOREN.Data;
 using MELTAZA.ELNOREN.Forms.Controls.WPF;
 using MELTAZA.ELNOREN.Tools;

@@ -1,7 +1,5 @@
 using System;
 
-using MELTAZA.Common;
-using MELTAZA.Common.InformationModelTypes;
 
 namespace MELTAZA.ELNOREN.Data
 {

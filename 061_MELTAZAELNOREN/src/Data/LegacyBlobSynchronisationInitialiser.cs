@@ -3,13 +3,6 @@ using System.Windows.Controls;
 using System.Collections.Generic;
 using System.Linq;
 
-using MELTAZA.Common;
-using MELTAZA.Common.BusinessRules;
-using MELTAZA.DB.InformationManager.Interfaces;
-using MELTAZA.DB.InformationManager.Interfaces.Common;
-using MELTAZA.DB.InformationManager.Interfaces.Common.IHierarchicalTypes;
-using MELTAZA.DB.InformationManager.Interfaces.Common.IRelationshipTypes;
-using MELTAZA.Common.InformationModelTypes;
 using MELTAZA.ELNOREN.Data;
 namespace MELTAZA.ELNOREN.Data
 {

@@ -45,17 +45,17 @@ namespace MELTAZA.ELNOREN.Data
         }
 
         /// <summary>Initializes a new instance of the PrintDS6 class.</summary>
-        /// <param name="printReport">The IZalleRaReport calling the code.</param>
-        public PrintDS6(IZalleRaReport printReport)
+        /// <param name="printReport">The IOBPrintReport calling the code.</param>
+        public PrintDS6(IOBPrintReport printReport)
             : base()
         {
             this.PrintReport = printReport;
         }
 
         /// <summary>Initializes a new instance of the PrintDS6 class.</summary>
-        /// <param name="printReport">The IZalleRaReport calling the code.</param>
+        /// <param name="printReport">The IOBPrintReport calling the code.</param>
         /// <param name="noteGuids">The IList of IInformationItem guids for notes to print.</param>
-        public PrintDS6(IZalleRaReport printReport, IList<Guid> noteGuids)
+        public PrintDS6(IOBPrintReport printReport, IList<Guid> noteGuids)
             : this(printReport)
         {
             this.NotesList = noteGuids;
@@ -64,8 +64,8 @@ namespace MELTAZA.ELNOREN.Data
         /// <summary>Gets and sets the default IInforamtionManager.</summary>
         public IInformationManager InformationManager { get; set; }
 
-        /// <summary>Gets and sets the IZalleRaReport object which is calling the code.</summary>
-        public IZalleRaReport PrintReport { get; set; }
+        /// <summary>Gets and sets the IOBPrintReport object which is calling the code.</summary>
+        public IOBPrintReport PrintReport { get; set; }
 
         /// <summary>Gets and sets the current language.</summary>
         /// <remarks>Must be set before calling PrepareReport.</remarks>
@@ -75,37 +75,37 @@ namespace MELTAZA.ELNOREN.Data
 
         public IEnumerable<string> NoteFilters { get; set; }
 
-        /// <summary>Gets the IZalleRaSubReport for Calendar Headers.</summary>
-        /// <returns>IZalleRaSubReport</returns>
-        public IZalleRaSubReport GetCalendarScheduleHeader()
+        /// <summary>Gets the IOBPrintSubReport for Calendar Headers.</summary>
+        /// <returns>IOBPrintSubReport</returns>
+        public IOBPrintSubReport GetCalendarScheduleHeader()
         {
             return new ZalleRaCalendarScheduleHeader() { ResourcesRoot = ResourcesRoot };
         }
 
-        /// <summary>Gets the IZalleRaSubReport for standard headers.</summary>
-        /// <returns>IZalleRaSubReport</returns>
-        public IZalleRaSubReport GetStandardHeader()
+        /// <summary>Gets the IOBPrintSubReport for standard headers.</summary>
+        /// <returns>IOBPrintSubReport</returns>
+        public IOBPrintSubReport GetStandardHeader()
         {
             return new ZalleRaSubReportStandardHeader() { ResourcesRoot = ResourcesRoot };
         }
 
-        /// <summary>Gets the IZalleRaSubReport for the Order headers.</summary>
-        /// <returns>IZalleRaSubReport</returns>
-        public IZalleRaSubReport GetOrderHeader()
+        /// <summary>Gets the IOBPrintSubReport for the Order headers.</summary>
+        /// <returns>IOBPrintSubReport</returns>
+        public IOBPrintSubReport GetOrderHeader()
         {
             return new ZalleRaSubReportOrderHeader() { ResourcesRoot = ResourcesRoot };
         }
 
-        /// <summary>Gets the IZalleRaSubReport for short headers.</summary>
-        /// <returns>IZalleRaSubReport</returns>
-        public IZalleRaSubReport GetShortHeader()
+        /// <summary>Gets the IOBPrintSubReport for short headers.</summary>
+        /// <returns>IOBPrintSubReport</returns>
+        public IOBPrintSubReport GetShortHeader()
         {
             return new ZalleRaSubReportShortHeader() { ResourcesRoot = ResourcesRoot };
         }
 
         /// <summary>Gets the IZalleRaSubreport for standard footers.</summary>
-        /// <returns>IOBrintSubReport</returns>
-        public IZalleRaSubReport GetStandardFooter()
+        /// <returns>IOBPrintSubReport</returns>
+        public IOBPrintSubReport GetStandardFooter()
         {
             return new ZalleRaSubReportStandardFooter() { ResourcesRoot = ResourcesRoot };
         }
@@ -133,7 +133,7 @@ namespace MELTAZA.ELNOREN.Data
         /// <summary>Actions to preparer a report for printing.</summary>
         public void PrepareReport()
         {
-            ZalleRaBase printReportGenerator = null;
+            OBPrintBase printReportGenerator = null;
             if (PrintNotes)
             {
                 printReportGenerator = new PrintNotes(InformationManager, PrintReport, NotesList)
@@ -189,7 +189,7 @@ namespace MELTAZA.ELNOREN.Data
                 eh(this, eventArgs);
         }
 
-        private void PrepareReport(ZalleRaBase printReportGenerator)
+        private void PrepareReport(OBPrintBase printReportGenerator)
         {
             // Language is assigned before Initialise, and Initialise runs before the report is
             // built.

@@ -13,7 +13,7 @@ namespace MELTAZA.ELNOREN.Printing
     /// Prints a list of notes: a bold "Notes for:" line, an optional filter line, then each note's
     /// printable controls in list order.
     /// </summary>
-    public class PrintNotes : ZalleRaBase
+    public class PrintNotes : OBPrintBase
     {
         public string NotesTargetPath { get; set; }
 
@@ -25,7 +25,7 @@ namespace MELTAZA.ELNOREN.Printing
         {
         }
 
-        public PrintNotes(Data.IInformationManager informationManager, IZalleRaReport printReport, IList<Guid> noteGuids)
+        public PrintNotes(Data.IInformationManager informationManager, IOBPrintReport printReport, IList<Guid> noteGuids)
             : base(informationManager, printReport)
         {
             // Stored as given. PrepareReport needs a non-null list, and each guid must resolve to
@@ -36,14 +36,14 @@ namespace MELTAZA.ELNOREN.Printing
         
         public override void PrepareReport()
         {
-            System.Collections.Generic.List<Data.IZalleRaableControl> ctrls = new List<Data.IZalleRaableControl>();
+            System.Collections.Generic.List<Data.IOBPrintableControl> ctrls = new List<Data.IOBPrintableControl>();
             // Notes path block
             FrameworkElement notesPathControl = GetNotesPathControl();
             // GetNotesPathControl always returns a control, so this line is added even when
             // NotesTargetPath is null; the text then ends after "Notes for: ".
             if (notesPathControl != null)
             {
-                Data.ZalleRaableControl notesPathControlPrintable = new Data.ZalleRaableControl();
+                Data.OBPrintableControl notesPathControlPrintable = new Data.OBPrintableControl();
                 notesPathControlPrintable.Control = notesPathControl;
                 ctrls.Add(notesPathControlPrintable);
             }
@@ -52,7 +52,7 @@ namespace MELTAZA.ELNOREN.Printing
             Panel filterPanel = GetHeaderPanel();
             if (filterPanel != null)
             {
-                Data.ZalleRaableControl filterPanelPrintable = new Data.ZalleRaableControl();
+                Data.OBPrintableControl filterPanelPrintable = new Data.OBPrintableControl();
                 filterPanelPrintable.Control = filterPanel;
                 ctrls.Add(filterPanelPrintable);
             }
@@ -96,7 +96,7 @@ namespace MELTAZA.ELNOREN.Printing
 
             // Grouping waits until every note is collected. The same groups are added to the
             // document and then passed to FinishReport.
-            IList<Data.ZalleRaableGroup> printableGroups = GroupControls(ctrls);
+            IList<Data.OBPrintableGroup> printableGroups = GroupControls(ctrls);
             foreach (var group in printableGroups)
             {
                 this.AddControlsToDocument(group);

@@ -11,7 +11,7 @@ namespace MELTAZA.ELNOREN.Printing
     /// Header sub-report built from the CalendarScheduleHeader template. It shows either a custom
     /// logo or the default slogan image, plus optional custom text.
     /// </summary>
-    public class ZalleRaCalendarScheduleHeader : IZalleRaSubReport
+    public class ZalleRaCalendarScheduleHeader : IOBPrintSubReport
     {
         private System.Windows.FrameworkElement cachedElement = null;
 

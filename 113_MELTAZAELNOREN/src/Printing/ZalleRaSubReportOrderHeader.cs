@@ -11,7 +11,7 @@ namespace MELTAZA.ELNOREN.Printing
     /// Header sub-report from the OrderHeader template. The custom logo and text apply only once
     /// their setters have been called.
     /// </summary>
-    public class ZalleRaSubReportOrderHeader : IZalleRaSubReport
+    public class ZalleRaSubReportOrderHeader : IOBPrintSubReport
     {
         private System.Windows.FrameworkElement cachedElement = null;
 

@@ -11,7 +11,7 @@ namespace MELTAZA.ELNOREN.Printing
     /// Header sub-report from the ShortHeader template. It shows a custom or default logo and
     /// optional custom text.
     /// </summary>
-    public class ZalleRaSubReportShortHeader : IZalleRaSubReport
+    public class ZalleRaSubReportShortHeader : IOBPrintSubReport
     {
         private System.Windows.FrameworkElement cachedElement = null;
 

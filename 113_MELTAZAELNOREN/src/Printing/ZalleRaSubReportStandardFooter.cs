@@ -12,7 +12,7 @@ namespace MELTAZA.ELNOREN.Printing
     /// Footer sub-report from the StandardFooter template. It shows footer text, today's date and
     /// the CompetenceCenter.jpg image.
     /// </summary>
-    public class ZalleRaSubReportStandardFooter : IZalleRaSubReport
+    public class ZalleRaSubReportStandardFooter : IOBPrintSubReport
     {
         private System.Windows.FrameworkElement cachedElement = null;
 

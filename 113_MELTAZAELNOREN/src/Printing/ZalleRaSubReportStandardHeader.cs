@@ -12,7 +12,7 @@ namespace MELTAZA.ELNOREN.Printing
     /// Header sub-report from the StandardHeader template. It shows a custom or default logo and
     /// optional custom text.
     /// </summary>
-    public class ZalleRaSubReportStandardHeader : IZalleRaSubReport
+    public class ZalleRaSubReportStandardHeader : IOBPrintSubReport
     {
         private System.Windows.FrameworkElement cachedElement = null;
 

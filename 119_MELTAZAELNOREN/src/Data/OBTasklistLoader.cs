@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Translations;
 using MELTAZA.ELNOREN.Tools;
 using System.Linq;
 

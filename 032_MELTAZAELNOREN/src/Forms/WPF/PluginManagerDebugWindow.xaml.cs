@@ -18,7 +18,6 @@ using MELTAZA.ELNOREN.Forms.Controls.WPF;
 using MELTAZA.ELNOREN.Editors;
 using MELTAZA.ELNOREN.Tools;
 using System.Threading;
-using MELTAZA.ELNOREN.Data.DSStandardData;
 using System.Windows.Threading;
 
 namespace MELTAZA.ELNOREN.Forms.WPF
