@@ -2,7 +2,7 @@ using System;
 using System.Threading;
 using MELTAZA.PETS.VelnoRo;
 using System.IO;
-using MELTAZA.PETS.OBCommPort;
+using MELTAZA.PETS.VelnoRo.OBCommPort;
 using System.Windows.Forms;
 
 namespace MELTAZA.Galmevia.MelriRex

@@ -1854,7 +1854,7 @@ namespace MELTAZA.Galmevia.MelriRex
 
 		private void HandlePortStatusChange(MELTAZA.PETS.VelnoRo.Channel channel, MELTAZA.PETS.VelnoRo.Channel.ChannelStatusChange status)
 		{
-			if (PortSettings.ConnectionMethod == Common.ConnectionMethod.BrowseVirtualDevicesWithIdCmd || ConnectingViaDongle)
+			if (PortSettings.ConnectionMethod == Common.ConnectionMethod.Automatic || ConnectingViaDongle)
 			{
 				if (status.SourceStatus == DataSourceStatus.InternalError)
 				{
@@ -1932,7 +1932,7 @@ namespace MELTAZA.Galmevia.MelriRex
 			if (state == DeviceConnectionState.Connected)
 			{
 				isConnected = true;
-				if (portSettings.ConnectionType == Common.ConnectionType.RS232)
+				if (portSettings.ConnectionType == Common.ConnectionType.UsbLwl)
 				{
 					base.DeviceTimeout = deviceSettings.Timings.Lwl.ConnectionTimeout;
 				}

@@ -35,5 +35,8 @@ namespace MELTAZA.Galmevia.MelriRex
         BT_ReadDongleFeatures,
         BT_WriteDongleFeatures,
         BT_WaitSetBtPair,
+        BT_SetPinCode,
+        SimpleAuth,
+        TimedOut,
     }
 }

@@ -8,20 +8,6 @@ namespace MELTAZA.Galmevia.MelriRex
     /// </summary>
     internal class DongleCmd
     {
-        /// <summary>Possible status of a dongle command.</summary>
-        public enum DongleCmdStatus
-        {
-            /// <summary>No status.</summary>
-            None,
-            /// <summary>Command echo received.</summary>
-            CmdEchoReceived,
-            /// <summary>Command response received.</summary>
-            CmdAccepted,
-            /// <summary>Command has been processed. Result and feedback received.</summary>
-            CmdExecuted,
-            /// <summary>Syntax error.</summary>
-            SyntaxError
-        };
         
         /// <summary>Holds feedback strings receivded from the dongle.</summary>
         public class DongleFeedbackBuffer
@@ -70,6 +56,12 @@ namespace MELTAZA.Galmevia.MelriRex
         public List<string> BluetoothAddrs;
         /// <summary>Number of addresses processed from BluetoothAddrs.</summary>
         public int AddressesProcessed;
+        /// <summary>Consecutive timeouts in TimeoutState.</summary>
+        public int TimeoutCnt;
+        /// <summary>State in which the timeouts were counted.</summary>
+        public ConnectionState TimeoutState;
+        /// <summary>Times the same command was sent again in a row.</summary>
+        public int CmdRepeatCnt;
 
         /// <summary>Timer for command timeout.</summary>
         public System.Windows.Forms.Timer dongleCmdTimer;

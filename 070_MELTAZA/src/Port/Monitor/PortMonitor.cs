@@ -20,6 +20,7 @@ namespace MELTAZA.Port.Monitor
         {
             set
             {
+                iPortMonitor = value;
             }
         }
 

@@ -1,0 +1,148 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
+using DeviceStandIn;
+using MELTAZA.Galmevia.MelriRex;
+using MELTAZA.PETS.VelnoRo;
+using Xunit;
+
+namespace DataStation6.Tests
+{
+    public class DeviceCommunicationTests
+    {
+        // Channels, adapter commands and device timeouts run on Forms timers: pump messages.
+        static bool PumpUntil(Func<bool> done, int timeoutMs)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(timeoutMs);
+            while (!done())
+            {
+                if (DateTime.Now > end)
+                    return false;
+                Application.DoEvents();
+                Thread.Sleep(5);
+            }
+            return true;
+        }
+
+        static byte[] Ascii(string s) { return Encoding.ASCII.GetBytes(s); }
+
+        [Fact]
+        public void ChannelCutsStreamIntoFramesAndChecksThem()
+        {
+            StandInPort port = new StandInPort("Serial Port (COM1)", null);
+            Channel channel = new Channel();
+            channel.Source = port;
+            channel.BufferSize = 5000;
+            channel.Protocols.Add(new StandardProtocol());
+            List<string> got = new List<string>();
+            channel.OnProtocolReceived += (ch, ev) =>
+            {
+                if (ev is CsErrorProtocolEvent)
+                    got.Add("checksum error");
+                else if (ev is StandardProtocolEvent)
+                    got.Add(Encoding.ASCII.GetString(ev.Data.ToArray()));
+            };
+            channel.Start();
+            try
+            {
+                byte[] bad = StandInDevice.Frame(Ascii("XYZ"));
+                bad[bad.Length - 1] = 200;
+                // noise, a frame, a frame with a wrong checksum, a frame split over two chunks
+                byte[] good2 = StandInDevice.Frame(Ascii("CDE"));
+                port.Deliver(new byte[] { 0, 1, (byte)'n' }.Concat(StandInDevice.Frame(Ascii("AB"))).Concat(bad).Concat(good2.Take(2)).ToArray());
+                port.Deliver(good2.Skip(2).ToArray());
+
+                Assert.True(PumpUntil(() => got.Count >= 3, 5000), string.Join("|", got));
+                Assert.Equal(new[] { "AB", "checksum error", "CDE" }, got);
+            }
+            finally
+            {
+                channel.Stop();
+                channel.WaitTillStopped();
+                channel.CleanUp();
+            }
+        }
+
+        static OBComModul ConnectViaDongle(StandInDongle dongle, List<ConnectionState> states)
+        {
+            StandInPort other = new StandInPort("Serial Port (COM1)", new StandInDevice("none", "00:00:00:00:00:01", "v001-1 other"));
+            StandInPort adapter = new StandInPort(OBBluetoothDriver.OB_BLUETOOTH_DONGLE_NAME + " (COM5)", dongle);
+            OBComModul com = new OBComModul();
+            com.DataSources = new IVirtualDataSource[] { other, adapter };
+            com.ConnectViaDongle = true;
+            com.ConnectionStateChanged += (s, e) => states.Add(e.NewState);
+            Assert.Equal(OBComModul.ErrorCode.NO_ERROR, com.Connect());
+            return com;
+        }
+
+        [Fact]
+        public void DongleDriverSearchesConnectsAndGetsAnswers()
+        {
+            StandInDongle dongle = new StandInDongle();
+            StandInDevice hand = new StandInDevice("Hand_SN0001", "00:07:80:4C:90:8F", "v001-1 hand");
+            StandInDevice elbow = new StandInDevice("Elbow_SN0002", "00:07:80:4C:90:90", "v001-1 elbow");
+            dongle.DevicesInRange.Add(hand);
+            dongle.DevicesInRange.Add(elbow);
+            List<ConnectionState> states = new List<ConnectionState>();
+            OBComModul com = ConnectViaDongle(dongle, states);
+            try
+            {
+                // two devices answer the inquiry: the driver asks for a choice
+                Assert.True(PumpUntil(() => com.ConnectionState == ConnectionState.BT_SelectDevice, 10000), string.Join(",", states));
+                Assert.Equal("0000 1020", dongle.ControlConfig);
+                List<BluetoothDevice> found = com.Driver.AvailableBluetoothDevices;
+                Assert.Equal(new[] { "Elbow_SN0002 ", "Hand_SN0001 " }, found.Select(d => d.Name));
+
+                Assert.True(com.Driver.CallBluetoothDevice(found[1]));
+                Assert.True(PumpUntil(() => com.ConnectionState == ConnectionState.Connected, 10000), string.Join(",", states));
+                Assert.Same(hand, dongle.Linked);
+                Assert.Equal("v001-1 hand", com.Driver.ProductVersion);
+                Assert.Equal("00:07:80:4c:90:8f", com.PortSettings.BluetoothAddress);
+
+                List<byte[]> answers = new List<byte[]>();
+                com.ProtocolReceived += (s, e) => answers.Add(e.Data);
+                com.SendCmd(new byte[] { (byte)'W', 7, 42 });
+                com.SendCmd(new byte[] { (byte)'R', 7 });
+                Assert.True(PumpUntil(() => answers.Count >= 2, 5000));
+                Assert.Equal(new byte[] { (byte)'W', 0 }, answers[0]);
+                Assert.Equal(new byte[] { (byte)'R', 7, 42 }, answers[1]);
+
+                // the same through the waiting send
+                Assert.Equal(new byte[] { (byte)'R', 7, 42 }, com.SendCmdSync(new byte[] { (byte)'R', 7 }, 2000));
+            }
+            finally
+            {
+                com.Dispose();
+            }
+        }
+
+        [Fact]
+        public void LostDeviceIsReported()
+        {
+            StandInDongle dongle = new StandInDongle();
+            StandInDevice hand = new StandInDevice("Hand_SN0001", "00:07:80:4C:90:8F", "v001-1 hand");
+            dongle.DevicesInRange.Add(hand);
+            List<ConnectionState> states = new List<ConnectionState>();
+            OBComModul com = ConnectViaDongle(dongle, states);
+            com.DeviceSettings.Timings.Bluetooth.ConnectionTimeout = 1000;
+            try
+            {
+                // a single device is called without asking
+                Assert.True(PumpUntil(() => com.ConnectionState == ConnectionState.Connected, 10000), string.Join(",", states));
+                Assert.DoesNotContain(ConnectionState.BT_SelectDevice, states);
+
+                // the device stops answering
+                hand.Silent = true;
+                Assert.True(PumpUntil(() => com.ConnectionState == ConnectionState.DeviceLost, 5000), string.Join(",", states));
+                Assert.Equal(ConnectionState.DeviceLost, states.Last());
+            }
+            finally
+            {
+                com.Dispose();
+            }
+        }
+    }
+}
