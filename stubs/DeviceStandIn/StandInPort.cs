@@ -92,10 +92,6 @@ namespace DeviceStandIn
 
         protected override void OpenStream()
         {
-            lock (incoming)
-            {
-                incoming.Clear();
-            }
             if (peer != null)
                 peer.OnOpen();
         }

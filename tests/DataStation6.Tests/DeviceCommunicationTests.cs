@@ -29,14 +29,20 @@ namespace DataStation6.Tests
 
         static byte[] Ascii(string s) { return Encoding.ASCII.GetBytes(s); }
 
-        [Fact]
-        public void ChannelCutsStreamIntoFramesAndChecksThem()
+        class PortRecorder : MELTAZA.Port.Monitor.IPortMonitor
+        {
+            public List<byte> Received = new List<byte>();
+            public void ProcessData(byte[] bytes, uint uiSize) { lock (Received) Received.AddRange(bytes.Take((int)uiSize)); }
+            public void SendBytes(byte[] bytes, uint uiSize, object info) { }
+        }
+
+        static List<string> Receive(Protocol protocol, params byte[][] chunks)
         {
             StandInPort port = new StandInPort("Serial Port (COM1)", null);
             Channel channel = new Channel();
             channel.Source = port;
             channel.BufferSize = 5000;
-            channel.Protocols.Add(new StandardProtocol());
+            channel.Protocols.Add(protocol);
             List<string> got = new List<string>();
             channel.OnProtocolReceived += (ch, ev) =>
             {
@@ -48,15 +54,9 @@ namespace DataStation6.Tests
             channel.Start();
             try
             {
-                byte[] bad = StandInDevice.Frame(Ascii("XYZ"));
-                bad[bad.Length - 1] = 200;
-                // noise, a frame, a frame with a wrong checksum, a frame split over two chunks
-                byte[] good2 = StandInDevice.Frame(Ascii("CDE"));
-                port.Deliver(new byte[] { 0, 1, (byte)'n' }.Concat(StandInDevice.Frame(Ascii("AB"))).Concat(bad).Concat(good2.Take(2)).ToArray());
-                port.Deliver(good2.Skip(2).ToArray());
-
-                Assert.True(PumpUntil(() => got.Count >= 3, 5000), string.Join("|", got));
-                Assert.Equal(new[] { "AB", "checksum error", "CDE" }, got);
+                foreach (byte[] chunk in chunks)
+                    port.Deliver(chunk);
+                PumpUntil(() => false, 300);
             }
             finally
             {
@@ -64,6 +64,49 @@ namespace DataStation6.Tests
                 channel.WaitTillStopped();
                 channel.CleanUp();
             }
+            return got;
+        }
+
+        [Fact]
+        public void ChannelCutsStreamIntoFramesAndChecksThem()
+        {
+            PortRecorder recorder = new PortRecorder();
+            MELTAZA.Port.Monitor.CPortMonitor.PortMonitor = recorder;
+            byte[] bad = StandInDevice.Frame(Ascii("XYZ"));
+            bad[bad.Length - 1] = 200;
+            byte[] good2 = StandInDevice.Frame(Ascii("CDE"));
+            // noise, a frame, a frame with a wrong checksum, a frame split over two chunks
+            byte[] first = new byte[] { 0, 1, (byte)'n' }.Concat(StandInDevice.Frame(Ascii("AB"))).Concat(bad).Concat(good2.Take(2)).ToArray();
+            List<string> got = Receive(new StandardProtocol(), first, good2.Skip(2).ToArray());
+            MELTAZA.Port.Monitor.CPortMonitor.PortMonitor = null;
+
+            Assert.Equal(new[] { "AB", "checksum error", "CDE" }, got);
+            Assert.Equal(first.Concat(good2.Skip(2)), recorder.Received);
+        }
+
+        // basic protocol: length, its complement, payload, CRC-16 sent most significant byte first
+        static byte[] BasicFrame(string payload, bool lengthOk, bool crcOk)
+        {
+            CRC16DataValidatorProtocolItem crc = new CRC16DataValidatorProtocolItem();
+            crc.Flip = true;
+            foreach (byte b in Ascii(payload))
+                crc.Listen(b);
+            crc.Post();
+            int len = payload.Length + 2;
+            int xor = lengthOk ? ~len : len;
+            byte[] frame = new byte[] { (byte)len, (byte)(len >> 8), (byte)xor, (byte)(xor >> 8) }
+                .Concat(Ascii(payload)).Concat(crc.Bytes.Take(2)).ToArray();
+            if (!crcOk)
+                frame[frame.Length - 1] ^= 0x55;
+            return frame;
+        }
+
+        [Fact]
+        public void BasicProtocolChecksLengthAndCrc()
+        {
+            List<string> got = Receive(new BasicProtocol(),
+                BasicFrame("hello", true, true), BasicFrame("wrong", true, false), BasicFrame("skip", false, true), BasicFrame("world", true, true));
+            Assert.Equal(new[] { "hello", "checksum error", "world" }, got);
         }
 
         static OBComModul ConnectViaDongle(StandInDongle dongle, List<ConnectionState> states)
@@ -133,6 +176,12 @@ namespace DataStation6.Tests
                 // a single device is called without asking
                 Assert.True(PumpUntil(() => com.ConnectionState == ConnectionState.Connected, 10000), string.Join(",", states));
                 Assert.DoesNotContain(ConnectionState.BT_SelectDevice, states);
+
+                // the radio link breaks: reported, and the device is called again
+                states.Clear();
+                dongle.DropLink();
+                Assert.True(PumpUntil(() => states.Contains(ConnectionState.Connected), 10000), string.Join(",", states));
+                Assert.Equal(new[] { ConnectionState.BT_BluetoothDown, ConnectionState.BT_CallingDevice }, states.Take(2).ToArray());
 
                 // the device stops answering
                 hand.Silent = true;
