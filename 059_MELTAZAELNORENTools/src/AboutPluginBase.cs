@@ -244,7 +244,7 @@ namespace MELTAZA.ELNOREN.Tools
             if (productID > 0)
             {
                 string licensInfo = string.Empty;
-                WOBR6RUNT registration = SynoRa.InitWrapper();
+                IWOBR6RUNT registration = SynoRa.InitWrapper();
                 registration.Version = productVersion;
                 registration.ProductID = productID;
                 try

@@ -10,6 +10,7 @@ using System.Windows.Controls;
 using MELTAZA.Galmevia.Registration;
 using System.ComponentModel;
 using MELTAZA.Registration;
+using MELTAZA.ELNOREN.Applications;
 using MELTAZA.ELNOREN.Tools;
 
 namespace MELTAZA.ELNOREN.Registration

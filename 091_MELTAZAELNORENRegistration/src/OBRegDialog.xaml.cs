@@ -5,6 +5,7 @@ using System.Diagnostics.Contracts;
 using System.Windows;
 using System.Windows.Controls;
 using MELTAZA.ELNOREN.Tools;
+using MELTAZA.Registration;
 
 namespace MELTAZA.ELNOREN.Registration
 {

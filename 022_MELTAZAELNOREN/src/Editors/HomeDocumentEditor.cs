@@ -21,7 +21,7 @@ using MELTAZA.ELNOREN.Forms.Controls.WPF;
 using MELTAZA.ELNOREN.Translation;
 using MELTAZA.ELNOREN.Translation.Interfaces;
 using MELTAZA.ELNOREN.Translation.LegacyImport;
-using MELTAZA.ELNOREN.Registration.SynoRa;
+using static MELTAZA.ELNOREN.Applications.SynoRa;
 using MELTAZA.ELNOREN.Reminder;
 using MELTAZA.ELNOREN.ObSyncMng;
 
@@ -107,13 +107,13 @@ namespace MELTAZA.ELNOREN.Editors
 		/// Returns defValue when the licence value is empty or when reading it throws, so callers
 		/// never receive null unless they pass null.
 		/// </summary>
-		private string GetLicenceInfo(MELTAZA.ELNOREN.Registration.SynoRa.LicenceInfoType infoType, string defValue)
+		private string GetLicenceInfo(MELTAZA.ELNOREN.Applications.SynoRa.LicenceInfoType infoType, string defValue)
 		{
 			string ret = defValue;
 
 			try
 			{
-				var licenceinfo = MELTAZA.ELNOREN.Registration.SynoRa.GetLicenceInfo(infoType);
+				var licenceinfo = MELTAZA.ELNOREN.Applications.SynoRa.GetLicenceInfo(infoType);
 				if (!string.IsNullOrEmpty(licenceinfo))
 				{
 					ret = licenceinfo;

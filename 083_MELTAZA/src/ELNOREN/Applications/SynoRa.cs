@@ -24,6 +24,15 @@ namespace MELTAZA.ELNOREN.Applications
             PostCode,
             StateCounty,
             ApplicationName,
+            // The names the home screen (022) uses for the same information.
+            Contact = UserName,
+            Country = CountryCode,
+            EMail = Email,
+            Postcode = PostCode,
+            ProductionName = CompanyName,
+            ServiceNum = CustomerNumber,
+            State = StateCounty,
+            Telephone = Phone,
         }
 
         private static SoftwareEdition softwareEdition = SoftwareEdition.Standard;

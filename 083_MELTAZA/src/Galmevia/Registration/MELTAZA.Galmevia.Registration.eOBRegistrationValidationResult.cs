@@ -53,7 +53,15 @@ namespace MELTAZA.Galmevia.Registration
       /// <summary>
       /// Registration error occurred.
       /// </summary>
-      eLcrFailed4AnyReason
+      eLcrFailed4AnyReason,
+
+      /// <summary>
+      /// The names the registration dialog (091) and the PHS editor (111) use for the same results.
+      /// </summary>
+      eLcrValid = eLcrOK,
+      eOK = eLcrOK,
+      eLicenseExpired = eLcrExpired,
+      eWrongVersion = eLcrFailed4AnyReason
    }
 
    /// <summary>

@@ -1,4 +1,3 @@
-using MELTAZA.Galmevia.Configuration;
 
 namespace MELTAZA.Galmevia.Registration
 {

@@ -815,6 +815,17 @@ namespace MELTAZA.Galmevia.Registration
 		}
 
 		/// <summary>
+		/// Registration check that hands back the native code instead of reporting it (PHS editor, 111).
+		/// </summary>
+		public eLicenseCheckResult CheckLicense( ref int nError )
+		{
+			nError = CheckLicense();
+			if( nError == 0 ) return eLicenseCheckResult.eLcrOK;
+			if( (uint) nError == 0x801000C0 ) return eLicenseCheckResult.eLcrExpired;
+			return eLicenseCheckResult.eLcrFailed4AnyReason;
+		}
+
+		/// <summary>
 		/// Only not-finished registrations (product code entered manually). Returns the Product ID if the product code is found, this is always > 0
 		/// </summary>
 		/// <param name="strProductCode"></param>

@@ -3,11 +3,6 @@ namespace MELTAZA.Galmevia.Registration
 	using System;
 	using System.Runtime.InteropServices;
 	using System.Text;
-	using OBRegistrationException = MELTAZA.ELNOREN.Applications.OBRegistrationException;
-	using OBRegistrationLicenceExpiredException = MELTAZA.ELNOREN.Applications.OBRegistrationLicenceExpiredException;
-	using OBRegistrationLicenceFailedWrongLicenceCodeException = MELTAZA.ELNOREN.Applications.OBRegistrationLicenceFailedWrongLicenceCodeException;
-	using OBRegistrationLicenceInvalidProductCodeException = MELTAZA.ELNOREN.Applications.OBRegistrationLicenceInvalidProductCodeException;
-	using OBRegistrationProductNotRegisteredException = MELTAZA.ELNOREN.Applications.OBRegistrationProductNotRegisteredException;
 
 	/// <summary>
 	/// Wraps the native licensing runtime. Every member first checks DLLloaded; a native call that
