@@ -3,7 +3,6 @@ namespace MELTAZA.ELNOREN.GalleRo {
     using MELTAZA.ELNOREN.Data;
     using MELTAZA.ELNOREN.Plugins;
     using System.Linq;
-    using MELTAZA.ELNOREN.UnlockPIN;
     using System.Windows;
     using System.Windows.Markup;
     using System.Windows.Media.Imaging;
