@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using InformationManagerInterfaces;
 using MELTAZA.ELNOREN.Tools;
 
 namespace MELTAZA.ELNOREN.Data
