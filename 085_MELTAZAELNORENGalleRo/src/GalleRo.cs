@@ -264,12 +264,12 @@ namespace MELTAZA.ELNOREN.GalleRo {
         }
 
         private BitmapImage LoadInvisibleImage() {
-            // A relative pack URI into the resources of the GalleRo assembly.
-            return new BitmapImage(new Uri("/GalleRo;component/Images/invisible-16.ico", UriKind.Relative));
+            // A relative pack URI into the resources of the main assembly.
+            return new BitmapImage(new Uri("/DataStation6;component/Images/invisible-16.ico", UriKind.Relative));
         }
 
         private BitmapImage LoadVisibleImage() {
-            return new BitmapImage(new Uri("/GalleRo;component/Images/visible-16.ico", UriKind.Relative));
+            return new BitmapImage(new Uri("/DataStation6;component/Images/visible-16.ico", UriKind.Relative));
         }
     }
 
