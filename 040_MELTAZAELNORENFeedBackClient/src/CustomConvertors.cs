@@ -33,20 +33,4 @@ namespace MELTAZA.ELNOREN.FeedBackClient
             return value;
         }
     }
-
-    public class TranslationEventArgs : EventArgs
-    {
-        #region Constructors
-
-        public TranslationEventArgs(int translationId, string txt)
-        {
-            TranslationId = translationId;
-            Text = txt;
-        }
-
-        #endregion
-
-        public int TranslationId { get; set; }
-        public string Text { get; set; }
-    }
 }

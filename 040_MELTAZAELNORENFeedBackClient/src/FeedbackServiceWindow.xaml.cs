@@ -514,7 +514,7 @@ namespace MELTAZA.ELNOREN.FeedBackClient
             // a.Text, and the last write wins.
             if (Translation != null)
             {
-                var a = new TranslationEventArgs(id, txt);
+                var a = new TranslationEventArgs(id, txt) { Text = txt };
                 Translation(this, a);
                 return a.Text;
             }

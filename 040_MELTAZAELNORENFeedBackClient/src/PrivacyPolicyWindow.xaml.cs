@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using MELTAZA.ELNOREN.FeedBackClient;
+using MELTAZA.ELNOREN.Tools;
 
 namespace MELTAZA.ELNOREN.FeedBackClient
 {
@@ -28,7 +29,7 @@ namespace MELTAZA.ELNOREN.FeedBackClient
         {
             if (Translation != null)
             {
-                TranslationEventArgs params1 = new TranslationEventArgs(id, txt);
+                TranslationEventArgs params1 = new TranslationEventArgs(id, txt) { Text = txt };
                 Translation(this, params1);
                 return params1.Text;
             }

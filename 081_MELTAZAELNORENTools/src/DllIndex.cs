@@ -1,4 +1,5 @@
 using MELTAZA.ELNOREN.Data;
+using MELTAZA.ELNOREN.OBCryptoLib;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -1046,7 +1047,7 @@ namespace MELTAZA.ELNOREN.Tools
                 // DoEncrypt must match the setting used when the file was saved.
                 if ((this.doEncrypt))
                 {
-                    string mystring = EncryptTextFile.DecryptString(File.ReadAllBytes(this.indexFileName));
+                    string mystring = OBDesCrypto.DecryptString(File.ReadAllBytes(this.indexFileName));
                     StringReader sr = new StringReader(mystring);
                     using (XmlReader xr = XmlReader.Create(sr, settings))
                     {
@@ -1094,7 +1095,7 @@ namespace MELTAZA.ELNOREN.Tools
                     StringWriter sr = new StringWriter(sb, CultureInfo.InvariantCulture);
                     // The schema is written so that LoadIndex can read it back with ReadSchema.
                     dsIndex.WriteXml(sr, XmlWriteMode.WriteSchema);
-                    byte[] encr = EncryptTextFile.EncryptString(sb.ToString());
+                    byte[] encr = OBDesCrypto.EncryptString(sb.ToString());
                     using (FileStream fs = File.Create(fileName))
                     {
                         fs.Write(encr, 0, encr.Length);

@@ -524,7 +524,7 @@ namespace MELTAZA.ELNOREN.Data
         public override Type BindToType(string assemblyName, string typeName)
         {
             Type type = Type.GetType(typeName + ", " + assemblyName, false);
-            if (type == null || (type.Assembly != typeof(DataSet).Assembly && type != typeof(CultureInfo)))
+            if (type == null || (type.Assembly != typeof(DataSet).Assembly && type != typeof(CultureInfo) && type != typeof(Version)))
             {
                 throw new SerializationException("Type not allowed in text database: " + typeName);
             }

@@ -8,20 +8,26 @@ namespace MELTAZA.ELNOREN.Tools.Undo
         OBComboBox validatedCombo;
         object prevSelectedItem;
         object prevSelectedValue;
+        object selectedItem;
 
         public ComboValidateCommand(OBComboBox combo)
         {
             validatedCombo = combo;
             prevSelectedItem = combo.PreviousSelectedItem;
             prevSelectedValue = combo.PreviousSelectedValue;
+            selectedItem = combo.SelectedItem;
             // Reference comparison: an unchanged selection turns undo off, so the command never
             // enters history.
             if (prevSelectedItem == combo.SelectedItem) { AllowUndo = false; }
         }
 
+        /// <summary>
+        /// The edit has already happened when the command is made; run again by a redo, it puts
+        /// the new selection back.
+        /// </summary>
         public override void Execute()
         {
-            
+            validatedCombo.SelectedItem = selectedItem;
         }
 
         /// <summary>

@@ -423,10 +423,10 @@ namespace MELTAZA.ELNOREN.Tools
             }
         }
 
-        private void FeedbackServiceWindow_Translation(object sender, MELTAZA.ELNOREN.FeedBackClient.TranslationEventArgs e)
+        private void FeedbackServiceWindow_Translation(object sender, MELTAZA.ELNOREN.Tools.TranslationEventArgs e)
         {
             bool isTranslated;
-            string translation = Translations.GetTranslation(e.TranslationId, out isTranslated);
+            string translation = Translations.GetTranslation(e.TextID, out isTranslated);
 
             if (isTranslated)
             {

@@ -416,7 +416,7 @@ namespace MELTAZA.ELNOREN.Forms.WPF
         
             bool found;
             // Unlike GetTranslation, this handler has no null check on Translations.
-            string translatedText = Translations.GetTranslation(e.TranslationId, out found);
+            string translatedText = Translations.GetTranslation(e.TextID, out found);
                 if (found)
                     e.Text = translatedText;
             

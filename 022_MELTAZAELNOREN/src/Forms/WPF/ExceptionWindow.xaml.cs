@@ -491,7 +491,7 @@ namespace MELTAZA.ELNOREN.Forms.WPF
 			}
 		}
 
-		private void FeedbackServiceWindow_Translation(object sender, MELTAZA.ELNOREN.FeedBackClient.TranslationEventArgs e)
+		private void FeedbackServiceWindow_Translation(object sender, MELTAZA.ELNOREN.Tools.TranslationEventArgs e)
 		{
 		}
 

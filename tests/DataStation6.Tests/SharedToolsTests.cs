@@ -1,0 +1,180 @@
+using System;
+using System.CodeDom.Compiler;
+using System.Data;
+using System.Diagnostics;
+using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.Security.Cryptography;
+using System.Text;
+using System.Threading;
+using MELTAZA.ELNOREN.Data;
+using MELTAZA.ELNOREN.OBCryptoLib;
+using MELTAZA.ELNOREN.Tools.Undo;
+using Microsoft.CSharp;
+using RalleRex;
+using Xunit;
+
+namespace DataStation6.Tests
+{
+    public class SharedToolsTests
+    {
+        static string TempDir()
+        {
+            return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
+        }
+
+        [Fact]
+        public void AesEncryptsAndDecryptsStringAndFile()
+        {
+            OBAesCrypto.AesKeyGenerator("test-password", "test-salt");
+            string cipher = OBAesCrypto.EncryptString("Müller, 3 Paar Schuhe", Encoding.UTF8);
+            Assert.NotEqual("Müller, 3 Paar Schuhe", cipher);
+            Assert.Equal("Müller, 3 Paar Schuhe", OBAesCrypto.DecryptString(cipher, Encoding.UTF8));
+
+            string file = Path.Combine(TempDir(), "data.aes");
+            OBCryptoBase.SaveFile(file, OBAesCrypto.EncryptByteArray(Encoding.UTF8.GetBytes("file content")));
+            Assert.Equal("file content", OBAesCrypto.DecryptString(OBCryptoBase.ReadFile(file), Encoding.UTF8));
+
+            // another password does not give the text back
+            OBAesCrypto.AesKeyGenerator("other-password", "test-salt");
+            Assert.NotEqual("Müller, 3 Paar Schuhe", OBAesCrypto.DecryptString(cipher, Encoding.UTF8));
+        }
+
+        [Fact]
+        public void DesEncryptsAndDecryptsStringAndDataSetFile()
+        {
+            byte[] cipher = OBDesCrypto.EncryptString("patient 42");
+            Assert.Equal("patient 42", OBDesCrypto.DecryptString(cipher));
+
+            var ds = new DataSet("Export");
+            DataTable t = ds.Tables.Add("Patients");
+            t.Columns.Add("Name");
+            t.Rows.Add("Muster");
+            string file = Path.Combine(TempDir(), "export.dat");
+            OBDesCrypto.EncryptDataSet(file, ds);
+
+            Assert.DoesNotContain("Muster", File.ReadAllText(file));
+            Assert.Equal("Muster", OBDesCrypto.DecryptDataSet(file, "Export").Tables["Patients"].Rows[0]["Name"]);
+            // the file header must match the code asked for
+            Assert.Null(OBDesCrypto.DecryptDataSet(file, "Import"));
+        }
+
+        static string WriteTextDatabase()
+        {
+            var ds = new DataSet("Texts");
+            DataTable t = ds.Tables.Add("Texts");
+            t.Columns.Add("TextID", typeof(long));
+            t.Columns.Add("English");
+            t.Columns.Add("Deutsch");
+            t.Rows.Add(100L, "Patient", "Patientin");
+            t.Rows.Add(101L, "Device", "");
+            // the text database is a BinaryFormatter DataSet under DES, with the key the code holds
+            string file = Path.Combine(TempDir(), "texts" + Guid.NewGuid().ToString("N") + ".dat");
+            using (var des = new DESCryptoServiceProvider { Key = Encoding.ASCII.GetBytes("CHANGEME"), IV = Encoding.ASCII.GetBytes("CHANGEME") })
+            using (var fs = File.Create(file))
+            using (var cs = new CryptoStream(fs, des.CreateEncryptor(), CryptoStreamMode.Write))
+            {
+                new BinaryFormatter().Serialize(cs, ds);
+            }
+            return file;
+        }
+
+        [Fact]
+        public void TranslationsLookUpTextByKeyAndLanguage()
+        {
+            var translations = new Translations(WriteTextDatabase(), "English");
+            bool found;
+
+            Assert.Equal("Patient", translations.GetTranslation(100, "default", out found));
+            Assert.True(found);
+            Assert.Equal("Patientin", translations.GetTranslation(100, "default", "Deutsch", out found));
+            Assert.True(found);
+
+            // a missing key or an empty text answers the default text
+            Assert.Equal("Kunde", translations.GetTranslation(999, "Kunde", out found));
+            Assert.False(found);
+            Assert.Equal("Gerät", translations.GetTranslation(101, "Gerät", "Deutsch", out found));
+            Assert.False(found);
+
+            // a language the database lacks answers "#id: default"
+            Assert.Equal("#100: Patient", translations.GetTranslation(100, "Patient", "Klingon", out found));
+            Assert.Equal(new[] { "English", "Deutsch" }, translations.GetAvailableLanguages());
+        }
+
+        [Fact]
+        public void UndoAndRedoAComboEdit()
+        {
+            using (var combo = new OBComboBox())
+            {
+                combo.Items.AddRange(new object[] { "Left", "Right", "Both" });
+                combo.SelectedItem = "Left";
+                combo.StoreCurrentValue();
+                combo.SelectedItem = "Right";
+
+                var manager = new CommandManager();
+                int executed = 0;
+                manager.UndoableCommandExecuted += (s, e) => executed++;
+                manager.ExecuteCommand(new ComboValidateCommand(combo));
+                Assert.Equal(1, executed);
+
+                manager.Undo();
+                Assert.Equal("Left", combo.SelectedItem);
+                manager.Redo();
+                Assert.Equal("Right", combo.SelectedItem);
+                manager.Undo();
+                Assert.Equal("Left", combo.SelectedItem);
+
+                // an unchanged selection does not enter the history
+                combo.StoreCurrentValue();
+                manager.Clear();
+                manager.ExecuteCommand(new ComboValidateCommand(combo));
+                Assert.Equal(1, executed);
+            }
+        }
+
+        [Fact]
+        public void CommandLineGoesToTheRunningInstanceOverThePipe()
+        {
+            // the second instance, as DataStation's SendCommandLineArguments does it; the running
+            // instance's process name is read as the second process sees it
+            const string client = @"
+                class Client {
+                    static void Main(string[] args) {
+                        var text = new System.Text.StringBuilder();
+                        for (int i = 2; i < args.Length; i++) text.AppendLine(args[i]);
+                        string running = System.Diagnostics.Process.GetProcessById(int.Parse(args[0])).ProcessName;
+                        var c = new RalleRex.OBPipeClient(""WelrozoPipeServer"", running, args[1]);
+                        c.SendMessage(text.ToString());
+                        c.Dispose();
+                    }
+                }";
+            string dir = TempDir();
+            string dll = typeof(OBPipeClient).Assembly.Location;
+            var options = new CompilerParameters(new[] { "System.dll", "System.Core.dll", dll }, Path.Combine(dir, "client.exe")) { GenerateExecutable = true };
+            CompilerResults compiled = new CSharpCodeProvider().CompileAssemblyFromSource(options, client);
+            Assert.False(compiled.Errors.HasErrors);
+
+            // DataStation names the pipe after the user's SID, which Mono does not give: a unique name stands in
+            string pipeName = Guid.NewGuid().ToString("N");
+            string received = null;
+            var done = new ManualResetEventSlim();
+            using (var server = new OBPipeServer())
+            {
+                server.NewMessage += (s, e) => { received = e.Message; done.Set(); };
+                server.StartServer(pipeName);
+
+                var start = new ProcessStartInfo("mono", "\"" + options.OutputAssembly + "\" " + Process.GetCurrentProcess().Id + " " + pipeName + " -open patient.bd6")
+                {
+                    UseShellExecute = false
+                };
+                start.EnvironmentVariables["MONO_PATH"] = Path.GetDirectoryName(dll);
+                using (Process p = Process.Start(start))
+                {
+                    Assert.True(p.WaitForExit(30000));
+                }
+                Assert.True(done.Wait(10000));
+            }
+            Assert.Equal("-open" + Environment.NewLine + "patient.bd6" + Environment.NewLine, received);
+        }
+    }
+}
