@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Configuration;
 using System.IO;
 using System.IO.Compression;
 using System.Net;
@@ -52,14 +53,19 @@ namespace BrivoRix
 
         public Uri DownloadUri { get; private set; }
 
+        /// <summary>
+        /// The proxy named by the appSetting "DownloadProxy" (host:port); without it the download
+        /// goes direct.
+        /// </summary>
         private WebProxy Proxy
         {
             get
             {
-                if (proxy == null)
+                var address = ConfigurationManager.AppSettings["DownloadProxy"];
+                if (proxy == null && !string.IsNullOrEmpty(address))
                 {
                     ICredentials proxyCredentials = new NetworkCredential("proxyuser", "", "EXAMPLEDOMAIN");
-                    proxy = new WebProxy("proxy.corp.example:8443", true, null, proxyCredentials);
+                    proxy = new WebProxy(address, true, null, proxyCredentials);
                 }
                 return proxy;
             }

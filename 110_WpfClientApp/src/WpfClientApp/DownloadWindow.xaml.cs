@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Microsoft.Win32;
 using ObDownloadLib;
+using MELTAZA.ELNOREN.Applications;
 using MELTAZA.ELNOREN.Tools;
 
 namespace WpfClientApp
@@ -101,9 +102,9 @@ namespace WpfClientApp
 
             if (GetTranslation != null)
             {
-                var e = new GetTranslationEventArgs(txt, id);
+                var e = new GetTranslationEventArgs(id, txt);
                 GetTranslation(this, e);
-                translation = e.Text;
+                translation = e.TransText;
             }
 
             return translation;
