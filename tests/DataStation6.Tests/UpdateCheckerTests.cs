@@ -121,5 +121,21 @@ namespace DataStation6.Tests
                 server.Close();
             }
         }
+
+        [Fact]
+        public void SystemInfoListsTheInstalledFilesWithTheirVersions()
+        {
+            string root = TempFolder();
+            Directory.CreateDirectory(Path.Combine(root, "Plugins"));
+            string assembly = Path.Combine(root, "Plugins", "BrivoRix.dll");
+            File.Copy(typeof(ProductDownload).Assembly.Location, assembly);
+            File.WriteAllText(Path.Combine(root, "readme.txt"), "text");
+
+            var lines = new MELTAZA.ELNOREN.SystemInfo.DalteRex(root).EvvoDorFrameworkInfo.ToString().Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
+
+            Assert.Equal(2, lines.Length);
+            Assert.Contains(lines, l => l.StartsWith(assembly + "|" + typeof(ProductDownload).Assembly.GetName().Version + "|"));
+            Assert.Contains(lines, l => l.StartsWith(Path.Combine(root, "readme.txt") + "||"));
+        }
     }
 }
