@@ -7,6 +7,8 @@ using System.ServiceModel;
 using System.Threading.Tasks;
 using BrivoRix;
 using ObUpdateCheckerService;
+using WcfClient;
+using WcfClient.ObUpdateCheckerService;
 using Xunit;
 
 namespace DataStation6.Tests
@@ -36,14 +38,36 @@ namespace DataStation6.Tests
             return UpdateCheckerHost.Open(baseAddress, TempFolder(), Secret, Token);
         }
 
-        static IObUpdateCheckerService Client(Uri baseAddress)
+        static ObUpdateCheckerServiceClient Client(Uri baseAddress)
         {
-            return new ChannelFactory<IObUpdateCheckerService>(new BasicHttpBinding(), new EndpointAddress(new Uri(baseAddress, "ObUpdateCheckerService"))).CreateChannel();
+            return new ObUpdateCheckerServiceClient(new BasicHttpBinding(), new EndpointAddress(new Uri(baseAddress, "ObUpdateCheckerService")));
         }
 
         static ObUpdateCheckerQueryServiceClient BackOffice(Uri baseAddress)
         {
             return new ObUpdateCheckerQueryServiceClient(new BasicHttpBinding(), new EndpointAddress(new Uri(baseAddress, "ObUpdateCheckerQueryService")));
+        }
+
+        [Fact]
+        public void ClientSendsThisMachinesReportAndGetsTheUpdateInformation()
+        {
+            Uri address;
+            var host = StartService(out address);
+            try
+            {
+                Assert.True(BackOffice(address).ProgramUpdates(Updates, Secret, Token));
+                var client = Client(address);
+
+                Assert.True(ServiceCheck.ServiceAvailable(client));
+                var answer = ServiceCheck.GetUpdateInformation(client, DalteRex.Serialize(ClientReport.Create()));
+
+                Assert.Equal(Updates, answer.ServerInfo);
+                Assert.Equal(string.Empty, ServiceCheck.ServiceStatusMessage);
+            }
+            finally
+            {
+                host.Close();
+            }
         }
 
         [Fact]
@@ -54,7 +78,7 @@ namespace DataStation6.Tests
             try
             {
                 var report = ClientReport.Create();
-                Client(address).GetUpdateInformation(new UpdateInformation { ClientInfo = DalteRex.Serialize(report) });
+                ServiceCheck.GetUpdateInformation(Client(address), DalteRex.Serialize(report));
                 var backOffice = BackOffice(address);
 
                 Assert.Null(backOffice.RetrieveClientDetailsPk(Secret, "wrong"));
@@ -69,13 +93,26 @@ namespace DataStation6.Tests
                 Assert.NotNull(backOffice.RetrieveClientDetails(pk, Secret, Token));
 
                 // what is no report is refused and not stored
-                Assert.Throws<FaultException>(() => Client(address).GetUpdateInformation(new UpdateInformation { ClientInfo = "not a report" }));
+                Assert.Null(ServiceCheck.GetUpdateInformation(Client(address), "not a report"));
+                Assert.Equal("unknown fault exception", ServiceCheck.ServiceStatusMessage);
                 Assert.Empty(backOffice.RetrieveClientDetailsPk(Secret, Token));
             }
             finally
             {
                 host.Close();
             }
+        }
+
+        [Fact]
+        public void UnreachableServiceIsReported()
+        {
+            var client = Client(new Uri("http://127.0.0.1:" + FreePort() + "/"));
+
+            Assert.False(ServiceCheck.ServiceAvailable(client));
+            Assert.NotEmpty(ServiceCheck.ServiceStatusMessage);
+
+            Assert.Null(ServiceCheck.GetUpdateInformation(client, DalteRex.Serialize(new DalteRex())));
+            Assert.Equal("end point not found", ServiceCheck.ServiceStatusMessage);
         }
 
         [Fact]
