@@ -25,7 +25,7 @@ namespace MELTAZA.ELNOREN.Data
             // The default system 0 means compact, so ServerName and DatabaseName come from the
             // file path until system 1 is chosen.
             databaseSystem = 0;
-            dataBaseConnectionMethod = (int)DbConnectionMethod.DbCmAdmin;
+            dataBaseConnectionMethod = (int)DbConnectionMethod.defaultConnectionMethod;
             serverName = string.Empty;
             databaseName = string.Empty;
             databaseUser = string.Empty;
@@ -149,14 +149,14 @@ namespace MELTAZA.ELNOREN.Data
         { 
             get 
             {
-                Crypto crypto = new Crypto();
+                LegacyCrypto crypto = new LegacyCrypto();
                 return crypto.DecryptPwd(databasePasswordEncrypted); 
             }
             set
             {
                 // The new plain text is encrypted first and then compared with the stored value,
                 // so the flag changes only when the encrypted form differs.
-                string newEncrypted = Crypto.EncStr(value);
+                string newEncrypted = LegacyCrypto.EncStr(value);
 
                 // The comparison is case-sensitive because encrypted text of different case is a
                 // different password.
