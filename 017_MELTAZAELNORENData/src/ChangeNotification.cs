@@ -443,9 +443,9 @@ namespace MELTAZA.ELNOREN.Data
         {
             if (statistic != null)
             {
-                // Only a "sql" adapter, matched case-sensitively, fills the dictionary. Any other
-                // DbType leaves it empty, and then no table is ever observed.
-                if (String.Compare(da.DbType, "sql") == 0)
+                // Only a "sql" or "sqlce" adapter, matched case-sensitively, fills the dictionary.
+                // Any other DbType leaves it empty, and then no table is ever observed.
+                if (String.Compare(da.DbType, "sql") == 0 || String.Compare(da.DbType, DbmsSys.sqlce.ToString()) == 0)
                 {
                     SqlCommand cmd = new SqlCommand();
 

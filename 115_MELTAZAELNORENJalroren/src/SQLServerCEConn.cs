@@ -466,7 +466,7 @@ namespace MELTAZA.ELNOREN.Jalroren
         {
             object retVal = null;
 
-            var cmd = obj as SqlCeCommand;
+            var cmd = ConvertToSqlCeCommand(obj);
             if (cmd != null)
             {
                 cmd.Connection = dbConnection;

@@ -1,6 +1,8 @@
 // Part of the SQL Server Compact stand-in: turns the T-SQL that SQL Server Compact takes into the
 // SQLite dialect (TOP, (max) sizes, IDENTITY, rowversion, @@IDENTITY, @@DBTS, N'..' literals,
-// INFORMATION_SCHEMA views, case-insensitive text as Compact compares it).
+// INFORMATION_SCHEMA views, case-insensitive text as Compact compares it). The change notification
+// of the data layer (017) reads SQL Server's sys.tables, sys.dm_db_index_usage_stats, db_id() and
+// @@DBTS: those are answered from SQLite's tables and a record of each table's last write.
 using System.Collections.Generic;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -24,6 +26,14 @@ namespace System.Data.SqlServerCe
             "(SELECT m.tbl_name COLLATE NOCASE AS TABLE_NAME, substr(m.name, instr(m.name, '$') + 1) COLLATE NOCASE AS INDEX_NAME, i.name AS COLUMN_NAME, " +
             "i.seqno + 1 AS ORDINAL_POSITION, CASE WHEN substr(m.name, instr(m.name, '$') + 1) LIKE 'PK!_%' ESCAPE '!' THEN 1 ELSE 0 END AS PRIMARY_KEY " +
             "FROM sqlite_master AS m JOIN pragma_index_info(m.name) AS i WHERE m.type = 'index')";
+
+        private const string SysTablesView =
+            "(SELECT rowid AS object_id, name COLLATE NOCASE AS name FROM sqlite_master " +
+            "WHERE type = 'table' AND name NOT LIKE 'sqlite!_%' ESCAPE '!' AND name NOT LIKE '!_!_ce!_%' ESCAPE '!')";
+
+        private const string UsageStatsView =
+            "(SELECT m.rowid AS object_id, 1 AS database_id, u.last_user_update AS last_user_update " +
+            "FROM __ce_usage AS u JOIN sqlite_master AS m ON m.type = 'table' AND m.name = u.name)";
 
         private static readonly Regex Top = new Regex(@"\bSELECT(\s+DISTINCT)?\s+TOP\s*(?:\(\s*([@\w]+)\s*\)|([@\w]+))", Opt);
         private static readonly Regex CreateTable = new Regex(@"^\s*CREATE\s+TABLE\s+([\[\]""\w]+)\s*\((.*)\)\s*;?\s*$", Opt);
@@ -58,10 +68,12 @@ namespace System.Data.SqlServerCe
                 string t = seg.Text;
                 t = Regex.Replace(t, @"\(\s*max\s*\)", "", Opt);
                 t = Regex.Replace(t, @"@@IDENTITY\b", "last_insert_rowid()", Opt);
-                t = Regex.Replace(t, @"@@DBTS\b", "(SELECT ce_rowversion(v) FROM __ce_dbts)", Opt);
-                t = Regex.Replace(t, @"\bINFORMATION_SCHEMA\.TABLES\b", TablesView, Opt);
-                t = Regex.Replace(t, @"\bINFORMATION_SCHEMA\.COLUMNS\b", ColumnsView, Opt);
-                t = Regex.Replace(t, @"\bINFORMATION_SCHEMA\.INDEXES\b", IndexesView, Opt);
+                t = Regex.Replace(t, @"@@DBTS\b", m => "(SELECT ce_rowversion(v) FROM __ce_dbts)", Opt);
+                t = Regex.Replace(t, @"\bINFORMATION_SCHEMA\.TABLES\b", m => TablesView, Opt);
+                t = Regex.Replace(t, @"\bsys\.tables\b", m => SysTablesView, Opt);
+                t = Regex.Replace(t, @"\bsys\.dm_db_index_usage_stats\b", m => UsageStatsView, Opt);
+                t = Regex.Replace(t, @"\bINFORMATION_SCHEMA\.COLUMNS\b", m => ColumnsView, Opt);
+                t = Regex.Replace(t, @"\bINFORMATION_SCHEMA\.INDEXES\b", m => IndexesView, Opt);
                 t = Regex.Replace(t, @"\bDEFAULT\s+(\w+\s*\(\s*\))", "DEFAULT ($1)", Opt);
                 t = Regex.Replace(t, @"(?<![\w'])N$", "", Opt); // N'..' : the N before a literal
                 t = Top.Replace(t, m =>
@@ -120,6 +132,9 @@ namespace System.Data.SqlServerCe
                     rest += " COLLATE NOCASE";
                 defs.Add(name + " " + col.Groups[2].Value + rest);
             }
+            foreach (string op in new[] { "INSERT", "UPDATE", "DELETE" })
+                after.Add("CREATE TRIGGER [__ce_use_" + bare + "_" + op + "] AFTER " + op + " ON [" + bare + "] " +
+                          "BEGIN INSERT OR REPLACE INTO __ce_usage (name, last_user_update) VALUES ('" + bare + "', GETDATE()); END");
             return "CREATE TABLE " + table + " (" + string.Join(", ", defs) + ")";
         }
 

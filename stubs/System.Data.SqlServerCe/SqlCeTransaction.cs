@@ -53,6 +53,8 @@ namespace System.Data.SqlServerCe
 
         private void Finish(bool commit)
         {
+            if (done && !commit)
+                return; // rolling back after a failed commit: nothing is left to undo
             if (done)
                 throw new InvalidOperationException("This transaction has completed; it is no longer usable.");
             // inner transactions still open above this one end with it
@@ -63,8 +65,14 @@ namespace System.Data.SqlServerCe
                 connection.Transactions.Pop();
             if (Inner != null)
             {
-                if (commit) Inner.Commit(); else Inner.Rollback();
-                Inner.Dispose();
+                try
+                {
+                    if (commit) Inner.Commit(); else Inner.Rollback();
+                }
+                finally
+                {
+                    Inner.Dispose();
+                }
             }
             else if (connection.Transactions.Count > 0)
             {

@@ -1,5 +1,6 @@
 // Part of the SQL Server Compact stand-in: opens and creates the SQLite files behind it and gives
-// them what SQL Server Compact has built in (GETDATE, NEWID, rowversion counter, database password).
+// them what SQL Server Compact has built in (GETDATE, NEWID, rowversion counter, database password),
+// and the record of each table's last write behind the SQL Server usage view (see CeSql).
 using System.Globalization;
 using System.IO;
 using System.Security.Cryptography;
@@ -32,6 +33,7 @@ namespace System.Data.SqlServerCe
             conn.CreateFunction("GETDATE", () => DateTime.Now.ToString(DateFormat, CultureInfo.InvariantCulture), false);
             conn.CreateFunction("NEWID", () => Guid.NewGuid().ToString("D").ToUpperInvariant(), false);
             conn.CreateFunction("ce_rowversion", (long v) => RowVersion(v), true);
+            conn.CreateFunction("db_id", (string name) => 1L, true);
             using (var cmd = conn.CreateCommand())
             {
                 cmd.CommandText = "PRAGMA busy_timeout = 30000;";
@@ -59,8 +61,10 @@ namespace System.Data.SqlServerCe
             using (var conn = OpenFile(file, true))
             using (var cmd = conn.CreateCommand())
             {
-                cmd.CommandText = "CREATE TABLE __ce_meta (name TEXT PRIMARY KEY, value TEXT); " +
+                // readers and a writer in other sessions do not block each other, as in SQL Server Compact
+                cmd.CommandText = "PRAGMA journal_mode = WAL; CREATE TABLE __ce_meta (name TEXT PRIMARY KEY, value TEXT); " +
                                   "CREATE TABLE __ce_dbts (v INTEGER NOT NULL); INSERT INTO __ce_dbts (v) VALUES (2000);" +
+                                  "CREATE TABLE __ce_usage (name TEXT PRIMARY KEY COLLATE NOCASE, last_user_update datetime);" +
                                   "INSERT INTO __ce_meta (name, value) VALUES ('password', $pwd);";
                 cmd.Parameters.AddWithValue("$pwd", Hash(password));
                 cmd.ExecuteNonQuery();
