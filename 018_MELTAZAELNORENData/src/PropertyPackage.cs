@@ -17,6 +17,14 @@ namespace MELTAZA.ELNOREN.Data
         /// <summary>
         /// Sets package name, group name and timestamp, version label to ""
         /// </summary>
+        public PropertyPackage(string packageGroupName, string packageName) : this(packageGroupName, packageName, "", DateTime.MinValue)
+		{
+		}
+
+        public PropertyPackage(string packageGroupName, string packageName, string versionLabel) : this(packageGroupName, packageName, versionLabel, DateTime.MinValue)
+		{
+		}
+
         public PropertyPackage(string packageGroupName, string packageName, DateTime timestamp) : this (packageGroupName, packageName, "", timestamp)
 		{
 		}

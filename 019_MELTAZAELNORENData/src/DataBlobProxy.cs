@@ -1481,16 +1481,16 @@ namespace MELTAZA.ELNOREN.Data
         /// <returns>The gender value.</returns>
         static int GenderToInt(string genderString)
         {
-            int genderCode = (int)PatientGender.NoGender;
+            int genderCode = (int)PatientGender.notKnown;
             if (!String.IsNullOrEmpty(genderString))
             {
                 if (String.Compare(genderString,"female",StringComparison.OrdinalIgnoreCase) == 0)
                 {
-                    genderCode = (int)PatientGender.Female;
+                    genderCode = (int)PatientGender.female;
                 }
                 else if (String.Compare(genderString,"male",StringComparison.OrdinalIgnoreCase) == 0)
                 {
-                    genderCode = (int)PatientGender.Male;
+                    genderCode = (int)PatientGender.male;
                 }
             }
 

@@ -34,7 +34,7 @@ namespace MELTAZA.ELNOREN.Data
             return boundPropNames;
         }
 
-        protected override void HandleInformationItemAdded(MELTAZA.ELNOREN.Data.Models.IInformationItem addedItem)
+        protected override void HandleInformationItemAdded(IInformationItem addedItem)
         {
             base.HandleInformationItemAdded(addedItem);
 
@@ -46,7 +46,7 @@ namespace MELTAZA.ELNOREN.Data
             }
         }
 
-        public static Device CreateFromInformationItem(MELTAZA.ELNOREN.Data.Models.IInformationItem sourceInformationItem)
+        public static Device CreateFromInformationItem(IInformationItem sourceInformationItem)
         {
             var result = new Device();
             result.FromInformationItem(sourceInformationItem);
@@ -177,7 +177,7 @@ namespace MELTAZA.ELNOREN.Data
                     // Same first-non-null rule as OrderReference.
                     foreach (var jobObj in jobsToLookIn)
                     {
-                        result = ((MELTAZA.ELNOREN.Data.Models.IJob)jobObj).ProductionID;
+                        result = ((IJob)jobObj).ProductionID;
                         if (result != null)
                         {
                             break;
@@ -196,7 +196,7 @@ namespace MELTAZA.ELNOREN.Data
             }
         }
 
-        public override void FromInformationItem(MELTAZA.ELNOREN.Data.Models.IInformationItem sourceInformationItem, int populateSubItemsDepth = 0)
+        public override void FromInformationItem(IInformationItem sourceInformationItem, int populateSubItemsDepth = 0)
         {
             base.FromInformationItem(sourceInformationItem, populateSubItemsDepth);
             // At the default depth 0 only this device's own values are read and job sub-items are

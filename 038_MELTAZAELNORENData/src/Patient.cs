@@ -6,7 +6,6 @@ using System.Drawing.Imaging;
 using System.Collections;
 using MELTAZA.ELNOREN.Data;
 using MELTAZA.ELNOREN.Tools;
-using MELTAZA.ELNOREN.Navigation;
 
 namespace MELTAZA.ELNOREN.Data
 {

@@ -1,5 +1,4 @@
 using System;
-using InformationManagerInterfaces;
 
 namespace MELTAZA.ELNOREN.Data
 {

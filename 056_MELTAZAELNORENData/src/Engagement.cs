@@ -1,4 +1,3 @@
-using InformationManagerInterfaces;
 using System;
 
 namespace MELTAZA.ELNOREN.Data

@@ -266,6 +266,8 @@ namespace MELTAZA.ELNOREN.Data
         /// </summary>
         public byte[] TimeStamp { get; set; }
 
+        public bool NeverExpire { get; set; }
+
         #endregion
 
         #region Public methods

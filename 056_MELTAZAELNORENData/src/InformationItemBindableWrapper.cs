@@ -1,4 +1,3 @@
-using InformationManagerInterfaces;
 using System.ComponentModel;
 using System.Windows.Data;
 using System.Linq;

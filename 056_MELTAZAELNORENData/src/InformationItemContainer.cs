@@ -154,6 +154,11 @@ namespace MELTAZA.ELNOREN.Data
         /// <param name="id"></param>
         /// <param name="type"></param>
         /// <returns></returns>
+        public IInformationItem GetItem(string id, string type)
+        {
+            return GetItem(id, type, false);
+        }
+
         public virtual IInformationItem GetItem(string id, string type, bool recursive)
         {
             return GetItem(id, type, recursive, false);

@@ -42,6 +42,11 @@ namespace MELTAZA.ELNOREN.Data
         IInformationItem GetItem(String id, String type, bool recursive);
 
         /// <summary>
+        /// Get a direct sub item with the given ID and type name.
+        /// </summary>
+        IInformationItem GetItem(String id, String type);
+
+        /// <summary>
         /// Pull out one information item based on its id and whether only to look at subitems
         /// recursively or one level only. More than one item might match - if this is the case,
         /// the first matched instance will be returned.

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using MELTAZA.ELNOREN.Interfaces;
 using MELTAZA.ELNOREN.Tools;
 using System.Drawing;
 

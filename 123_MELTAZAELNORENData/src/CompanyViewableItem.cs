@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Globalization;
 using System.Windows.Media;
-using MELTAZA.ELNOREN.Interfaces;
 using MELTAZA.ELNOREN.Tools;
 
 namespace MELTAZA.ELNOREN.Data

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Media;
-using MELTAZA.ELNOREN.Interfaces;
 using MELTAZA.ELNOREN.Tools;
 
 namespace MELTAZA.ELNOREN.Data

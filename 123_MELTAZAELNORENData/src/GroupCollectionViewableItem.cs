@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using MELTAZA.ELNOREN.Data.ViewableItems;
-using MELTAZA.ELNOREN.Interfaces;
 
 namespace MELTAZA.ELNOREN.Data
 {

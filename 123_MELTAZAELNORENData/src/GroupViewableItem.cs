@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Media;
-using MELTAZA.ELNOREN.Data.ViewableItems;
-using MELTAZA.ELNOREN.Interfaces;
 
 namespace MELTAZA.ELNOREN.Data
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Media;
-using MELTAZA.ELNOREN.Interfaces;
 
 namespace MELTAZA.ELNOREN.Data
 {

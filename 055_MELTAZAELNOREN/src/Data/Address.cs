@@ -5,15 +5,15 @@ using System.Data.SqlClient;
 
 namespace MELTAZA.ELNOREN.Data
 {
-    class Address : DS5ImportBase
+    class DS5Address : DS5ImportBase
     {
         private IInformationItem addressItem;
 
-        public Address()
+        public DS5Address()
         {
         }
 
-        public Address(DataRow row)
+        public DS5Address(DataRow row)
         {
             Row = row;
         }
@@ -101,9 +101,9 @@ namespace MELTAZA.ELNOREN.Data
         }
 
 
-        public static Address FindAddress(DS5DataAdapter obda, int addressId)
+        public static DS5Address FindAddress(DS5DataAdapter obda, int addressId)
         {
-            Address address = null;
+            DS5Address address = null;
             if (obda.IsConnectionOpen())
             {
                 SqlCommand sqlCommand = new SqlCommand();
@@ -116,7 +116,7 @@ namespace MELTAZA.ELNOREN.Data
                 {
                     foreach (DataRow row in dtAdresses.Rows)
                     {
-                        address = new Address(row);
+                        address = new DS5Address(row);
                         address.Obda = obda;
                     }
                 }
@@ -125,9 +125,9 @@ namespace MELTAZA.ELNOREN.Data
             return address;
         }
 
-        public static List<Address> ContactAddresses(DS5DataAdapter obda)
+        public static List<DS5Address> ContactAddresses(DS5DataAdapter obda)
         {
-            List<Address> addresses = new List<Address>();
+            List<DS5Address> addresses = new List<DS5Address>();
             if (obda.IsConnectionOpen())
             {
                 SqlCommand sqlCommand = new SqlCommand();
@@ -141,7 +141,7 @@ namespace MELTAZA.ELNOREN.Data
                 {
                     foreach (DataRow row in dtAdresses.Rows)
                     {
-                        Address address = new Address(row);
+                        DS5Address address = new DS5Address(row);
                         addresses.Add(address);
                     }
                 }

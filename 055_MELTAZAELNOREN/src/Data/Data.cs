@@ -12,14 +12,14 @@ namespace MELTAZA.ELNOREN.Data
     /// Wraps one JobIndex row; every property reads the row on each access, so values reflect the
     /// row as loaded, not the live table.
     /// </summary>
-    internal class Job : DS5ImportBase
+    internal class DS5Job : DS5ImportBase
     {
 
         private List<JobDetails> details;
 
-        public Job() : base() { }
+        public DS5Job() : base() { }
 
-        public Job(DataRow row)
+        public DS5Job(DataRow row)
         {
             Row = row;
         }
@@ -50,7 +50,7 @@ namespace MELTAZA.ELNOREN.Data
         /// Photos are matched by OwnerID and the owner tag 'JobIndex', so a patient photo with the
         /// same numeric ID is never returned for a job.
         /// </summary>
-        private static ObservableCollection<Photo> AllPhotosForJob(DS5DataAdapter obda, Job job)
+        private static ObservableCollection<Photo> AllPhotosForJob(DS5DataAdapter obda, DS5Job job)
         {
             ObservableCollection<Photo> photos = new ObservableCollection<Photo>();
             SqlCommand cmd = new SqlCommand();
@@ -126,9 +126,9 @@ namespace MELTAZA.ELNOREN.Data
         /// Returns every job whose patient has the given GUID; an unknown GUID or a closed
         /// connection gives an empty collection.
         /// </summary>
-        public static ObservableCollection<Job> AllJobsOfPatient(DS5DataAdapter obda, Guid patientGuid)
+        public static ObservableCollection<DS5Job> AllJobsOfPatient(DS5DataAdapter obda, Guid patientGuid)
         {
-            ObservableCollection<Job> jobs = new ObservableCollection<Job>();
+            ObservableCollection<DS5Job> jobs = new ObservableCollection<DS5Job>();
             SqlCommand cmd = new SqlCommand();
             cmd.CommandType = CommandType.Text;
             cmd.CommandText = "SELECT JobIndex.* " +
@@ -142,7 +142,7 @@ namespace MELTAZA.ELNOREN.Data
                 {
                     foreach (DataRow row in dataTables.Rows)
                     {
-                        Job job = new Job(row);
+                        DS5Job job = new DS5Job(row);
                         // The adapter is stored on each job so that lazily loaded members such as
                         // Details can query later.
                         job.Obda = obda;
@@ -153,7 +153,7 @@ namespace MELTAZA.ELNOREN.Data
 
             // Photos are fetched only after all job rows are read, one query per job, so N jobs
             // cost N extra queries.
-            foreach (Job job in jobs)
+            foreach (DS5Job job in jobs)
             {
                 ObservableCollection<Photo> photos = AllPhotosForJob(obda, job);
                 job.Photos = photos;
@@ -622,11 +622,11 @@ namespace MELTAZA.ELNOREN.Data
     /// <summary>
     /// Wraps one PatientDetails row; photos are attached by AllPatientsOfCompany.
     /// </summary>
-    internal class Patient : DS5ImportBase
+    internal class DS5Patient : DS5ImportBase
     {
-        public Patient() : base() { }
+        public DS5Patient() : base() { }
 
-        public Patient(DataRow row)
+        public DS5Patient(DataRow row)
         {
             Row = row;
         }
@@ -724,11 +724,11 @@ namespace MELTAZA.ELNOREN.Data
         /// Excluded from XML serialisation because each read runs a database lookup through Obda.
         /// </summary>
         [XmlIgnoreAttribute]
-        public Address PatientAddress
+        public DS5Address PatientAddress
         {
             get
             {
-                return Address.FindAddress(Obda, AddressID);
+                return DS5Address.FindAddress(Obda, AddressID);
             }
         }
 
@@ -736,9 +736,9 @@ namespace MELTAZA.ELNOREN.Data
         /// Returns all patients of the company with this GUID, each with its photos loaded by one
         /// extra query per patient.
         /// </summary>
-        public static ObservableCollection<Patient> AllPatientsOfCompany(DS5DataAdapter obda, Guid companyGuid)
+        public static ObservableCollection<DS5Patient> AllPatientsOfCompany(DS5DataAdapter obda, Guid companyGuid)
         {
-            ObservableCollection<Patient> patients = new ObservableCollection<Patient>();
+            ObservableCollection<DS5Patient> patients = new ObservableCollection<DS5Patient>();
 
             SqlCommand cmd = new SqlCommand() { CommandType = CommandType.Text, CommandText = "SELECT PatientDetails.* " +
                                 "FROM CompanyDetails INNER JOIN PatientDetails ON CompanyDetails.CompanyID = PatientDetails.CompanyID WHERE (CompanyDetails.CompanyGUID=@CompanyGUID)" };
@@ -752,13 +752,13 @@ namespace MELTAZA.ELNOREN.Data
                 {
                     foreach (DataRow row in dataTables.Rows)
                     {
-                        Patient patient = new Patient(row) { Obda = obda };
+                        DS5Patient patient = new DS5Patient(row) { Obda = obda };
                         patients.Add(patient);
                     }
                 }
             }
 
-            foreach (Patient patient in patients)
+            foreach (DS5Patient patient in patients)
             {
                 ObservableCollection<Photo> photos = AllPhotosForPatient(obda, patient);
                 patient.Photos = photos;
@@ -770,7 +770,7 @@ namespace MELTAZA.ELNOREN.Data
         [XmlIgnoreAttribute]
         public ObservableCollection<Photo> Photos { get; set; }
 
-        private static ObservableCollection<Photo> AllPhotosForPatient(DS5DataAdapter obda, Patient patient)
+        private static ObservableCollection<Photo> AllPhotosForPatient(DS5DataAdapter obda, DS5Patient patient)
         {
             ObservableCollection<Photo> photos = new ObservableCollection<Photo>();
 

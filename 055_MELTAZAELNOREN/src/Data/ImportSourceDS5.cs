@@ -209,7 +209,7 @@ namespace MELTAZA.ELNOREN.Data
 
             foreach (IInformationItem patientItem in companyItem.FindMatchingItems(null, "Patient", false))
             {
-                foreach (Job job in Job.AllJobsOfPatient(Da, patientItem.Guid))
+                foreach (DS5Job job in DS5Job.AllJobsOfPatient(Da, patientItem.Guid))
                 {
                     if (debug)
                     {
@@ -244,7 +244,7 @@ namespace MELTAZA.ELNOREN.Data
             IInformationItem libraryRootItem = null;
             OBLogger.WriteOBLog("Importing Library Value Sets", "Beginning import of Library Value sets", LogLevel.OB_LOG_INFO);
 
-            List<LibraryValueSet> valueSets = LibraryValueSet.GetLibraryValueSets(Obda);
+            List<DS5LibraryValueSet> valueSets = DS5LibraryValueSet.GetLibraryValueSets(Obda);
 
             if (valueSets.Count > 0)
             {
@@ -259,7 +259,7 @@ namespace MELTAZA.ELNOREN.Data
                 {
                     Dictionary<string, IInformationItem> previousItems = new Dictionary<string, IInformationItem>();
 
-                    foreach (LibraryValueSet lvs in valueSets)
+                    foreach (DS5LibraryValueSet lvs in valueSets)
                     {
                         IInformationItem libraryItem;
                         previousItems.TryGetValue(lvs.SetType + ":0:" + lvs.SetName, out libraryItem);
@@ -304,7 +304,7 @@ namespace MELTAZA.ELNOREN.Data
         {
             OBLogger.WriteOBLog("Importing Contact Address Details", "Beginning import of contact addresses", LogLevel.OB_LOG_INFO);
 
-            List<Address> contactAddresses = Address.ContactAddresses(Obda);
+            List<DS5Address> contactAddresses = DS5Address.ContactAddresses(Obda);
 
             if (contactAddresses.Count > 0)
             {
@@ -314,7 +314,7 @@ namespace MELTAZA.ELNOREN.Data
 
                 IInformationItem contactAddressRootItem = GetOrderCustomAddressRootItem(im);
 
-                foreach (Address ca in contactAddresses)
+                foreach (DS5Address ca in contactAddresses)
                 {
                     IInformationItem ii = ca.AddressItem(im);
                     im.AddItem(contactAddressRootItem, ii);
@@ -414,7 +414,7 @@ namespace MELTAZA.ELNOREN.Data
                 {
                     foreach (IInformationItem ii in companies)
                     {
-                        ObservableCollection<Patient> patients = Patient.AllPatientsOfCompany(Da, ii.Guid);
+                        ObservableCollection<DS5Patient> patients = DS5Patient.AllPatientsOfCompany(Da, ii.Guid);
                         patientCount += patients.Count;
                     }
                 }
@@ -424,7 +424,7 @@ namespace MELTAZA.ELNOREN.Data
 
                 foreach (IInformationItem companyItem in companies)
                 {
-                    foreach (Patient patient in Patient.AllPatientsOfCompany(Da, companyItem.Guid))
+                    foreach (DS5Patient patient in DS5Patient.AllPatientsOfCompany(Da, companyItem.Guid))
                     {
                         Guid patientGuid;
                         if (patient.PatientGUID == Guid.Empty)
@@ -682,7 +682,7 @@ namespace MELTAZA.ELNOREN.Data
         private void CompanyAddress(IInformationManager im, IInformationItem companyItem, Company company)
         {
             IInformationItemType iiAddressType = ImportTools.AddressItemType(im);
-            Address companyAddress = company.CompanyAddress;
+            DS5Address companyAddress = company.CompanyAddress;
 
             if (companyAddress != null && iiAddressType != null)
             {
@@ -713,7 +713,7 @@ namespace MELTAZA.ELNOREN.Data
             return dataBlobProxy;
         }
 
-        private IInformationItem CreateNewDevice(IInformationManager im, IInformationItem patientItem, Job job)
+        private IInformationItem CreateNewDevice(IInformationManager im, IInformationItem patientItem, DS5Job job)
         {
             IInformationItemType iiDeviceType = ImportTools.DeviceItemType(im);
 
@@ -732,7 +732,7 @@ namespace MELTAZA.ELNOREN.Data
             return newDevice;
         }
 
-        private IInformationItem CreateNewJob(IInformationManager im, IInformationItem deviceItem, Job job)
+        private IInformationItem CreateNewJob(IInformationManager im, IInformationItem deviceItem, DS5Job job)
         {
             IInformationItem jobItem = GetJobIndexDetails(im, deviceItem, job);
             DataBlobProxy dataBlobProxy = CreateDataBlobProxy(jobItem, im);
@@ -817,7 +817,7 @@ namespace MELTAZA.ELNOREN.Data
             }
         }
 
-        private void GetDataBlobOwner(Job job, DataBlobProxy dataBlobProxy)
+        private void GetDataBlobOwner(DS5Job job, DataBlobProxy dataBlobProxy)
         {
             foreach (VersionDetails ownerDetail in VersionDetails.GetVersionDetails(Da, job.JobID))
             {
@@ -825,7 +825,7 @@ namespace MELTAZA.ELNOREN.Data
             }
         }
 
-        private void GetJobDetails(Job job, DataBlobProxy dataBlobProxy)
+        private void GetJobDetails(DS5Job job, DataBlobProxy dataBlobProxy)
         {
             List<JobDetails> details = job.Details;
             if (details != null)
@@ -860,7 +860,7 @@ namespace MELTAZA.ELNOREN.Data
             }
         }
 
-        private IInformationItem GetJobIndexDetails(IInformationManager im, IInformationItem deviceItem, Job job)
+        private IInformationItem GetJobIndexDetails(IInformationManager im, IInformationItem deviceItem, DS5Job job)
         {
             IInformationItemType iiJobType = ImportTools.JobItemType(im);
 
@@ -993,7 +993,7 @@ namespace MELTAZA.ELNOREN.Data
             }
         }
 
-        private void GetOrders(Job job, IInformationItem jobItem, IInformationManager informationManager)
+        private void GetOrders(DS5Job job, IInformationItem jobItem, IInformationManager informationManager)
         {
             ObservableCollection<Technician> technicians = Technician.AllTechnicians(Da);
             List<Orders> listOrders = Orders.GetOrders(Da, job.JobID);
@@ -1047,7 +1047,7 @@ namespace MELTAZA.ELNOREN.Data
                     orderItem.SetValue("ContactPersonLastName", technician.LastName);
                 }
 
-                Address address = Address.FindAddress(Da, order.AddressID);
+                DS5Address address = DS5Address.FindAddress(Da, order.AddressID);
                 if (address != null)
                 {
                     orderItem.SetValue("AddressLine1", address.AddressLine);
@@ -1062,7 +1062,7 @@ namespace MELTAZA.ELNOREN.Data
             }
         }
 
-        private void GetOrdersLegacy(Job job, IInformationItem jobItem, DataBlobProxy dataBlobProxy, IInformationManager informationManager)
+        private void GetOrdersLegacy(DS5Job job, IInformationItem jobItem, DataBlobProxy dataBlobProxy, IInformationManager informationManager)
         {
             List<Orders> listOrders = Orders.GetOrders(Da, job.JobID);
             IInformationItemType orderType = LegacyOrderItemType(informationManager);
@@ -1186,10 +1186,10 @@ namespace MELTAZA.ELNOREN.Data
             return orderType;
         }
 
-        private void PatientAddress(IInformationManager im, IInformationItem patientItem, Patient patient)
+        private void PatientAddress(IInformationManager im, IInformationItem patientItem, DS5Patient patient)
         {
             IInformationItemType iiAddressType = ImportTools.AddressItemType(im);
-            Address patientAddress = patient.PatientAddress;
+            DS5Address patientAddress = patient.PatientAddress;
 
             if (patientAddress != null && iiAddressType != null)
             {

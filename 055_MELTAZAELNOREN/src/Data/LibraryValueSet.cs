@@ -5,9 +5,9 @@ using System.Data.SqlClient;
 
 namespace MELTAZA.ELNOREN.Data
 {
-    class LibraryValueSet
+    class DS5LibraryValueSet
     {
-        public LibraryValueSet()
+        public DS5LibraryValueSet()
         {
             PropertyValues = new Dictionary<string, object>();
         }
@@ -15,9 +15,9 @@ namespace MELTAZA.ELNOREN.Data
         public string SetName { get; set; }
         public Dictionary<string, object> PropertyValues { get; set; }
 
-        public static List<LibraryValueSet> GetLibraryValueSets(DS5DataAdapter obda)
+        public static List<DS5LibraryValueSet> GetLibraryValueSets(DS5DataAdapter obda)
         {
-            var libValues = new List<LibraryValueSet>();
+            var libValues = new List<DS5LibraryValueSet>();
 
             if (obda.IsConnectionOpen())
             {
@@ -28,7 +28,7 @@ namespace MELTAZA.ELNOREN.Data
                 DataTable dtValueSets = obda.QueryDT(sqlCommand);
                 if (dtValueSets != null)
                 {
-                    LibraryValueSet valueSet = null;
+                    DS5LibraryValueSet valueSet = null;
                     string lastSetType = "";
                     string lastSetName = "";
                     foreach (DataRow row in dtValueSets.Rows)
@@ -38,7 +38,7 @@ namespace MELTAZA.ELNOREN.Data
 
                         if (valueSet == null || setType != lastSetType || setName != lastSetName)
                         {
-                            valueSet = new LibraryValueSet();
+                            valueSet = new DS5LibraryValueSet();
                             valueSet.SetType = setType;
                             valueSet.SetName = setName;
 

@@ -60,9 +60,9 @@ namespace MELTAZA.ELNOREN.Import
 	            get {return RowValue<int>(Row, "ImportID");}
 	        }
 
-        public Address CompanyAddress
+        public DS5Address CompanyAddress
         {
-            get { return Address.FindAddress(Obda, AddressID); }
+            get { return DS5Address.FindAddress(Obda, AddressID); }
         }
 
         public static List<Company> AllCompanies(DS5DataAdapter da)

@@ -81,7 +81,7 @@ namespace MELTAZA.ELNOREN.Data
             Tools.IApplicationSettings dport = new Tools.ApplicationSettings(System.Reflection.Assembly.GetEntryAssembly().GetName(), "CommonSettings.config");
 
             // Set whether or not to log errors based on the settings file
-            if (dport.getMachineSettingBoolean("TranslationErrorLogging", false))
+            if (dport.GetMachineSettingBoolean("TranslationErrorLogging", false))
             {
                 logging = true;
             }

@@ -1,0 +1,133 @@
+using System;
+using System.IO;
+using MELTAZA.ELNOREN.Data;
+using MELTAZA.ELNOREN.Tools;
+using Xunit;
+
+namespace DataStation6.Tests
+{
+    // The InformationManager instances are process-wide, so these tests run in one collection.
+    [Collection("InformationManager")]
+    public class InformationModelTests
+    {
+        static IInformationItem BuildTree(IInformationManager im, out IInformationItem job)
+        {
+            var sites = im.AddItem(null, "Sites", "Sites");
+            var company = im.AddItem(sites, "C100", "Company");
+            company.SetValue("Name", "Acme Orthotics");
+            var patient = im.AddItem(company, "P7", "Patient");
+            patient.SetValue("LastName", "Smith");
+            patient.SetValue("DOB", new DateTime(1970, 5, 1));
+            var device = im.AddItem(patient, "D1", "Device");
+            job = im.AddItem(device, "J1", "Job");
+            job.SetValue("LegacyDeliverables", 3);
+            return sites;
+        }
+
+        [Fact]
+        public void CompanyPatientDeviceJobTreeIsBuiltAndFoundAgain()
+        {
+            var im = InformationManager.GetNewInstance();
+            IInformationItem job;
+            var sites = BuildTree(im, out job);
+
+            Assert.Same(job, im.GetItem(job.Guid));
+            var found = im.GetItemByPath(@"Sites:Sites\Company:C100\Patient:P7\Device:D1\Job:J1", false);
+            Assert.Same(job, found);
+            Assert.Equal(3, found.GetValueAsInt("LegacyDeliverables", 0));
+            Assert.Equal("Smith", found.Parent.Parent.GetValueAsString("LastName"));
+            Assert.Equal(new DateTime(1970, 5, 1), found.Parent.Parent.GetValueAsDateTime("DOB", DateTime.MinValue));
+            Assert.True(sites.IsDirty);
+
+            // deleting hides the job from lookups unless deleted items are asked for
+            job.IsDeleted = true;
+            Assert.Null(im.GetItem(job.Guid));
+            Assert.Same(job, im.GetItem(job.Guid, true));
+        }
+
+        [Fact]
+        public void AcceptedValuesSurviveRejectAndNewValuesDoNot()
+        {
+            var im = InformationManager.GetNewInstance();
+            IInformationItem job;
+            BuildTree(im, out job);
+            job.AcceptChanges();
+            Assert.False(job.IsDirty);
+
+            job.SetValue("LegacyDeliverables", 4);
+            job.SetValue("OrderNote", "rush");
+            Assert.True(job.IsLocallyDirty);
+            job.RejectChanges();
+
+            Assert.Equal(3, job.GetValueAsInt("LegacyDeliverables", 0));
+            Assert.False(job.ValueExists("OrderNote"));
+            Assert.False(job.IsDirty);
+        }
+
+        [Fact]
+        public void PopulationOfAnUnloadedItemIsAskedOfTheDataLayer()
+        {
+            var im = InformationManager.GetNewInstance();
+            var sites = im.CreateNewItem(Guid.NewGuid(), "Sites", "Sites");
+            sites.PropertiesPopulated = false;
+            sites.SubItemsPopulated = false;
+            im.AddItem(null, sites);
+            Guid requested = Guid.Empty;
+            im.RequestPopulation += (s, e) =>
+            {
+                requested = e.TargetItemGuid;
+                e.TargetItem.SetValue("DefaultSite", "Main");
+                e.TargetItem.PropertiesPopulated = true;
+                e.TargetItem.SubItemsPopulated = true;
+            };
+
+            Assert.Equal("Main", sites.GetValueAsString("DefaultSite", ""));
+            Assert.Equal(sites.Guid, requested);
+        }
+
+        [Fact]
+        public void DataBlobProxyJobValueIsWrittenToTheJobItem()
+        {
+            var im = InformationManager.GetNewInstance();
+            IInformationItem job;
+            BuildTree(im, out job);
+            var proxy = new DataBlobProxy { InformationManager = im, RelatedInformationItem = job };
+            Assert.True(proxy.Initialise());
+
+            Assert.True(proxy.SetJobValue("ArmLength", 42.5, Category.Device, "Test"));
+            Assert.Equal(42.5, proxy.GetJobValue("ArmLength"));
+            Assert.True(proxy.UpdateInformationManager());
+
+            // the blob keeps its values serialised in the job's LegacyJobData item
+            var blobData = job.GetItemByPath("LegacyBlobData:LegacyJobData", false);
+            Assert.True(blobData.ValueExists("SERIALISED_BY_PROXY_ArmLength"));
+
+            var reader = new DataBlobProxy { InformationManager = im, RelatedInformationItem = job };
+            Assert.True(reader.Initialise());
+            Assert.True(reader.UpdateFromInformationManager());
+            Assert.Equal(42.5, reader.GetJobValue("ArmLength"));
+        }
+
+        [Fact]
+        public void UserSettingsWinOverMachineSettingsAfterRereading()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            string machine = Path.Combine(dir, "machine"), user = Path.Combine(dir, "user");
+
+            var first = new ApplicationSettings(machine, user, "DSFrameworkManager.config");
+            first.SetMachineSetting("Language", "en");
+            first.SetMachineSetting("SqlServerCeSite", "MachineSite");
+            first.SetUserSetting("SqlServerCeSite", "UserSite");
+            first.WriteSettings();
+
+            var second = new ApplicationSettings(machine, user, "DSFrameworkManager.config");
+            string site = second.GetUserSetting("SqlServerCeSite", second.GetMachineSetting("SqlServerCeSite", "Default"));
+            string language = second.GetUserSetting("Language", second.GetMachineSetting("Language", "de"));
+            Assert.Equal("UserSite", site);
+            Assert.Equal("en", language);
+            Assert.Null(second.GetUserSetting("Language"));
+            Assert.True(File.Exists(second.CurrentUserConfigFilePath));
+            Directory.Delete(dir, true);
+        }
+    }
+}
