@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Reflection;
-using InformationManager;
 
 #endregion
 

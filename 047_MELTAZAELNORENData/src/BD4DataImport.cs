@@ -1,5 +1,3 @@
-using DataBlobProxyInterfaces;
-using InformationManagerInterfaces;
 using MELTAZA.ELNOREN.Data.Import;
 using System;
 using System.Collections.Generic;

@@ -410,7 +410,7 @@ namespace MELTAZA.ELNOREN.Data
         /// <param name="path"></param>
         /// <param name="autoCreate">Whether to automatically create path elements if they don't exist already</param>
         /// <returns></returns>
-        public IInformationItem GetItemByPath(string path, bool autoCreate)
+        public IInformationItem GetItemByPath(string path, bool autoCreate = false)
         {
             // Paths use the escaping that Path produces. For "Ward:W1\Bed:B2", firstSpace is 4 and
             // firstSlash is 7, so the type is "Ward", the id is "W1", and the rest, "Bed:B2", is

@@ -140,12 +140,12 @@ namespace MELTAZA.ELNOREN.Data
             return value == null ? defaultValue : Convert.ToString(value, CultureInfo.InvariantCulture);
         }
 
-        public int GetValueAsInt(string propertyName, int defaultValue)
+        public int GetValueAsInt(string propertyName, int defaultValue = 0)
         {
             return GetConverted(propertyName, defaultValue, v => Convert.ToInt32(v, CultureInfo.InvariantCulture));
         }
 
-        public DateTime GetValueAsDateTime(string propertyName, DateTime defaultValue)
+        public DateTime GetValueAsDateTime(string propertyName, DateTime defaultValue = default(DateTime))
         {
             return GetConverted(propertyName, defaultValue, v => Convert.ToDateTime(v, CultureInfo.InvariantCulture));
         }
@@ -155,12 +155,12 @@ namespace MELTAZA.ELNOREN.Data
             return GetConverted(propertyName, defaultValue, v => Convert.ToDouble(v, CultureInfo.InvariantCulture));
         }
 
-        public bool GetValueAsBool(string propertyName, bool defaultValue)
+        public bool GetValueAsBool(string propertyName, bool defaultValue = false)
         {
             return GetConverted(propertyName, defaultValue, v => Convert.ToBoolean(v, CultureInfo.InvariantCulture));
         }
 
-        public Guid GetValueAsGuid(string propertyName, Guid defaultValue)
+        public Guid GetValueAsGuid(string propertyName, Guid defaultValue = default(Guid))
         {
             return GetConverted(propertyName, defaultValue, v => v is Guid ? (Guid)v : new Guid(v.ToString()));
         }

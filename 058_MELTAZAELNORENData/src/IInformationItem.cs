@@ -335,7 +335,7 @@ namespace MELTAZA.ELNOREN.Data
         /// <param name="path">Slash separated path. For example, with FileSystem type items, the path could be \\temp\\file.txt</param>
         /// <param name="autoCreate">Automatically create items if they are missing on the path?</param>
         /// <returns>IInformationItem</returns>
-        IInformationItem GetItemByPath(String path, bool autoCreate);
+        IInformationItem GetItemByPath(String path, bool autoCreate = false);
 
         /// <summary>
         /// Get the active set with a given name.

@@ -71,7 +71,7 @@ namespace MELTAZA.ELNOREN.Data
         /// <param name="propertyName">Name of the property to retrieve</param>
         /// <param name="defaultValue">Default value should the actual value not be found</param>
         /// <returns>Value of the property as an int.</returns>
-        int GetValueAsInt(String propertyName, int defaultValue);
+        int GetValueAsInt(String propertyName, int defaultValue = 0);
 
         /// <summary>
         /// A convenience method to retrieve a property as an DateTime. If no property is found,
@@ -80,7 +80,7 @@ namespace MELTAZA.ELNOREN.Data
         /// <param name="propertyName">Name of the property to retrieve</param>
         /// <param name="defaultValue">Default value should the actual value not be found</param>
         /// <returns>Value of the property as an string.</returns>
-        DateTime GetValueAsDateTime(string propertyName, DateTime defaultValue);
+        DateTime GetValueAsDateTime(string propertyName, DateTime defaultValue = default(DateTime));
 
         /// <summary>
         /// A convenience method to retrieve a property as an double. If no property is found, the
@@ -98,7 +98,7 @@ namespace MELTAZA.ELNOREN.Data
         /// <param name="propertyName">Name of the property to retrieve</param>
         /// <param name="defaultValue">Default value should the actual value not be found or be convertible</param>
         /// <returns>Value of the property as a bool.</returns>
-        bool GetValueAsBool(string propertyName, bool defaultValue);
+        bool GetValueAsBool(string propertyName, bool defaultValue = false);
 
         /// <summary>
         /// A convenience method to retrieve a property as a Guid. If no property is found, the
@@ -107,7 +107,7 @@ namespace MELTAZA.ELNOREN.Data
         /// <param name="propertyName">Name of the property to retrieve</param>
         /// <param name="defaultValue">Default value should the actual value not be found or be convertible</param>
         /// <returns>Value of the property as a Guid.</returns>
-        Guid GetValueAsGuid(string propertyName, Guid defaultValue);
+        Guid GetValueAsGuid(string propertyName, Guid defaultValue = default(Guid));
 
         /// <summary>
         /// Mark whether this property collection is writable. If it is writable, it will create

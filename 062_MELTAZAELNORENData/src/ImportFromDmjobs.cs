@@ -1,4 +1,3 @@
-using InformationManagerInterfaces;
 using ImportFromDmjobsInterfaces;
 using MELTAZA.ELNOREN.Interface;
 using MELTAZA.ELNOREN.Tools;

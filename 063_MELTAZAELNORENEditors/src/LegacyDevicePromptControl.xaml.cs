@@ -1,4 +1,3 @@
-using InformationManager.Interfaces;
 using MELTAZA.ELNOREN.Data;
 using QVCouch.DB.Blob;
 using System.Collections;

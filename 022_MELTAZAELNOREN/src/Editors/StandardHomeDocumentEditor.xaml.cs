@@ -14,7 +14,6 @@ using MELTAZA.ELNOREN.DSStandardDataTools;
 using MELTAZA.ELNOREN.Forms.Controls.WPF;
 using MELTAZA.ELNOREN.Forms.Controls.WinForm;
 using MELTAZA.ELNOREN.Forms.WPF;
-using MELTAZA.ELNOREN.InformationManager;
 using MELTAZA.ELNOREN.Logic;
 using MELTAZA.ELNOREN.OBAuthInterfaces;
 using MELTAZA.ELNOREN.OBControlResources;
