@@ -109,6 +109,20 @@ namespace DataStation6.Tests
         }
 
         [Fact]
+        public void ParentDataFromTheEmbeddedResourceLinksJobToPatientAndCompany()
+        {
+            var blob = new DataBlob();
+            BlobParentDataMaker.ParentData(blob);
+
+            Assert.True(blob.SetParentValue(ParentDataLevel.pdlCompany, "CompanyName", "Acme Orthotics"));
+            Assert.True(blob.SetParentValue(ParentDataLevel.Patient, "LastName", "Smith"));
+            Assert.Equal("Smith", blob.GetParentValue(ParentDataLevel.pdlPatient, "LastName"));
+            Assert.Equal("Acme Orthotics", blob.GetParentValue(ParentDataLevel.Account, "CompanyName", ""));
+            // a column the parent data does not hold is refused
+            Assert.False(blob.SetParentValue(ParentDataLevel.Job, "NoSuchColumn", 1));
+        }
+
+        [Fact]
         public void UserSettingsWinOverMachineSettingsAfterRereading()
         {
             string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
