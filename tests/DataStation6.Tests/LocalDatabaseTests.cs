@@ -55,6 +55,7 @@ namespace DataStation6.Tests
             manager.AddItem(company, patient);
             patient.SetValue("LastName", "Smith");
             patient.SetValue("Photo", new byte[] { 1, 2, 3 });
+            patient.SetValue("Born", new DateTime(1700, 1, 1)); // before 1753: SQL Server Compact takes no such date, it is not written
             Assert.True(writer.SaveData(company, manager.RootItem.Guid));
 
             // a second change of the same item updates its rows
@@ -75,6 +76,7 @@ namespace DataStation6.Tests
             IInformationItem loadedPatient = loaded.GetItem(patient.Guid, false);
             Assert.Equal("Smith", loadedPatient.GetValue("LastName"));
             Assert.Equal(new byte[] { 1, 2, 3 }, loadedPatient.GetValue("Photo"));
+            Assert.Null(loadedPatient.GetValue("Born"));
 
             // a single item by its GUID, with its properties, in a session of its own
             InformationManager singleManager = InformationManager.GetNewInstance();
