@@ -52,11 +52,15 @@ namespace MELTAZA.ELNOREN.Editors
 
 		protected DocumentEditor DocumentEditor
         {
-            get;
-            set;
+            get { return (DocumentEditor)this.documentEditor; }
+            set { this.documentEditor = value; }
         }
 
-		protected virtual DocumentEditor GetDocumentEditorInstance()
+        // The editor is held, and GetDocumentEditorInstance typed, as object so that the plugin
+        // classes also load where WPF is absent (Mono); the editor is still created only on demand.
+        private object documentEditor;
+
+		protected virtual object GetDocumentEditorInstance()
 		{
 			return this.DocumentEditor;
 		}

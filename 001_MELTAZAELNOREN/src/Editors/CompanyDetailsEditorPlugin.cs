@@ -1,4 +1,3 @@
-using DocumentEditor;
 
 namespace MELTAZA.ELNOREN.Editors
 {

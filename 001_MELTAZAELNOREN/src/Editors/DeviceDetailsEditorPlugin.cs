@@ -6,7 +6,7 @@ namespace MELTAZA.ELNOREN.Editors {
     /// <summary>
     /// DeviceDetailsEditorPlugin
     /// </summary>
-    public class DeviceDetailsEditorPlugin : global::Telsatro.IMS.PluginManager.DocumentEditorPlugin {
+    public class DeviceDetailsEditorPlugin : DocumentEditorPlugin {
         
         
         /// <summary>

@@ -6,7 +6,7 @@ namespace MELTAZA.ELNOREN.Editors {
     /// <summary>
     /// PatientDetailsEditorPlugin
     /// </summary>
-    public class PatientDetailsEditorPlugin : global::Telsatro.IMS.PluginManager.DocumentEditorPlugin {
+    public class PatientDetailsEditorPlugin : DocumentEditorPlugin {
         
         
         /// <summary>

@@ -2,6 +2,7 @@ namespace MELTAZA.ELNOREN.Plugins
 {
     using System;
     using System.ComponentModel;
+    using MELTAZA.ELNOREN.Data;
 
     /// <summary>
     /// Base of every DataStation plugin: holds the identity and grouping that the plugin managers
@@ -73,6 +74,36 @@ namespace MELTAZA.ELNOREN.Plugins
             get { return this.GroupName; }
         }
 
+        /// <summary>
+        /// The translations of the plugin's texts, switched to the plugin's language on
+        /// initialisation.
+        /// </summary>
+        public ITranslationsBindableWrapper Translations { get; set; }
+
+        protected virtual void InitialiseTranslationHandling()
+        {
+            if (this.Translations != null && !string.IsNullOrEmpty(this.Language))
+            {
+                this.Translations.ChangeLanguage(this.Language);
+            }
+        }
+
+        /// <summary>
+        /// The text for the ID in the current language, or the default text.
+        /// </summary>
+        protected string GetTranslation(int translationID, string defaultText)
+        {
+            if (this.Translations != null)
+            {
+                ITextItem text = this.Translations[translationID, defaultText];
+                if (text != null && !string.IsNullOrEmpty(text.Text))
+                {
+                    return text.Text;
+                }
+            }
+            return defaultText;
+        }
+
         public IDSPluginActionLog Log
         {
             get
@@ -97,7 +128,7 @@ namespace MELTAZA.ELNOREN.Plugins
             {
                 if (response.Source == null)
                 {
-                    response.Source = this.Name;
+                    response.Source = this.ID;
                 }
                 action.Response = response;
             }
@@ -120,7 +151,7 @@ namespace MELTAZA.ELNOREN.Plugins
         /// </summary>
         protected virtual IDSPluginAction CreatePluginAction(string actionType)
         {
-            return new DSPluginAction(actionType) { Source = this.ID ?? this.Name };
+            return new DSPluginAction(actionType) { Source = this.ID };
         }
 
         /// <summary>

@@ -1,5 +1,3 @@
-using InformationManager;
-using Interface;
 
 namespace MELTAZA.ELNOREN.Editors
 {

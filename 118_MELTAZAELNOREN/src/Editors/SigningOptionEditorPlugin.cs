@@ -1,6 +1,3 @@
-using DocumentEditor;
-using DSStandardData;
-using DSStandardDataInterfaces;
 
 
 namespace MELTAZA.ELNOREN.Editors

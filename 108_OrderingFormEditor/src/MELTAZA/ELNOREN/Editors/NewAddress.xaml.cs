@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using MELTAZA.ELNOREN.Data;
-using MELTAZA.ELNOREN.Desktop.Editors;
 
 namespace MELTAZA.ELNOREN.Editors
 {
