@@ -1195,6 +1195,17 @@ namespace MELTAZA.ELNOREN.Editors
         }
 
         /// <summary>
+        /// Asks the host to show the notes of the item (and open the given note).
+        /// </summary>
+        protected void OnRequestNotesView(Guid itemGuid, Guid noteGuid)
+        {
+            IDSPluginAction action = this.CreatePluginAction("RequestNotesView");
+            action.SetActionDataValue("ItemGuid", itemGuid);
+            action.SetActionDataValue("NoteGuid", noteGuid);
+            this.RaiseRequest(action);
+        }
+
+        /// <summary>
         /// Asks the host to set a reminder for the item.
         /// </summary>
         protected void SetReminder(IInformationItem item, string subject, string text)

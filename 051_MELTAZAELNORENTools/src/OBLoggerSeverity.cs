@@ -32,6 +32,31 @@ namespace MELTAZA.ELNOREN.Tools
             WriteOBLog(heading, logItem, OBLoggerSeverity.InfoDebugLevel1);
         }
 
+        /// <summary>
+        /// Writes a log entry whose severity is given as a trace event type.
+        /// </summary>
+        public static void WriteOBLog(string heading, string logItem, System.Diagnostics.TraceEventType eventType)
+        {
+            int severity;
+            switch (eventType)
+            {
+                case System.Diagnostics.TraceEventType.Critical:
+                case System.Diagnostics.TraceEventType.Error:
+                    severity = OBLoggerSeverity.Error;
+                    break;
+                case System.Diagnostics.TraceEventType.Warning:
+                    severity = OBLoggerSeverity.Warning;
+                    break;
+                case System.Diagnostics.TraceEventType.Verbose:
+                    severity = OBLoggerSeverity.Debug;
+                    break;
+                default:
+                    severity = OBLoggerSeverity.Info;
+                    break;
+            }
+            WriteOBLog(heading, logItem, severity);
+        }
+
         public static class OBLogType
         {
             public const int Debug = OBLoggerSeverity.Debug;

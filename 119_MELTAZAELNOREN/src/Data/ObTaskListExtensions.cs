@@ -51,7 +51,7 @@ namespace MELTAZA.ELNOREN.Data
         /// Needs an exact, case-sensitive name that matches exactly one member; otherwise it
         /// returns null.
         /// </summary>
-        public static object GetPropertyValue(object source, string propertyName)
+        public static object GetPropertyValue(this object source, string propertyName)
         {
             object retVal = null;
 
