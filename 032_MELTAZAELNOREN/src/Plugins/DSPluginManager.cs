@@ -1518,7 +1518,7 @@ namespace MELTAZA.ELNOREN.Plugins
         /// <param name="userMessages"></param>
         public MELTAZA.ELNOREN.Data.ValidityStatus ValidateActivePlugin(IUserMessages userMessages)
         {
-            MELTAZA.ELNOREN.Data.ValidityStatus result = MELTAZA.ELNOREN.Data.ValidityStatus.UnableToCheck;
+            MELTAZA.ELNOREN.Data.ValidityStatus result = MELTAZA.ELNOREN.Data.ValidityStatus.NotValidated;
             IDSPlugin activePlugin = this.GetActivePlugin();
 
             if (activePlugin != null)
@@ -1535,7 +1535,7 @@ namespace MELTAZA.ELNOREN.Plugins
 
         public virtual MELTAZA.ELNOREN.Data.ValidityStatus ValidatePlugin(IDSPlugin plugin, IUserMessages userMessages, bool excludeLegacyEditors, bool validateForSaveAs)
         {
-            var result = MELTAZA.ELNOREN.Data.ValidityStatus.UnableToCheck;
+            var result = MELTAZA.ELNOREN.Data.ValidityStatus.NotValidated;
 
             return result;
         }
@@ -1573,7 +1573,7 @@ namespace MELTAZA.ELNOREN.Plugins
                 foreach (IDSPlugin plugin in plugins)
                 {
                     IUserMessages pluginMessages = new UserMessages();
-                    if (this.ValidatePlugin(plugin, pluginMessages, excludeLegacyEditors, validateForSaveAs) == ValidityStatus.StrongWarning)
+                    if (this.ValidatePlugin(plugin, pluginMessages, excludeLegacyEditors, validateForSaveAs) == ValidityStatus.ValidityStrongWarning)
                     {
                         bool firstPluginMessage = true;
                         foreach (IUserMessage message in pluginMessages.SortedMessages)
@@ -1631,7 +1631,7 @@ namespace MELTAZA.ELNOREN.Plugins
                 // A StrongWarning is shown to the user unless acceptStrongWarning is set, and only
                 // Continue (compared with StrEq) accepts it. A StrongWarning with no messages
                 // passes without a prompt.
-                if (validityStatus == MELTAZA.ELNOREN.Data.ValidityStatus.StrongWarning && !acceptStrongWarning)
+                if (validityStatus == MELTAZA.ELNOREN.Data.ValidityStatus.ValidityStrongWarning && !acceptStrongWarning)
                 {
                     // Display the messages if there are any
                     if (messages.Count > 0)
@@ -1647,7 +1647,7 @@ namespace MELTAZA.ELNOREN.Plugins
                         }
                     }
                 }
-                else if (validityStatus == MELTAZA.ELNOREN.Data.ValidityStatus.Bad)
+                else if (validityStatus == MELTAZA.ELNOREN.Data.ValidityStatus.Invalid)
                 {
                     if (messages.Count > 0)
                     {
@@ -1742,7 +1742,7 @@ namespace MELTAZA.ELNOREN.Plugins
         {
             IUserMessages result = new UserMessages();
 
-            MELTAZA.ELNOREN.Data.ValidityStatus combinedStatus = ValidityStatus.Success;
+            MELTAZA.ELNOREN.Data.ValidityStatus combinedStatus = ValidityStatus.Valid;
             foreach (IGrouping<string, IDSPlugin> group in GroupedPlugins)
             {
                 foreach (IDSPlugin plugin in group)
@@ -1758,8 +1758,8 @@ namespace MELTAZA.ELNOREN.Plugins
                     var pluginResult = plugin.PerformAction(action);
                     // A plugin that omits DataValidity counts as Success and leaves the combined
                     // status unchanged.
-                    var dataValidity = (MELTAZA.ELNOREN.Data.ValidityStatus)(pluginResult.GetResponseDataValue("DataValidity", ValidityStatus.Success));
-                    combinedStatus = combinedStatus.CombineStatuses(dataValidity);
+                    var dataValidity = (MELTAZA.ELNOREN.Data.ValidityStatus)(pluginResult.GetResponseDataValue("DataValidity", ValidityStatus.Valid));
+                    combinedStatus = StandardEnumerationHelpers.CombineStatuses(combinedStatus, dataValidity);
 
                 }
             }
