@@ -689,7 +689,11 @@ namespace MELTAZA.ELNOREN.Editors
             {
                 this.TaskPaneManager.SetCurrent(this.TaskPaneContext);
             }
-            this.MakeRelatedInformationItemsActive();
+            // Related items the host set explicitly become the application's active items.
+            if (!this.InitialiseRelatedItemsFromActiveItems)
+            {
+                this.MakeRelatedInformationItemsActive();
+            }
             this.OnPropertyChanged("IsActive");
             return true;
         }
@@ -779,11 +783,11 @@ namespace MELTAZA.ELNOREN.Editors
         }
 
         /// <summary>
-        /// Signing needs the permission "Sign" and an editor that can save.
+        /// Signing needs a known user and an editor that can save.
         /// </summary>
         public virtual bool CheckCanSign(string saveScope)
         {
-            return this.UserIsAuthorisedTo("Sign") && this.CheckCanSave(saveScope);
+            return this.Authoriser != null && this.Authoriser.User != null && this.CheckCanSave(saveScope);
         }
 
         public virtual bool PrepareForSave(string saveScope)
@@ -843,7 +847,7 @@ namespace MELTAZA.ELNOREN.Editors
         /// </summary>
         public virtual bool SignAutomatically(bool silent)
         {
-            if (!this.CheckCanSign("Plugin") || this.Authoriser == null)
+            if (!this.CheckCanSign("Plugin"))
             {
                 return false;
             }
