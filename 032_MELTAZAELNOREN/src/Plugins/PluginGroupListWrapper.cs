@@ -591,9 +591,9 @@ namespace MELTAZA.ELNOREN.Plugins
 		{
 			get
 			{
-				ValidityStatus editorValidity = ValidityStatus.Undeclared;
+				ValidityStatus editorValidity = ValidityStatus.NotValidated;
 
-				// With validation hidden the plugin is not asked, and the result is Undeclared.
+				// With validation hidden the plugin is not asked, and the result is NotValidated.
 				if (plugin != null && ShowValidation == true)
 				{
 					IDSPluginAction action = CreatePluginAction("GetStatus");
@@ -702,8 +702,8 @@ namespace MELTAZA.ELNOREN.Plugins
 		{
 			get
 			{
-				// Undeclared when there is no plugin or the call fails.
-				ValidityStatus jobValidity = ValidityStatus.Undeclared;
+				// NotValidated when there is no plugin or the call fails.
+				ValidityStatus jobValidity = ValidityStatus.NotValidated;
 
 				if (plugin != null)
 				{
