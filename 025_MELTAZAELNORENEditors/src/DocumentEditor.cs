@@ -179,6 +179,30 @@ namespace MELTAZA.ELNOREN.Editors
             }
         }
 
+        /// <summary>
+        /// True when the application hides the job level (ApplicationState "HideJobsLevel").
+        /// </summary>
+        public bool HideJobsLevel
+        {
+            get
+            {
+                IInformationItem state = this.ApplicationStateItem;
+                return state != null && state.GetValueAsBool("HideJobsLevel", false);
+            }
+        }
+
+        /// <summary>
+        /// The version of the running DataStation, stamped on new jobs.
+        /// </summary>
+        public string DataStationVersion
+        {
+            get
+            {
+                System.Reflection.Assembly entry = System.Reflection.Assembly.GetEntryAssembly() ?? typeof(DocumentEditor).Assembly;
+                return entry.GetName().Version.ToString();
+            }
+        }
+
         #endregion
 
         #region Status
@@ -505,11 +529,26 @@ namespace MELTAZA.ELNOREN.Editors
             {
                 this.BindableItem_Job = this.RelatedJobItem.GetBindableInformationItemWrapper();
             }
+            if (this.SettingsBindableItemsRequired && this.Authoriser != null && this.Authoriser.User != null)
+            {
+                this.Settings_UserGeneral = this.GetBindableWrapperForSiteSettings("UserPreferences", this.Authoriser.User.SID);
+                this.Settings_MachineUserGeneral = this.GetBindableWrapperForSiteSettings("MachineUserPreferences", Environment.MachineName + ":" + this.Authoriser.User.SID);
+            }
             if (this.UseDefaultEditorSpecificBinding)
             {
                 this.DataContext = this;
             }
             return true;
+        }
+
+        /// <summary>
+        /// Re-reads the bound values into the controls after the data changed underneath.
+        /// </summary>
+        public void UpdateBindingTargets()
+        {
+            object context = this.DataContext;
+            this.DataContext = null;
+            this.DataContext = context;
         }
 
         /// <summary>
@@ -976,6 +1015,56 @@ namespace MELTAZA.ELNOREN.Editors
 
         #endregion
 
+        #region Site settings items
+
+        /// <summary>
+        /// The site's settings root (SiteSettings under the site root item), created when missing.
+        /// </summary>
+        protected IInformationItem SiteSettingsRootItem
+        {
+            get
+            {
+                if (this.InformationManager == null || this.InformationManager.SiteRootItem == null)
+                {
+                    return null;
+                }
+                IInformationItem settings = this.InformationManager.SiteRootItem.GetItem("SiteSettings", "SiteLocalisationSettings", false);
+                return settings ?? this.InformationManager.AddItem(this.InformationManager.SiteRootItem, "SiteSettings", "SiteLocalisationSettings");
+            }
+        }
+
+        /// <summary>
+        /// A bindable wrapper of the settings item SiteSettings\container\key (e.g. the user's
+        /// preferences under "UserPreferences" and the SID), created when missing.
+        /// </summary>
+        protected IInformationItemBindableWrapper GetBindableWrapperForSiteSettings(string containerName, string key)
+        {
+            IInformationItem root = this.SiteSettingsRootItem;
+            if (root == null)
+            {
+                return null;
+            }
+            IInformationItem container = root.GetItem(containerName, "SiteLocalisationSettings", false)
+                ?? this.InformationManager.AddItem(root, containerName, "SiteLocalisationSettings");
+            IInformationItem item = container.GetItem(key, "SiteLocalisationSettings", false)
+                ?? this.InformationManager.AddItem(container, key, "SiteLocalisationSettings");
+            return item.GetBindableInformationItemWrapper();
+        }
+
+        /// <summary>
+        /// The current user's general preferences; set up on initialisation when the editor
+        /// declares SettingsBindableItemsRequired.
+        /// </summary>
+        public IInformationItemBindableWrapper Settings_UserGeneral { get; protected set; }
+
+        /// <summary>
+        /// The current user's preferences on this machine ("MachineUserPreferences",
+        /// "MachineName:SID").
+        /// </summary>
+        public IInformationItemBindableWrapper Settings_MachineUserGeneral { get; protected set; }
+
+        #endregion
+
         #region Settings
 
         /// <summary>
@@ -1196,6 +1285,39 @@ namespace MELTAZA.ELNOREN.Editors
         {
             IDSPluginActionResponse response = this.RaiseRequest(this.CreatePluginAction("RequestMainWindow"));
             return response == null ? null : response.GetResponseDataValue("MainWindow") as Window;
+        }
+
+        /// <summary>
+        /// Asks the host to select the item in the home navigation.
+        /// </summary>
+        protected bool RequestSelectItemInNavigation(Guid itemGuid, bool activateHome)
+        {
+            IDSPluginAction action = this.CreatePluginAction("RequestSelectItemInNavigation");
+            action.SetActionDataValue("ItemGuid", itemGuid);
+            action.SetActionDataValue("ActivateHome", activateHome);
+            IDSPluginActionResponse response = this.RaiseRequest(action);
+            return response != null && response.Result == ActionResult.Success;
+        }
+
+        /// <summary>
+        /// Asks the host to switch the application to the language.
+        /// </summary>
+        protected void RequestChangeLanguage(string language)
+        {
+            IDSPluginAction action = this.CreatePluginAction("RequestChangeLanguage");
+            action.SetActionDataValue("Language", language);
+            this.RaiseRequest(action);
+        }
+
+        /// <summary>
+        /// A printable control for the element, from the host, or a new one when the host gives
+        /// none.
+        /// </summary>
+        protected IOBPrintableControl CreatePrintableControl(FrameworkElement control)
+        {
+            IOBPrintableControl printable = this.RequestPrintableControlInstance() ?? new OBPrintableControl();
+            printable.Control = control;
+            return printable;
         }
 
         /// <summary>
