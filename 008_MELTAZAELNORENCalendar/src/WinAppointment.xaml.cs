@@ -8,7 +8,7 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Documents;
 using System.Windows.Input;
-using Microsoft.Windows.Controls.Ribbon;
+using System.Windows.Controls.Ribbon;
 using MindFusion.Scheduling;
 using MindFusion.Scheduling.Wpf;
 using MELTAZA.ELNOREN.Data;
@@ -1264,7 +1264,7 @@ namespace MELTAZA.ELNOREN.Calendar
                 // if does not have a reminder then create one
                 if (app.Reminder == null)
                 {
-                    var newRem = new Reminder();
+                    var newRem = new MindFusion.Scheduling.Reminder();
                     SetReminderProperties(newRem, ReminderMessage(app), app.StartTime);
                     app.Reminder = newRem;
                     app.ReminderUpdate();
@@ -1943,7 +1943,7 @@ namespace MELTAZA.ELNOREN.Calendar
         /// interval keeps the reminder but with type NoReminder. Intervals above
         /// Reminder.MaxInterval are cut to it.
         /// </summary>
-        private void SetReminderProperties(Reminder reminder, string reminderMessage, DateTime exactTime)
+        private void SetReminderProperties(MindFusion.Scheduling.Reminder reminder, string reminderMessage, DateTime exactTime)
         {
             if (reminder != null)
             {
@@ -1960,9 +1960,9 @@ namespace MELTAZA.ELNOREN.Calendar
                     }
                     reminder.Message = reminderMessage;
                     reminder.Time = exactTime;
-                    if (rInterval.ReminderInterval > Reminder.MaxInterval)
+                    if (rInterval.ReminderInterval > MindFusion.Scheduling.Reminder.MaxInterval)
                     {
-                        reminder.TimeInterval = Reminder.MaxInterval;
+                        reminder.TimeInterval = MindFusion.Scheduling.Reminder.MaxInterval;
                     }
                     else
                     {

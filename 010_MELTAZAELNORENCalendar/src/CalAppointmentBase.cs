@@ -396,10 +396,10 @@ namespace MELTAZA.ELNOREN.Calendar
                 // An existing reminder is reused and filled in place. It is only assigned back
                 // when the loaded data carries a message, so an item without a reminder message
                 // leaves Reminder unchanged.
-                Reminder reminder = this.Reminder;
+                MindFusion.Scheduling.Reminder reminder = this.Reminder;
                 if (reminder == null)
                 {
-                    reminder = new Reminder();
+                    reminder = new MindFusion.Scheduling.Reminder();
                 }
                 CalReminder.LoadReminderInformation(informationItem, reminder);
                 if (!string.IsNullOrEmpty(reminder.Message))

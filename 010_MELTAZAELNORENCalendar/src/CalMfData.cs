@@ -50,13 +50,13 @@ namespace MELTAZA.ELNOREN.Calendar {
             return result;
         }
 
-        public static Reminder CreateReminderFromInformationItem(IInformationItem informationItem) {
+        public static MindFusion.Scheduling.Reminder CreateReminderFromInformationItem(IInformationItem informationItem) {
             // New Reminder object
-            Reminder result = null;
+            MindFusion.Scheduling.Reminder result = null;
             if (informationItem != null) { // Check that informationItem is not NULL
                 // Unlike the other factories, the reminder keeps no reference to its information
                 // item.
-                result = new Reminder(); // Initialize Reminder 
+                result = new MindFusion.Scheduling.Reminder(); // Initialize Reminder 
                 FillFromInformationItem(result, informationItem); // Fill Reminder from InformationItem
             }
             return result; // Return Reminder object

@@ -3,7 +3,7 @@ using System.Windows.Controls;
 
 namespace MELTAZA.ELNOREN.Calendar
 {
-    public class CalUICtrlResources : ResourceDictionary
+    public partial class CalUICtrlResources : ResourceDictionary
     {
         private void AddToResource_Click(object sender, RoutedEventArgs e)
         {

@@ -15,7 +15,6 @@ namespace CalPrintReport
   using System.Windows.Controls;
 
   using MELTAZA.ELNOREN.Calendar;
-  using MELTAZA.ELNOREN.Characterbased;
   using MELTAZA.ELNOREN.Extensions;
 
   using MindFusion.Scheduling;
