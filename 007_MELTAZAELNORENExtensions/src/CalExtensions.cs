@@ -8,6 +8,14 @@ namespace MELTAZA.ELNOREN.Extensions
     public static class CalExtensions
     {
         /// <summary>
+        /// CalTools.CastTo as an extension of any object: default(T) unless the object is a T.
+        /// </summary>
+        public static T CastTo<T>(this Object someObject)
+        {
+            return CalTools.CastTo<T>(someObject);
+        }
+
+        /// <summary>
         /// Collects public properties, since GetMembers without flags returns only public members.
         /// </summary>
         public static List<PropertyInfo> ListProperties(this InformationItemFillable source)

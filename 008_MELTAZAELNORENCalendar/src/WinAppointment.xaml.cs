@@ -304,7 +304,7 @@ namespace MELTAZA.ELNOREN.Calendar
 
         private IEnumerable<Item> AllScheduleItems()
         {
-            ItemCollection itemCollection = null;
+            MindFusion.Scheduling.ItemCollection itemCollection = null;
             if (CalSchedule != null)
             {
                 var startTime = StartDateTime();

@@ -30,7 +30,7 @@ namespace MELTAZA.ELNOREN.Calendar
                 Visibility visibility = Visibility.Hidden;
                 // Anything that is not an AppointmentStatus, including null, leaves the status
                 // hidden. Among real statuses only Unknown is hidden.
-                if (value is AppointmentStatus && ((AppointmentStatus)value != AppointmentStatus.Unknown))
+                if (value is AppointmentStatus && ((AppointmentStatus)value != AppointmentStatus.Undefined))
                 {
                     visibility = Visibility.Visible;
                 }

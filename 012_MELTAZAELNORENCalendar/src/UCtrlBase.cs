@@ -60,12 +60,15 @@ namespace MELTAZA.ELNOREN.Calendar
         }
 
         /// <summary>
-        /// The information item of the company chosen in the combo box, or null.
+        /// Where a new resource goes: the calendar's resource item (SiteSettings\CalResources, the
+        /// one CalManager lists rooms and cars from), once a company is chosen; null before.
         /// </summary>
-        protected static IInformationItem ParentItem(ComboBox companies)
+        protected IInformationItem ParentItem(ComboBox companies)
         {
-            IViewableItem company = companies.SelectedItem as IViewableItem;
-            return company != null ? company.InformationItem : null;
+            if (companies.SelectedItem == null)
+                return null;
+            IInformationItem siteSettings = this.CalendarManager.InfoManager.SiteRootItem.GetItem("SiteSettings", "SiteLocalisationSettings", false);
+            return siteSettings != null ? siteSettings.GetItem("CalResources", CalTypes.CalResources.Name, false) : null;
         }
 
         /// <summary>

@@ -107,15 +107,15 @@ namespace MindFusion.Scheduling.Wpf
         public CultureInfo Culture { get; set; }
         public DateTimeFormatInfo DateTimeFormat { get; set; }
         public DayOfWeek FirstWeekendDay { get; set; }
-        public int VScrollPos { get; set; }
-        public int HScrollPos { get; set; }
+        public double VScrollPos { get; set; }
+        public double HScrollPos { get; set; }
         public Selection Selection { get; set; }
         public ObservableCollection<Item> ItemSelection { get; private set; }
         /// <summary>The resources and contacts that the resource view shows as rows.</summary>
         public ObservableCollection<Resource> ItemResources { get; private set; }
         public ObservableCollection<Contact> ItemContacts { get; private set; }
         public TimetableSettings TimetableSettings { get; private set; }
-        public ResourceViewSettings ResourceViewSettings { get; private set; }
+        public ResourceViewSettings ResourceViewSettings { get; set; }
         public MonthSettings MonthSettings { get; private set; }
         public ItemSettings ItemSettings { get; private set; }
 
@@ -272,10 +272,24 @@ namespace MindFusion.Scheduling.Wpf
     /// <summary>The selected cells of a view.</summary>
     public class Selection
     {
-        public DateTime Start { get; set; }
-        public DateTime End { get; set; }
+        public Selection()
+        {
+            Ranges = new List<DateTime>();
+        }
+
+        /// <summary>The start times of the selected cells, in order.</summary>
+        public List<DateTime> Ranges { get; private set; }
+        /// <summary>The resource or contact row the cells belong to in the resource view.</summary>
         public Resource Resource { get; set; }
-        public bool IsEmpty { get { return End <= Start; } }
+        public Contact Contact { get; set; }
+        public bool IsEmpty { get { return Ranges.Count == 0; } }
+
+        public void Reset()
+        {
+            Ranges.Clear();
+            Resource = null;
+            Contact = null;
+        }
     }
 
     public class ItemConfirmEventArgs : ItemEventArgs

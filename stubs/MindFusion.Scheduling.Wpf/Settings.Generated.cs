@@ -8,7 +8,7 @@ namespace MindFusion.Scheduling.Wpf
 {
     public partial class CalendarStyle
     {
-        public static readonly DependencyProperty BackgroundProperty = DependencyProperty.Register("Background", typeof(object), typeof(CalendarStyle));
+        public static readonly DependencyProperty BackgroundProperty = DependencyProperty.Register("Background", typeof(System.Windows.Media.Brush), typeof(CalendarStyle));
         public static readonly DependencyProperty BorderBrushProperty = DependencyProperty.Register("BorderBrush", typeof(object), typeof(CalendarStyle));
         public static readonly DependencyProperty BorderThicknessProperty = DependencyProperty.Register("BorderThickness", typeof(object), typeof(CalendarStyle));
         public static readonly DependencyProperty BottomBorderBrushProperty = DependencyProperty.Register("BottomBorderBrush", typeof(object), typeof(CalendarStyle));
@@ -136,15 +136,15 @@ namespace MindFusion.Scheduling.Wpf
         public static readonly DependencyProperty ShowPaddingProperty = DependencyProperty.Register("ShowPadding", typeof(object), typeof(ResourceViewSettings));
         public static readonly DependencyProperty SnapUnitProperty = DependencyProperty.Register("SnapUnit", typeof(object), typeof(ResourceViewSettings));
         public static readonly DependencyProperty SnapUnitCountProperty = DependencyProperty.Register("SnapUnitCount", typeof(object), typeof(ResourceViewSettings));
-        public static readonly DependencyProperty TimelinesProperty = DependencyProperty.Register("Timelines", typeof(object), typeof(ResourceViewSettings));
-        public static readonly DependencyProperty ViewStyleProperty = DependencyProperty.Register("ViewStyle", typeof(object), typeof(ResourceViewSettings));
+        public static readonly DependencyProperty TimelinesProperty = DependencyProperty.Register("Timelines", typeof(int), typeof(ResourceViewSettings));
+        public static readonly DependencyProperty ViewStyleProperty = DependencyProperty.Register("ViewStyle", typeof(ResourceViewStyle), typeof(ResourceViewSettings));
     }
 
     public partial class TimelineSettings
     {
         public static readonly DependencyProperty FormatProperty = DependencyProperty.Register("Format", typeof(string), typeof(TimelineSettings));
         public static readonly DependencyProperty NowBrushProperty = DependencyProperty.Register("NowBrush", typeof(object), typeof(TimelineSettings));
-        public static readonly DependencyProperty NowFillBrushProperty = DependencyProperty.Register("NowFillBrush", typeof(object), typeof(TimelineSettings));
+        public static readonly DependencyProperty NowFillBrushProperty = DependencyProperty.Register("NowFillBrush", typeof(System.Windows.Media.Brush), typeof(TimelineSettings));
         public static readonly DependencyProperty ShowCurrentTimeProperty = DependencyProperty.Register("ShowCurrentTime", typeof(object), typeof(TimelineSettings));
         public static readonly DependencyProperty SizeProperty = DependencyProperty.Register("Size", typeof(object), typeof(TimelineSettings));
         public static readonly DependencyProperty UnitProperty = DependencyProperty.Register("Unit", typeof(TimeUnit), typeof(TimelineSettings));
@@ -234,6 +234,5 @@ namespace MindFusion.Scheduling.Wpf
     public enum MonthRangeHeaderStyles { }
     public enum MonthWeekHeaderStyle { }
     public enum Position { }
-    public enum ResourceViewStyle { }
     public enum WeekRangeViewStyle { }
 }

@@ -10,6 +10,7 @@ namespace MindFusion.Scheduling.Wpf
     /// <summary>The look of one part of a view.</summary>
     public partial class CalendarStyle : FrameworkElement
     {
+        public System.Windows.Media.Brush Background { get { return (System.Windows.Media.Brush)GetValue(BackgroundProperty); } set { SetValue(BackgroundProperty, value); } }
     }
 
     public partial class CellSettings : FrameworkElement
@@ -51,6 +52,7 @@ namespace MindFusion.Scheduling.Wpf
 
     public partial class TimelineSettings : FrameworkElement
     {
+        public System.Windows.Media.Brush NowFillBrush { get { return (System.Windows.Media.Brush)GetValue(NowFillBrushProperty); } set { SetValue(NowFillBrushProperty, value); } }
     }
 
     public partial class TimetableSettings : FrameworkElement
@@ -68,16 +70,27 @@ namespace MindFusion.Scheduling.Wpf
         public ObservableCollection<DateTime> Dates { get; private set; }
     }
 
+    public enum ResourceViewStyle { Flat }
+
     public partial class ResourceViewSettings : FrameworkElement
     {
         public ResourceViewSettings()
         {
             CalendarStyle = new CalendarStyle();
             CellStyle = new CalendarStyle();
+            TopTimelineSettings = new TimelineSettings { Unit = TimeUnit.Month, UnitCount = 1 };
+            MiddleTimelineSettings = new TimelineSettings { Unit = TimeUnit.Week, UnitCount = 1 };
             BottomTimelineSettings = new TimelineSettings { Unit = TimeUnit.Day, UnitCount = 1 };
+            Timelines = 1;
         }
         public CalendarStyle CalendarStyle { get; private set; }
         public CalendarStyle CellStyle { get; private set; }
+        public TimelineSettings TopTimelineSettings { get; private set; }
+        public TimelineSettings MiddleTimelineSettings { get; private set; }
         public TimelineSettings BottomTimelineSettings { get; private set; }
+        /// <summary>How many of the timelines (bottom, middle, top) show.</summary>
+        public int Timelines { get { return (int)GetValue(TimelinesProperty); } set { SetValue(TimelinesProperty, value); } }
+        public bool GroupRowHeader { get; set; }
+        public ResourceViewStyle ViewStyle { get { return (ResourceViewStyle)GetValue(ViewStyleProperty); } set { SetValue(ViewStyleProperty, value); } }
     }
 }

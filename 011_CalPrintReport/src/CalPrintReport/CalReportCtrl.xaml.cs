@@ -110,7 +110,7 @@ namespace CalPrintReport
           this.imgStatusOffered.Visibility = Visibility.Visible;
           this.txtStatus.Text = Translations[43, "offered"].Text;
           break;
-        case AppointmentStatus.None:
+        case AppointmentStatus.Undefined:
           this.txtStatus.Text = string.Empty;
           break;
       }
