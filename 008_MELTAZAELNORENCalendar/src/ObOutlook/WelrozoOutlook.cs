@@ -4,22 +4,6 @@ using System.Collections.Generic;
 namespace MELTAZA.ELNOREN.ObOutlook
 {
     /// <summary>
-    /// Sends an e-mail; implemented by SMTP (ElviRix.WelrozoEmail) and by Outlook (WelrozoOutlookEmail).
-    /// </summary>
-    public interface IWelrozoEmail
-    {
-        string EmailAttachment { get; set; }
-        string FromAddress { get; set; }
-        string ToAddress { get; set; }
-        string EmailBody { get; set; }
-        string EmailSubject { get; set; }
-        string EmailSmtpClient { get; set; }
-        string ErrorMessage { get; }
-        bool SendMail(string toAddress, string fromAddress, string emailBody, string emailSubject);
-        bool SendMail();
-    }
-
-    /// <summary>
     /// One person invited to a meeting, with the answer given.
     /// </summary>
     public interface IInviteRecipient
