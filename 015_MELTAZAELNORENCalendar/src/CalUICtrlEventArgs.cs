@@ -4,23 +4,6 @@ using MELTAZA.ELNOREN.Data;
 namespace MELTAZA.ELNOREN.Editors
 {
     /// <summary>
-    /// Where a setting is kept.
-    /// </summary>
-    public enum SettingSource
-    {
-        Application,
-        ApplicationUser,
-        Machine,
-        WindowsMachine,
-        User,
-        UserSettings,
-        UserSpecificLocal,
-        Local,
-        LocationSettings,
-        ByUserLocationSettings
-    }
-
-    /// <summary>
     /// A request to read (SettingValue is filled in by the handler, SettingDefaultValue when there
     /// is none) or to write one setting.
     /// </summary>
