@@ -1,8 +1,3 @@
-<<<<<<< HEAD
-using Interface;
-=======
->>>>>>> core1
-
 namespace MELTAZA.ELNOREN.Editors
 {
     public class DSGeneralOptionEditorPlugin : DocumentEditorPlugin
