@@ -8,11 +8,24 @@ namespace MELTAZA.ELNOREN.Jalroren
 {
     /// <summary>
     /// Creates the local SQL Server Compact database of DataStation: the item tables, the typed
-    /// property tables (dt_*) with their DataTypes map, signable sets, the access log and the
-    /// configuration row; and the item GUID indexes that the data layer reads through.
+    /// property tables (dt_*) with their DataTypes map, signable sets, the access log, the
+    /// configuration row and the default site that the program opens on first start; and the item
+    /// GUID indexes that the data layer reads through.
     /// </summary>
     public class SqlCeCreate
     {
+        /// <summary>The Sites root item of the program (DSFrameworkManager.InitialiseRootItems).</summary>
+        private static readonly Guid SitesRootGuid = new Guid("B1A70EF4-CA53-4EF5-8D62-C67F023D7500");
+
+        /// <summary>The default site ("DefaultSite", the site a new local database is opened with) and its root items.</summary>
+        private static readonly string[,] DefaultSiteItems =
+        {
+            { "DefaultSite", "Site" },
+            { "Companies", "Companies" },
+            { "Groups", "Groups" },
+            { "SiteSettings", "SiteLocalisationSettings" }
+        };
+
         /// <summary>
         /// .NET type of a property value, the table that keeps it and that table's value column type.
         /// </summary>
@@ -90,6 +103,7 @@ namespace MELTAZA.ELNOREN.Jalroren
                         var config = new SqlCeCommand("INSERT INTO [Configuration] (Logging) VALUES (@Logging)", conn);
                         config.Parameters.AddWithValue("@Logging", false);
                         config.ExecuteNonQuery();
+                        AddDefaultSite(conn);
                     }
                 }
             }
@@ -121,6 +135,35 @@ namespace MELTAZA.ELNOREN.Jalroren
                             new SqlCeCommand("CREATE INDEX idxItemGUID ON " + table + " (InformationItemGUID)", conn).ExecuteNonQuery();
                     }
                 }
+            }
+        }
+
+        /// <summary>
+        /// The site below the Sites root, with its companies, groups and settings roots below it.
+        /// </summary>
+        private static void AddDefaultSite(SqlCeConnection conn)
+        {
+            Guid siteGuid = Guid.Empty;
+            for (int i = 0; i < DefaultSiteItems.GetLength(0); i++)
+            {
+                Guid typeGuid = Guid.NewGuid(), itemGuid = Guid.NewGuid();
+                var type = new SqlCeCommand("INSERT INTO InformationItemType (InformationItemTypeGUID, InformationItemTypeName) VALUES (@GUID, @Name)", conn);
+                type.Parameters.AddWithValue("@GUID", typeGuid);
+                type.Parameters.AddWithValue("@Name", DefaultSiteItems[i, 1]);
+                type.ExecuteNonQuery();
+                var item = new SqlCeCommand("INSERT INTO InformationItem (InformationItemGUID, InformationItemID, InformationItemTypeGUID, SessionID) VALUES (@GUID, @ID, @TypeGUID, @SessionID)", conn);
+                item.Parameters.AddWithValue("@GUID", itemGuid);
+                item.Parameters.AddWithValue("@ID", DefaultSiteItems[i, 0]);
+                item.Parameters.AddWithValue("@TypeGUID", typeGuid);
+                item.Parameters.AddWithValue("@SessionID", Guid.Empty);
+                item.ExecuteNonQuery();
+                var parent = new SqlCeCommand("INSERT INTO InformationItemParents (InformationItemParentsPK, InformationItemGUID, InformationItemParentGUID) VALUES (@PK, @GUID, @ParentGUID)", conn);
+                parent.Parameters.AddWithValue("@PK", Guid.NewGuid());
+                parent.Parameters.AddWithValue("@GUID", itemGuid);
+                parent.Parameters.AddWithValue("@ParentGUID", i == 0 ? SitesRootGuid : siteGuid);
+                parent.ExecuteNonQuery();
+                if (i == 0)
+                    siteGuid = itemGuid;
             }
         }
 

@@ -33,6 +33,16 @@ namespace DataStation6.Tests
             DataLayerCe dataLayer = NewDatabase(out dir);
             Assert.True(dataLayer.DataAdapter.FindTable("InformationItem"));
             Assert.Equal("dt_guid", dataLayer.DataAdapter.QueryDT("select * from DataTypes", true).Select("DataTypeName = 'System.Guid'")[0]["TableName"]);
+
+            // it holds the site the program opens a new local database with, below the Sites root item
+            InformationManager manager = InformationManager.GetNewInstance();
+            IInformationItem sites = manager.CreateNewItem(new Guid("B1A70EF4-CA53-4EF5-8D62-C67F023D7500"), "Sites", "Sites");
+            sites.PropertiesPopulated = false;
+            sites.SubItemsPopulated = false;
+            manager.AddItem(null, sites);
+            dataLayer.LoadDataOfItem(sites, 1);
+            IInformationItem site = sites.GetItem("DefaultSite", "Site", false);
+            Assert.NotNull(site.GetItem("Companies", "Companies", false));
             dataLayer.Close();
 
             Assert.False(new DataLayerCe(dir, "ds.sdf").CreateDB());
