@@ -13,6 +13,7 @@ namespace DataStation6.Tests
     /// The local database: the data layer (DataLayerCe) on SQL Server Compact, which runs here on the
     /// SQLite stand-in in stubs/System.Data.SqlServerCe.
     /// </summary>
+    [Collection("InformationManager")]
     public class LocalDatabaseTests
     {
         /// <summary>A new database file as the program makes it on first start: CreateDB, then a fresh data layer on the file.</summary>
