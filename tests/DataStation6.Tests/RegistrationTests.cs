@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using MELTAZA.ELNOREN.Applications;
+using MELTAZA.ELNOREN.Tools;
 using MELTAZA.Galmevia.Registration;
 using MELTAZA.Registration;
 using Xunit;
@@ -35,6 +36,23 @@ namespace DataStation6.Tests
             Assert.Equal(SoftwareEdition.Standard, SynoRa.ValidSoftwareEdition);
             Assert.Throws<OBRegistrationProductNotRegisteredException>(() => SynoRa.InitWrapper().LicenseKey);
             Assert.Equal(eLicenseCheckResult.eLcrFailed4AnyReason, new WOBR6RUNT64(false).DoCheckLicense());
+        }
+
+        [Fact]
+        public void UserIsRefusedWhatARoleDenies()
+        {
+            var user = new OBUser("S-1-5-21-1001") { UserName = "nurse" };
+            IOBAuth auth = new OBAuth(new OBAuthInitialiser
+            {
+                User = user,
+                AllowedPermissions = new HashSet<string> { "CreateCompany", "AllowModifyClosedJobs_All" },
+                DeniedPermissions = new HashSet<string> { "AllowModifyClosedJobs_All" }
+            });
+
+            Assert.True(auth.IsAuthorisedTo("CreateCompany"));
+            Assert.False(auth.IsAuthorisedTo("AllowModifyClosedJobs_All"));
+            Assert.False(auth["DeleteCompany"]);
+            Assert.False(new OBAuth(null).IsAuthorisedTo("CreateCompany"));
         }
     }
 }
