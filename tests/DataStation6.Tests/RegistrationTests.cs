@@ -31,10 +31,15 @@ namespace DataStation6.Tests
         }
 
         [Fact]
-        public void MissingLicenceKeepsStandardEditionAndShowsNothingRegistered()
+        public void MissingLicenceRunsAsStandardEditionWithNoCodes()
         {
             Assert.Equal(SoftwareEdition.Standard, SynoRa.ValidSoftwareEdition);
-            Assert.Throws<OBRegistrationProductNotRegisteredException>(() => SynoRa.InitWrapper().LicenseKey);
+            var manager = Manager();
+            Assert.Equal(0, manager.DefineProductId());
+            Assert.Equal("", manager.LoadLicenceKey((int)DSProductID.productionID));
+            var ex = Assert.Throws<OBRegistrationProductNotRegisteredException>(() => SynoRa.ExpiryDate());
+            Assert.Contains("not registered", ex.Message);
+            Assert.Equal(eLicenseCheckResult.eLcrFailed4AnyReason, new WOBR6RUNT(false).DoCheckLicense());
             Assert.Equal(eLicenseCheckResult.eLcrFailed4AnyReason, new WOBR6RUNT64(false).DoCheckLicense());
         }
 
