@@ -1,5 +1,7 @@
-using InformationManager;
+<<<<<<< HEAD
 using Interface;
+=======
+>>>>>>> core1
 
 namespace MELTAZA.ELNOREN.Editors
 {
