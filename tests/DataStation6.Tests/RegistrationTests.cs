@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using MELTAZA.ELNOREN.Applications;
+using MELTAZA.ELNOREN.Data;
+using MELTAZA.ELNOREN.GalleRo;
 using MELTAZA.ELNOREN.Tools;
 using MELTAZA.Galmevia.Registration;
 using MELTAZA.Registration;
@@ -7,6 +9,7 @@ using Xunit;
 
 namespace DataStation6.Tests
 {
+    [Collection("InformationManager")]
     public class RegistrationTests
     {
         static OBRegistrationManager Manager()
@@ -44,20 +47,43 @@ namespace DataStation6.Tests
         }
 
         [Fact]
-        public void UserIsRefusedWhatARoleDenies()
+        public void UserIsRefusedWhatTheirRoleDenies()
         {
-            var user = new OBUser("S-1-5-21-1001") { UserName = "nurse" };
-            IOBAuth auth = new OBAuth(new OBAuthInitialiser
-            {
-                User = user,
-                AllowedPermissions = new HashSet<string> { "CreateCompany", "AllowModifyClosedJobs_All" },
-                DeniedPermissions = new HashSet<string> { "AllowModifyClosedJobs_All" }
-            });
+            var im = InformationManager.GetNewInstance();
+            var site = im.AddItem(null, "Site", "Site");
+            im.SiteRootItem = site;
+            var settings = im.AddItem(site, "SiteSettings", "SiteLocalisationSettings");
+            var role = im.AddItem(settings, "Nurse", "Role");
+            var allowed = im.AddItem(role, "Permissions", "Permissions");
+            allowed.SetValue("CreateCompany", true);
+            allowed.SetValue("AllowModifyClosedJobs_All", true);
+            im.AddItem(role, "DeniedPermissions", "Permissions").SetValue("AllowModifyClosedJobs_All", true);
+            var user = im.AddItem(im.AddItem(settings, "Users", "Users"), "S-1-5-21-1001", "User");
+            user.SetValue("UserName", "nurse");
+            im.AddItem(user, "Roles", "Roles").SetValue("Role1", role.Guid);
 
+            IOBAuth auth = AuthTools.InitialiseAuthorisationsForSID("S-1-5-21-1001", im);
+
+            Assert.Equal("nurse", auth.User.UserName);
+            Assert.Contains("Nurse", auth.User.Roles);
             Assert.True(auth.IsAuthorisedTo("CreateCompany"));
             Assert.False(auth.IsAuthorisedTo("AllowModifyClosedJobs_All"));
             Assert.False(auth["DeleteCompany"]);
-            Assert.False(new OBAuth(null).IsAuthorisedTo("CreateCompany"));
+        }
+
+        [Fact]
+        public void MedicalDeviceLogOnRefusesAWrongPassword()
+        {
+            var im = InformationManager.GetNewInstance();
+            im.SiteRootItem = im.AddItem(null, "Site", "Site");
+            im.AddItem(im.SiteRootItem, "SiteSettings", "SiteLocalisationSettings");
+            var logon = new NorviNex(im, "AB12");
+            logon.AddUser("MyolinoSoft", "AB12", "alice", "1234567", "personal1");
+
+            Assert.Equal(PasswordCheckResult.Invalid, logon.CheckPassword("MyolinoSoft", "AB12", "alice", "personal2"));
+            Assert.Equal(PasswordCheckResult.Valid, logon.CheckPassword("MyolinoSoft", "AB12", "alice", "personal1"));
+            // no Unlock-PIN is confirmed here, so even a known user gets no security level
+            Assert.Equal(0xFF, logon.SecurityLevel);
         }
     }
 }
