@@ -36,7 +36,8 @@ namespace System.Data.SqlServerCe
             conn.CreateFunction("db_id", (string name) => 1L, true);
             using (var cmd = conn.CreateCommand())
             {
-                cmd.CommandText = "PRAGMA busy_timeout = 30000;";
+                // each commit is written back into the file itself, which the program backs up by copying it
+                cmd.CommandText = "PRAGMA busy_timeout = 30000; PRAGMA wal_autocheckpoint = 1;";
                 cmd.ExecuteNonQuery();
             }
             return conn;
