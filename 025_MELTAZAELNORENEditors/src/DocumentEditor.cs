@@ -394,6 +394,29 @@ namespace MELTAZA.ELNOREN.Editors
             }
         }
 
+        protected IInformationItem GetStateInformationItem()
+        {
+            return this.ApplicationStateItem;
+        }
+
+        protected IInformationItem GetActiveSiteItem()
+        {
+            return this.InformationManager == null ? null : this.InformationManager.SiteRootItem;
+        }
+
+        /// <summary>
+        /// A bindable wrapper of the child item (id, type) of the parent, created when missing.
+        /// </summary>
+        protected IInformationItemBindableWrapper GetBindableWrapperForItem(IInformationItem parentItem, string itemID, string itemTypeName)
+        {
+            if (parentItem == null)
+            {
+                return null;
+            }
+            IInformationItem item = parentItem.GetItem(itemID, itemTypeName, false) ?? this.InformationManager.AddItem(parentItem, itemID, itemTypeName);
+            return item == null ? null : item.GetBindableInformationItemWrapper();
+        }
+
         /// <summary>
         /// Takes the application's active items (ApplicationState Active*Guid) as this editor's
         /// related items.
@@ -1285,6 +1308,36 @@ namespace MELTAZA.ELNOREN.Editors
         {
             IDSPluginActionResponse response = this.RaiseRequest(this.CreatePluginAction("RequestMainWindow"));
             return response == null ? null : response.GetResponseDataValue("MainWindow") as Window;
+        }
+
+        /// <summary>
+        /// Asks the host to show the administrative details of the item.
+        /// </summary>
+        protected void RequestShowItemAdminDetails(Guid itemGuid)
+        {
+            IDSPluginAction action = this.CreatePluginAction("RequestShowAdminDetails");
+            action.SetActionDataValue("ItemGuid", itemGuid);
+            this.RaiseRequest(action);
+        }
+
+        /// <summary>
+        /// Asks the host to create a note on the item; true when it did.
+        /// </summary>
+        protected bool CreateNote(Guid targetItemGuid)
+        {
+            IDSPluginAction action = this.CreatePluginAction("RequestCreateNote");
+            action.SetActionDataValue("TargetItemGuid", targetItemGuid);
+            IDSPluginActionResponse response = this.RaiseRequest(action);
+            return response != null && response.Result == ActionResult.Success;
+        }
+
+        /// <summary>
+        /// A new, empty list of user messages from the host.
+        /// </summary>
+        protected IUserMessages RequestUserMessagesList()
+        {
+            IDSPluginActionResponse response = this.RaiseRequest(this.CreatePluginAction("RequestUserMessagesList"));
+            return (response == null ? null : response.GetResponseDataValue("UserMessagesList") as IUserMessages) ?? new UserMessages();
         }
 
         /// <summary>
