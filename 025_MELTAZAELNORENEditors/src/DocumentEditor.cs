@@ -930,6 +930,26 @@ namespace MELTAZA.ELNOREN.Editors
         }
 
         /// <summary>
+        /// Signs the item's active set of the given name as the current user, then (when save is
+        /// set) asks the host to save the item.
+        /// </summary>
+        protected bool SignAndSaveSet(IInformationItem item, bool save, string setName, bool createCopyOfSet, out ISignableSet signedSet)
+        {
+            return this.SignAndSaveSet(item, save, item == null ? null : item.GetActiveSetWithName(setName), createCopyOfSet, out signedSet);
+        }
+
+        protected bool SignAndSaveSet(IInformationItem item, bool save, ISignableSet set, bool createCopyOfSet, out ISignableSet signedSet)
+        {
+            signedSet = null;
+            if (item == null || set == null || !this.CheckCanSign("Plugin"))
+            {
+                return false;
+            }
+            signedSet = item.SignSet(set, this.Authoriser.User, createCopyOfSet, createCopyOfSet) ?? set;
+            return !save || this.RequestSaveInformationItem(item, true, true);
+        }
+
+        /// <summary>
         /// Restarts the signable-set sessions of the monitored (owned) items.
         /// </summary>
         public virtual void ResetSetSessionsForMonitoredItems(bool unsignedSetsOnly)
@@ -1350,6 +1370,16 @@ namespace MELTAZA.ELNOREN.Editors
             action.SetActionDataValue("ActivateHome", activateHome);
             IDSPluginActionResponse response = this.RaiseRequest(action);
             return response != null && response.Result == ActionResult.Success;
+        }
+
+        /// <summary>
+        /// Asks the host to refresh the item where the home navigation shows it.
+        /// </summary>
+        protected void RequestRefreshItemInNavigation(Guid itemGuid)
+        {
+            IDSPluginAction action = this.CreatePluginAction("RequestRefreshItemInNavigation");
+            action.SetActionDataValue("ItemGuid", itemGuid);
+            this.RaiseRequest(action);
         }
 
         /// <summary>
