@@ -1,3 +1,7 @@
+<<<<<<< HEAD
+using Interface;
+=======
+>>>>>>> core1
 
 namespace MELTAZA.ELNOREN.Editors
 {
