@@ -1,7 +1,3 @@
-<<<<<<< HEAD
-using Interface;
-=======
->>>>>>> core1
 
 namespace MELTAZA.ELNOREN.Editors
 {
