@@ -11,12 +11,6 @@ using System.IO;
 
 namespace MELTAZA.ELNOREN.Data
 	{
-		public class UninstalledAppInfo
-			{
-				public string AppName { get; set; }
-				public string? DisplayNameForDefaultUninstalledText { get; set; }
-			}
-
 		/// <summary>
 		/// A dependency object so the message fields can be bound to by the interface and raise
 		/// change notices.
