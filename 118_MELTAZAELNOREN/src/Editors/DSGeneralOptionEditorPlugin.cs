@@ -1,4 +1,3 @@
-
 namespace MELTAZA.ELNOREN.Editors
 {
     public class DSGeneralOptionEditorPlugin : DocumentEditorPlugin
