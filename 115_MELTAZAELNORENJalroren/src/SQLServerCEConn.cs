@@ -10,7 +10,7 @@ using System.IO;
 using Microsoft.SqlServer.Management.Common;
 using Microsoft.SqlServer.Management.Smo;
 
-using OBLogger;
+using MELTAZA.ELNOREN.Tools;
 namespace MELTAZA.ELNOREN.Jalroren
 {
     public class SQLServerCEConn : OBDataAdapterBase, IDisposable, IDbConnection
@@ -466,7 +466,7 @@ namespace MELTAZA.ELNOREN.Jalroren
         {
             object retVal = null;
 
-            var cmd = obj as SqlCeCommand;
+            var cmd = ConvertToSqlCeCommand(obj);
             if (cmd != null)
             {
                 cmd.Connection = dbConnection;

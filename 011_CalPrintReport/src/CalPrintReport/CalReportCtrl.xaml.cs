@@ -15,7 +15,6 @@ namespace CalPrintReport
   using System.Windows.Controls;
 
   using MELTAZA.ELNOREN.Calendar;
-  using MELTAZA.ELNOREN.Characterbased;
   using MELTAZA.ELNOREN.Extensions;
 
   using MindFusion.Scheduling;
@@ -111,7 +110,7 @@ namespace CalPrintReport
           this.imgStatusOffered.Visibility = Visibility.Visible;
           this.txtStatus.Text = Translations[43, "offered"].Text;
           break;
-        case AppointmentStatus.None:
+        case AppointmentStatus.Undefined:
           this.txtStatus.Text = string.Empty;
           break;
       }
