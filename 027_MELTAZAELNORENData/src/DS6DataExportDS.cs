@@ -4,7 +4,6 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using RalleRex;
-using MELTAZA.ELNOREN.DistributionSystem;
 using MELTAZA.ELNOREN.Extensions;
 using MELTAZA.ELNOREN.Tools;
 

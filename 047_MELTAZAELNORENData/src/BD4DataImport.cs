@@ -1,10 +1,7 @@
-using MELTAZA.ELNOREN.Data.Import;
 using System;
 using System.Collections.Generic;
 using System.Data;
-using BD4=MELTAZA.ELNOREN.Data.BD4;
 using DBProxy=MELTAZA.ELNOREN.Data.DataBlobProxy;
-using Import=MELTAZA.ELNOREN.Data.Import;
 
 namespace MELTAZA.ELNOREN.Data
 {

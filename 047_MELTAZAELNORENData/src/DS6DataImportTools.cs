@@ -1,4 +1,3 @@
-using MELTAZA.ELNOREN.Data.Import;
 using MELTAZA.ELNOREN.Tools;
 using System;
 using System.Data;

@@ -162,17 +162,17 @@ namespace MELTAZA.ELNOREN.Data
 				{
 					if (value == "male")
 					{
-						rowValue = (int)PatientGender.Male;
+						rowValue = (int)PatientGender.male;
 						specialValue = true;
 					}
 					else if (value == "female")
 					{
-						rowValue = (int)PatientGender.Female;
+						rowValue = (int)PatientGender.female;
 						specialValue = true;
 					}
 					else
 					{
-						rowValue = (int)PatientGender.Unknown;
+						rowValue = (int)PatientGender.notKnown;
 						specialValue = true;
 					}
 				}

@@ -120,7 +120,7 @@ namespace MELTAZA.ELNOREN.Data
 
         protected static DeliverablesType ConvertDeliverables(string v)
         {
-            var deliverablesType = DeliverablesType.Undefine;
+            var deliverablesType = DeliverablesType.Unspecified;
 
             if (!string.IsNullOrEmpty(v))
             {

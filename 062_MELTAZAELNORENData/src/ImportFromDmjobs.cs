@@ -1,5 +1,3 @@
-using ImportFromDmjobsInterfaces;
-using MELTAZA.ELNOREN.Interface;
 using MELTAZA.ELNOREN.Tools;
 using System;
 using System.Collections.Generic;

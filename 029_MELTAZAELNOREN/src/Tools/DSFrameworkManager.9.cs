@@ -355,15 +355,15 @@ namespace MELTAZA.ELNOREN.Tools
 
             DSFileType fileType = DS6DataImportTools.DetermineObFileType(fileName);
 
-            if (fileType == DSFileType.DS6Order || fileType == DSFileType.DS6InfomaticJob)
+            if (fileType == DSFileType.DS6XFile || fileType == DSFileType.DS6XFilePlain)
             {
                 importedItems = ImportDS6Data(fileName, fileType);
             }
-            else if (fileType == DSFileType.DS6OrdersArchive)
+            else if (fileType == DSFileType.OBD6File)
             {
                 importedItems = ImportDS6Data(fileName, fileType);
             }
-            else if (fileType != DSFileType.DS6ChildItem)
+            else if (fileType != DSFileType.unknown)
             {
                 importedItems = ImportLegacyData(fileName, fileType);
             }
@@ -376,9 +376,9 @@ namespace MELTAZA.ELNOREN.Tools
             DS6DataExportDS exportData = new DS6DataExportDS();
             List<IInformationItem> importedItems = null;
 
-            // Only the InfomaticJob type is deserialized with the flag false. All other DS6 types
+            // Only the plain XML type is deserialized with the flag false. All other DS6 types
             // pass true.
-            if (fileType == DSFileType.DS6InfomaticJob)
+            if (fileType == DSFileType.DS6XFilePlain)
                 importedItems = exportData.Deserialize(fileName, false, fileType.ToString());
             else
                 importedItems = exportData.Deserialize(fileName, true, fileType.ToString());
