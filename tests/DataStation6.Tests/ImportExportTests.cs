@@ -132,5 +132,79 @@ namespace DataStation6.Tests
             Assert.Empty(new BD4DataImport().Load(file, DSFileType.DS6XFile, 1));
             Assert.Null(DS6DataExportSecurity.DecryptDataSet(file, "DS6XFile"));
         }
+
+        /// <summary>A Data Station 5 database (dmjobs.sdf) in the layout 042/055 read: one company with its address, one patient, one job.</summary>
+        static string Ds5Database(string dir, Guid companyGuid, Guid patientGuid, Guid jobGuid)
+        {
+            string file = Path.Combine(dir, "dmjobs.sdf");
+            string connection = "Data Source = '" + file + "';";
+            new SqlCeEngine(connection).CreateDatabase();
+            using (var con = new SqlCeConnection(connection))
+            {
+                con.Open();
+                foreach (string sql in new[]
+                {
+                    "CREATE TABLE CompanyDetails (CompanyID int, CompanyGUID uniqueidentifier, CompanyName nvarchar(100), CountryID nvarchar(10), CustomerNumber nvarchar(50), BusinessUnitID nvarchar(50), Notes ntext, AddressID int)",
+                    "CREATE TABLE AddressDetails (AddressID int, AddressType int, Address nvarchar(200), City nvarchar(50), StateCounty nvarchar(50), PostCode nvarchar(20), Country nvarchar(50), Phone nvarchar(30), Fax nvarchar(30), Mobile nvarchar(30), Email nvarchar(100))",
+                    "CREATE TABLE PatientDetails (PatientID int, CompanyID int, PatientGUID uniqueidentifier, LastName nvarchar(50), FirstName nvarchar(50), Notes ntext, Gender int, DateOfBirth datetime, InsuranceNumber nvarchar(50), AddressID int)",
+                    "CREATE TABLE Images (OwnerID int, Owner nvarchar(20), Name nvarchar(100), Image image)",
+                    "CREATE TABLE JobIndex (JobID int, PatientID int, JobGUID nvarchar(40), CustomersJobRef nvarchar(50), JobType nvarchar(20), Notes ntext, DateCreated datetime, DateSaved datetime)",
+                    "CREATE TABLE DataTypes (TableName nvarchar(50))",
+                    "CREATE TABLE PropertyName (PropertyID int, PropertyName nvarchar(50))",
+                    "CREATE TABLE Orders (OrderID int, JobID int)",
+                    "CREATE TABLE VersionDetails (JobID int, OwnerName nvarchar(50), OwnerVersion nvarchar(20), OwnerGUID uniqueidentifier)",
+                    "CREATE TABLE UserDetails (UserName nvarchar(50), OBTP nvarchar(50), PUP nvarchar(50), EditorID nvarchar(50))",
+                    "CREATE TABLE TechnicianDetails (TechnicianID int, CompanyID int, TechnicianGUID uniqueidentifier, FirstName nvarchar(50), LastName nvarchar(50), AddressID int)",
+                    "CREATE TABLE LibraryValueSets (ValueSetID int, ValueSetName nvarchar(50), ValueSetType nvarchar(50))",
+                    "CREATE TABLE LibraryValues (ValueSetID int, ValueId int, ValueKey nvarchar(50), DataTable nvarchar(50))",
+                    "INSERT INTO CompanyDetails VALUES (1, '" + companyGuid + "', 'Northwind Clinic', 'GB', 'K-77', NULL, NULL, 5)",
+                    "INSERT INTO AddressDetails VALUES (5, 0, '1 High Street', 'Leeds', NULL, 'LS1 1AA', 'UK', '0113', NULL, NULL, 'info@example.org')",
+                    "INSERT INTO PatientDetails VALUES (3, 1, '" + patientGuid + "', 'Jones', 'Ann', NULL, 1, '1960-02-03 00:00:00', 'INS-9', 0)",
+                    "INSERT INTO JobIndex VALUES (4, 3, '" + jobGuid + "', 'JOB-4', 'TFSocket', NULL, '2010-01-02 00:00:00', '2010-01-05 00:00:00')",
+                })
+                {
+                    new SqlCeCommand(sql, con).ExecuteNonQuery();
+                }
+            }
+            return file;
+        }
+
+        [Fact]
+        public void Ds5DatabaseImportsItsCompanyPatientAndJob()
+        {
+            string dir = NewFolder();
+            Guid companyGuid = Guid.NewGuid(), patientGuid = Guid.NewGuid(), jobGuid = Guid.NewGuid();
+            string file = Ds5Database(dir, companyGuid, patientGuid, jobGuid);
+            Guid clientGuid = Guid.NewGuid();
+            Assert.NotEqual(clientGuid, new DS6DbImportCheck(file, clientGuid).DatabaseGuid);
+
+            InformationManager target = InformationManager.GetNewInstance();
+            IInformationItem companies;
+            DataLayerCe dataLayer = EmptyDatabase(Directory.CreateDirectory(Path.Combine(dir, "target")).FullName, target, out companies);
+            var db = new DataBaseFile(file);
+            var importer = new ImportFromDmjobs(companies) { DatabaseServer = db.ServerName, DatabaseName = db.DatabaseName };
+            var saved = new List<object>();
+            importer.ImportEvent += (sender, e) => { if (e.CurrentAction == "save") saved.Add(e.Data); };
+            List<IInformationItem> jobs = importer.Start("");
+
+            Assert.Contains(companies, saved);
+            IInformationItem company = companies.GetItem(companyGuid, false);
+            Assert.Equal("K-77", company.ID);
+            Assert.Equal("Northwind Clinic", company.GetValue("Name"));
+            Assert.Equal("Leeds", company.GetItem("CompanyAddress", "Address", false).GetValue("City"));
+            IInformationItem patient = company.GetItem(patientGuid, false);
+            Assert.Equal("Import Patient-3", patient.ID);
+            Assert.Equal("Jones", patient.GetValue("LastName"));
+            Assert.Equal(new DateTime(1960, 2, 3), patient.GetValue("DOB"));
+            IInformationItem job = Assert.Single(jobs);
+            Assert.Equal(jobGuid, job.Guid);
+            Assert.Equal("JOB-4", job.ID);
+            Assert.Equal(patientGuid, job.Parent.Parent.Guid);
+            Assert.True(dataLayer.SaveData(company, companies.Guid));
+
+            // the database is marked as imported by this client, and not offered to it again
+            new DS6DbImportCheck(file, clientGuid).InsertGuid(clientGuid);
+            Assert.Equal(clientGuid, new DS6DbImportCheck(file, clientGuid).DatabaseGuid);
+        }
     }
 }
