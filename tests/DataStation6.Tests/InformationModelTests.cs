@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using MELTAZA.ELNOREN.Data;
+using MELTAZA.ELNOREN.Jalroren;
 using MELTAZA.ELNOREN.Tools;
 using Xunit;
 
@@ -43,6 +44,43 @@ namespace DataStation6.Tests
             job.IsDeleted = true;
             Assert.Null(im.GetItem(job.Guid));
             Assert.Same(job, im.GetItem(job.Guid, true));
+        }
+
+        [Fact]
+        public void SavedTreeIsReadBackByANewManager()
+        {
+            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "ds6-" + Guid.NewGuid().ToString("N"))).FullName;
+            Assert.True(new SqlCeCreate().NewDatabase(Path.Combine(dir, "ds.sdf"), "pw", true));
+            var dataLayer = new DataLayerCe(dir, "ds.sdf", "pw");
+            Assert.True(dataLayer.Open());
+
+            var im = InformationManager.GetNewInstance();
+            IInformationItem job;
+            var sites = BuildTree(im, out job);
+            Assert.True(dataLayer.SaveData(sites, im.RootItem.Guid));
+            Assert.False(sites.IsDirty);
+            dataLayer.Close();
+
+            // a new manager starts from the Sites item alone and loads the rest on demand
+            var reopened = InformationManager.GetNewInstance();
+            var loader = new DataLayerCe(dir, "ds.sdf", "pw");
+            Assert.True(loader.Open());
+            var sitesAgain = reopened.CreateNewItem(sites.Guid, "Sites", "Sites");
+            sitesAgain.PropertiesPopulated = false;
+            sitesAgain.SubItemsPopulated = false;
+            reopened.AddItem(null, sitesAgain);
+            loader.LoadDataOfItem(sitesAgain, 1);
+
+            var jobAgain = reopened.GetItemByPath(@"Sites:Sites\Company:C100\Patient:P7\Device:D1\Job:J1", false);
+            Assert.NotNull(jobAgain);
+            Assert.Equal(job.Guid, jobAgain.Guid);
+            Assert.Equal(3, jobAgain.GetValueAsInt("LegacyDeliverables", 0));
+            var patientAgain = jobAgain.Parent.Parent;
+            Assert.Equal("Smith", patientAgain.GetValueAsString("LastName"));
+            Assert.Equal(new DateTime(1970, 5, 1), patientAgain.GetValueAsDateTime("DOB", DateTime.MinValue));
+            Assert.Equal("Acme Orthotics", patientAgain.Parent.GetValueAsString("Name"));
+            Assert.False(sitesAgain.IsDirty);
+            loader.Close();
         }
 
         [Fact]
