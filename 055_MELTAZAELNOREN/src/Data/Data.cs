@@ -177,17 +177,17 @@ namespace MELTAZA.ELNOREN.Data
 
         private DataRow row;
 
-        public Object MyValue { get { return ImportTools.ImportTools.RowValue<Object>(row, "myValue"); } }
+        public Object MyValue { get { return ImportTools.RowValue<Object>(row, "myValue"); } }
 
-        public String Label { get { return ImportTools.ImportTools.RowValue<String>(row, "Label"); } }
+        public String Label { get { return ImportTools.RowValue<String>(row, "Label"); } }
 
-        public Int32 OrderID { get { return ImportTools.ImportTools.RowValue<Int32>(row, "OrderID"); } }
+        public Int32 OrderID { get { return ImportTools.RowValue<Int32>(row, "OrderID"); } }
 
-        public Int32 PropertyID { get { return ImportTools.ImportTools.RowValue<Int32>(row, "PropertyID"); } }
+        public Int32 PropertyID { get { return ImportTools.RowValue<Int32>(row, "PropertyID"); } }
 
-        public String PropertyName { get { return ImportTools.ImportTools.RowValue<String>(row, "PropertyName"); } }
+        public String PropertyName { get { return ImportTools.RowValue<String>(row, "PropertyName"); } }
 
-        public Int32 PackageID { get { return ImportTools.ImportTools.RowValue<Int32>(row, "PackageID"); } }
+        public Int32 PackageID { get { return ImportTools.RowValue<Int32>(row, "PackageID"); } }
 
         public Int32 JobId { get; set; }
 
@@ -347,17 +347,17 @@ namespace MELTAZA.ELNOREN.Data
 
         private DataRow row;
 
-        public Object MyValue { get { return ImportTools.ImportTools.RowValue<Object>(row, "myValue"); } }
+        public Object MyValue { get { return ImportTools.RowValue<Object>(row, "myValue"); } }
 
-        public String Label { get { return ImportTools.ImportTools.RowValue<String>(row, "Label"); } }
+        public String Label { get { return ImportTools.RowValue<String>(row, "Label"); } }
 
-        public Int32 OrderID { get { return ImportTools.ImportTools.RowValue<Int32>(row, "OrderID"); } }
+        public Int32 OrderID { get { return ImportTools.RowValue<Int32>(row, "OrderID"); } }
 
-        public Int32 PropertyID { get { return ImportTools.ImportTools.RowValue<Int32>(row, "PropertyID"); } }
+        public Int32 PropertyID { get { return ImportTools.RowValue<Int32>(row, "PropertyID"); } }
 
-        public String PropertyName { get { return ImportTools.ImportTools.RowValue<String>(row, "PropertyName"); } }
+        public String PropertyName { get { return ImportTools.RowValue<String>(row, "PropertyName"); } }
 
-        public Int32 PackageID { get { return ImportTools.ImportTools.RowValue<Int32>(row, "PackageID"); } }
+        public Int32 PackageID { get { return ImportTools.RowValue<Int32>(row, "PackageID"); } }
 
         public Int32 JobId { get; set; }
 

@@ -125,13 +125,13 @@ namespace MELTAZA.ELNOREN.Data
             {
                 IInformationManager im = InformationManager.GetInstance();
                 IInformationItemType companyItemType = ImportTools.CompanyItemType(im);
-                List<Company> legacyCompanies = Company.AllCompanies(Da);
+                List<DS5Company> legacyCompanies = DS5Company.AllCompanies(Da);
 
                 if (legacyCompanies != null && companyItemType != null)
                 {
                     companyCount = legacyCompanies.Count;
                     int count = 0;
-                    foreach (Company company in legacyCompanies)
+                    foreach (DS5Company company in legacyCompanies)
                     {
                         count++;
                         if (debug)
@@ -679,7 +679,7 @@ namespace MELTAZA.ELNOREN.Data
             return string.Empty;
         }
 
-        private void CompanyAddress(IInformationManager im, IInformationItem companyItem, Company company)
+        private void CompanyAddress(IInformationManager im, IInformationItem companyItem, DS5Company company)
         {
             IInformationItemType iiAddressType = ImportTools.AddressItemType(im);
             DS5Address companyAddress = company.CompanyAddress;

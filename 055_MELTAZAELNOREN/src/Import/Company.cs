@@ -6,11 +6,11 @@ using System.Data.SqlClient;
 
 namespace MELTAZA.ELNOREN.Import
 {
-    class Company : DS5ImportBase
+    class DS5Company : DS5ImportBase
     {
-        public Company() { }
+        public DS5Company() { }
                     
-        public Company(DataRow row)
+        public DS5Company(DataRow row)
         {
             Row = row;
         }
@@ -65,9 +65,9 @@ namespace MELTAZA.ELNOREN.Import
             get { return DS5Address.FindAddress(Obda, AddressID); }
         }
 
-        public static List<Company> AllCompanies(DS5DataAdapter da)
+        public static List<DS5Company> AllCompanies(DS5DataAdapter da)
         {
-            List<Company> companies = new List<Company>();
+            List<DS5Company> companies = new List<DS5Company>();
 
             if (da.IsConnectionOpen())
             {
@@ -80,7 +80,7 @@ namespace MELTAZA.ELNOREN.Import
                 {
                     foreach (DataRow row in dtCompany.Rows)
                     {
-                        var company = new Company(row);
+                        var company = new DS5Company(row);
                         company.Obda = da;
                         companies.Add(company);
                     }
