@@ -18,6 +18,7 @@ using MELTAZA.ELNOREN.FeedBackClient;
 using MELTAZA.ELNOREN.Tools;
 using FeedbackDetails;
 using MELTAZA.ELNOREN.Data;
+using Attachment = FeedbackDetails.Attachment;
 
 namespace MELTAZA.ELNOREN.Forms.WPF
 {
