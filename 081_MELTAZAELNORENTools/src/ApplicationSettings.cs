@@ -75,7 +75,7 @@ namespace MELTAZA.ELNOREN.Tools
 
         public string PathCurrentUser { get; private set; }
 
-        public string AllUsersConfigFilePath
+        private string AllUsersConfigFilePath
         {
             get { return Path.Combine(PathAllUsers, fileName); }
         }

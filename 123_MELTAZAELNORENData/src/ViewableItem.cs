@@ -504,12 +504,5 @@ namespace MELTAZA.ELNOREN.Data
         }
 
         public event EventHandler<EventArgs> Clicked;
-
-        public void OnClicked()
-        {
-            var handler = Clicked;
-            if (handler != null)
-                handler(this, EventArgs.Empty);
-        }
     }
 }
