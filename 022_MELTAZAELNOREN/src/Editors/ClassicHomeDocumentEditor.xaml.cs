@@ -16,7 +16,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Documents;
 using System.Windows.Input;
-using InformationManagerHelpers;
 using System.IO.Packaging;
 using System.Windows.Markup;
 using OrderingFormEditor;
