@@ -394,6 +394,29 @@ namespace MELTAZA.ELNOREN.Editors
             }
         }
 
+        protected IInformationItem GetStateInformationItem()
+        {
+            return this.ApplicationStateItem;
+        }
+
+        protected IInformationItem GetActiveSiteItem()
+        {
+            return this.InformationManager == null ? null : this.InformationManager.SiteRootItem;
+        }
+
+        /// <summary>
+        /// A bindable wrapper of the child item (id, type) of the parent, created when missing.
+        /// </summary>
+        protected IInformationItemBindableWrapper GetBindableWrapperForItem(IInformationItem parentItem, string itemID, string itemTypeName)
+        {
+            if (parentItem == null)
+            {
+                return null;
+            }
+            IInformationItem item = parentItem.GetItem(itemID, itemTypeName, false) ?? this.InformationManager.AddItem(parentItem, itemID, itemTypeName);
+            return item == null ? null : item.GetBindableInformationItemWrapper();
+        }
+
         /// <summary>
         /// Takes the application's active items (ApplicationState Active*Guid) as this editor's
         /// related items.
@@ -907,6 +930,26 @@ namespace MELTAZA.ELNOREN.Editors
         }
 
         /// <summary>
+        /// Signs the item's active set of the given name as the current user, then (when save is
+        /// set) asks the host to save the item.
+        /// </summary>
+        protected bool SignAndSaveSet(IInformationItem item, bool save, string setName, bool createCopyOfSet, out ISignableSet signedSet)
+        {
+            return this.SignAndSaveSet(item, save, item == null ? null : item.GetActiveSetWithName(setName), createCopyOfSet, out signedSet);
+        }
+
+        protected bool SignAndSaveSet(IInformationItem item, bool save, ISignableSet set, bool createCopyOfSet, out ISignableSet signedSet)
+        {
+            signedSet = null;
+            if (item == null || set == null || !this.CheckCanSign("Plugin"))
+            {
+                return false;
+            }
+            signedSet = item.SignSet(set, this.Authoriser.User, createCopyOfSet, createCopyOfSet) ?? set;
+            return !save || this.RequestSaveInformationItem(item, true, true);
+        }
+
+        /// <summary>
         /// Restarts the signable-set sessions of the monitored (owned) items.
         /// </summary>
         public virtual void ResetSetSessionsForMonitoredItems(bool unsignedSetsOnly)
@@ -1288,6 +1331,36 @@ namespace MELTAZA.ELNOREN.Editors
         }
 
         /// <summary>
+        /// Asks the host to show the administrative details of the item.
+        /// </summary>
+        protected void RequestShowItemAdminDetails(Guid itemGuid)
+        {
+            IDSPluginAction action = this.CreatePluginAction("RequestShowAdminDetails");
+            action.SetActionDataValue("ItemGuid", itemGuid);
+            this.RaiseRequest(action);
+        }
+
+        /// <summary>
+        /// Asks the host to create a note on the item; true when it did.
+        /// </summary>
+        protected bool CreateNote(Guid targetItemGuid)
+        {
+            IDSPluginAction action = this.CreatePluginAction("RequestCreateNote");
+            action.SetActionDataValue("TargetItemGuid", targetItemGuid);
+            IDSPluginActionResponse response = this.RaiseRequest(action);
+            return response != null && response.Result == ActionResult.Success;
+        }
+
+        /// <summary>
+        /// A new, empty list of user messages from the host.
+        /// </summary>
+        protected IUserMessages RequestUserMessagesList()
+        {
+            IDSPluginActionResponse response = this.RaiseRequest(this.CreatePluginAction("RequestUserMessagesList"));
+            return (response == null ? null : response.GetResponseDataValue("UserMessagesList") as IUserMessages) ?? new UserMessages();
+        }
+
+        /// <summary>
         /// Asks the host to select the item in the home navigation.
         /// </summary>
         protected bool RequestSelectItemInNavigation(Guid itemGuid, bool activateHome)
@@ -1297,6 +1370,16 @@ namespace MELTAZA.ELNOREN.Editors
             action.SetActionDataValue("ActivateHome", activateHome);
             IDSPluginActionResponse response = this.RaiseRequest(action);
             return response != null && response.Result == ActionResult.Success;
+        }
+
+        /// <summary>
+        /// Asks the host to refresh the item where the home navigation shows it.
+        /// </summary>
+        protected void RequestRefreshItemInNavigation(Guid itemGuid)
+        {
+            IDSPluginAction action = this.CreatePluginAction("RequestRefreshItemInNavigation");
+            action.SetActionDataValue("ItemGuid", itemGuid);
+            this.RaiseRequest(action);
         }
 
         /// <summary>
