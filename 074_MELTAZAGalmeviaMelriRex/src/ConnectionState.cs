@@ -37,6 +37,5 @@ namespace MELTAZA.Galmevia.MelriRex
         BT_WaitSetBtPair,
         BT_SetPinCode,
         SimpleAuth,
-        TimedOut,
     }
 }

@@ -109,6 +109,34 @@ namespace DataStation6.Tests
             Assert.Equal(new[] { "hello", "checksum error", "world" }, got);
         }
 
+        [Fact]
+        public void SearchOverSerialPortsTakesThePortTheDeviceAnswersOn()
+        {
+            StandInPort empty = new StandInPort("Serial Port (COM1)", null);
+            StandInPort cabled = new StandInPort("USB Serial Port (COM4)", new StandInDevice("", "", "v001-1 cable"));
+            OBComModul com = new OBComModul();
+            com.DataSources = new IVirtualDataSource[] { empty, cabled };
+            try
+            {
+                Assert.Equal(OBComModul.ErrorCode.NO_ERROR, com.Connect());
+                Assert.True(PumpUntil(() => com.ConnectionState == ConnectionState.Connected, 10000));
+                Assert.Equal("COM4", com.Driver.ConnectedPortShortName);
+                Assert.Same(cabled, com.Driver.Channel.Source);
+                // the search is over: the channel on the other port is stopped
+                Assert.False(com.Driver.ChannelContainer.Channels.Cast<Channel>().Single(c => c.Source == empty).Started);
+                Assert.Equal(new byte[] { (byte)'X', 0xFF }, com.SendCmdSync(new byte[] { (byte)'X' }, 2000));
+            }
+            finally
+            {
+                com.Dispose();
+            }
+
+            // with no port to search, nothing starts
+            OBComModul none = new OBComModul();
+            none.DataSources = new IVirtualDataSource[0];
+            Assert.Equal(OBComModul.ErrorCode.ERR_FOUND_THE_DEVICE, none.Connect());
+        }
+
         static OBComModul ConnectViaDongle(StandInDongle dongle, List<ConnectionState> states)
         {
             StandInPort other = new StandInPort("Serial Port (COM1)", new StandInDevice("none", "00:00:00:00:00:01", "v001-1 other"));
