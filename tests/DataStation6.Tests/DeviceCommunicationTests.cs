@@ -183,6 +183,11 @@ namespace DataStation6.Tests
 
                 // the same through the waiting send
                 Assert.Equal(new byte[] { (byte)'R', 7, 42 }, com.SendCmdSync(new byte[] { (byte)'R', 7 }, 2000));
+
+                // disconnecting switches the adapter to command mode and closes the radio link
+                com.Disconnect();
+                Assert.True(PumpUntil(() => com.ConnectionState == ConnectionState.Disconnected, 10000), string.Join(",", states));
+                Assert.Null(dongle.Linked);
             }
             finally
             {
