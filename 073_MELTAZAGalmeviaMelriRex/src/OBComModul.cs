@@ -27,6 +27,8 @@ namespace MELTAZA.Galmevia.MelriRex
         private bool connectViaDongle;
 
         public event ProtocolReceivedEventHandler ProtocolReceived;
+        // Dump frames come with ProtocolReceived while the driver's DumpDirectReceive is on (the
+        // default); otherwise they wait in the driver's DumpProtocols queue.
         public event ProtocolReceivedEventHandler ElbowDumpProtocolReceived;
         public event ProtocolReceivedEventHandler HandDumpParotocolReceived;
         public event ConnectionStateChangedEventHandler ConnectionStateChanged;
@@ -44,7 +46,6 @@ namespace MELTAZA.Galmevia.MelriRex
             driver.DeviceSettings.Timings.Lwl.ConnectionTimeout = 2000;
             driver.DeviceSettings.Timings.Bluetooth.ConnectionTimeout = 3000;
             driver.AliveCmdIntervalBackup = OBBluetoothDriver.STD_ALIVE_CMD_INTERVAL;
-            driver.SpecialDumpEventDelegate = new SpecialDumpProtocolEventHandler(driver_SpecialDump);
             driver.ProtocolReceived += new ProtocolReceivedEventHandler(driver_ProtocolReceived);
             driver.ConnectionStateChanged += new ConnectionStateChangedEventHandler(driver_ConnectionStateChanged);
         }
@@ -169,13 +170,6 @@ namespace MELTAZA.Galmevia.MelriRex
         {
             if (ConnectionStateChanged != null)
                 ConnectionStateChanged(this, e);
-        }
-
-        private void driver_SpecialDump(Channel ch, ProtocolEvent ev)
-        {
-            StdDumpProtocolEvent dump = ev as StdDumpProtocolEvent;
-            if (dump != null && HandDumpParotocolReceived != null)
-                HandDumpParotocolReceived(this, new ProtocolReceivedEventArgs(dump.Data));
         }
     }
 }

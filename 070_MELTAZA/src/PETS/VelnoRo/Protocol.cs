@@ -93,9 +93,12 @@ namespace MELTAZA.PETS.VelnoRo
             }
         }
 
+        /// <summary>
+        /// Sends the bytes unframed.
+        /// </summary>
         public virtual void SendRaw(MemoryStream data, object info)
         {
-            Send(data, info);
+            OnSend(data, info);
         }
 
         public void Send(byte[] data, object info)
