@@ -36,7 +36,7 @@ namespace DataStation6.Tests
             public void SendBytes(byte[] bytes, uint uiSize, object info) { }
         }
 
-        static List<string> Receive(Protocol protocol, params byte[][] chunks)
+        static List<string> Receive(Protocol protocol, int frames, params byte[][] chunks)
         {
             StandInPort port = new StandInPort("Serial Port (COM1)", null);
             Channel channel = new Channel();
@@ -56,7 +56,8 @@ namespace DataStation6.Tests
             {
                 foreach (byte[] chunk in chunks)
                     port.Deliver(chunk);
-                PumpUntil(() => false, 300);
+                PumpUntil(() => got.Count >= frames, 5000);
+                PumpUntil(() => false, 100);
             }
             finally
             {
@@ -77,7 +78,7 @@ namespace DataStation6.Tests
             byte[] good2 = StandInDevice.Frame(Ascii("CDE"));
             // noise, a frame, a frame with a wrong checksum, a frame split over two chunks
             byte[] first = new byte[] { 0, 1, (byte)'n' }.Concat(StandInDevice.Frame(Ascii("AB"))).Concat(bad).Concat(good2.Take(2)).ToArray();
-            List<string> got = Receive(new StandardProtocol(), first, good2.Skip(2).ToArray());
+            List<string> got = Receive(new StandardProtocol(), 3, first, good2.Skip(2).ToArray());
             MELTAZA.Port.Monitor.CPortMonitor.PortMonitor = null;
 
             Assert.Equal(new[] { "AB", "checksum error", "CDE" }, got);
@@ -104,7 +105,7 @@ namespace DataStation6.Tests
         [Fact]
         public void BasicProtocolChecksLengthAndCrc()
         {
-            List<string> got = Receive(new BasicProtocol(),
+            List<string> got = Receive(new BasicProtocol(), 3,
                 BasicFrame("hello", true, true), BasicFrame("wrong", true, false), BasicFrame("skip", false, true), BasicFrame("world", true, true));
             Assert.Equal(new[] { "hello", "checksum error", "world" }, got);
         }
