@@ -13,6 +13,13 @@ namespace DataStation6.Tests
 {
     public class DeviceCommunicationTests
     {
+        // Forms timers tick only on a thread with a message queue (under Mono a timer started
+        // before the thread's first pump never ticks): give the test thread its queue first.
+        public DeviceCommunicationTests()
+        {
+            Application.DoEvents();
+        }
+
         // Channels, adapter commands and device timeouts run on Forms timers: pump messages.
         static bool PumpUntil(Func<bool> done, int timeoutMs)
         {
