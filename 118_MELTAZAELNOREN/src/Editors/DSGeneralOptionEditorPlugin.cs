@@ -1,5 +1,3 @@
-using Interface;
-
 namespace MELTAZA.ELNOREN.Editors
 {
     public class DSGeneralOptionEditorPlugin : DocumentEditorPlugin
