@@ -99,7 +99,7 @@ namespace MELTAZA.ELNOREN.Tools
             {
                 // Post-processing is skipped for a null or empty list, but the company clean-up
                 // below always runs.
-                if (PostProcessImportedData(importedItems, DSFileType.DS6))
+                if (PostProcessImportedData(importedItems, DSFileType.DS5DB))
                 {
                     OBLogger.WriteOBLog("Post Processing", "Imported item post processing completed successfully", 0);
                 }
@@ -252,7 +252,7 @@ namespace MELTAZA.ELNOREN.Tools
             IList<IInformationItem> importedItems = CollectAllJobItems();
             if (importedItems.Count > 0)
             {
-                if (PostProcessImportedData(importedItems, DSFileType.DS6))
+                if (PostProcessImportedData(importedItems, DSFileType.DS5DB))
                 {
                     OBLogger.WriteOBLog("Post Processing", "Imported item post processing completed successfully", 0);
                 }
