@@ -16,7 +16,7 @@ namespace MELTAZA.ELNOREN.Data {
             this.FileName = fileName;
             int ix = fileName.IndexOf("::", StringComparison.Ordinal);
             int length = 2;
-            if (ix < 0 && !File.Exists(fileName) && !ImportFromDmjobs.IsSqlServerCeFile(";" + fileName)) {
+            if (ix < 0 && !File.Exists(fileName) && !string.Equals(Path.GetExtension(fileName), ".sdf", StringComparison.OrdinalIgnoreCase)) {
                 ix = fileName.LastIndexOf(':');
                 length = 1;
             }
