@@ -13,7 +13,7 @@ using WCFServiceWebRole1;
 
 namespace MELTAZA.ELNOREN.FeedBackClient
 {
-    public class FeedbackServiceData
+    public partial class FeedbackServiceData
     {
         private const string ENDPOINT = "HttpsConnection";
         private const int MAXUPLOAD = 125829120;
@@ -30,7 +30,9 @@ namespace MELTAZA.ELNOREN.FeedBackClient
             {
                 try
                 {
-                    feedbackClient = CreateFeedBackServiceChannel(configFilePath);
+                    try { feedbackClient = CreateFeedBackServiceChannel(configFilePath); }
+                    // Mono's WCF has no ConfigurationChannelFactory: read the same endpoint from the file
+                    catch (TypeLoadException) { feedbackClient = CreateChannelFromConfigSection(configFilePath); }
                     AcceptCertificate();
                 }
                 catch (Exception e)

@@ -136,7 +136,7 @@ namespace MELTAZA.ELNOREN.FeedBackClient
         {
             var rValue = string.Empty;
 
-            var configFile = RalleRex.FileLoader.ServiceConfig();
+            var configFile = FileLoader.ServiceConfig();
             if (!string.IsNullOrEmpty(configFile) && File.Exists(configFile))
             {
                 try
@@ -159,7 +159,7 @@ namespace MELTAZA.ELNOREN.FeedBackClient
         private static string SendFeedback(string clientId, WCFServiceWebRole1.FeedbackItem item)
         {
             var wrap = new FeedbackServiceData();
-            var configFile = RalleRex.FileLoader.ServiceConfig();
+            var configFile = FileLoader.ServiceConfig();
             wrap.InitService(configFile);
             return wrap.SendItem(clientId, item);
         }
@@ -207,14 +207,14 @@ namespace MELTAZA.ELNOREN.FeedBackClient
                 foreach (var name in fileNames)
                 {
                     // A file that LoadFile returns null for is skipped without a message.
-                    var file = RalleRex.FileLoader.LoadFile(name);
+                    var file = FileLoader.LoadFile(name);
                     if (file != null)
                     {
                         var attachment = new FeedbackDetails.Attachment(file, file.GetType().FullName,
-                            name, RalleRex.FileLoader.FileExtension(name)
+                            name, FileLoader.FileExtension(name)
                         )
                         {
-                            FileSize = RalleRex.FileLoader.FileSize(name)
+                            FileSize = FileLoader.FileSize(name)
                         };
                         FeedbackData.Attachments.Add(attachment);
                     }
@@ -333,7 +333,7 @@ namespace MELTAZA.ELNOREN.FeedBackClient
         {
             bool? rValue = false;
 
-            var folder = RalleRex.FileLoader.FeedbackTempDataFolder();
+            var folder = FileLoader.FeedbackTempDataFolder();
             if (Directory.Exists(folder))
             {
                 var files = Directory.GetFiles(folder, "*.dat", SearchOption.TopDirectoryOnly);
@@ -407,7 +407,7 @@ namespace MELTAZA.ELNOREN.FeedBackClient
         private void DeleteFile(FeedbackDetails.IFeedbackData feedbackData)
         {
             var fileName = FeedbackDataHandling.BuildFileName(feedbackData,
-                RalleRex.FileLoader.FeedbackTempDataFolder());
+                FileLoader.FeedbackTempDataFolder());
 
             if (File.Exists(fileName))
             {
@@ -626,7 +626,7 @@ namespace MELTAZA.ELNOREN.FeedBackClient
         {
             ButtonSendFailed.Visibility = Visibility.Collapsed;
 
-            var folder = RalleRex.FileLoader.FeedbackTempDataFolder();
+            var folder = FileLoader.FeedbackTempDataFolder();
             if (Directory.Exists(folder))
             {
                 // Any file in the folder makes the button visible, not only *.dat files.
@@ -698,7 +698,7 @@ namespace MELTAZA.ELNOREN.FeedBackClient
                     foreach (var argument in arguments)
                     {
                         var client = new FeedbackServiceData();
-                        var configFile = RalleRex.FileLoader.ServiceConfig();
+                        var configFile = FileLoader.ServiceConfig();
                         client.InitService(configFile);
                         client.ProgressChanged += (s, a) =>
                         {
@@ -793,7 +793,7 @@ namespace MELTAZA.ELNOREN.FeedBackClient
                 // folder so the "send failed" path can offer it again.
                 OBLogger.WriteOBLog("Feedback sent", "Failed to send feedback. Didn't receive a feedback item id.", 1);
                 var fb = new FeedbackDataHandling();
-                fb.SerializeFeedbackData(FeedbackData, RalleRex.FileLoader.FeedbackTempDataFolder());
+                fb.SerializeFeedbackData(FeedbackData, FileLoader.FeedbackTempDataFolder());
             }
 
             // Buttons are re-enabled before DialogResult is set. This is the only place that

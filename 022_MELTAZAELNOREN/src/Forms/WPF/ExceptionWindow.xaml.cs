@@ -17,6 +17,7 @@ using System.DirectoryServices.AccountManagement;
 using MELTAZA.ELNOREN.FeedBackClient;
 using MELTAZA.ELNOREN.Tools;
 using FeedbackDetails;
+using Attachment = FeedbackDetails.Attachment;
 using MELTAZA.ELNOREN.Data;
 
 namespace MELTAZA.ELNOREN.Forms.WPF
