@@ -37,7 +37,9 @@ namespace FeedbackService.StandIn
             using (var host = new FeedbackServiceHost(prefix, store))
             {
                 Console.WriteLine("Feedback service stand-in on {0}, keeping feedback in {1}. Enter ends it.", prefix, host.Store);
-                Console.ReadLine();
+                // without a console (started in the background) it runs until the process is ended
+                if (Console.ReadLine() == null)
+                    Thread.Sleep(Timeout.Infinite);
             }
         }
 
