@@ -367,15 +367,15 @@ namespace MELTAZA.ELNOREN.Tools
                     // If no preferred location is specified then just use the first one, which will have the latest version by default.
                     if (string.IsNullOrEmpty(preferredLocation))
                     {
-                        row = dv[0];
+                        row = dvrDlls[0];
                     }
                     else
                     {
-                        row = dv[0];
+                        row = dvrDlls[0];
                         // The file's directory is compared case-insensitively but without
                         // normalising, so a preferredLocation with a trailing separator or in
                         // relative form never matches.
-                        foreach (DataRowView dllrow in dv)
+                        foreach (DataRowView dllrow in dvrDlls)
                         {
                             // If the directory of the file is our preferred location then use it.
                             if (Path.GetDirectoryName(dllrow["FileName"].ToString()).ToLowerInvariant() == preferredLocation.ToLowerInvariant())
