@@ -34,6 +34,8 @@ namespace DataStation6.Tests
         public void Dispose()
         {
             File.Delete(FileLoader.ServiceConfig());
+            if (Directory.Exists(store))
+                Directory.Delete(store, true);
         }
 
         FeedbackServiceHost StartService()
@@ -53,6 +55,8 @@ namespace DataStation6.Tests
             File.WriteAllText(file, "log line");
             IFeedbackData feedback = new FeedbackData { Description = "===== Error =====" + Environment.NewLine + new InvalidOperationException("boom"), UserName = "Ann Smith", Email = "ann@example.com", UserPhone = "0123" };
             feedback.Attachments.Add(new Attachment(FileLoader.LoadFile(file), typeof(byte[]).FullName, file, FileLoader.FileExtension(file)) { FileSize = FileLoader.FileSize(file) });
+            // an attachment the user unticked stays behind
+            feedback.Attachments.Add(new Attachment(new byte[] { 1 }, typeof(byte[]).FullName, "screen.jpg", ".jpg") { Include = false });
 
             using (StartService())
             {
