@@ -17,8 +17,8 @@ using System.DirectoryServices.AccountManagement;
 using MELTAZA.ELNOREN.FeedBackClient;
 using MELTAZA.ELNOREN.Tools;
 using FeedbackDetails;
-using Attachment = FeedbackDetails.Attachment;
 using MELTAZA.ELNOREN.Data;
+using Attachment = FeedbackDetails.Attachment;
 
 namespace MELTAZA.ELNOREN.Forms.WPF
 {
