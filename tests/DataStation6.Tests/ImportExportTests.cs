@@ -119,6 +119,39 @@ namespace DataStation6.Tests
         }
 
         [Fact]
+        public void Bd4FileImportsItsJobWithPatientAndCompany()
+        {
+            Guid companyGuid = Guid.NewGuid(), patientGuid = Guid.NewGuid(), jobGuid = Guid.NewGuid();
+            var ds = new DataSet("BD4");
+            DataTable table = ds.Tables.Add("Data");
+            foreach (string column in new[] { "ObjectName", "FieldName", "Value", "Extra" })
+                table.Columns.Add(column, typeof(string));
+            table.Rows.Add("CompanyDetails", "CompanyGUID", companyGuid.ToString(), null);
+            table.Rows.Add("CompanyDetails", "CompanyName", "Northwind Clinic", null);
+            table.Rows.Add("CompanyDetails", "CustomerNumber", "K-77", null);
+            table.Rows.Add("PatientDetails", "PatientGUID", patientGuid.ToString(), null);
+            table.Rows.Add("PatientDetails", "LastName", "Jones", null);
+            table.Rows.Add("PatientDetails", "Gender", "2", null);
+            table.Rows.Add("JobDetails", "JobGUID", jobGuid.ToString(), null);
+            table.Rows.Add("JobDetails", "CustomersJobRef", "JOB-4", null);
+            table.Rows.Add("JobDetails", "JobType", "TFSocket", null);
+            string file = Path.Combine(NewFolder(), "JOB-4.bd4");
+            DS6DataExportSecurity.EncryptDataSet(file, ds, "BD4XFile");
+
+            InformationManager.GetNewInstance();
+            DSFileType fileType = DS6DataImportTools.DetermineObFileType(file);
+            IInformationItem job = Assert.Single(new BD4DataImport().Load(file, fileType, 17));
+            Assert.Equal(jobGuid, job.Guid);
+            Assert.Equal("JOB-4", job.ID);
+            Assert.Equal("TF", job.Parent.GetValue("DeviceType"));
+            IInformationItem patient = job.Parent.Parent;
+            Assert.Equal(patientGuid, patient.Guid);
+            Assert.Equal("Jones", patient.GetValue("LastName"));
+            Assert.Equal(companyGuid, patient.Parent.Guid);
+            Assert.Equal("Northwind Clinic", patient.Parent.GetValue("Name"));
+        }
+
+        [Fact]
         public void FileOfDataStation4IsRefused()
         {
             string file = Path.Combine(NewFolder(), "old.bd4");
