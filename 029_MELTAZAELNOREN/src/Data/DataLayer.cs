@@ -6,17 +6,10 @@ using System.Reflection;
 using System.Collections;
 using System.Linq;
 using MELTAZA.ELNOREN.Plugins;
-using DSStandardDataInterfaces;
 using System.IO;
 
 namespace MELTAZA.ELNOREN.Data
 	{
-		public class UninstalledAppInfo
-			{
-				public string AppName { get; set; }
-				public string? DisplayNameForDefaultUninstalledText { get; set; }
-			}
-
 		/// <summary>
 		/// A dependency object so the message fields can be bound to by the interface and raise
 		/// change notices.

@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Collections.ObjectModel;
-using OBAuthInterfaces;
 using MELTAZA.ELNOREN.Data;
 
 namespace MELTAZA.ELNOREN.Tools

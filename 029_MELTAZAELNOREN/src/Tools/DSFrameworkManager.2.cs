@@ -17,61 +17,12 @@ using System.ComponentModel.Composition.Primitives;
 using System.Collections.ObjectModel;
 using MELTAZA.ELNOREN.Data;
 using MELTAZA.ELNOREN.Plugins;
-using MELTAZA.ELNOREN.Plugins.DSPlugin;
-using MELTAZA.ELNOREN.Tools.DS6.Clients.DatabaseInterchange.Repositories;
 using MELTAZA.ELNOREN.Forms.Controls.WPF;
 
 namespace MELTAZA.ELNOREN.Tools
 {
     public partial class DSFrameworkManager : DependencyObject
     {
-        public bool ConnectionOK { get; set; }
-        public string ConnectionError { get; set; }
-        public bool UseOBDBService { get; set; }
-
-        public TranslationsBindableWrapper Translations { get; set; }
-
-        public IOBAuth Authoriser { get; set; }
-
-        public IInformationItem CurrentSiteItem { get; set; }
-
-        public bool HasWarningMessages { get; set; }
-
-        /// <summary>
-        /// Holds a count, not a flag: the number of failed-order files whose matching job is not
-        /// marked as sent. Set by InitialisePendingOrders.
-        /// </summary>
-        public int HasPendingOrders { get; set; }
-
-        public ObservableCollection<WarningMessage> WarningMessages { get; set; }
-
-        public Stopwatch FrameworkStopwatch { get; set; }
-
-        public DSFrameworkManager.PopulatePluginsViewableListDelegate PopulatePluginsViewableListMethod { get; set; }
-        public DocumentEditorPluginManager MainDocumentEditorPluginManager { get; set; }
-        public ApplicationInformationPluginManager ApplicationInformationPluginManager { get; set; }
-        /// <summary>
-        /// Returns null outside Classic mode or before the document editor manager is set.
-        /// </summary>
-        public IDSPlugin DeviceSelectionPlugin
-        {
-            get
-            {
-                if ((IsClassicMode) && (null != MainDocumentEditorPluginManager))
-                    return MainDocumentEditorPluginManager.PluginFromUniqueID("8B50AA4A-2C15-4687-97EE-B667A492BCA5");
-                else
-                    return null;
-            }
-        }
-        public bool ShowDeviceSelectionContinuously { get; set; }
-        public IDSPlugin HomeDocumentEditorPlugin { get; set; }
-        public String AppInfoPluginCategory { get; set; }
-        private bool loggingInitialised = false;
-        public System.Windows.Controls.Panel TaskPanePlaceholderPanel { get; set; }
-        public IInformationManager InformationManager { get; }
-        public bool AllowFirstTimeInitialisation { get; set; }
-        public bool AllowDefaultDS6Users { get; set; }
-
         /// <summary>
         /// <para>
         ///    Determines whether DS should run in Classic mode; in which case its layout and behaviour
@@ -80,10 +31,6 @@ namespace MELTAZA.ELNOREN.Tools
         /// </para>
         /// </summary>
         public bool IsClassicMode { get; set; }
-
-        private IEnumerable<Lazy<IDSPlugin, IDSPluginMetadata>> PotentialApplicationInformationPlugins { get; set; }
-
-        private IEnumerable<IDSPlugin> ApplicationInformationPlugins{ get; set; }
 
         /// <summary>
         /// With -settingsOnly only the site settings root is set up; the Companies and Groups roots

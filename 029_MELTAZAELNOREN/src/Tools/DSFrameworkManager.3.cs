@@ -15,7 +15,6 @@ using System.Windows.Input;
 using MELTAZA.ELNOREN.OBCryptoLib;
 using MELTAZA.ELNOREN.Plugins;
 using System.Windows.Forms;
-using MELTAZA.ELNOREN.DS6LegacyDataImporter;
 
 
 namespace MELTAZA.ELNOREN.Tools

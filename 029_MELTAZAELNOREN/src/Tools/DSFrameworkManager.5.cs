@@ -818,7 +818,7 @@ namespace MELTAZA.ELNOREN.Tools
 
 		private bool SavePluginsData(IList<IDSPlugin> plugins, string saveScope, bool saveAs)
 		{
-			return SavePluginsData(MainDocumentEditorPluginManager, plugins, saveScope, SaveMode.SaveAsRequiredForManufacturedJobs);
+			return SavePluginsData(MainDocumentEditorPluginManager, plugins, saveScope, saveAs ? SaveMode.SaveAsRequiredForManufacturedJobs : SaveMode.Normal);
 		}
 
 		/// <summary>

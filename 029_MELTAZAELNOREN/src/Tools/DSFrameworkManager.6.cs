@@ -1,12 +1,9 @@
 using MELTAZA.ELNOREN.Data;
-using MELTAZA.ELNOREN.DataInterfaces;
 using MELTAZA.ELNOREN.Plugins;
-using MELTAZA.ELNOREN.StandardData;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
-using MELTAZA.ELNOREN.Common.Logging;
 using System.ComponentModel;
 using Microsoft.Win32;
 
@@ -838,7 +835,6 @@ namespace MELTAZA.ELNOREN.Tools
             return true;
         }
 
-        public bool IsClassicMode { get; set; }
         private bool SaveDataAs(DSPluginManager whichPluginManager, IDSPlugin plugin, string saveScope)
         {
             bool result = false;

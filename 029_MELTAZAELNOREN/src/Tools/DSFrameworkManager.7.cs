@@ -9,11 +9,6 @@ using System.Windows.Input;
 using MELTAZA.ELNOREN.Data;
 using MELTAZA.ELNOREN.Forms.WPF;
 using MELTAZA.ELNOREN.Plugins;
-using MELTAZA.ELNOREN.Print;
-using MELTAZA.ELNOREN.Printer;
-using MELTAZA.ELNOREN.Search;
-using MELTAZA.ELNOREN.Utils.Communications.Framework;
-using MELTAZA.ELNOREN.LegacyCommunication;
 using DOF=DocumentEditor.OrderingFormEditor;
 
 namespace MELTAZA.ELNOREN.Tools
@@ -469,7 +464,7 @@ namespace MELTAZA.ELNOREN.Tools
 					if (CheckSavePluginAllowed(plugin, scope, false))
 					{
 						OBLogger.WriteOBLog("Save Process", "Save is allowed for plugin " + plugin, -1);
-						if (this.SavePluginData(whichPluginManager, plugin, scope, isAClose: true))
+						if (this.SavePluginData(whichPluginManager, plugin, scope, true))
 						{
 							if (saveOption == SaveChangeOption.SaveAndSign)
 							{

@@ -1,14 +1,7 @@
 using MELTAZA.ELNOREN.Data;
-using MELTAZA.ELNOREN.Forms.UI.AppWindow;
 using MELTAZA.ELNOREN.Forms.WPF;
 using MELTAZA.ELNOREN.Plugins;
 using MELTAZA.ELNOREN.Jalroren;
-using MELTAZA.ELNOREN.Tools.Config;
-using MELTAZA.ELNOREN.Tools.FormUIInteraction;
-using MELTAZA.ELNOREN.Tools.Progress;
-using MELTAZA.ELNOREN.Tools.Release;
-using MELTAZA.ELNOREN.Tools.Security;
-using MELTAZA.ELNOREN.Tools.Settings;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -28,18 +21,7 @@ using System.Windows.Input;
 using System.Windows.Interop;
 using System.Windows.Threading;
 using System.Runtime.InteropServices;
-using ServiceChangeNotificationClient;
-using MELTAZA.ELNOREN.Tools.Help;
-using MELTAZA.ELNOREN.Plugins.ImportExport;
-using MELTAZA.ELNOREN.Translate.Services.OBDBService;
-using FeedbackData;
-using OBMobileLogon;
-using MELTAZA.ELNOREN.OBProgress;
 using System.Printing;
-using PrintServices;
-using ObPrintIF;
-using static MELTAZA.ELNOREN.Tools.FormUIInteraction.FormInteractionTools;
-using MELTAZA.ELNOREN.SearchObjects;
 using System.Drawing.Printing;
 
 namespace MELTAZA.ELNOREN.Tools

@@ -1,9 +1,6 @@
-using MELTAZA.ELNOREN.Configuration;
 using MELTAZA.ELNOREN.Data;
 using MELTAZA.ELNOREN.Data.Dialog;
 using MELTAZA.ELNOREN.Plugins;
-using MELTAZA.ELNOREN.DataLayer.Cache;
-using MELTAZA.ELNOREN.DataLayer.WPF;
 using MELTAZA.ELNOREN.Forms.WPF;
 using System;
 using System.Collections.Generic;

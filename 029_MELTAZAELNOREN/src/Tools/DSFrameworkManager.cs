@@ -12,7 +12,6 @@ using System.Windows.Controls;
 
 using MELTAZA.ELNOREN.Data;
 using MELTAZA.ELNOREN.Plugins;
-using MELTAZA.ELNOREN.FeedbackData;
 using MELTAZA.ELNOREN.Forms.WPF;
 using MELTAZA.ELNOREN.Jalroren;
 

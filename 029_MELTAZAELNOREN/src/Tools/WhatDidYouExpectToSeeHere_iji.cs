@@ -1,5 +1,4 @@
 using System.Windows;
-using DSStandardDataInterfaces;
 using MELTAZA.ELNOREN.Plugins;
 using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Primitives;

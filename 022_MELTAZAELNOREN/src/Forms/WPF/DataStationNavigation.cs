@@ -1,0 +1,252 @@
+namespace MELTAZA.ELNOREN.Forms.WPF
+{
+    using System;
+    using System.Collections.Generic;
+    using System.IO;
+    using System.Linq;
+    using System.ServiceModel;
+    using System.ServiceModel.Channels;
+    using System.Windows;
+    using System.Windows.Controls;
+    using MELTAZA.ELNOREN.Applications;
+    using MELTAZA.ELNOREN.Data;
+    using MELTAZA.ELNOREN.Editors;
+    using MELTAZA.ELNOREN.Plugins;
+    using MELTAZA.ELNOREN.Tools;
+
+    /// <summary>
+    /// The content of the DataStation window: creates the DSFrameworkManager, runs its start-up
+    /// behind the splash screen, hosts the menu, the task pane and the document editors (the home
+    /// editor first) and, when started with -service:address, the DSService endpoint.
+    /// </summary>
+    public class DataStationNavigation : UserControl
+    {
+        private readonly Menu mainMenu = new Menu();
+        private readonly StackPanel taskPanePanel = new StackPanel { Width = 220 };
+        private readonly Grid documentEditorPanel = new Grid();
+        private ServiceHost serviceHost;
+        private bool started;
+
+        public DataStationNavigation()
+        {
+            DockPanel layout = new DockPanel();
+            DockPanel.SetDock(mainMenu, Dock.Top);
+            DockPanel.SetDock(taskPanePanel, Dock.Left);
+            layout.Children.Add(mainMenu);
+            layout.Children.Add(taskPanePanel);
+            layout.Children.Add(documentEditorPanel);
+            Content = layout;
+
+            FrameworkManager = new DSFrameworkManager();
+            Loaded += DataStationNavigation_Loaded;
+        }
+
+        public DSFrameworkManager FrameworkManager { get; private set; }
+
+        /// <summary>
+        /// Set once the window has closed or the session ended, so the save check runs only once.
+        /// </summary>
+        public bool IsClosed { get; set; }
+
+        public bool HideWhenClosedByUser
+        {
+            get { return FrameworkManager.HideWhenClosedByUser; }
+        }
+
+        private static string[] CommandLine
+        {
+            get { return Environment.GetCommandLineArgs(); }
+        }
+
+        #region Start-up
+
+        private void DataStationNavigation_Loaded(object sender, RoutedEventArgs e)
+        {
+            if (started || IsClosed)
+                return;
+            started = true;
+
+            Window owner = Window.GetWindow(this);
+            DSSplashScreen splash = new DSSplashScreen { FrameworkManager = FrameworkManager };
+            splash.Show();
+            try
+            {
+                bool classic = RalleRexUtils.CommandLineContains("-classic", CommandLine);
+                string serviceAddress = GetServiceAddress();
+                FrameworkManager.MainWindow = owner;
+                FrameworkManager.MainMenu = mainMenu;
+                FrameworkManager.TaskPanePlaceholderPanel = taskPanePanel;
+                FrameworkManager.DocumentEditorPlaceholderPanel = documentEditorPanel;
+                FrameworkManager.IsClassicMode = classic;
+                FrameworkManager.AllowFirstTimeInitialisation = true;
+                FrameworkManager.AllowDefaultDS6Users = true;
+                FrameworkManager.AppInfoPluginCategory = "ApplicationInformation";
+                FrameworkManager.AppInfoPluginsPath = new List<string> { Path.Combine(DSTools.GetOBRootPath(false, false), "Applications") };
+                FrameworkManager.AppInfoPluginsDevPaths = File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DevEnv.txt"))
+                    ? new List<string> { Path.Combine(DSTools.GetOBRootPath(true, true), "Applications") }
+                    : new List<string>();
+                if (serviceAddress != null)
+                    FrameworkManager.HomeDocumentEditorPlugin = new B1HomeDocumentEditorPlugin();
+                else if (classic)
+                    FrameworkManager.HomeDocumentEditorPlugin = new ClassicHomeDocumentEditorPlugin();
+                else
+                    FrameworkManager.HomeDocumentEditorPlugin = new HomeDocumentEditorPlugin();
+
+                FrameworkManager.InitialiseInformationItemTypes();
+                FrameworkManager.CreatePluginManagers();
+                FrameworkManager.Initialise(owner);
+                WriteRegisteredEdition();
+                FrameworkManager.CompleteInitialisation();
+                FrameworkManager.RequestCloseApplication += FrameworkManager_RequestCloseApplication;
+
+                if (serviceAddress != null)
+                    StartService(serviceAddress);
+            }
+            finally
+            {
+                splash.Close();
+            }
+        }
+
+        /// <summary>
+        /// The edition checks read RegisteredEdition from the ApplicationState item: it holds what
+        /// the licence grants.
+        /// </summary>
+        private void WriteRegisteredEdition()
+        {
+            IInformationItem applicationState = FrameworkManager.InformationManager.RootItem.GetItemByPath("ApplicationState:ApplicationState", false);
+            if (applicationState != null)
+                applicationState.SetValue("RegisteredEdition", (int)SynoRa.ValidSoftwareEdition);
+        }
+
+        private static string GetServiceAddress()
+        {
+            string arg = CommandLine.FirstOrDefault(a => a.StartsWith("-service:", StringComparison.OrdinalIgnoreCase));
+            return arg == null ? null : arg.Substring("-service:".Length);
+        }
+
+        /// <summary>
+        /// Hosts DSService (duplex, one session per client) at the address given after -service:.
+        /// </summary>
+        private void StartService(string address)
+        {
+            DSService.StaticFrameworkManager = FrameworkManager;
+            Uri uri = new Uri(address);
+            Binding binding;
+            if (uri.Scheme == Uri.UriSchemeNetPipe)
+                binding = new NetNamedPipeBinding();
+            else
+                binding = new NetTcpBinding();
+            serviceHost = new ServiceHost(typeof(DSService), uri);
+            serviceHost.AddServiceEndpoint(typeof(IDSService), binding, "");
+            serviceHost.Open();
+            OBLogger.WriteOBLog("DSService", "Service listening on " + address, 0);
+        }
+
+        #endregion
+
+        #region Licence
+
+        public string GetRegisteredApplicationName()
+        {
+            string name = SynoRa.GetLicenceInfo(SynoRa.LicenceInfoType.ApplicationName);
+            return string.IsNullOrEmpty(name) ? "Data Station 6" : name;
+        }
+
+        /// <summary>
+        /// A licence that carries an expiry date which has passed ends the program.
+        /// </summary>
+        public void CloseDsWhenProductionVersionHasExpired()
+        {
+            if (SynoRa.HasExpiryDate() && SynoRa.ExpiryDate() < DateTime.Today)
+            {
+                MessageBox.Show("The licence of " + GetRegisteredApplicationName() + " expired on " + SynoRa.ExpiryDate().ToShortDateString() + ".",
+                    GetRegisteredApplicationName(), MessageBoxButton.OK, MessageBoxImage.Stop);
+                CloseDataStation();
+            }
+        }
+
+        #endregion
+
+        #region Closing
+
+        /// <summary>
+        /// Ends the program at once (second instance, expired licence): no save check.
+        /// </summary>
+        public void CloseDataStation()
+        {
+            IsClosed = true;
+            Application.Current.Shutdown();
+        }
+
+        /// <summary>
+        /// Asks every open editor to save and close; false keeps the window open.
+        /// </summary>
+        public bool CheckSaveAndClose()
+        {
+            if (FrameworkManager.MainDocumentEditorPluginManager == null)
+                return true;
+            IList<IDSPlugin> plugins = FrameworkManager.MainDocumentEditorPluginManager.Plugins.ToList();
+            bool result = FrameworkManager.CheckSaveAndClosePlugins(FrameworkManager.MainDocumentEditorPluginManager, plugins, "Application");
+            if (result && serviceHost != null && !HideWhenClosedByUser)
+            {
+                serviceHost.Close();
+                serviceHost = null;
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// With orders still waiting to be sent the user chooses: send them now (the order-sending
+        /// window), close anyway, or stay. True cancels the close.
+        /// </summary>
+        public bool CheckPendingOrdersWhenClosing()
+        {
+            if (FrameworkManager.HasPendingOrders <= 0)
+                return false;
+            MessageBoxResult answer = MessageBox.Show(
+                FrameworkManager.GetTranslation(99410, "There are orders that have not been sent. Send them now?"),
+                GetRegisteredApplicationName(), MessageBoxButton.YesNoCancel, MessageBoxImage.Question);
+            if (answer == MessageBoxResult.Cancel)
+                return true;
+            if (answer == MessageBoxResult.Yes)
+            {
+                OrderSendingWindow window = new OrderSendingWindow { Owner = Window.GetWindow(this) };
+                window.ShowDialog();
+                FrameworkManager.InitialisePendingOrders();
+                return true;
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Called before Environment.Exit after a fatal error: no save, only the notice.
+        /// </summary>
+        public void ReportEmergencyShutdown()
+        {
+            OBLogger.WriteOBLog("Close", "Emergency shutdown after an unhandled exception", 2);
+            IsClosed = true;
+            if (serviceHost != null)
+                serviceHost.Abort();
+        }
+
+        private void FrameworkManager_RequestCloseApplication(object sender, RequestCloseApplicationEventArgs e)
+        {
+            Window window = Window.GetWindow(this);
+            if (window != null)
+                window.Close();
+        }
+
+        #endregion
+
+        /// <summary>
+        /// The command line of a second start, one argument a line (DataStation's pipe server):
+        /// the running window comes to the front.
+        /// </summary>
+        public void HandleCommandLine(string commandLine)
+        {
+            OBLogger.WriteOBLog("Command Line", "From a second start: " + commandLine.Replace(Environment.NewLine, " "), 0);
+            FrameworkManager.BringMainWindowToFront();
+        }
+    }
+}
