@@ -164,7 +164,7 @@ namespace MELTAZA.ELNOREN.Tools
 
                     //save (if successful remove it from the parent)
                     SaveResult saveResult = SaveData(mdUserViewable.Item);
-                    if (saveResult == SaveResult.Successful)
+                    if (saveResult == SaveResult.Success)
                         parent.RemoveItem(mdUserViewable.Item);
                 }
             }
@@ -427,7 +427,7 @@ namespace MELTAZA.ELNOREN.Tools
             if (e.DiscardChanges)
             {
                 // When changes are discarded the plugins are closed without offering to save.
-                e.Successful = CheckAndClosePlugins(pluginManager, e.PluginsToClose, e.Scope);
+                e.Successful = CheckAndClosePlugins(pluginManager, e.PluginsToClose, e.Scope, true);
             }
             else
             {
@@ -517,7 +517,7 @@ namespace MELTAZA.ELNOREN.Tools
                                               e.SuppressModificationDateChanges);
             }
 
-            if (result == SaveResult.Successful)
+            if (result == SaveResult.Success)
             {
                 e.Successful = true;
             }
@@ -525,9 +525,9 @@ namespace MELTAZA.ELNOREN.Tools
             {
                 e.Successful = false;
 
-                // UserMessage means the user has already been told about the failure, so the
+                // FailureAndMessageAlreadyShown means the user has already been told about the failure, so the
                 // caller should not show a second message.
-                if (result == SaveResult.UserMessage)
+                if (result == SaveResult.FailureAndMessageAlreadyShown)
                 {
                     e.ErrorMessageAlreadyShown = true;
                 }
@@ -829,7 +829,7 @@ namespace MELTAZA.ELNOREN.Tools
                 result = SaveInformationItems(null, null, e.ItemsToSave, e.SuppressvalidityCheck, false, e.SuppressModificationDateChanges);
             }
 
-            if (result == SaveResult.Successful)
+            if (result == SaveResult.Success)
             {
                 e.Successful = true;
             }
@@ -837,7 +837,7 @@ namespace MELTAZA.ELNOREN.Tools
             {
                 e.Successful = false;
 
-                if (result == SaveResult.UserMessage)
+                if (result == SaveResult.FailureAndMessageAlreadyShown)
                 {
                     e.ErrorMessageAlreadyShown = true;
                 }

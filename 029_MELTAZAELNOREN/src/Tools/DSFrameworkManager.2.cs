@@ -488,11 +488,11 @@ namespace MELTAZA.ELNOREN.Tools
             // Otherwise the home plugin is activated.
             if (ShowDeviceSelectionContinuously && (bool)LoadUserSetting("StartOnNewDeviceTab", false))
             {
-                MainDocumentEditorPluginManager.ActivatePlugin(DeviceSelectionPlugin);
+                MainDocumentEditorPluginManager.ActivatePlugin(DeviceSelectionPlugin, true);
             }
             else
             {
-                MainDocumentEditorPluginManager.ActivatePlugin(HomeDocumentEditorPlugin);
+                MainDocumentEditorPluginManager.ActivatePlugin(HomeDocumentEditorPlugin, true);
             }
 
             if (PopulatePluginsViewableListMethod != null)

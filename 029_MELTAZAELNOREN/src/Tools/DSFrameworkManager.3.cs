@@ -157,7 +157,7 @@ namespace MELTAZA.ELNOREN.Tools
                     HomeDocumentEditorPlugin.PerformAction(action);
                     // The deletion is persisted immediately, with the second argument true, so the
                     // stored companies match the in-memory tree.
-                    CompaniesRootItem.DeleteItem(defaultCompanyItem.Guid);
+                    CompaniesRootItem.DeleteItem(defaultCompanyItem.Guid, true);
                     SaveData(CompaniesRootItem, true);
 
                     // The GUID came from the company list in LegacyHomeCompanyGuid, so the lookup

@@ -167,7 +167,7 @@ namespace MELTAZA.ELNOREN.Tools
 														{
 															//Home company has been created for purposed of importing enterprise data into, 
 															//  so can safely be deleted because there is an identical match
-															companiesRootItem.DeleteItem(homeCompanyItem.Guid);
+															companiesRootItem.DeleteItem(homeCompanyItem.Guid, true);
 															OBLogger.WriteOBLog("Deleted Home Company", "Company was created this session as home company, so can be deleted because identical match found during import - deleted: "
 															+ homeCompanyItem, 1);
 															currentHomeCompanyRemovedByChange = true;
@@ -287,7 +287,7 @@ namespace MELTAZA.ELNOREN.Tools
 					OBLogger.WriteOBLog("Existing Document Editor Plugin", plugin.Name + ":" + plugin.ID + " already exists in MainDocumentEditorPluginManager", 0);
 					if (showPlugin)
 					{
-						whichPluginManager.ActivatePlugin(plugin.ID);
+						whichPluginManager.ActivatePlugin(plugin.ID, true);
 					}
 
 				}
@@ -304,7 +304,7 @@ namespace MELTAZA.ELNOREN.Tools
 					}
 					if (showPlugin)
 					{
-						whichPluginManager.ActivatePlugin(plugin);
+						whichPluginManager.ActivatePlugin(plugin, true);
 					}
 				}
 
@@ -518,7 +518,7 @@ namespace MELTAZA.ELNOREN.Tools
 							whichPluginManager.InformPluginsSaveCompleted(justThisPlugin, false);
 							OnPluginSaved(new PluginRelatedEventArgs(plugin));
 						}
-						else if (saveResult == SaveResult.Error)
+						else if (saveResult == SaveResult.Failure)
 						{
 							ShowErrorSavingDataMessage();
 						}
@@ -745,7 +745,7 @@ namespace MELTAZA.ELNOREN.Tools
 			
 			// The result starts as Error, so a validation failure returns Error once the messages
 			// have been shown.
-			SaveResult result = SaveResult.Error;
+			SaveResult result = SaveResult.Failure;
 			IUserMessages userMessages = null;
 			List<IInformationItem> informationItemsToSave = new List<IInformationItem>();
 			if (itemsToSave != null)
@@ -772,7 +772,7 @@ namespace MELTAZA.ELNOREN.Tools
 			}
 			// Validation results are only read when the check ran; with the check suppressed,
 			// userMessages stays null and is never touched.
-			if (suppressValidityCheck || userMessages.OverallStatus != ValidityStatus.Errors)
+			if (suppressValidityCheck || userMessages.OverallStatus != ValidityStatus.Invalid)
 			{
 				DateTime startTime = DateTime.Now;
 				IList<IInformationItem> itemsToAddToDefaultPatientAfterSave;

@@ -9,7 +9,6 @@ using System.Windows.Input;
 using MELTAZA.ELNOREN.Data;
 using MELTAZA.ELNOREN.Forms.WPF;
 using MELTAZA.ELNOREN.Plugins;
-using DOF=DocumentEditor.OrderingFormEditor;
 
 namespace MELTAZA.ELNOREN.Tools
 {
@@ -26,7 +25,7 @@ namespace MELTAZA.ELNOREN.Tools
 		{
 			// The result starts as UserCancelled, so every path that does not reach SaveData
 			// returns null.
-			SaveResult saveResult = SaveResult.UserCancelled;
+			SaveResult saveResult = SaveResult.Cancel;
 			OBLogger.WriteOBLog("Cloning item for Save As", "Original item: {" + branchItem.Guid + "} " + branchItem, 0);
 
 			IInformationItem branchParent = branchItem.Parent;

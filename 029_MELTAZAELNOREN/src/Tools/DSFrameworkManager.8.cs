@@ -637,7 +637,7 @@ namespace MELTAZA.ELNOREN.Tools
 
         public SaveResult SaveData(IInformationItem itemToSave, bool saveSubItems, bool autoSetModificationDate = true, DateTime? modificationDate = null)
         {
-            SaveResult saveResult = SaveResult.SaveFailed;
+            SaveResult saveResult = SaveResult.Failure;
 
             // DEBUG Output
             if (OBLogger.LogSeverityLevel <= 0)
@@ -664,7 +664,7 @@ namespace MELTAZA.ELNOREN.Tools
 
             if (success)
             {
-                saveResult = SaveResult.SaveOK;
+                saveResult = SaveResult.Success;
             }
             
             // The default time is taken after the save, so it marks completion rather than the
@@ -920,7 +920,7 @@ namespace MELTAZA.ELNOREN.Tools
         public SaveResult SaveData(IEnumerable<IInformationItem> itemsToSave, bool saveSubItems, bool autoSetModificationDate = true, 
                                    DateTime? modificationDate = null, bool autoSubstituteDummyPatients = false)
         {
-            SaveResult result = SaveResult.SaveOK;
+            SaveResult result = SaveResult.Success;
             if (itemsToSave != null)
             {
                 bool continueSave = true;
@@ -948,14 +948,14 @@ namespace MELTAZA.ELNOREN.Tools
                         result = SaveData(infoItem, saveSubItems, autoSetModificationDate, modificationDate);
                        
                         // Assign a created date only if the save has proceeded ok
-                        if ( SaveResult.SaveOK == result )
+                        if ( SaveResult.Success == result )
                         {
                             // The created date uses the current time, not modificationDate, and
                             // never overwrites an existing value.
                             SetCreatedDateForItem(infoItem, DateTime.Now, false);
                         }
 
-                        if (result != SaveResult.SaveOK)
+                        if (result != SaveResult.Success)
                         {
                             // Stops at the first failure; earlier items stay saved and later ones
                             // are not attempted.

@@ -292,7 +292,7 @@ namespace MELTAZA.ELNOREN.Tools
             else
             {
                 UserMessages msg = new UserMessages();
-                msg.OverallStatus = ValidityStatus.Unchanged;
+                msg.OverallStatus = ValidityStatus.NotValidated;
                 return msg;
             }
 

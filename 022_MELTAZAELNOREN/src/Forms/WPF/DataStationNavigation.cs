@@ -13,6 +13,7 @@ namespace MELTAZA.ELNOREN.Forms.WPF
     using MELTAZA.ELNOREN.Editors;
     using MELTAZA.ELNOREN.Plugins;
     using MELTAZA.ELNOREN.Tools;
+    using MELTAZA.ELNOREN.Utilities;
 
     /// <summary>
     /// The content of the DataStation window: creates the DSFrameworkManager, runs its start-up
@@ -205,7 +206,7 @@ namespace MELTAZA.ELNOREN.Forms.WPF
             if (FrameworkManager.HasPendingOrders <= 0)
                 return false;
             MessageBoxResult answer = MessageBox.Show(
-                FrameworkManager.GetTranslation(99410, "There are orders that have not been sent. Send them now?"),
+                FrameworkManager.Translations[99410, "There are orders that have not been sent. Send them now?"].Text,
                 GetRegisteredApplicationName(), MessageBoxButton.YesNoCancel, MessageBoxImage.Question);
             if (answer == MessageBoxResult.Cancel)
                 return true;

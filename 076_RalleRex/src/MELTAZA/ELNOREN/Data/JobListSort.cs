@@ -37,7 +37,11 @@ namespace MELTAZA.ELNOREN.Data
         /// This tells callers that the user has already been informed, so a second error message is
         /// not shown.
         /// </summary>
-        FailureAndMessageAlreadyShown
+        FailureAndMessageAlreadyShown,
+        // Outcomes the framework's save paths (029) tell apart.
+        Cancel,
+        PatientIDNotAvailable,
+        UserRejectedSubstitution
     }
 
     public enum ValidityStatus
