@@ -38,7 +38,7 @@ namespace MELTAZA.ELNOREN.Tools
             if (helpFile == null)
             {
                 OBLogger.WriteOBLog("Help", "No help file for " + applicationName + " (" + languageISO + ")", 1);
-                System.Windows.MessageBox.Show(translations[99700, "No help is available for this topic."].Text);
+                System.Windows.MessageBox.Show("No help is available for this topic.");
                 return;
             }
             if (string.IsNullOrEmpty(topic))

@@ -99,6 +99,7 @@ namespace MELTAZA.ELNOREN.Forms.WPF
                 WriteRegisteredEdition();
                 FrameworkManager.CompleteInitialisation();
                 FrameworkManager.RequestCloseApplication += FrameworkManager_RequestCloseApplication;
+                AddSyncMenuItem();
 
                 if (serviceAddress != null)
                     StartService(serviceAddress);
@@ -118,6 +119,36 @@ namespace MELTAZA.ELNOREN.Forms.WPF
             IInformationItem applicationState = FrameworkManager.InformationManager.RootItem.GetItemByPath("ApplicationState:ApplicationState", false);
             if (applicationState != null)
                 applicationState.SetValue("RegisteredEdition", (int)SynoRa.ValidSoftwareEdition);
+        }
+
+        /// <summary>
+        /// Where the site syncs through the database service, the menu offers the sync dialog.
+        /// </summary>
+        private void AddSyncMenuItem()
+        {
+            if (!FrameworkManager.SyncViaServiceEnabled)
+                return;
+            MenuItem syncItem = new MenuItem { Header = "Synchronise" };
+            syncItem.Click += (s, e) => ShowSyncViaServiceWindow();
+            mainMenu.Items.Add(syncItem);
+        }
+
+        /// <summary>
+        /// Runs the two-way sync with the database service; a sync that changed the local database
+        /// structure restarts the program.
+        /// </summary>
+        public void ShowSyncViaServiceWindow()
+        {
+            SyncViaServiceWindow window = new SyncViaServiceWindow(FrameworkManager) { Owner = Window.GetWindow(this) };
+            window.Initialise();
+            window.ShowDialog();
+            if (window.SyncOccurred)
+                FrameworkManager.RefreshHomeTabLists();
+            if (window.RestartRequired && CheckSaveAndClose())
+            {
+                System.Diagnostics.Process.Start(System.Reflection.Assembly.GetEntryAssembly().Location, string.Join(" ", CommandLine.Skip(1).Select(a => "\"" + a + "\"")));
+                CloseDataStation();
+            }
         }
 
         private static string GetServiceAddress()
@@ -206,7 +237,7 @@ namespace MELTAZA.ELNOREN.Forms.WPF
             if (FrameworkManager.HasPendingOrders <= 0)
                 return false;
             MessageBoxResult answer = MessageBox.Show(
-                FrameworkManager.Translations[99410, "There are orders that have not been sent. Send them now?"].Text,
+                "There are orders that have not been sent. Send them now?",
                 GetRegisteredApplicationName(), MessageBoxButton.YesNoCancel, MessageBoxImage.Question);
             if (answer == MessageBoxResult.Cancel)
                 return true;
