@@ -9,6 +9,7 @@ using System.Text;
 using System.Threading;
 using MELTAZA.ELNOREN.Data;
 using MELTAZA.ELNOREN.OBCryptoLib;
+using MELTAZA.ELNOREN.Tools;
 using MELTAZA.ELNOREN.Tools.Undo;
 using Microsoft.CSharp;
 using RalleRex;
@@ -99,6 +100,63 @@ namespace DataStation6.Tests
             // a language the database lacks answers "#id: default"
             Assert.Equal("#100: Patient", translations.GetTranslation(100, "Patient", "Klingon", out found));
             Assert.Equal(new[] { "English", "Deutsch" }, translations.GetAvailableLanguages());
+        }
+
+        static string CompileLibrary(string folder, string fileVersion)
+        {
+            Directory.CreateDirectory(folder);
+            var options = new CompilerParameters { OutputAssembly = Path.Combine(folder, "Orthosis.dll") };
+            string source = "[assembly: System.Reflection.AssemblyFileVersion(\"" + fileVersion + "\")] public class Orthosis {}";
+            Assert.False(new CSharpCodeProvider().CompileAssemblyFromSource(options, source).Errors.HasErrors);
+            return options.OutputAssembly;
+        }
+
+        // the index reads its configuration beside the entry assembly, so it runs in a domain
+        // started from a program, as in DataStation
+        const string Indexer = @"
+            class Indexer {
+                static void Main(string[] args) {
+                    var settings = new MELTAZA.ELNOREN.Tools.ApplicationSettings(args[0], args[0], ""DSFrameworkManager.config"");
+                    settings.SetMachineSetting(""UseLatestDll"", args[1]);
+                    var manager = new MELTAZA.ELNOREN.Tools.DllIndexManager(settings, new System.IO.DirectoryInfo(args[0]), null);
+                    manager.StartIndexer();
+                    while (manager.IsExecuting) System.Threading.Thread.Sleep(20);
+                    var found = new string[(args.Length - 2) / 2];
+                    for (int i = 0; i < found.Length; i++) found[i] = manager.DllIndexer.GetFileName(args[2 + 2 * i], args[3 + 2 * i]);
+                    System.AppDomain.CurrentDomain.SetData(""found"", found);
+                }
+            }";
+
+        static string[] RunIndexer(params string[] args)
+        {
+            string dll = typeof(DllIndexManager).Assembly.Location;
+            var options = new CompilerParameters(new[] { "System.dll", dll }, Path.Combine(TempDir(), "indexer.exe")) { GenerateExecutable = true };
+            Assert.False(new CSharpCodeProvider().CompileAssemblyFromSource(options, Indexer).Errors.HasErrors);
+            AppDomain domain = AppDomain.CreateDomain("indexer", null, new AppDomainSetup { ApplicationBase = Path.GetDirectoryName(dll) });
+            try
+            {
+                domain.ExecuteAssembly(options.OutputAssembly, args);
+                return (string[])domain.GetData("found");
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+
+        [Fact]
+        public void DllIndexFindsTheNewestVersionOfAName()
+        {
+            string root = TempDir();
+            string v1 = CompileLibrary(Path.Combine(root, "v1"), "1.2.0.0");
+            string v2 = CompileLibrary(Path.Combine(root, "v2"), "1.10.0.0");
+            string v3 = CompileLibrary(Path.Combine(root, "sub", "v3"), "1.9.5.0");
+
+            // no version that high: the newest; the exact version asked; else the next higher one
+            Assert.Equal(new[] { v2, v1, v3, "" },
+                RunIndexer(root, "false", "Orthosis.dll", "2.0.0.0", "Orthosis.dll", "1.2.0.0", "Orthosis.dll", "1.9", "Missing.dll", "1.0.0.0"));
+            // the machine setting UseLatestDll always gives the newest
+            Assert.Equal(new[] { v2 }, RunIndexer(root, "true", "Orthosis.dll", "1.2.0.0"));
         }
 
         [Fact]
