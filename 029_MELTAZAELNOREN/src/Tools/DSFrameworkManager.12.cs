@@ -180,7 +180,7 @@ namespace MELTAZA.ELNOREN.Tools
             foreach (IDSPlugin plugin in ApplicationInformationPluginManager.Plugins)
             {
                 IDSPluginAction action = plugin.CreateAction("GetJobInfo");
-                action.SetActionDataValue("JobItem", jobItem);
+                action.SetActionDataValue("JobGuid", jobItem.Guid);
                 IDSPluginActionResponse response = plugin.PerformAction(action);
                 if (response != null && response.Result == ActionResult.Success)
                 {
