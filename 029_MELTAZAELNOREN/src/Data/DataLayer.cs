@@ -6,7 +6,6 @@ using System.Reflection;
 using System.Collections;
 using System.Linq;
 using MELTAZA.ELNOREN.Plugins;
-using DSStandardDataInterfaces;
 using System.IO;
 
 namespace MELTAZA.ELNOREN.Data

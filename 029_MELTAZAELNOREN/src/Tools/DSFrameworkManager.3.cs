@@ -15,7 +15,6 @@ using System.Windows.Input;
 using MELTAZA.ELNOREN.OBCryptoLib;
 using MELTAZA.ELNOREN.Plugins;
 using System.Windows.Forms;
-using MELTAZA.ELNOREN.DS6LegacyDataImporter;
 
 
 namespace MELTAZA.ELNOREN.Tools
@@ -158,7 +157,7 @@ namespace MELTAZA.ELNOREN.Tools
                     HomeDocumentEditorPlugin.PerformAction(action);
                     // The deletion is persisted immediately, with the second argument true, so the
                     // stored companies match the in-memory tree.
-                    CompaniesRootItem.DeleteItem(defaultCompanyItem.Guid);
+                    CompaniesRootItem.DeleteItem(defaultCompanyItem.Guid, true);
                     SaveData(CompaniesRootItem, true);
 
                     // The GUID came from the company list in LegacyHomeCompanyGuid, so the lookup
