@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Drawing;
 using MELTAZA.ELNOREN.Data;
 
@@ -10,7 +9,7 @@ namespace MELTAZA.ELNOREN.Calendar
     /// An information item the calendar lists (patient, staff member, room, car, location,
     /// company). ItemIsChecked marks it as taken for the appointment being edited.
     /// </summary>
-    public class CalViewableItem : ViewableItem, INotifyPropertyChanged
+    public class CalViewableItem : ViewableItem
     {
         private bool itemIsChecked;
         private bool itemSelected;
@@ -19,8 +18,6 @@ namespace MELTAZA.ELNOREN.Calendar
         {
             this.InfoItem = informationItem;
         }
-
-        public new event PropertyChangedEventHandler PropertyChanged;
 
         public IInformationItem InfoItem { get; private set; }
 
@@ -102,13 +99,6 @@ namespace MELTAZA.ELNOREN.Calendar
             this.InfoItem.SetValue(propertyName, value);
             this.OnPropertyChanged(propertyName);
             this.OnPropertyChanged("Header");
-        }
-
-        protected void OnPropertyChanged(string propertyName)
-        {
-            PropertyChangedEventHandler handler = this.PropertyChanged;
-            if (handler != null)
-                handler(this, new PropertyChangedEventArgs(propertyName));
         }
     }
 
