@@ -1768,6 +1768,17 @@ namespace MELTAZA.ELNOREN.Calendar
             return dialogResult;
         }
 
+        /// <summary>
+        /// Opens the room or car list (the menu item's Tag names which) to add, edit and delete them.
+        /// </summary>
+        private void EditResources_Click(object sender, RoutedEventArgs e)
+        {
+            ResourceDlgs whichDialog = (ResourceDlgs)Enum.Parse(typeof(ResourceDlgs), (string)((MenuItem)sender).Tag);
+            ResourceWin resourceWin = new ResourceWin(whichDialog) { Owner = Window.GetWindow(this) };
+            resourceWin.CalendarManager = this.calMng;
+            resourceWin.ShowDialog();
+        }
+
         private void PatientDetails_Click(object sender, RoutedEventArgs e)
         {
             CalContactViewableItem item = this.lbPatients.SelectedItem as CalContactViewableItem;
