@@ -484,7 +484,7 @@ namespace MELTAZA.ELNOREN.Calendar
         {
             BitmapImage bmImage = new BitmapImage();
             bmImage.BeginInit();
-            bmImage.UriSource = new Uri("/CalManager;component/Resources/doctor.png", UriKind.Relative);
+            bmImage.UriSource = new Uri("/DataStation6;component/Resources/doctor.png", UriKind.Relative);
             bmImage.EndInit();
 
             app.Image = bmImage;
