@@ -79,13 +79,18 @@ namespace MindFusion.Scheduling
         public Reminder Reminder { get { return reminder; } set { Set(ref reminder, value, "Reminder"); } }
 
         /// <summary>The series this item belongs to: the own one of a master, the master's one of an
-        /// occurrence or exception. Setting it makes this item the master of the pattern.</summary>
+        /// occurrence or exception. Setting it makes this item the master of the pattern; set on an
+        /// occurrence, it is set on the master.</summary>
         public Recurrence Recurrence
         {
             get { return occurrenceOf ?? recurrence; }
             set
             {
-                if (occurrenceOf != null) throw new InvalidOperationException("An occurrence takes its recurrence from its master.");
+                if (occurrenceOf != null)
+                {
+                    if (occurrenceOf.Master != null) occurrenceOf.Master.Recurrence = value;
+                    return;
+                }
                 if (recurrence != null && recurrence != value) recurrence.Master = null;
                 if (value != null) value.Master = this;
                 Set(ref recurrence, value, "Recurrence");
