@@ -9,12 +9,6 @@ using System.Windows.Input;
 using MELTAZA.ELNOREN.Data;
 using MELTAZA.ELNOREN.Forms.WPF;
 using MELTAZA.ELNOREN.Plugins;
-using MELTAZA.ELNOREN.Print;
-using MELTAZA.ELNOREN.Printer;
-using MELTAZA.ELNOREN.Search;
-using MELTAZA.ELNOREN.Utils.Communications.Framework;
-using MELTAZA.ELNOREN.LegacyCommunication;
-using DOF=DocumentEditor.OrderingFormEditor;
 
 namespace MELTAZA.ELNOREN.Tools
 {
@@ -31,7 +25,7 @@ namespace MELTAZA.ELNOREN.Tools
 		{
 			// The result starts as UserCancelled, so every path that does not reach SaveData
 			// returns null.
-			SaveResult saveResult = SaveResult.UserCancelled;
+			SaveResult saveResult = SaveResult.Cancel;
 			OBLogger.WriteOBLog("Cloning item for Save As", "Original item: {" + branchItem.Guid + "} " + branchItem, 0);
 
 			IInformationItem branchParent = branchItem.Parent;
@@ -469,7 +463,7 @@ namespace MELTAZA.ELNOREN.Tools
 					if (CheckSavePluginAllowed(plugin, scope, false))
 					{
 						OBLogger.WriteOBLog("Save Process", "Save is allowed for plugin " + plugin, -1);
-						if (this.SavePluginData(whichPluginManager, plugin, scope, isAClose: true))
+						if (this.SavePluginData(whichPluginManager, plugin, scope, true))
 						{
 							if (saveOption == SaveChangeOption.SaveAndSign)
 							{

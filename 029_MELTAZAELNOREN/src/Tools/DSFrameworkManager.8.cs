@@ -1,14 +1,7 @@
 using MELTAZA.ELNOREN.Data;
-using MELTAZA.ELNOREN.Forms.UI.AppWindow;
 using MELTAZA.ELNOREN.Forms.WPF;
 using MELTAZA.ELNOREN.Plugins;
 using MELTAZA.ELNOREN.Jalroren;
-using MELTAZA.ELNOREN.Tools.Config;
-using MELTAZA.ELNOREN.Tools.FormUIInteraction;
-using MELTAZA.ELNOREN.Tools.Progress;
-using MELTAZA.ELNOREN.Tools.Release;
-using MELTAZA.ELNOREN.Tools.Security;
-using MELTAZA.ELNOREN.Tools.Settings;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -28,18 +21,7 @@ using System.Windows.Input;
 using System.Windows.Interop;
 using System.Windows.Threading;
 using System.Runtime.InteropServices;
-using ServiceChangeNotificationClient;
-using MELTAZA.ELNOREN.Tools.Help;
-using MELTAZA.ELNOREN.Plugins.ImportExport;
-using MELTAZA.ELNOREN.Translate.Services.OBDBService;
-using FeedbackData;
-using OBMobileLogon;
-using MELTAZA.ELNOREN.OBProgress;
 using System.Printing;
-using PrintServices;
-using ObPrintIF;
-using static MELTAZA.ELNOREN.Tools.FormUIInteraction.FormInteractionTools;
-using MELTAZA.ELNOREN.SearchObjects;
 using System.Drawing.Printing;
 
 namespace MELTAZA.ELNOREN.Tools
@@ -655,7 +637,7 @@ namespace MELTAZA.ELNOREN.Tools
 
         public SaveResult SaveData(IInformationItem itemToSave, bool saveSubItems, bool autoSetModificationDate = true, DateTime? modificationDate = null)
         {
-            SaveResult saveResult = SaveResult.SaveFailed;
+            SaveResult saveResult = SaveResult.Failure;
 
             // DEBUG Output
             if (OBLogger.LogSeverityLevel <= 0)
@@ -682,7 +664,7 @@ namespace MELTAZA.ELNOREN.Tools
 
             if (success)
             {
-                saveResult = SaveResult.SaveOK;
+                saveResult = SaveResult.Success;
             }
             
             // The default time is taken after the save, so it marks completion rather than the
@@ -938,7 +920,7 @@ namespace MELTAZA.ELNOREN.Tools
         public SaveResult SaveData(IEnumerable<IInformationItem> itemsToSave, bool saveSubItems, bool autoSetModificationDate = true, 
                                    DateTime? modificationDate = null, bool autoSubstituteDummyPatients = false)
         {
-            SaveResult result = SaveResult.SaveOK;
+            SaveResult result = SaveResult.Success;
             if (itemsToSave != null)
             {
                 bool continueSave = true;
@@ -966,14 +948,14 @@ namespace MELTAZA.ELNOREN.Tools
                         result = SaveData(infoItem, saveSubItems, autoSetModificationDate, modificationDate);
                        
                         // Assign a created date only if the save has proceeded ok
-                        if ( SaveResult.SaveOK == result )
+                        if ( SaveResult.Success == result )
                         {
                             // The created date uses the current time, not modificationDate, and
                             // never overwrites an existing value.
                             SetCreatedDateForItem(infoItem, DateTime.Now, false);
                         }
 
-                        if (result != SaveResult.SaveOK)
+                        if (result != SaveResult.Success)
                         {
                             // Stops at the first failure; earlier items stay saved and later ones
                             // are not attempted.
