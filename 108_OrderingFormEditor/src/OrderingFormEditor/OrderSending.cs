@@ -1,5 +1,4 @@
 using MELTAZA.ELNOREN.Data;
-using MELTAZA.ELNOREN.Data.Interfaces;
 using MELTAZA.ELNOREN.Editors;
 using MELTAZA.ELNOREN.Forms;
 using MELTAZA.ELNOREN.Tools;

@@ -1,4 +1,3 @@
-using OrderingFormEditor.Properties;
 using OBC = MELTAZA.ELNOREN;
 using OBCData = MELTAZA.ELNOREN.Data;
 using System.Windows;
