@@ -99,7 +99,7 @@ namespace OrderingServiceClient {
         {
             // Must build the same name as StoreOrderAsFile, folder plus Reference plus ".order",
             // or the saved file is never found.
-            string fileName = String.Format("{0}\\{1}.order", FailedOrderFolder, order.Reference);
+            string fileName = Path.Combine(FailedOrderFolder, order.Reference + ".order");
             if (File.Exists(fileName))
             {
                 try
@@ -147,7 +147,7 @@ namespace OrderingServiceClient {
             {
                 // Orders with the same Reference share one file, so a later failure replaces the
                 // earlier saved copy.
-                var wholeFilename = String.Format("{0}\\{1}.order", FailedOrderFolder, order.Reference);
+                var wholeFilename = Path.Combine(FailedOrderFolder, order.Reference + ".order");
                 SerializeOrderContent(order, wholeFilename);
             }
         }

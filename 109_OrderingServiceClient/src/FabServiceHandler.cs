@@ -67,16 +67,19 @@ namespace OrderingServiceClient {
         {
             try
             {
+                var address = order.ShippingAddress ?? new MELTAZA.ELNOREN.Data.OrderAddress();
                 var ordCreate = new OrderCreateVm
                 {
                     Comment = order.OrderNote,
                     BatchId = batchId.ToString("N"),
-                    City = "Exampletown",
-                    DeliveryDate = DateTime.Now.AddDays(5),
+                    City = address.City,
+                    DeliveryDate = order.ShippingDate,
                     OrderData = "",
-                    OrderNumber = "0815",
-                    Address1 = "Sample Street 1",
-                    ZipCode = "12345"
+                    OrderNumber = order.Reference,
+                    Address1 = address.AddressLine1,
+                    Address2 = address.AddressLine2,
+                    ZipCode = address.PostcodeZIP,
+                    Country = address.Country
                 };
                 var serializer = new JavaScriptSerializer();
                 return new StringContent(serializer.Serialize(ordCreate), System.Text.Encoding.UTF8, "application/json");
@@ -157,9 +160,10 @@ namespace OrderingServiceClient {
             if (content.Bd6Data != null && content.Bd6Data.Length > 0)
             {
                 MemoryStream stream = new MemoryStream();
-                // Write leaves the position at the end of the data, so the stream must be rewound
-                // before it is sent or it may upload nothing.
+                // Write leaves the position at the end of the data, so the stream is rewound
+                // before it is sent.
                 stream.Write(content.Bd6Data, 0, content.Bd6Data.Length);
+                stream.Position = 0;
                 StreamContent streamContent = new StreamContent(stream);
                 streamContent.Headers.ContentDisposition = new ContentDispositionHeaderValue("form-data")
                 {

@@ -46,9 +46,7 @@ namespace OrderingServiceClient {
             var filePath = string.Empty;
             string appConfig = "OrderingService.config";
             string commonAppDataFolder = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
-            // The trailing backslash makes this a folder path; Path.Combine then appends the file
-            // name inside it.
-            string rootAppDataFolder = Path.Combine(commonAppDataFolder, @"EvvoDor\DataStation\");
+            string rootAppDataFolder = Path.Combine(commonAppDataFolder, "EvvoDor", "DataStation");
             filePath = Path.Combine(rootAppDataFolder, appConfig);
             return filePath;
         }

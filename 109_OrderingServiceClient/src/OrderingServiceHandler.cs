@@ -21,6 +21,8 @@ namespace OrderingServiceClient {
         public string OrderNote { get; set; }
         public string ContactPersonEmail { get; set; }
         public Guid OrderGuid { get; set; }
+        public OrderAddress ShippingAddress { get; set; }
+        public DateTime ShippingDate { get; set; }
     }
 
     public class OrderingServiceHandler : BaseServiceHandler, IOrderingServiceHandler  {

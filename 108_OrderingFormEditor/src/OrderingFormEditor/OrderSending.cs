@@ -771,7 +771,9 @@ namespace OrderingFormEditor
                 ContactPersonEmail = orderItem.ContactPersonEmail,
                 Reference = orderItem.Reference,
                 OrderNote = orderItem.OrderNote,
-                OrderGuid = orderItem.Guid
+                OrderGuid = orderItem.Guid,
+                ShippingAddress = orderItem.ShippingAddress,
+                ShippingDate = orderItem.ShippingDate
             };
             // The export file is read into memory and deleted here, before the upload starts, so
             // the worker later receives a path that no longer exists on disk alongside the bytes.

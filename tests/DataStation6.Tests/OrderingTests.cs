@@ -1,0 +1,152 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using MELTAZA.ELNOREN.Data;
+using MELTAZA.ELNOREN.Tools;
+using OrderingService.StandIn;
+using OrderingServiceClient;
+using Xunit;
+
+namespace DataStation6.Tests
+{
+    /// <summary>
+    /// The ordering stand-in on 127.0.0.1 and the client's OrderingService.config pointing at it,
+    /// for the tests of this area; the config file found before is put back afterwards.
+    /// </summary>
+    public sealed class OrderingServiceFixture : IDisposable
+    {
+        readonly string configFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "EvvoDor", "DataStation", "OrderingService.config");
+        readonly string savedConfig;
+
+        public OrderingServiceFixture()
+        {
+            Service = new OrderingServiceStandIn(0, Path.Combine(Path.GetTempPath(), "OrderingStandIn" + Guid.NewGuid().ToString("N")));
+            savedConfig = File.Exists(configFile) ? File.ReadAllText(configFile) : null;
+            Directory.CreateDirectory(Path.GetDirectoryName(configFile));
+            File.WriteAllText(configFile, "<configuration><MachineSettings><OrderingService>" + Service.BaseAddress + "</OrderingService></MachineSettings></configuration>");
+        }
+
+        public OrderingServiceStandIn Service { get; private set; }
+
+        public void Dispose()
+        {
+            if (savedConfig != null) File.WriteAllText(configFile, savedConfig); else File.Delete(configFile);
+            Service.Dispose();
+            Directory.Delete(Service.OrdersFolder, true);
+        }
+    }
+
+    [Collection("InformationManager")]
+    public class OrderingTests : IClassFixture<OrderingServiceFixture>
+    {
+        readonly OrderingServiceStandIn service;
+
+        public OrderingTests(OrderingServiceFixture fixture)
+        {
+            service = fixture.Service;
+        }
+
+        /// <summary>A job with its order item, as the order window leaves it, read back as IOrder.</summary>
+        static IOrder OrderOfAJob(string reference)
+        {
+            var im = InformationManager.GetNewInstance();
+            var company = im.AddItem(im.AddItem(null, "Sites", "Sites"), "C100", "Company");
+            var job = im.AddItem(im.AddItem(im.AddItem(company, "P7", "Patient"), "D1", "Device"), "J1", "Job");
+            var orderItem = im.AddItem(job, "1", "Order");
+            var order = new Order { Reference = reference, EmailAddress = "lab@example.com", ContactPersonEmail = "tech@example.com", OrderNote = "rush", ShippingDate = new DateTime(2027, 1, 15) };
+            order.ShippingAddress = new OrderAddress { AddressLine1 = "4 Mill Lane", City = "Leeds", PostcodeZIP = "LS1 4AB", Country = "UK" };
+            order.AddPart(2, "Liner", "size 3");
+            order.SetOrderValuesIntoInfoItem(orderItem, im);
+
+            IOrder sent = ReadOrder(orderItem);
+            Assert.Equal(job.Guid, sent.JobGUID);
+            Assert.Equal(company.Guid, sent.CompanyGUID);
+            Assert.Equal("Liner", sent.GetPartsList().Single().ArticleName);
+            return sent;
+        }
+
+        static IOrder ReadOrder(IInformationItem orderItem)
+        {
+            IOrder order = new Order();
+            order.GetOrderValuesFromInfoItem(orderItem);
+            return order;
+        }
+
+        static OrderContent ContentOf(IOrder order)
+        {
+            return new OrderContent
+            {
+                FileName = order.Reference + ".bd6", Bd6Data = Encoding.UTF8.GetBytes("bd6 of " + order.Reference),
+                EmailAddress = order.EmailAddress, ContactPersonEmail = order.ContactPersonEmail, Reference = order.Reference,
+                OrderNote = order.OrderNote, OrderGuid = order.Guid, ShippingAddress = order.ShippingAddress, ShippingDate = order.ShippingDate
+            };
+        }
+
+        [Fact]
+        public void OrderOfAJobIsSentToTheOrderingService()
+        {
+            IOrder order = OrderOfAJob("C100_J1-X1");
+            var client = new OrderingServiceHandler(OrderingServiceConfig.OrderingServiceAddress());
+
+            Assert.Equal("success", client.CheckService());
+            Assert.True(client.SendOrderToServiceViaStream(ContentOf(order), null));
+
+            ReceivedOrder received = service.Orders.Last();
+            Assert.Equal("C100_J1-X1", received.Reference);
+            Assert.Equal("lab@example.com", received.EmailAddress);
+            Assert.Equal(order.Guid.ToString(), received.OrderGuid);
+            Assert.Equal("bd6 of C100_J1-X1", Encoding.UTF8.GetString(received.Data));
+            Assert.True(File.Exists(received.Path));
+        }
+
+        [Fact]
+        public void OrderThatCannotBeSentIsKeptInTheFailedOrdersFolderAndResentFromThere()
+        {
+            string reference = "R" + Guid.NewGuid().ToString("N");
+            OrderContent content = ContentOf(OrderOfAJob(reference));
+            var unreachable = new OrderingServiceHandler("http://127.0.0.1:1/");
+            bool sent = unreachable.SendOrderToServiceViaStream(content, null);
+            Assert.False(sent);
+            unreachable.Order = content;
+            unreachable.StoreOrderAsFile(sent);
+
+            string file = Path.Combine(RalleRexUtils.FailedOrderFolder, reference + ".order");
+            try
+            {
+                Assert.Contains(file, Directory.GetFiles(RalleRexUtils.FailedOrderFolder, "*.order"));
+
+                service.Available = false;
+                Assert.False(new OrderingServiceHandler(OrderingServiceConfig.OrderingServiceAddress()).ResendOrderToService(file));
+                service.Available = true;
+                var client = new OrderingServiceHandler(OrderingServiceConfig.OrderingServiceAddress());
+                Assert.True(client.ResendOrderToService(file));
+                Assert.Equal(content.OrderGuid.ToString(), service.Orders.Last().OrderGuid);
+
+                client.StoreOrderAsFile(true);
+                Assert.False(File.Exists(file));
+            }
+            finally
+            {
+                service.Available = true;
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
+        public void SecondServiceGetsTheUsersOrderAndItsFile()
+        {
+            OrderContent content = ContentOf(OrderOfAJob("C100_J1-X2"));
+            Assert.True(new FabServiceHandler(service.BaseAddress).SendOrderToService(content, null));
+
+            var orders = service.Orders.Reverse().Take(2).ToList();
+            ReceivedOrder created = orders[0], upload = orders[1];
+            Assert.Equal("C100_J1-X2", created.Fields["OrderNumber"]);
+            Assert.Equal("4 Mill Lane", created.Fields["Address1"]);
+            Assert.Equal("LS1 4AB", created.Fields["ZipCode"]);
+            Assert.Equal("Leeds", created.Fields["City"]);
+            Assert.Equal(upload.BatchId, created.BatchId);
+            Assert.Equal("bd6 of C100_J1-X2", Encoding.UTF8.GetString(upload.Data));
+        }
+    }
+}
