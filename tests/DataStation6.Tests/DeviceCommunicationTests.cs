@@ -13,6 +13,13 @@ namespace DataStation6.Tests
 {
     public class DeviceCommunicationTests
     {
+        // Forms timers tick only on a thread with a message queue (under Mono a timer started
+        // before the thread's first pump never ticks): give the test thread its queue first.
+        public DeviceCommunicationTests()
+        {
+            Application.DoEvents();
+        }
+
         // Channels, adapter commands and device timeouts run on Forms timers: pump messages.
         static bool PumpUntil(Func<bool> done, int timeoutMs)
         {
@@ -36,7 +43,7 @@ namespace DataStation6.Tests
             public void SendBytes(byte[] bytes, uint uiSize, object info) { }
         }
 
-        static List<string> Receive(Protocol protocol, params byte[][] chunks)
+        static List<string> Receive(Protocol protocol, int frames, params byte[][] chunks)
         {
             StandInPort port = new StandInPort("Serial Port (COM1)", null);
             Channel channel = new Channel();
@@ -56,7 +63,8 @@ namespace DataStation6.Tests
             {
                 foreach (byte[] chunk in chunks)
                     port.Deliver(chunk);
-                PumpUntil(() => false, 300);
+                PumpUntil(() => got.Count >= frames, 5000);
+                PumpUntil(() => false, 100);
             }
             finally
             {
@@ -77,7 +85,7 @@ namespace DataStation6.Tests
             byte[] good2 = StandInDevice.Frame(Ascii("CDE"));
             // noise, a frame, a frame with a wrong checksum, a frame split over two chunks
             byte[] first = new byte[] { 0, 1, (byte)'n' }.Concat(StandInDevice.Frame(Ascii("AB"))).Concat(bad).Concat(good2.Take(2)).ToArray();
-            List<string> got = Receive(new StandardProtocol(), first, good2.Skip(2).ToArray());
+            List<string> got = Receive(new StandardProtocol(), 3, first, good2.Skip(2).ToArray());
             MELTAZA.Port.Monitor.CPortMonitor.PortMonitor = null;
 
             Assert.Equal(new[] { "AB", "checksum error", "CDE" }, got);
@@ -104,9 +112,37 @@ namespace DataStation6.Tests
         [Fact]
         public void BasicProtocolChecksLengthAndCrc()
         {
-            List<string> got = Receive(new BasicProtocol(),
+            List<string> got = Receive(new BasicProtocol(), 3,
                 BasicFrame("hello", true, true), BasicFrame("wrong", true, false), BasicFrame("skip", false, true), BasicFrame("world", true, true));
             Assert.Equal(new[] { "hello", "checksum error", "world" }, got);
+        }
+
+        [Fact]
+        public void SearchOverSerialPortsTakesThePortTheDeviceAnswersOn()
+        {
+            StandInPort empty = new StandInPort("Serial Port (COM1)", null);
+            StandInPort cabled = new StandInPort("USB Serial Port (COM4)", new StandInDevice("", "", "v001-1 cable"));
+            OBComModul com = new OBComModul();
+            com.DataSources = new IVirtualDataSource[] { empty, cabled };
+            try
+            {
+                Assert.Equal(OBComModul.ErrorCode.NO_ERROR, com.Connect());
+                Assert.True(PumpUntil(() => com.ConnectionState == ConnectionState.Connected, 10000));
+                Assert.Equal("COM4", com.Driver.ConnectedPortShortName);
+                Assert.Same(cabled, com.Driver.Channel.Source);
+                // the search is over: the channel on the other port is stopped
+                Assert.False(com.Driver.ChannelContainer.Channels.Cast<Channel>().Single(c => c.Source == empty).Started);
+                Assert.Equal(new byte[] { (byte)'X', 0xFF }, com.SendCmdSync(new byte[] { (byte)'X' }, 2000));
+            }
+            finally
+            {
+                com.Dispose();
+            }
+
+            // with no port to search, nothing starts
+            OBComModul none = new OBComModul();
+            none.DataSources = new IVirtualDataSource[0];
+            Assert.Equal(OBComModul.ErrorCode.ERR_FOUND_THE_DEVICE, none.Connect());
         }
 
         static OBComModul ConnectViaDongle(StandInDongle dongle, List<ConnectionState> states)
@@ -155,6 +191,11 @@ namespace DataStation6.Tests
 
                 // the same through the waiting send
                 Assert.Equal(new byte[] { (byte)'R', 7, 42 }, com.SendCmdSync(new byte[] { (byte)'R', 7 }, 2000));
+
+                // disconnecting switches the adapter to command mode and closes the radio link
+                com.Disconnect();
+                Assert.True(PumpUntil(() => com.ConnectionState == ConnectionState.Disconnected, 10000), string.Join(",", states));
+                Assert.Null(dongle.Linked);
             }
             finally
             {
