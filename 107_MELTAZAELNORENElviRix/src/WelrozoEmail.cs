@@ -88,6 +88,7 @@ namespace MELTAZA.ELNOREN.ElviRix
                     // Any failure while building or sending is logged and turned into a false
                     // result rather than thrown.
                     OBLogger.WriteOBLog("Welrozo Email", ex.Message, OBLogger.OBLoggingLevel.Error);
+                    ErrorMessage = ex.Message;
                 }
             }
 

@@ -145,7 +145,7 @@ namespace OrderingService.StandIn
                     return;
             }
 
-            Keep(order, body, path.EndsWith("stream") ? ".xml" : path.EndsWith("upload") ? ".bin" : ".json");
+            Keep(order, body, path == "/v1/orderuploadstream" ? ".xml" : path == "/api/v1/orders/upload" ? ".bin" : ".json");
             Reply(context, 200, "\"success\"");
         }
 
