@@ -1,5 +1,4 @@
 using MELTAZA.ELNOREN.Data;
-using MELTAZA.ELNOREN.Data.Interfaces;
 using MELTAZA.ELNOREN.Editors;
 using MELTAZA.ELNOREN.Forms;
 using MELTAZA.ELNOREN.Tools;
@@ -772,7 +771,9 @@ namespace OrderingFormEditor
                 ContactPersonEmail = orderItem.ContactPersonEmail,
                 Reference = orderItem.Reference,
                 OrderNote = orderItem.OrderNote,
-                OrderGuid = orderItem.Guid
+                OrderGuid = orderItem.Guid,
+                ShippingAddress = orderItem.ShippingAddress,
+                ShippingDate = orderItem.ShippingDate
             };
             // The export file is read into memory and deleted here, before the upload starts, so
             // the worker later receives a path that no longer exists on disk alongside the bytes.
