@@ -20,6 +20,10 @@ namespace MELTAZA.ELNOREN.Forms.Controls.WPF
         /// <summary>
         /// The document needs to be activated with <see cref="IOBActivator.ActivateExplicitly"/>.
         /// </summary>
-        Explicit=3
+        Explicit=3,
+        /// <summary>
+        /// The document will be activated when the selection of a list, tree or text changes.
+        /// </summary>
+        SelectionChanged=4
     }
 }

@@ -34,6 +34,31 @@ namespace MELTAZA.ELNOREN.Forms.Controls.WPF
         /// The item will display a simple TextBlock.
         /// Explicit activator for the item might have been already added (to avoid the automated double-click handling).
         /// </summary>
-        SimpleTextItem
+        SimpleTextItem,
+
+        /// <summary>
+        /// The item will display a section with its sub items (as Group).
+        /// </summary>
+        Parent,
+
+        /// <summary>
+        /// The item will display a clickable task.
+        /// </summary>
+        Task,
+
+        /// <summary>
+        /// The item will display its content as a clickable link.
+        /// </summary>
+        ClickableContent,
+
+        /// <summary>
+        /// The item will display its content only.
+        /// </summary>
+        PureDisplay,
+
+        /// <summary>
+        /// The item will display its content only, wrapping text.
+        /// </summary>
+        WordWrappingPureDisplay
     }
 }

@@ -16,7 +16,7 @@ namespace MELTAZA.ELNOREN.Editors
     /// Admin editor that builds its own task pane actions for companies, patients, groups, devices
     /// and jobs, and gates details and notes on the user's rights.
     /// </summary>
-    public class DocumentDetailsEditor : DocumentEditor
+    public partial class DocumentDetailsEditor : DocumentEditor
     {
         protected virtual bool QuickCreateSupportedByInstalledApplications { get; set; }
         
