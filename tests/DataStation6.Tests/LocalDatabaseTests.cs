@@ -1,78 +1,210 @@
 using System;
 using System.Data;
-using System.Data.SqlClient;
 using System.IO;
+using System.Collections.Generic;
+using System.Linq;
+using MELTAZA.ELNOREN.Data;
 using MELTAZA.ELNOREN.Jalroren;
 using Xunit;
 
 namespace DataStation6.Tests
 {
-    /// <summary>The local database (SQL Server Compact, through the SQLite stand-in) as the data layer uses it.</summary>
+    /// <summary>
+    /// The local database: the data layer (DataLayerCe) on SQL Server Compact, which runs here on the
+    /// SQLite stand-in in stubs/System.Data.SqlServerCe.
+    /// </summary>
+    [Collection("InformationManager")]
     public class LocalDatabaseTests
     {
-        static string NewFolder()
+        /// <summary>A new database file as the program makes it on first start: CreateDB, then a fresh data layer on the file.</summary>
+        static DataLayerCe NewDatabase(out string dir)
         {
-            return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "ds6-" + Guid.NewGuid().ToString("N"))).FullName;
+            dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "ds6-" + Guid.NewGuid().ToString("N"))).FullName;
+            Assert.True(new DataLayerCe(dir, "ds.sdf").CreateDB());
+            var dataLayer = new DataLayerCe(dir, "ds.sdf");
+            Assert.True(dataLayer.Open());
+            dataLayer.DataBaseMaintenance();
+            return dataLayer;
         }
 
         [Fact]
         public void CreatedDatabaseOpensOnlyWithItsPassword()
         {
-            string dir = NewFolder();
-            Assert.True(new SqlCeCreate().NewDatabase(Path.Combine(dir, "ds.sdf"), "secret", true));
-            Assert.False(new SqlCeCreate().NewDatabase(Path.Combine(dir, "ds.sdf"), "secret", true));
+            string dir;
+            DataLayerCe dataLayer = NewDatabase(out dir);
+            Assert.True(dataLayer.DataAdapter.FindTable("InformationItem"));
+            Assert.Equal("dt_guid", dataLayer.DataAdapter.QueryDT("select * from DataTypes", true).Select("DataTypeName = 'System.Guid'")[0]["TableName"]);
 
-            var da = new OBDA();
-            da.InitObDataAdapter("sqlce", dir, "ds.sdf", string.Empty, "secret");
-            Assert.True(da.Open());
-            Assert.True(da.FindTable("InformationItem"));
-            DataTable types = da.QueryDT("select * from DataTypes", true);
-            Assert.Equal("dt_guid", types.Select("DataTypeName = 'System.Guid'")[0]["TableName"]);
-            da.Close();
+            // it holds the site the program opens a new local database with, below the Sites root item
+            InformationManager manager = InformationManager.GetNewInstance();
+            IInformationItem sites = manager.CreateNewItem(new Guid("B1A70EF4-CA53-4EF5-8D62-C67F023D7500"), "Sites", "Sites");
+            sites.PropertiesPopulated = false;
+            sites.SubItemsPopulated = false;
+            manager.AddItem(null, sites);
+            dataLayer.LoadDataOfItem(sites, 1);
+            IInformationItem site = sites.GetItem("DefaultSite", "Site", false);
+            Assert.NotNull(site.GetItem("Companies", "Companies", false));
+            dataLayer.Close();
 
-            var wrong = new OBDA();
-            wrong.InitObDataAdapter("sqlce", dir, "ds.sdf", string.Empty, "other");
-            Assert.False(wrong.Open());
-            Assert.NotEqual(string.Empty, wrong.LastError);
+            Assert.False(new DataLayerCe(dir, "ds.sdf").CreateDB());
+            Assert.False(new DataLayerCe(dir, "ds.sdf", "another password").Open());
         }
 
         [Fact]
-        public void SqlServerCommandsRunOnTheCompactFile()
+        public void SavedItemsLoadBackInAnotherSession()
         {
-            string dir = NewFolder();
-            new SqlCeCreate().NewDatabase(Path.Combine(dir, "ds.sdf"), "pw", true);
-            var da = new OBDA();
-            da.InitObDataAdapter("sqlce", dir, "ds.sdf", string.Empty, "pw");
-            Assert.True(da.Open());
+            string dir;
+            DataLayerCe writer = NewDatabase(out dir);
+            InformationManager manager = InformationManager.GetNewInstance();
+            IInformationItem company = manager.CreateNewItem(Guid.NewGuid(), "C-1", "Company");
+            manager.AddItem(manager.RootItem, company);
+            company.SetValue("Name", "Acme Orthopaedics");
+            company.SetValue("Founded", new DateTime(2001, 2, 3, 4, 5, 6));
+            company.SetValue("Employees", 12);
+            company.SetValue("Active", true);
+            IInformationItem patient = manager.CreateNewItem(Guid.NewGuid(), "P-1", "Patient");
+            manager.AddItem(company, patient);
+            patient.SetValue("LastName", "Smith");
+            patient.SetValue("Photo", new byte[] { 1, 2, 3 });
+            patient.SetValue("Born", new DateTime(1700, 1, 1)); // before 1753: SQL Server Compact takes no such date, it is not written
+            Assert.True(writer.SaveData(company, manager.RootItem.Guid));
 
-            Guid type = Guid.NewGuid(), item = Guid.NewGuid();
-            var insertType = new SqlCommand("INSERT INTO InformationItemType (InformationItemTypeGUID, InformationItemTypeName) VALUES (@GUID, @Name)");
-            insertType.Parameters.AddWithValue("@GUID", type);
-            insertType.Parameters.AddWithValue("@Name", "Patient");
-            Assert.Equal(1, da.ExecuteNonQuery(insertType));
-            var insertItem = new SqlCommand("INSERT INTO InformationItem (InformationItemGUID, InformationItemID, InformationItemTypeGUID) VALUES (@GUID, @ID, @Type)");
-            insertItem.Parameters.AddWithValue("@GUID", item);
-            insertItem.Parameters.AddWithValue("@ID", "P-1");
-            insertItem.Parameters.AddWithValue("@Type", type);
-            Assert.Equal(1, da.ExecuteNonQuery(insertItem));
+            // a second change of the same item updates its rows
+            company.SetValue("Employees", 13);
+            Assert.True(writer.SaveData(company, manager.RootItem.Guid));
+            writer.Close();
 
-            var select = new SqlCommand("SELECT TOP(1) i.*, t.InformationItemTypeName FROM [InformationItem] i INNER JOIN InformationItemType t ON i.InformationItemTypeGUID = t.InformationItemTypeGUID WHERE i.InformationItemGUID = @GUID");
-            select.Parameters.AddWithValue("@GUID", item.ToString().ToLowerInvariant());
-            DataTable row = da.QueryDT(select, true);
-            Assert.Equal(item, row.Rows[0]["InformationItemGUID"]);
-            Assert.Equal("Patient", row.Rows[0]["InformationItemTypeName"]);
-            var stamp = (byte[])row.Rows[0]["InformationItemTimeStamp"];
-            Assert.Equal(8, stamp.Length);
+            InformationManager readerManager = InformationManager.GetNewInstance();
+            var reader = new DataLayerCe(dir, "ds.sdf");
+            reader.LoadDataOfItem(readerManager.RootItem, 2);
+            IInformationItem loaded = readerManager.RootItem.GetItem(company.Guid, false);
+            Assert.Equal("C-1", loaded.ID);
+            Assert.Equal("Company", loaded.ItemType.Name);
+            Assert.Equal("Acme Orthopaedics", loaded.GetValue("Name"));
+            Assert.Equal(new DateTime(2001, 2, 3, 4, 5, 6), loaded.GetValue("Founded"));
+            Assert.Equal(13, loaded.GetValue("Employees"));
+            Assert.Equal(true, loaded.GetValue("Active"));
+            IInformationItem loadedPatient = loaded.GetItem(patient.Guid, false);
+            Assert.Equal("Smith", loadedPatient.GetValue("LastName"));
+            Assert.Equal(new byte[] { 1, 2, 3 }, loadedPatient.GetValue("Photo"));
+            Assert.Null(loadedPatient.GetValue("Born"));
 
-            // a rowversion grows with every write, as SQL Server Compact's does
-            var update = new SqlCommand("UPDATE InformationItem SET InformationItemID = @ID WHERE InformationItemGUID = @GUID");
-            update.Parameters.AddWithValue("@ID", "P-2");
-            update.Parameters.AddWithValue("@GUID", item);
-            Assert.Equal(1, da.ExecuteNonQuery(update));
-            var newStamp = (byte[])da.QueryDT(select, true).Rows[0]["InformationItemTimeStamp"];
-            Assert.True(BitConverter.ToString(newStamp).CompareTo(BitConverter.ToString(stamp)) > 0);
-            Assert.Equal(1, da.ExecuteScalar<int>(new System.Data.SqlServerCe.SqlCeCommand("SELECT COUNT(*) FROM InformationItem WHERE InformationItemID = 'p-2'")));
-            da.Close();
+            // a single item by its GUID, with its properties, in a session of its own
+            InformationManager singleManager = InformationManager.GetNewInstance();
+            var singleReader = new DataLayerCe(dir, "ds.sdf");
+            singleReader.LoadDataOfItem(singleManager.RootItem, 0);
+            IInformationItem single = singleReader.InformationItemByGuid(patient.Guid, true, 0);
+            Assert.Equal("P-1", single.ID);
+            Assert.Equal("Smith", single.GetValue("LastName"));
+        }
+
+        [Fact]
+        public void BatchSaveWritesNewItems()
+        {
+            string dir;
+            DataLayerCe writer = NewDatabase(out dir);
+            writer.BatchSave = true;
+            InformationManager manager = InformationManager.GetNewInstance();
+            IInformationItem group = manager.CreateNewItem(Guid.NewGuid(), "G-1", "Group");
+            manager.AddItem(manager.RootItem, group);
+            for (int i = 0; i < 3; i++)
+            {
+                IInformationItem note = manager.CreateNewItem(Guid.NewGuid(), "N-" + i, "Note");
+                manager.AddItem(group, note);
+                note.SetValue("Text", "note " + i);
+            }
+            Assert.True(writer.SaveData(group, manager.RootItem.Guid));
+            writer.Close();
+
+            InformationManager readerManager = InformationManager.GetNewInstance();
+            new DataLayerCe(dir, "ds.sdf").LoadDataOfItem(readerManager.RootItem, 2);
+            IInformationItem loaded = readerManager.RootItem.GetItem(group.Guid, false);
+            Assert.Equal(3, loaded.SubItems.Count);
+        }
+
+        [Fact]
+        public void AuditLogIsWrittenReadCountedAndCleared()
+        {
+            string dir;
+            DataLayerCe dataLayer = NewDatabase(out dir);
+            InformationManager manager = InformationManager.GetNewInstance();
+            IInformationItem patient = manager.CreateNewItem(Guid.NewGuid(), "P-1", "Patient");
+
+            dataLayer.LogAccesses = false;
+            Assert.True(dataLayer.Log("R", patient, "not logged"));
+            Assert.Equal(0, dataLayer.GetLogRowCount());
+
+            dataLayer.LogAccesses = true;
+            Assert.True(dataLayer.Log("R", patient, "opened"));
+            Assert.True(dataLayer.Log("W", patient, "saved"));
+            Assert.Equal(2, dataLayer.GetLogRowCount());
+            DataTable newest = dataLayer.GetLogData(1);
+            Assert.Single(newest.Rows);
+            Assert.Equal("W", newest.Rows[0]["AccessType"]);
+            Assert.Equal(patient.Guid, newest.Rows[0]["ItemGUID"]);
+            Assert.Equal(2, dataLayer.GetLogData(0).Rows.Count);
+
+            // clearing removes the older entries and logs itself, even with logging off
+            dataLayer.LogAccesses = false;
+            Assert.Equal(2, dataLayer.ClearLogData(DateTime.Now.AddMinutes(1)));
+            Assert.False(dataLayer.LogAccesses);
+            Assert.Equal(1, dataLayer.GetLogRowCount());
+            Assert.Equal("CLEARLOG", dataLayer.GetLogData(0).Rows[0]["AccessType"]);
+        }
+
+        [Fact]
+        public void ConfigurationIsSavedAndReadBack()
+        {
+            string dir;
+            DataLayerCe dataLayer = NewDatabase(out dir);
+            dataLayer.InitialiseConfig();
+            Assert.False(dataLayer.LogAccesses);
+            dataLayer.LogAccesses = true;
+            Assert.True(dataLayer.SaveConfig());
+            dataLayer.Close();
+
+            var another = new DataLayerCe(dir, "ds.sdf");
+            another.InitialiseConfig();
+            Assert.True(another.LogAccesses);
+        }
+
+        [Fact]
+        public void ChangeNotificationSeesAChangeAnotherSessionSaved()
+        {
+            string dir;
+            DataLayerCe writer = NewDatabase(out dir);
+            try
+            {
+                InformationManager.SetActiveInstanceKey("writer");
+                InformationManager writerManager = InformationManager.GetNewInstance();
+                IInformationItem company = writerManager.CreateNewItem(Guid.NewGuid(), "C-1", "Company");
+                writerManager.AddItem(writerManager.RootItem, company);
+                company.SetValue("Name", "Acme");
+                writer.SaveData(company, writerManager.RootItem.Guid);
+
+                // the reading session watches the database, as the program's data layer does
+                InformationManager.SetActiveInstanceKey("reader");
+                InformationManager readerManager = InformationManager.GetNewInstance();
+                var reader = new DataLayerCe(dir, "ds.sdf") { NotificationInterval = 3600000 };
+                reader.LoadDataOfItem(readerManager.RootItem, 2);
+                var notifier = (ChangeNotification)readerManager.ChangeNotifier;
+                var changed = new List<Guid>();
+                readerManager.InformationItemChangedExternally += (sender, e) => changed.AddRange(e.ChangedItems.Select(i => i.Guid));
+
+                notifier.CheckNow();
+                Assert.Empty(changed);
+
+                company.SetValue("Name", "Acme Orthopaedics");
+                writer.SaveData(company, writerManager.RootItem.Guid);
+                notifier.CheckNow();
+                notifier.StopTimer();
+                Assert.Equal(new[] { company.Guid }, changed);
+                Assert.False(readerManager.GetItem(company.Guid).PropertiesPopulated);
+            }
+            finally
+            {
+                InformationManager.SetActiveInstanceKey("");
+            }
         }
     }
 }
