@@ -1,11 +1,5 @@
 using System.Windows;
-using MELTAZA.Documents;
-using MELTAZA.Plugins;
-using MELTAZA.Platform;
-using MELTAZA.Shared;
-using SharedWPF.Editors;
 using System.Windows.Controls;
-using CommonViewModels;
 
 namespace MELTAZA.ELNOREN.Editors
 {

@@ -1,8 +1,6 @@
 using DSPluginAction = MELTAZA.ELNOREN.Plugins.IDSPluginAction;
 using DSPluginActionResponse = MELTAZA.ELNOREN.Plugins.IDSPluginActionResponse;
 using MELTAZA.ELNOREN.Plugins;
-using MELTAZA.Documents;
-using MELTAZA.Plugins;
 
 namespace MELTAZA.ELNOREN.Editors
 {
