@@ -28,6 +28,7 @@ namespace MELTAZA.ELNOREN.Editors
         private bool editorAvailable = true;
         private bool editorEnabled = true;
         private bool isDirtyExplicit;
+        private readonly List<IInformationItem> monitoredItems = new List<IInformationItem>();
         private IInformationItemBindableWrapper bindableItemApplicationState;
         private IInformationItemBindableWrapper bindableItemCompany;
         private IInformationItemBindableWrapper bindableItemPatient;
@@ -670,6 +671,57 @@ namespace MELTAZA.ELNOREN.Editors
             return true;
         }
 
+        /// <summary>
+        /// Watches the item's signable sets: when a set is added or removed (a new version, a
+        /// signature) the bindings are refreshed.
+        /// </summary>
+        protected void MonitorInformationItemForSetChanges(IInformationItem item)
+        {
+            if (item != null && !this.monitoredItems.Contains(item))
+            {
+                this.monitoredItems.Add(item);
+                item.SignableSets.CollectionChanged += (sender, e) => this.UpdateBindingTargets();
+            }
+        }
+
+        /// <summary>
+        /// The active set of the name on the wrapper's item; a new set is made and added when the
+        /// item has none (wasNewSet tells which).
+        /// </summary>
+        protected ISignableSet CreateOrGetSignableSetForBindableItem(IInformationItemBindableWrapper bindableItem, string setName, out bool wasNewSet)
+        {
+            ISignableSet set = bindableItem.InformationItem.GetActiveSetWithName(setName);
+            wasNewSet = set == null;
+            return set ?? bindableItem.InformationItem.CreateAndAddSignableSet(setName);
+        }
+
+        /// <summary>
+        /// For print: collapses the controls that carry no information, the buttons, and (when
+        /// hideEmptyFields) the text fields without text.
+        /// </summary>
+        protected void DetermineInformationVisibility(bool hideEmptyFields = true)
+        {
+            this.DetermineInformationVisibility(this, hideEmptyFields);
+        }
+
+        private void DetermineInformationVisibility(DependencyObject element, bool hideEmptyFields)
+        {
+            TextBox textBox = element as TextBox;
+            if (element is System.Windows.Controls.Primitives.ButtonBase || (hideEmptyFields && textBox != null && string.IsNullOrEmpty(textBox.Text)))
+            {
+                ((UIElement)element).Visibility = Visibility.Collapsed;
+                return;
+            }
+            foreach (object child in LogicalTreeHelper.GetChildren(element))
+            {
+                DependencyObject childElement = child as DependencyObject;
+                if (childElement != null)
+                {
+                    this.DetermineInformationVisibility(childElement, hideEmptyFields);
+                }
+            }
+        }
+
         protected virtual bool InitialisePermissionsUI()
         {
             return true;
@@ -1255,6 +1307,15 @@ namespace MELTAZA.ELNOREN.Editors
             return response == null ? null : response.GetResponseDataValue("Plugin") as IDSPlugin;
         }
 
+        /// <summary>
+        /// Asks the host to activate the plugin of the given ID.
+        /// </summary>
+        public bool RequestActivatePlugin(string pluginID)
+        {
+            IDSPlugin plugin = this.RequestPluginByID(pluginID);
+            return plugin != null && this.RequestActivatePlugin(plugin);
+        }
+
         public bool RequestActivatePlugin(IDSPlugin plugin)
         {
             IDSPluginAction action = this.CreatePluginAction("RequestActivatePlugin");
@@ -1266,7 +1327,7 @@ namespace MELTAZA.ELNOREN.Editors
         /// <summary>
         /// Asks the host to save the item (and its sub-items) now.
         /// </summary>
-        public bool RequestSaveInformationItem(IInformationItem item, bool saveSubItems, bool suppressValidityCheck)
+        public bool RequestSaveInformationItem(IInformationItem item, bool saveSubItems, bool suppressValidityCheck = false)
         {
             IDSPluginAction action = this.CreatePluginAction("RequestSave");
             action.SetActionDataValue("Scope", "Items");
@@ -1363,7 +1424,7 @@ namespace MELTAZA.ELNOREN.Editors
         /// <summary>
         /// Asks the host to select the item in the home navigation.
         /// </summary>
-        protected bool RequestSelectItemInNavigation(Guid itemGuid, bool activateHome)
+        protected bool RequestSelectItemInNavigation(Guid itemGuid, bool activateHome = true)
         {
             IDSPluginAction action = this.CreatePluginAction("RequestSelectItemInNavigation");
             action.SetActionDataValue("ItemGuid", itemGuid);
