@@ -73,6 +73,15 @@ namespace MELTAZA.ELNOREN.Data
         }
 
         /// <summary>
+        /// Populate this object from the given information item: UpdatingMode.All also populates
+        /// the sub-items (as populateSubItems true).
+        /// </summary>
+        public virtual void FromInformationItem(IInformationItem sourceInformationItem, UpdatingMode updatingMode)
+        {
+            FromInformationItem(sourceInformationItem, updatingMode == UpdatingMode.All);
+        }
+
+        /// <summary>
         /// Populate this object from the given information item
         /// - passing on the PropertyChanged events from the information item
         /// </summary>

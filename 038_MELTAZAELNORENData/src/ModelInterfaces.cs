@@ -12,6 +12,7 @@ namespace MELTAZA.ELNOREN.Data
     {
         void FromInformationItem(IInformationItem sourceInformationItem, bool populateSubItems);
         void FromInformationItem(IInformationItem sourceInformationItem, int populateSubItemsDepth = 0);
+        void FromInformationItem(IInformationItem sourceInformationItem, UpdatingMode updatingMode);
         IInformationItem CreateInformationItem(Guid guid, string id);
         bool IsDummyItem { get; set; }
         string ID { get; set; }

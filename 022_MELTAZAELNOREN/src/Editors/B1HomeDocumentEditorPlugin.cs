@@ -1,4 +1,3 @@
-using OBDocumentEditor;
 using MELTAZA.ELNOREN.Plugins;
 using System;
 

@@ -16,11 +16,9 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Documents;
 using System.Windows.Input;
-using InformationManagerHelpers;
 using System.IO.Packaging;
 using System.Windows.Markup;
 using OrderingFormEditor;
-using NoteEditor;
 
 namespace MELTAZA.ELNOREN.Editors
 {

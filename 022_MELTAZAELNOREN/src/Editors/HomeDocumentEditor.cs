@@ -16,11 +16,7 @@ using ZalnoLio;
 using MELTAZA.ELNOREN.Tools;
 using MELTAZA.ELNOREN.Data;
 using MELTAZA.ELNOREN.Plugins;
-using MELTAZA.ELNOREN.Authorisation;
 using MELTAZA.ELNOREN.Forms.Controls.WPF;
-using MELTAZA.ELNOREN.Translation;
-using MELTAZA.ELNOREN.Translation.Interfaces;
-using MELTAZA.ELNOREN.Translation.LegacyImport;
 using static MELTAZA.ELNOREN.Applications.SynoRa;
 using MELTAZA.ELNOREN.Reminder;
 using MELTAZA.ELNOREN.ObSyncMng;
@@ -317,6 +313,113 @@ namespace MELTAZA.ELNOREN.Editors
             get { return false; }
         }
 
+        /// <summary>
+        /// The editor's own task pane context, headed by TaskPaneHeader.
+        /// </summary>
+        protected IOBTaskPaneContext StandardContext
+        {
+            get { return TaskPaneContext; }
+        }
+
+        protected virtual string TaskPaneHeader
+        {
+            get { return DisplayName; }
+        }
+
+        /// <summary>
+        /// Builds the task pane contexts once the lists are loaded; the base heads the standard
+        /// context.
+        /// </summary>
+        protected virtual bool InitialiseTaskPaneContexts()
+        {
+            if (StandardContext != null)
+            {
+                StandardContext.RootItem.DisplayText = TaskPaneHeader;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// A task pane context of the given key, empty (its earlier items are dropped).
+        /// </summary>
+        protected IOBTaskPaneContext CreateTaskPaneContext(string contextKey)
+        {
+            IOBTaskPaneContext context = TaskPaneManager.GetContext(contextKey) ?? TaskPaneManager.AddContext(contextKey);
+            context.RootItem.Items.Clear();
+            return context;
+        }
+
+        /// <summary>
+        /// Asks the host to show the calendar.
+        /// </summary>
+        protected void RequestViewCalendar()
+        {
+            RaiseRequest(CreatePluginAction("RequestViewCalendar"));
+        }
+
+        /// <summary>
+        /// The lists show their entries in bold unless the user's "UseBoldFonts" setting is off.
+        /// </summary>
+        protected bool UseBoldFonts
+        {
+            get { return Convert.ToBoolean(GetSetting("UseBoldFonts", true)); }
+        }
+
+        /// <summary>
+        /// True once the editor is being closed.
+        /// </summary>
+        protected bool IsClosing { get; private set; }
+
+        /// <summary>
+        /// Brings the merged menu items up to date with the editor's state (on activation).
+        /// </summary>
+        protected virtual void UpdateMenuState()
+        {
+        }
+
+        /// <summary>
+        /// The merged menu item of the given name, from the menus the editor gives for merging;
+        /// null when there is none.
+        /// </summary>
+        protected MenuItem GetMergeMenuItem(string name)
+        {
+            foreach (ContextMenu menu in GetMenusForMerging())
+            {
+                MenuItem found = FindMenuItem(menu.Items, name);
+                if (found != null)
+                {
+                    return found;
+                }
+            }
+            return null;
+        }
+
+        private static MenuItem FindMenuItem(ItemCollection items, string name)
+        {
+            foreach (MenuItem item in items.OfType<MenuItem>())
+            {
+                MenuItem found = item.Name == name ? item : FindMenuItem(item.Items, name);
+                if (found != null)
+                {
+                    return found;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Fills a task list item from the item it is about: its owner ID and guid.
+        /// </summary>
+        protected virtual bool SetTaskInformation(IObTasklistItem taskListItem, IInformationItem associatedItem)
+        {
+            if (taskListItem != null && associatedItem != null)
+            {
+                taskListItem.OwnerId = associatedItem.ID;
+                taskListItem.OwnerGuid = associatedItem.Guid;
+            }
+            return true;
+        }
+
 		public override ValidityStatus CheckDataValid(IList<IInformationItem> itemsToValidate, IUserMessages userMessages, bool quickCheck)
 		{
 			return ValidityStatus.Unknown;
@@ -325,6 +428,7 @@ namespace MELTAZA.ELNOREN.Editors
 		public override bool SetActive(IDSPlugin previousActivePlugin)
 		{
 			bool result = base.SetActive(previousActivePlugin);
+			UpdateMenuState();
 
             // Restarting the timer coalesces rapid activations into one selection 500 ms after the
             // last one.
@@ -362,6 +466,7 @@ namespace MELTAZA.ELNOREN.Editors
 
 		public override bool PrepareForClose(string closeScope)
 		{
+			IsClosing = true;
 			if (closeScope == "MainApp")
 			{
 				// The selection is remembered only when the whole application closes, not for
@@ -437,6 +542,8 @@ namespace MELTAZA.ELNOREN.Editors
 			InitialiseReminder();
 
 			InitialiseDynamicEditMenuHandling();
+
+			InitialiseTaskPaneContexts();
 
 			return result;
 		}
@@ -2461,6 +2568,49 @@ namespace MELTAZA.ELNOREN.Editors
 		protected virtual void SetSelectedItemGuid(string key, Guid guid)
 		{
 			this.InformationManager.RootItem.GetItem("ApplicationState", "ApplicationState", false).SetValue(key, guid);
+		}
+
+		/// <summary>
+		/// The item whose guid the application state holds under the key; null for none.
+		/// </summary>
+		protected IInformationItem GetItemFromStateGuid(string key)
+		{
+			IInformationItem state = this.InformationManager.RootItem.GetItem("ApplicationState", "ApplicationState", false);
+			Guid guid = state == null ? Guid.Empty : state.GetValueAsGuid(key, Guid.Empty);
+			return guid == Guid.Empty ? null : this.InformationManager.GetItem(guid);
+		}
+
+		protected IInformationItem GetSelectedCompanyItem()
+		{
+			return GetItemFromStateGuid("SelectedCompanyGuid");
+		}
+
+		protected IInformationItem GetSelectedGroupItem()
+		{
+			return GetItemFromStateGuid("SelectedGroupGuid");
+		}
+
+		protected IInformationItem GetSelectedPatientItem()
+		{
+			return GetItemFromStateGuid("SelectedPatientGuid");
+		}
+
+		protected IInformationItem GetSelectedDeviceItem()
+		{
+			return GetItemFromStateGuid("SelectedDeviceGuid");
+		}
+
+		protected IInformationItem GetSelectedJobItem()
+		{
+			return GetItemFromStateGuid("SelectedJobGuid");
+		}
+
+		/// <summary>
+		/// The active group, else the active company.
+		/// </summary>
+		protected IInformationItem GetActiveGroupItem()
+		{
+			return GetItemFromStateGuid("ActiveGroupGuid") ?? GetItemFromStateGuid("ActiveCompanyGuid");
 		}
 
 		protected virtual void SelectLastSelectedItem()

@@ -4,7 +4,6 @@ using System.Windows;
 using MELTAZA.ELNOREN.Data;
 using MELTAZA.ELNOREN.Plugins;
 using MELTAZA.ELNOREN.Forms.Controls.WPF;
-using Translations;
 
 namespace MELTAZA.ELNOREN.Editors
 {
