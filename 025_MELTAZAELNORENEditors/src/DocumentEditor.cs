@@ -344,11 +344,13 @@ namespace MELTAZA.ELNOREN.Editors
         public IInformationItem RelatedCompanyItem
         {
             get { return this.GetItemOrNull(this.RelatedCompanyItemGuid); }
+            set { this.RelatedCompanyItemGuid = value == null ? Guid.Empty : value.Guid; }
         }
 
         public IInformationItem RelatedPatientItem
         {
             get { return this.GetItemOrNull(this.RelatedPatientItemGuid); }
+            set { this.RelatedPatientItemGuid = value == null ? Guid.Empty : value.Guid; }
         }
 
         public IInformationItem RelatedDeviceItem
@@ -416,6 +418,48 @@ namespace MELTAZA.ELNOREN.Editors
             }
             IInformationItem item = parentItem.GetItem(itemID, itemTypeName, false) ?? this.InformationManager.AddItem(parentItem, itemID, itemTypeName);
             return item == null ? null : item.GetBindableInformationItemWrapper();
+        }
+
+        /// <summary>
+        /// The item whose guid the ApplicationState item holds under the key; null for none.
+        /// </summary>
+        protected IInformationItem GetItemFromStateGuid(string key)
+        {
+            IInformationItem state = this.ApplicationStateItem;
+            return this.GetItemOrNull(state == null ? Guid.Empty : state.GetValueAsGuid(key, Guid.Empty));
+        }
+
+        protected IInformationItem GetSelectedCompanyItem()
+        {
+            return this.GetItemFromStateGuid("SelectedCompanyGuid");
+        }
+
+        protected IInformationItem GetSelectedGroupItem()
+        {
+            return this.GetItemFromStateGuid("SelectedGroupGuid");
+        }
+
+        protected IInformationItem GetSelectedPatientItem()
+        {
+            return this.GetItemFromStateGuid("SelectedPatientGuid");
+        }
+
+        protected IInformationItem GetSelectedDeviceItem()
+        {
+            return this.GetItemFromStateGuid("SelectedDeviceGuid");
+        }
+
+        protected IInformationItem GetSelectedJobItem()
+        {
+            return this.GetItemFromStateGuid("SelectedJobGuid");
+        }
+
+        /// <summary>
+        /// The active group, else the active company.
+        /// </summary>
+        protected IInformationItem GetActiveGroupItem()
+        {
+            return this.GetItemFromStateGuid("ActiveGroupGuid") ?? this.GetItemFromStateGuid("ActiveCompanyGuid");
         }
 
         /// <summary>
@@ -792,9 +836,15 @@ namespace MELTAZA.ELNOREN.Editors
             }
         }
 
+        /// <summary>
+        /// True once the editor has been active since it was initialised.
+        /// </summary>
+        public bool HasBeenActivatedThisSession { get; private set; }
+
         public virtual bool SetActive(IDSPlugin previousActivePlugin)
         {
             this.IsActive = true;
+            this.HasBeenActivatedThisSession = true;
             if (this.AutomaticallyHandleVisibilityOnActivation)
             {
                 this.ShowNow();
@@ -1260,6 +1310,11 @@ namespace MELTAZA.ELNOREN.Editors
             {
                 handler(this, new DSPluginActionEventArgs(action));
             }
+        }
+
+        protected void OnRequestBroadcastToAppInfoPlugins(DSPluginActionEventArgs actionArgs)
+        {
+            this.OnRequestBroadcastToAppInfoPlugins(actionArgs.Action);
         }
 
         protected void OnRequestBroadcastToAppInfoPlugins(IDSPluginAction action)

@@ -350,6 +350,34 @@ namespace MELTAZA.ELNOREN.Editors
         }
 
         /// <summary>
+        /// Asks the host to import the file; the guids of the imported items, or null.
+        /// </summary>
+        protected IList<Guid> RequestImport(string fileName)
+        {
+            IDSPluginAction action = CreatePluginAction("RequestImport");
+            action.SetActionDataValue("FileName", fileName);
+            return RaiseRequest(action).GetResponseDataValue("ImportedItems", null) as IList<Guid>;
+        }
+
+        /// <summary>
+        /// A new order object from the host.
+        /// </summary>
+        protected IOrder RequestOrderInstance()
+        {
+            return RaiseRequest(CreatePluginAction("RequestOrderInstance")).GetResponseDataValue("OrderInstance", null) as IOrder;
+        }
+
+        /// <summary>
+        /// Asks the host to export the component list of the job.
+        /// </summary>
+        protected void ExportComponentList(IInformationItem jobItem)
+        {
+            IDSPluginAction action = CreatePluginAction("RequestExportComponentList");
+            action.SetActionDataValue("Item", jobItem);
+            RaiseRequest(action);
+        }
+
+        /// <summary>
         /// Asks the host to show the calendar.
         /// </summary>
         protected void RequestViewCalendar()
@@ -422,7 +450,7 @@ namespace MELTAZA.ELNOREN.Editors
 
 		public override ValidityStatus CheckDataValid(IList<IInformationItem> itemsToValidate, IUserMessages userMessages, bool quickCheck)
 		{
-			return ValidityStatus.Unknown;
+			return ValidityStatus.NotValidated;
 		}
 
 		public override bool SetActive(IDSPlugin previousActivePlugin)
@@ -2568,49 +2596,6 @@ namespace MELTAZA.ELNOREN.Editors
 		protected virtual void SetSelectedItemGuid(string key, Guid guid)
 		{
 			this.InformationManager.RootItem.GetItem("ApplicationState", "ApplicationState", false).SetValue(key, guid);
-		}
-
-		/// <summary>
-		/// The item whose guid the application state holds under the key; null for none.
-		/// </summary>
-		protected IInformationItem GetItemFromStateGuid(string key)
-		{
-			IInformationItem state = this.InformationManager.RootItem.GetItem("ApplicationState", "ApplicationState", false);
-			Guid guid = state == null ? Guid.Empty : state.GetValueAsGuid(key, Guid.Empty);
-			return guid == Guid.Empty ? null : this.InformationManager.GetItem(guid);
-		}
-
-		protected IInformationItem GetSelectedCompanyItem()
-		{
-			return GetItemFromStateGuid("SelectedCompanyGuid");
-		}
-
-		protected IInformationItem GetSelectedGroupItem()
-		{
-			return GetItemFromStateGuid("SelectedGroupGuid");
-		}
-
-		protected IInformationItem GetSelectedPatientItem()
-		{
-			return GetItemFromStateGuid("SelectedPatientGuid");
-		}
-
-		protected IInformationItem GetSelectedDeviceItem()
-		{
-			return GetItemFromStateGuid("SelectedDeviceGuid");
-		}
-
-		protected IInformationItem GetSelectedJobItem()
-		{
-			return GetItemFromStateGuid("SelectedJobGuid");
-		}
-
-		/// <summary>
-		/// The active group, else the active company.
-		/// </summary>
-		protected IInformationItem GetActiveGroupItem()
-		{
-			return GetItemFromStateGuid("ActiveGroupGuid") ?? GetItemFromStateGuid("ActiveCompanyGuid");
 		}
 
 		protected virtual void SelectLastSelectedItem()
