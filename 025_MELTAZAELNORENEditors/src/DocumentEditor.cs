@@ -280,6 +280,14 @@ namespace MELTAZA.ELNOREN.Editors
         /// <summary>
         /// Tells the host that a status value changed (e.g. "EditorAvailability").
         /// </summary>
+        public void ReportStatusChanged(string statusName, object statusValue)
+        {
+            IDSPluginAction action = this.CreatePluginAction("ReportStatusChanged");
+            action.SetActionDataValue("Status", statusName);
+            action.SetActionDataValue("Value", statusValue);
+            this.OnActionOccurred(new DSPluginActionEventArgs(action));
+        }
+
         public void ReportStatusChanged(string statusName)
         {
             IDSPluginAction action = this.CreatePluginAction("ReportStatusChanged");

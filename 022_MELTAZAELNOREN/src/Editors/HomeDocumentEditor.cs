@@ -1804,13 +1804,21 @@ namespace MELTAZA.ELNOREN.Editors
 			UpdateViewableItemTasksForSubItems(viewableCompanies);
 		}
 
-		protected virtual void UpdateViewableItemTasksForSubItems(IViewableItem parentViewableItem, bool recursive = true, bool whereExpandedOnly = true)
+		protected virtual void UpdateViewableItemTasksForSubItems(IViewableItem parentViewableItem, bool recursive = true, bool whereExpandedOnly = true, bool handlePropertyChanged = false)
 		{
 			if (parentViewableItem != null)
 			{
 				foreach (IViewableItem childViewableItem in parentViewableItem.SubItems)
 				{
 					UpdateViewableItemTasksForItem(childViewableItem);
+
+					// When asked, an item expanded later gets the tasks of its sub items then.
+					INotifyPropertyChanged notifyingChild = childViewableItem as INotifyPropertyChanged;
+					if (handlePropertyChanged && notifyingChild != null)
+					{
+						notifyingChild.PropertyChanged -= ViewableItemExpanded_PropertyChanged;
+						notifyingChild.PropertyChanged += ViewableItemExpanded_PropertyChanged;
+					}
 
 					if (recursive)
 					{
@@ -1822,6 +1830,15 @@ namespace MELTAZA.ELNOREN.Editors
 				}
 			}
 
+		}
+
+		private void ViewableItemExpanded_PropertyChanged(object sender, PropertyChangedEventArgs e)
+		{
+			IViewableItem viewableItem = sender as IViewableItem;
+			if (e.PropertyName == "IsExpanded" && viewableItem != null && viewableItem.IsExpanded)
+			{
+				UpdateViewableItemTasksForSubItems(viewableItem, false);
+			}
 		}
 
 		private void UpdateViewableItemTasksForItem(IViewableItem item)
@@ -3096,7 +3113,7 @@ namespace MELTAZA.ELNOREN.Editors
 			return null;
 		}
 
-		protected virtual IInformationItem AddJob(DeviceViewableItem deviceViewableItem, bool addedExplicitlyByUser, string documentType = null, bool quickCreate = false)
+		protected virtual IInformationItem AddJob(DeviceViewableItem deviceViewableItem, bool addedExplicitlyByUser, string documentType = null, bool quickCreate = false, bool openJobEditorWhenFinished = true)
 		{
 			IInformationItem newJobInformationItem = null;
 
@@ -3127,7 +3144,10 @@ namespace MELTAZA.ELNOREN.Editors
 				if (addedExplicitlyByUser)
 				{
 					SelectItem(newJob.Guid);
-					RequestShowItemAdminDetails(newJob.Guid);
+					if (openJobEditorWhenFinished)
+					{
+						RequestShowItemAdminDetails(newJob.Guid);
+					}
 				}
 				else
 				{
