@@ -1555,8 +1555,8 @@ namespace MELTAZA.ELNOREN.Editors
         /// </summary>
         protected void ExportItem(IInformationItem item)
         {
-            IDSPluginAction action = this.CreatePluginAction("RequestExportItem");
-            action.SetActionDataValue("Item", item);
+            IDSPluginAction action = this.CreatePluginAction("RequestExport");
+            action.SetActionDataValue("Items", new List<IInformationItem> { item });
             this.RaiseRequest(action);
         }
 

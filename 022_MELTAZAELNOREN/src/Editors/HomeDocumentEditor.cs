@@ -354,9 +354,9 @@ namespace MELTAZA.ELNOREN.Editors
         /// </summary>
         protected IList<Guid> RequestImport(string fileName)
         {
-            IDSPluginAction action = CreatePluginAction("RequestImport");
-            action.SetActionDataValue("FileName", fileName);
-            return RaiseRequest(action).GetResponseDataValue("ImportedItems", null) as IList<Guid>;
+            IDSPluginAction action = CreatePluginAction("RequestImportFile");
+            action.SetActionDataValue("Filename", fileName);
+            return RaiseRequest(action).GetResponseDataValue("ImportedItemGUIDs", null) as IList<Guid>;
         }
 
         /// <summary>
@@ -373,7 +373,7 @@ namespace MELTAZA.ELNOREN.Editors
         protected void ExportComponentList(IInformationItem jobItem)
         {
             IDSPluginAction action = CreatePluginAction("RequestExportComponentList");
-            action.SetActionDataValue("Item", jobItem);
+            action.SetActionDataValue("Items", new List<IInformationItem> { jobItem });
             RaiseRequest(action);
         }
 
