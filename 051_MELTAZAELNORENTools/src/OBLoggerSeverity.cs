@@ -72,8 +72,12 @@ namespace MELTAZA.ELNOREN.Tools
 
         public static class LogSeverityLevels
         {
+            public const int Debug = OBLoggerSeverity.Debug;
             public const int Information = OBLoggerSeverity.Info;
+            public const int Informational = OBLoggerSeverity.Info;
             public const int Error = OBLoggerSeverity.Error;
+            public const int Severe = OBLoggerSeverity.Error;
+            public const int Fatal = OBLoggerSeverity.Error;
         }
 
         public static class DiagnosticLevels

@@ -18,6 +18,7 @@ using MELTAZA.ELNOREN.Data;
 using MELTAZA.ELNOREN.Plugins;
 using MELTAZA.ELNOREN.Forms.Controls.WPF;
 using static MELTAZA.ELNOREN.Applications.SynoRa;
+using static MELTAZA.ELNOREN.Tools.OBLogger;
 using MELTAZA.ELNOREN.Reminder;
 using MELTAZA.ELNOREN.ObSyncMng;
 
@@ -3951,7 +3952,7 @@ namespace MELTAZA.ELNOREN.Editors
 				}
 				catch (Exception ex)
 				{
-					Tools.OBLogger.WriteOBLog("Synchronization", ex.Message, Tools.LogSeverityLevels.Fatal);
+					Tools.OBLogger.WriteOBLog("Synchronization", ex.Message, Tools.OBLogger.LogSeverityLevels.Fatal);
 				}
 			}
 			else
