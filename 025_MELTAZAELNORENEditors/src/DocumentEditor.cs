@@ -28,6 +28,7 @@ namespace MELTAZA.ELNOREN.Editors
         private bool editorAvailable = true;
         private bool editorEnabled = true;
         private bool isDirtyExplicit;
+        private readonly List<IInformationItem> monitoredItems = new List<IInformationItem>();
         private IInformationItemBindableWrapper bindableItemApplicationState;
         private IInformationItemBindableWrapper bindableItemCompany;
         private IInformationItemBindableWrapper bindableItemPatient;
@@ -279,6 +280,14 @@ namespace MELTAZA.ELNOREN.Editors
         /// <summary>
         /// Tells the host that a status value changed (e.g. "EditorAvailability").
         /// </summary>
+        public void ReportStatusChanged(string statusName, object statusValue)
+        {
+            IDSPluginAction action = this.CreatePluginAction("ReportStatusChanged");
+            action.SetActionDataValue("Status", statusName);
+            action.SetActionDataValue("Value", statusValue);
+            this.OnActionOccurred(new DSPluginActionEventArgs(action));
+        }
+
         public void ReportStatusChanged(string statusName)
         {
             IDSPluginAction action = this.CreatePluginAction("ReportStatusChanged");
@@ -343,11 +352,13 @@ namespace MELTAZA.ELNOREN.Editors
         public IInformationItem RelatedCompanyItem
         {
             get { return this.GetItemOrNull(this.RelatedCompanyItemGuid); }
+            set { this.RelatedCompanyItemGuid = value == null ? Guid.Empty : value.Guid; }
         }
 
         public IInformationItem RelatedPatientItem
         {
             get { return this.GetItemOrNull(this.RelatedPatientItemGuid); }
+            set { this.RelatedPatientItemGuid = value == null ? Guid.Empty : value.Guid; }
         }
 
         public IInformationItem RelatedDeviceItem
@@ -415,6 +426,48 @@ namespace MELTAZA.ELNOREN.Editors
             }
             IInformationItem item = parentItem.GetItem(itemID, itemTypeName, false) ?? this.InformationManager.AddItem(parentItem, itemID, itemTypeName);
             return item == null ? null : item.GetBindableInformationItemWrapper();
+        }
+
+        /// <summary>
+        /// The item whose guid the ApplicationState item holds under the key; null for none.
+        /// </summary>
+        protected IInformationItem GetItemFromStateGuid(string key)
+        {
+            IInformationItem state = this.ApplicationStateItem;
+            return this.GetItemOrNull(state == null ? Guid.Empty : state.GetValueAsGuid(key, Guid.Empty));
+        }
+
+        protected IInformationItem GetSelectedCompanyItem()
+        {
+            return this.GetItemFromStateGuid("SelectedCompanyGuid");
+        }
+
+        protected IInformationItem GetSelectedGroupItem()
+        {
+            return this.GetItemFromStateGuid("SelectedGroupGuid");
+        }
+
+        protected IInformationItem GetSelectedPatientItem()
+        {
+            return this.GetItemFromStateGuid("SelectedPatientGuid");
+        }
+
+        protected IInformationItem GetSelectedDeviceItem()
+        {
+            return this.GetItemFromStateGuid("SelectedDeviceGuid");
+        }
+
+        protected IInformationItem GetSelectedJobItem()
+        {
+            return this.GetItemFromStateGuid("SelectedJobGuid");
+        }
+
+        /// <summary>
+        /// The active group, else the active company.
+        /// </summary>
+        protected IInformationItem GetActiveGroupItem()
+        {
+            return this.GetItemFromStateGuid("ActiveGroupGuid") ?? this.GetItemFromStateGuid("ActiveCompanyGuid");
         }
 
         /// <summary>
@@ -670,6 +723,57 @@ namespace MELTAZA.ELNOREN.Editors
             return true;
         }
 
+        /// <summary>
+        /// Watches the item's signable sets: when a set is added or removed (a new version, a
+        /// signature) the bindings are refreshed.
+        /// </summary>
+        protected void MonitorInformationItemForSetChanges(IInformationItem item)
+        {
+            if (item != null && !this.monitoredItems.Contains(item))
+            {
+                this.monitoredItems.Add(item);
+                item.SignableSets.CollectionChanged += (sender, e) => this.UpdateBindingTargets();
+            }
+        }
+
+        /// <summary>
+        /// The active set of the name on the wrapper's item; a new set is made and added when the
+        /// item has none (wasNewSet tells which).
+        /// </summary>
+        protected ISignableSet CreateOrGetSignableSetForBindableItem(IInformationItemBindableWrapper bindableItem, string setName, out bool wasNewSet)
+        {
+            ISignableSet set = bindableItem.InformationItem.GetActiveSetWithName(setName);
+            wasNewSet = set == null;
+            return set ?? bindableItem.InformationItem.CreateAndAddSignableSet(setName);
+        }
+
+        /// <summary>
+        /// For print: collapses the controls that carry no information, the buttons, and (when
+        /// hideEmptyFields) the text fields without text.
+        /// </summary>
+        protected void DetermineInformationVisibility(bool hideEmptyFields = true)
+        {
+            this.DetermineInformationVisibility(this, hideEmptyFields);
+        }
+
+        private void DetermineInformationVisibility(DependencyObject element, bool hideEmptyFields)
+        {
+            TextBox textBox = element as TextBox;
+            if (element is System.Windows.Controls.Primitives.ButtonBase || (hideEmptyFields && textBox != null && string.IsNullOrEmpty(textBox.Text)))
+            {
+                ((UIElement)element).Visibility = Visibility.Collapsed;
+                return;
+            }
+            foreach (object child in LogicalTreeHelper.GetChildren(element))
+            {
+                DependencyObject childElement = child as DependencyObject;
+                if (childElement != null)
+                {
+                    this.DetermineInformationVisibility(childElement, hideEmptyFields);
+                }
+            }
+        }
+
         protected virtual bool InitialisePermissionsUI()
         {
             return true;
@@ -740,9 +844,15 @@ namespace MELTAZA.ELNOREN.Editors
             }
         }
 
+        /// <summary>
+        /// True once the editor has been active since it was initialised.
+        /// </summary>
+        public bool HasBeenActivatedThisSession { get; private set; }
+
         public virtual bool SetActive(IDSPlugin previousActivePlugin)
         {
             this.IsActive = true;
+            this.HasBeenActivatedThisSession = true;
             if (this.AutomaticallyHandleVisibilityOnActivation)
             {
                 this.ShowNow();
@@ -1210,6 +1320,11 @@ namespace MELTAZA.ELNOREN.Editors
             }
         }
 
+        protected void OnRequestBroadcastToAppInfoPlugins(DSPluginActionEventArgs actionArgs)
+        {
+            this.OnRequestBroadcastToAppInfoPlugins(actionArgs.Action);
+        }
+
         protected void OnRequestBroadcastToAppInfoPlugins(IDSPluginAction action)
         {
             EventHandler<DSPluginActionEventArgs> handler = this.RequestBroadcastToAppInfoPlugins;
@@ -1255,6 +1370,15 @@ namespace MELTAZA.ELNOREN.Editors
             return response == null ? null : response.GetResponseDataValue("Plugin") as IDSPlugin;
         }
 
+        /// <summary>
+        /// Asks the host to activate the plugin of the given ID.
+        /// </summary>
+        public bool RequestActivatePlugin(string pluginID)
+        {
+            IDSPlugin plugin = this.RequestPluginByID(pluginID);
+            return plugin != null && this.RequestActivatePlugin(plugin);
+        }
+
         public bool RequestActivatePlugin(IDSPlugin plugin)
         {
             IDSPluginAction action = this.CreatePluginAction("RequestActivatePlugin");
@@ -1266,7 +1390,7 @@ namespace MELTAZA.ELNOREN.Editors
         /// <summary>
         /// Asks the host to save the item (and its sub-items) now.
         /// </summary>
-        public bool RequestSaveInformationItem(IInformationItem item, bool saveSubItems, bool suppressValidityCheck)
+        public bool RequestSaveInformationItem(IInformationItem item, bool saveSubItems, bool suppressValidityCheck = false)
         {
             IDSPluginAction action = this.CreatePluginAction("RequestSave");
             action.SetActionDataValue("Scope", "Items");
@@ -1363,7 +1487,7 @@ namespace MELTAZA.ELNOREN.Editors
         /// <summary>
         /// Asks the host to select the item in the home navigation.
         /// </summary>
-        protected bool RequestSelectItemInNavigation(Guid itemGuid, bool activateHome)
+        protected bool RequestSelectItemInNavigation(Guid itemGuid, bool activateHome = true)
         {
             IDSPluginAction action = this.CreatePluginAction("RequestSelectItemInNavigation");
             action.SetActionDataValue("ItemGuid", itemGuid);
@@ -1431,8 +1555,8 @@ namespace MELTAZA.ELNOREN.Editors
         /// </summary>
         protected void ExportItem(IInformationItem item)
         {
-            IDSPluginAction action = this.CreatePluginAction("RequestExportItem");
-            action.SetActionDataValue("Item", item);
+            IDSPluginAction action = this.CreatePluginAction("RequestExport");
+            action.SetActionDataValue("Items", new List<IInformationItem> { item });
             this.RaiseRequest(action);
         }
 

@@ -19,7 +19,6 @@ using System.Windows.Input;
 using System.IO.Packaging;
 using System.Windows.Markup;
 using OrderingFormEditor;
-using NoteEditor;
 
 namespace MELTAZA.ELNOREN.Editors
 {

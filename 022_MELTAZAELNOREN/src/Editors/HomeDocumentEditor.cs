@@ -16,12 +16,9 @@ using ZalnoLio;
 using MELTAZA.ELNOREN.Tools;
 using MELTAZA.ELNOREN.Data;
 using MELTAZA.ELNOREN.Plugins;
-using MELTAZA.ELNOREN.Authorisation;
 using MELTAZA.ELNOREN.Forms.Controls.WPF;
-using MELTAZA.ELNOREN.Translation;
-using MELTAZA.ELNOREN.Translation.Interfaces;
-using MELTAZA.ELNOREN.Translation.LegacyImport;
 using static MELTAZA.ELNOREN.Applications.SynoRa;
+using static MELTAZA.ELNOREN.Tools.OBLogger;
 using MELTAZA.ELNOREN.Reminder;
 using MELTAZA.ELNOREN.ObSyncMng;
 
@@ -317,14 +314,150 @@ namespace MELTAZA.ELNOREN.Editors
             get { return false; }
         }
 
+        /// <summary>
+        /// The editor's own task pane context, headed by TaskPaneHeader.
+        /// </summary>
+        protected IOBTaskPaneContext StandardContext
+        {
+            get { return TaskPaneContext; }
+        }
+
+        protected virtual string TaskPaneHeader
+        {
+            get { return DisplayName; }
+        }
+
+        /// <summary>
+        /// Builds the task pane contexts once the lists are loaded; the base heads the standard
+        /// context.
+        /// </summary>
+        protected virtual bool InitialiseTaskPaneContexts()
+        {
+            if (StandardContext != null)
+            {
+                StandardContext.RootItem.DisplayText = TaskPaneHeader;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// A task pane context of the given key, empty (its earlier items are dropped).
+        /// </summary>
+        protected IOBTaskPaneContext CreateTaskPaneContext(string contextKey)
+        {
+            IOBTaskPaneContext context = TaskPaneManager.GetContext(contextKey) ?? TaskPaneManager.AddContext(contextKey);
+            context.RootItem.Items.Clear();
+            return context;
+        }
+
+        /// <summary>
+        /// Asks the host to import the file; the guids of the imported items, or null.
+        /// </summary>
+        protected IList<Guid> RequestImport(string fileName)
+        {
+            IDSPluginAction action = CreatePluginAction("RequestImportFile");
+            action.SetActionDataValue("Filename", fileName);
+            return RaiseRequest(action).GetResponseDataValue("ImportedItemGUIDs", null) as IList<Guid>;
+        }
+
+        /// <summary>
+        /// A new order object from the host.
+        /// </summary>
+        protected IOrder RequestOrderInstance()
+        {
+            return RaiseRequest(CreatePluginAction("RequestOrderInstance")).GetResponseDataValue("OrderInstance", null) as IOrder;
+        }
+
+        /// <summary>
+        /// Asks the host to export the component list of the job.
+        /// </summary>
+        protected void ExportComponentList(IInformationItem jobItem)
+        {
+            IDSPluginAction action = CreatePluginAction("RequestExportComponentList");
+            action.SetActionDataValue("Items", new List<IInformationItem> { jobItem });
+            RaiseRequest(action);
+        }
+
+        /// <summary>
+        /// Asks the host to show the calendar.
+        /// </summary>
+        protected void RequestViewCalendar()
+        {
+            RaiseRequest(CreatePluginAction("RequestViewCalendar"));
+        }
+
+        /// <summary>
+        /// The lists show their entries in bold unless the user's "UseBoldFonts" setting is off.
+        /// </summary>
+        protected bool UseBoldFonts
+        {
+            get { return Convert.ToBoolean(GetSetting("UseBoldFonts", true)); }
+        }
+
+        /// <summary>
+        /// True once the editor is being closed.
+        /// </summary>
+        protected bool IsClosing { get; private set; }
+
+        /// <summary>
+        /// Brings the merged menu items up to date with the editor's state (on activation).
+        /// </summary>
+        protected virtual void UpdateMenuState()
+        {
+        }
+
+        /// <summary>
+        /// The merged menu item of the given name, from the menus the editor gives for merging;
+        /// null when there is none.
+        /// </summary>
+        protected MenuItem GetMergeMenuItem(string name)
+        {
+            foreach (ContextMenu menu in GetMenusForMerging())
+            {
+                MenuItem found = FindMenuItem(menu.Items, name);
+                if (found != null)
+                {
+                    return found;
+                }
+            }
+            return null;
+        }
+
+        private static MenuItem FindMenuItem(ItemCollection items, string name)
+        {
+            foreach (MenuItem item in items.OfType<MenuItem>())
+            {
+                MenuItem found = item.Name == name ? item : FindMenuItem(item.Items, name);
+                if (found != null)
+                {
+                    return found;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Fills a task list item from the item it is about: its owner ID and guid.
+        /// </summary>
+        protected virtual bool SetTaskInformation(IObTasklistItem taskListItem, IInformationItem associatedItem)
+        {
+            if (taskListItem != null && associatedItem != null)
+            {
+                taskListItem.OwnerId = associatedItem.ID;
+                taskListItem.OwnerGuid = associatedItem.Guid;
+            }
+            return true;
+        }
+
 		public override ValidityStatus CheckDataValid(IList<IInformationItem> itemsToValidate, IUserMessages userMessages, bool quickCheck)
 		{
-			return ValidityStatus.Unknown;
+			return ValidityStatus.NotValidated;
 		}
 
 		public override bool SetActive(IDSPlugin previousActivePlugin)
 		{
 			bool result = base.SetActive(previousActivePlugin);
+			UpdateMenuState();
 
             // Restarting the timer coalesces rapid activations into one selection 500 ms after the
             // last one.
@@ -362,6 +495,7 @@ namespace MELTAZA.ELNOREN.Editors
 
 		public override bool PrepareForClose(string closeScope)
 		{
+			IsClosing = true;
 			if (closeScope == "MainApp")
 			{
 				// The selection is remembered only when the whole application closes, not for
@@ -437,6 +571,8 @@ namespace MELTAZA.ELNOREN.Editors
 			InitialiseReminder();
 
 			InitialiseDynamicEditMenuHandling();
+
+			InitialiseTaskPaneContexts();
 
 			return result;
 		}
@@ -1669,13 +1805,21 @@ namespace MELTAZA.ELNOREN.Editors
 			UpdateViewableItemTasksForSubItems(viewableCompanies);
 		}
 
-		protected virtual void UpdateViewableItemTasksForSubItems(IViewableItem parentViewableItem, bool recursive = true, bool whereExpandedOnly = true)
+		protected virtual void UpdateViewableItemTasksForSubItems(IViewableItem parentViewableItem, bool recursive = true, bool whereExpandedOnly = true, bool handlePropertyChanged = false)
 		{
 			if (parentViewableItem != null)
 			{
 				foreach (IViewableItem childViewableItem in parentViewableItem.SubItems)
 				{
 					UpdateViewableItemTasksForItem(childViewableItem);
+
+					// When asked, an item expanded later gets the tasks of its sub items then.
+					INotifyPropertyChanged notifyingChild = childViewableItem as INotifyPropertyChanged;
+					if (handlePropertyChanged && notifyingChild != null)
+					{
+						notifyingChild.PropertyChanged -= ViewableItemExpanded_PropertyChanged;
+						notifyingChild.PropertyChanged += ViewableItemExpanded_PropertyChanged;
+					}
 
 					if (recursive)
 					{
@@ -1687,6 +1831,15 @@ namespace MELTAZA.ELNOREN.Editors
 				}
 			}
 
+		}
+
+		private void ViewableItemExpanded_PropertyChanged(object sender, PropertyChangedEventArgs e)
+		{
+			IViewableItem viewableItem = sender as IViewableItem;
+			if (e.PropertyName == "IsExpanded" && viewableItem != null && viewableItem.IsExpanded)
+			{
+				UpdateViewableItemTasksForSubItems(viewableItem, false);
+			}
 		}
 
 		private void UpdateViewableItemTasksForItem(IViewableItem item)
@@ -2961,7 +3114,7 @@ namespace MELTAZA.ELNOREN.Editors
 			return null;
 		}
 
-		protected virtual IInformationItem AddJob(DeviceViewableItem deviceViewableItem, bool addedExplicitlyByUser, string documentType = null, bool quickCreate = false)
+		protected virtual IInformationItem AddJob(DeviceViewableItem deviceViewableItem, bool addedExplicitlyByUser, string documentType = null, bool quickCreate = false, bool openJobEditorWhenFinished = true)
 		{
 			IInformationItem newJobInformationItem = null;
 
@@ -2992,7 +3145,10 @@ namespace MELTAZA.ELNOREN.Editors
 				if (addedExplicitlyByUser)
 				{
 					SelectItem(newJob.Guid);
-					RequestShowItemAdminDetails(newJob.Guid);
+					if (openJobEditorWhenFinished)
+					{
+						RequestShowItemAdminDetails(newJob.Guid);
+					}
 				}
 				else
 				{
@@ -3796,7 +3952,7 @@ namespace MELTAZA.ELNOREN.Editors
 				}
 				catch (Exception ex)
 				{
-					Tools.OBLogger.WriteOBLog("Synchronization", ex.Message, Tools.LogSeverityLevels.Fatal);
+					Tools.OBLogger.WriteOBLog("Synchronization", ex.Message, Tools.OBLogger.LogSeverityLevels.Fatal);
 				}
 			}
 			else
