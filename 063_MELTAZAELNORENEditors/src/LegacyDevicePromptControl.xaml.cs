@@ -1,5 +1,4 @@
 using MELTAZA.ELNOREN.Data;
-using QVCouch.DB.Blob;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

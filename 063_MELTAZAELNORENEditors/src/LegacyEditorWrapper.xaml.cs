@@ -22,7 +22,6 @@ using MELTAZA.ELNOREN.Plugins;
 using MELTAZA.ELNOREN.Forms;
 using MELTAZA.ELNOREN.Forms.Controls;
 using MELTAZA.ELNOREN.Tools;
-using MELTAZA.ELNOREN.Interactivity;
 
 using Control = System.Windows.Forms.Control;
 using ContextMenu = System.Windows.Controls.ContextMenu;

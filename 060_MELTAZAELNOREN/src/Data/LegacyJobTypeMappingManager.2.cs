@@ -1,9 +1,5 @@
-using LegacyEditorWrapper;
-using Translations;
 using System.Xml.Serialization;
-using RalleRexType;
 using System.Windows.Forms;
-using OBTaskPaneInterfaces;
 
 namespace MELTAZA.ELNOREN.Data
 {

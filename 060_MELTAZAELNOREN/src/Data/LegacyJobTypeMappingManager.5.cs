@@ -1,4 +1,3 @@
-using MELTAZA.ELNOREN.Data.Translation;
 using System;
 
 namespace MELTAZA.ELNOREN.Data

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using RalleRexObjects;
 
 namespace MELTAZA.ELNOREN.Data
 {
@@ -9,7 +8,7 @@ namespace MELTAZA.ELNOREN.Data
     /// Holds one query at a time: set the query properties, call one of the Update methods, then
     /// read the results back; ClearCurrentQuery resets everything except Mappings.
     /// </summary>
-    public class LegacyJobTypeMappingManager
+    public partial class LegacyJobTypeMappingManager
     {
         public IList<LegacyApplicationDefinition> InstalledLegacyApplications { get; set; }
         public IList<LegacyEditorDefinition> LegacyEditorDefinitions { get; set; }

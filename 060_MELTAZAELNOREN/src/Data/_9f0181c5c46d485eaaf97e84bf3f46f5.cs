@@ -521,7 +521,7 @@ namespace MELTAZA.ELNOREN.Data
 
         /// <summary>
         /// Returns a path relative to the working directory, below
-        /// DataStation/Plugins/AboutFormplugin, or null. For Paula, MovoPauls and Ted version 1.0
+        /// DataStation/Plugins/AboutFormplugin, or null. For Paula, MovoPaula and Ted version 1.0
         /// the path is null, while the class name below is still set. Callers must treat a null
         /// path as "no details plugin".
         /// </summary>
@@ -552,7 +552,7 @@ namespace MELTAZA.ELNOREN.Data
                     }
                     break;
 
-                case "MovoPauls":
+                case "MovoPaula":
                     if (legacyApplicationDefinition.AppVersion != "1.0")
                     {
                         fixedPluginPath = Path.Combine(pluginPath, "MovoDetails.dll");
@@ -614,7 +614,7 @@ namespace MELTAZA.ELNOREN.Data
                     fixedPluginClassPath = "MELTAZA.ELNOREN.Tools.PaulaDetails";
                     break;
 
-                case "MovoPauls":
+                case "MovoPaula":
                     fixedPluginClassPath = "MELTAZA.ELNOREN.Tools.MovoDetails";
                     break;
 

@@ -2,11 +2,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
-using MELTAZA.ELNOREN.Data.Site;
-using MELTAZA.Omnidata.RuleSystem;
-using MELTAZA.Omnidata.BackOfficeInterfaces;
-using OBLogger;
-using OBFileUtilities;
 
 namespace MELTAZA.ELNOREN.Plugins
 {
@@ -164,7 +159,7 @@ namespace MELTAZA.ELNOREN.Plugins
                     }
                     if (rbCosmeticEndo.IsChecked == true)
                     {
-                        DeviceTypeParameters.Add("CosmeticExo");
+                        DeviceTypeParameters.Add("CosmeticEndo");
                     }
                 }
             }
