@@ -18,6 +18,7 @@ using System.Windows.Forms.Integration;
 using System.Windows.Forms;
 
 using MELTAZA.ELNOREN.Data;
+using MELTAZA.ELNOREN.Data.Models;
 using MELTAZA.ELNOREN.Plugins;
 using MELTAZA.ELNOREN.Forms;
 using MELTAZA.ELNOREN.Forms.Controls;
@@ -330,23 +331,23 @@ namespace MELTAZA.ELNOREN.Editors
 
         private ValidityStatus ConvertLegacyStatus(MELTAZA.ELNOREN.Forms.ValidStatus legacyStatus)
         {
-            ValidityStatus actualStatus = ValidityStatus.NotSpecified;
+            ValidityStatus actualStatus = ValidityStatus.NotValidated;
             switch (legacyStatus)
             {
                 case MELTAZA.ELNOREN.Forms.ValidStatus.NotSpecified:
-                    actualStatus = ValidityStatus.NotSpecified;
+                    actualStatus = ValidityStatus.NotValidated;
                     break;
                 case MELTAZA.ELNOREN.Forms.ValidStatus.Valid: 
                     actualStatus = ValidityStatus.Valid;
                     break;
                 case MELTAZA.ELNOREN.Forms.ValidStatus.Warn1: 
-                    actualStatus = ValidityStatus.Warning;
+                    actualStatus = ValidityStatus.ValidityWarning;
                     break;
                 case MELTAZA.ELNOREN.Forms.ValidStatus.Error: 
-                    actualStatus = ValidityStatus.Error;
+                    actualStatus = ValidityStatus.Invalid;
                     break;
                 case MELTAZA.ELNOREN.Forms.ValidStatus.ErrorContinue: 
-                    actualStatus = ValidityStatus.ErrorContinue; 
+                    actualStatus = ValidityStatus.ValidityStrongWarning; 
                     break;               
             }
             return actualStatus;
@@ -358,19 +359,19 @@ namespace MELTAZA.ELNOREN.Editors
                 MELTAZA.ELNOREN.Forms.ValidStatus.NotSpecified;
             switch (status)
             {
-                case ValidityStatus.NotSpecified:
+                case ValidityStatus.NotValidated:
                     legacyStatus = MELTAZA.ELNOREN.Forms.ValidStatus.NotSpecified;
                     break;
                 case ValidityStatus.Valid:
                     legacyStatus = MELTAZA.ELNOREN.Forms.ValidStatus.Valid;
                     break;
-                case ValidityStatus.Warning:
+                case ValidityStatus.ValidityWarning:
                     legacyStatus = MELTAZA.ELNOREN.Forms.ValidStatus.Warn1;
                     break;
-                case ValidityStatus.Error:
+                case ValidityStatus.Invalid:
                     legacyStatus = MELTAZA.ELNOREN.Forms.ValidStatus.Error;
                     break;
-                case ValidityStatus.ErrorContinue:
+                case ValidityStatus.ValidityStrongWarning:
                     legacyStatus = MELTAZA.ELNOREN.Forms.ValidStatus.ErrorContinue;
                     break;
             }
@@ -1778,7 +1779,7 @@ namespace MELTAZA.ELNOREN.Editors
                         if (valueSetFromTypeItem != null)
                         {
                             valueSetFromTypeItem.EnsurePropertiesArePopulated();
-                            LibraryValueSet newValueSet = new LibraryValueSet();
+                            Data.LibraryValueSet newValueSet = new Data.LibraryValueSet();
                             newValueSet.LibraryValueSetName = valueSetFromTypeItem.ID;
                             newValueSet.LibraryValueSetType = valueSetTypeItem.ID;
                             foreach (IItemProperty property in valueSetFromTypeItem.Properties.Values)
@@ -1811,7 +1812,7 @@ namespace MELTAZA.ELNOREN.Editors
                     foreach (IInformationItem valueSetItem in valueSetType.FindMatchingItems(null, "LibraryValueSet", false))
                     {
                         valueSetItem.EnsurePropertiesArePopulated();
-                        LibraryValueSet newValueSet = new LibraryValueSet();
+                        Data.LibraryValueSet newValueSet = new Data.LibraryValueSet();
                         newValueSet.LibraryValueSetName = valueSetItem.ID;
                         newValueSet.LibraryValueSetType = valueSetType.ID;
                         e.LibraryValueSetsReturned.Add(newValueSet);
