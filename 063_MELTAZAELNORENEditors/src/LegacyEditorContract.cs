@@ -272,6 +272,11 @@ namespace MELTAZA.ELNOREN.Forms
         public IList<ILibraryValueSet> LibraryValueSetsReturned { get; set; }
         public bool ProcessedSuccessfully { get; set; }
     }
+}
+
+namespace MELTAZA.ELNOREN.Editors
+{
+    using MELTAZA.ELNOREN.Forms;
 
     /// <summary>
     /// A legacy (DS5) WinForms editor as the shell's LegacyEditorWrapper drives it: the editor is a

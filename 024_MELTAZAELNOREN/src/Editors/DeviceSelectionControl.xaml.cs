@@ -877,7 +877,7 @@ namespace MELTAZA.ELNOREN.Editors
             applicationDescriptions.Clear();
 
             IDSPluginAction action = CreatePluginAction("GetSupportedDevices");
-            OnRequestBroadcastToAppInfoPlugins(new DSPluginActionEventArgs(action));
+            OnRequestBroadcastToAppInfoPlugins(action);
 
             if (action.Response.Result == ActionResult.Success)
             {
@@ -1343,7 +1343,7 @@ namespace MELTAZA.ELNOREN.Editors
             action.SetActionDataValue("TargetMenuItemsCollection", button.ContextMenu.Items);
 
             // send the request for context menu update to registered plugins
-            OnRequestBroadcastToAppInfoPlugins(new DSPluginActionEventArgs(action));
+            OnRequestBroadcastToAppInfoPlugins(action);
 
             ActionResult result = action.Response.Result;
             // no need to do anything further on response as the request will have populated the context menu
