@@ -94,6 +94,18 @@ namespace DataStation6.Tests
         }
 
         [Fact]
+        public void InstalledAppsGetTheirAboutDetailsDll()
+        {
+            var apps = WriteLegacyRoot(new[] { "MovoPaula", "1.2", "installed" }, new[] { "MovoPaula", "1.0", "installed" }).GetLegacyApplicationDefinitions();
+
+            var movo = apps.Single(x => x.AppVersion == "1.2");
+            Assert.Equal(Path.Combine("DataStation", "Plugins", "AboutFormplugin", "MovoDetails.dll"), movo.AboutPluginPath);
+            Assert.Equal("MELTAZA.ELNOREN.Tools.MovoDetails", movo.AboutClassName);
+            // version 1.0 has no details DLL
+            Assert.Null(apps.Single(x => x.AppVersion == "1.0").AboutPluginPath);
+        }
+
+        [Fact]
         public void BlobSynchronisationCopiesJobAndPatientValuesBothWays()
         {
             var im = InformationManager.GetNewInstance();
