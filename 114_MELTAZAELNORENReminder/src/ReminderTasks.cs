@@ -78,8 +78,8 @@ namespace MELTAZA.ELNOREN.Reminder
                             bool cancelled = currentStateItem.GetValueAsBool("Cancelled", false);
                             DateTime dueDate = (DateTime)currentStateItem.GetValue("DueDate", DateTime.MinValue);
                             // A task with no state item is treated as valid here, but the check
-                            // below then leaves it out.
-                            if (cancelled || done)
+                            // below then leaves it out. A task is reminded once its due date has come.
+                            if (cancelled || done || dueDate > DateTime.Now)
                             {
                                 isValidTask = false;
                             }

@@ -2,8 +2,6 @@ using System;
 using System.Data;
 using System.Timers;
 using System.Collections.Generic;
-using MELTAZA.ELNOREN.Data.IChangeNotification;
-using MELTAZA.ELNOREN.Data.ODBbusinessobjectlibrary;
 
 
 namespace MELTAZA.ELNOREN.Data

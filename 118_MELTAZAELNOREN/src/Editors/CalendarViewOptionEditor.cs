@@ -94,7 +94,7 @@ namespace MELTAZA.ELNOREN.Editors {
             if (this.IsClassicMode)
             {
                 this.EditorAvailable = false;
-                this.ReportStatusChanged("EditorAvailability", null);
+                this.ReportStatusChanged("EditorAvailability");
             }                
             return result;
         }

@@ -252,7 +252,7 @@ namespace MELTAZA.ELNOREN.Editors
             {
                 // Properties are populated before the child group items are searched.
                 item.EnsurePropertiesArePopulated();
-                IInformationItemCollection groupItems = item.FindMatchingItems(null, "Group", false);
+                IList<IInformationItem> groupItems = item.FindMatchingItems(null, "Group", false);
                 foreach (IInformationItem groupItem in groupItems)
                 {
                     IGroup group = new Group();

@@ -1140,7 +1140,7 @@ namespace MELTAZA.ELNOREN.Editors
                     orderCustomDefaultRootItem.SetValue("EmailConfirmManufacture", "");
                     orderCustomDefaultRootItem.SetValue("EmailConfirmClosing", "");
                     orderCustomDefaultRootItem.SetValue("EmailConfirmImportSend", true);
-                    orderCustomDefaultRootItem.SetValue("EmailConfirmManufactureSend", true);
+                    orderCustomDefaultRootItem.SetValue("EmailConfirmManufacturingSend", true);
                     orderCustomDefaultRootItem.SetValue("EmailConfirmClosingSend", true);
                 }
             }
