@@ -133,6 +133,7 @@ namespace DataStation6.Tests
             var auth = SignIn(im, out site, out job);
             AddTask(auth, site, job, "Check the fitting", DateTime.Now.AddHours(-2));
             var reminded = Assert.Single(Scan(site));
+            site.AcceptChanges();
 
             // as the reminder dialog's Done button: a new done state is added and saved
             IObTasklistItem task = ObTaskListItemBuilder.LoadTasklistItemFromInfoItem(reminded.InformationItem);
@@ -142,6 +143,8 @@ namespace DataStation6.Tests
             task.AddState(state);
             OBTasklistLoader.SaveTasklistItem(task, reminded.InformationItem);
 
+            // the home editor saves the task when the dialog closes only if it is locally dirty
+            Assert.True(reminded.InformationItem.IsLocallyDirty);
             Assert.Empty(Scan(site));
         }
 
