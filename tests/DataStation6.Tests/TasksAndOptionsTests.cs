@@ -149,6 +149,24 @@ namespace DataStation6.Tests
         }
 
         [Fact]
+        public void OwnTasksReminderLeavesOutTasksAssignedToOthers()
+        {
+            var im = InformationManager.GetNewInstance();
+            IInformationItem site, job;
+            var auth = SignIn(im, out site, out job);
+            AddTask(auth, site, job, "Mine", DateTime.Now.AddDays(-1));
+            var other = ObTaskListItemBuilder.NewObTasklistItem(auth);
+            other.Description = "Theirs";
+            other.CurrentState.DueDate = DateTime.Now.AddDays(-1);
+            other.CurrentState.AssignedToUserSID = "S-1-5-21-9999";
+            ObTaskListItemBuilder.SaveObTasklistItem(other, site);
+
+            ReminderTasks.Authoriser = auth;
+            Assert.Equal(new[] { "Mine" }, ReminderTasks.DoWork(site, CancellationToken.None, "OwnTasks").Select(x => x.Subject));
+            Assert.Equal(2, ReminderTasks.DoWork(site, CancellationToken.None, "AllTasks").Count);
+        }
+
+        [Fact]
         public void AppConnectionPasswordIsStoredEncryptedAndReadBackInAnotherSession()
         {
             string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "ds6-" + Guid.NewGuid().ToString("N"))).FullName;
