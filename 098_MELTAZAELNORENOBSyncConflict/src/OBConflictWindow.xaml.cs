@@ -20,6 +20,7 @@ namespace MELTAZA.ELNOREN.OBSyncConflict
         public OBConflictWindow()
         {
             this.InitializeComponent();
+            this.ShowConflictWindow = true;
         }
 
         /// <summary>

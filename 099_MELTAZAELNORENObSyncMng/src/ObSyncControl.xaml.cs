@@ -12,7 +12,6 @@ using System.Windows.Documents;
 using System.Windows.Shapes;
 using System.Windows.Threading;
 
-using MELTAZA.ELNOREN.CareSetting;
 using MELTAZA.ELNOREN.Tools;
 using MELTAZA.ELNOREN.Data;
 using MELTAZA.ELNOREN.ObSyncMng;

@@ -18,7 +18,7 @@ namespace MELTAZA.ELNOREN.OBSyncTools
         public static void SaveTo(string filepath, object o)
         {
             string file = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), filepath);
-            if (!File.Exists(file))
+            if (File.Exists(file))
             {
                 File.Delete(file);
             }
