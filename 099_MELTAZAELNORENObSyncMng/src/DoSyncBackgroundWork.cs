@@ -56,6 +56,11 @@ namespace MELTAZA.ELNOREN.ObDataSync
         {
             worker = new BackgroundWorker();
             worker.DoWork += (sender, e) => DoWorkSync();
+            worker.RunWorkerCompleted += (sender, e) =>
+            {
+                if (e.Error != null)
+                    Statistics = e.Error.Message;
+            };
             worker.RunWorkerAsync();
         }
 
@@ -69,9 +74,16 @@ namespace MELTAZA.ELNOREN.ObDataSync
 
             if (Settings.CreateNewDatabaseFile || !File.Exists(Settings.ClientFile))
             {
-                // A new client file starts from the server's data: its own first rows are not sent.
+                // A new client file holds the server's data only: the rows of its synced tables go, and
+                // the first session only downloads.
                 Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(Settings.ClientFile)));
-                new MELTAZA.ELNOREN.Jalroren.SqlCeCreate().NewDatabase(Settings.ClientFile, Settings.ClientPassword, true);
+                if (new MELTAZA.ELNOREN.Jalroren.SqlCeCreate().NewDatabase(Settings.ClientFile, Settings.ClientPassword, true))
+                using (var conn = new SqlCeConnection(clientConnection))
+                {
+                    conn.Open();
+                    foreach (OBSyncTable table in Settings.SyncTables ?? new OBSyncTables())
+                        new SqlCeCommand("DELETE FROM [" + table.TableName + "]", conn).ExecuteNonQuery();
+                }
                 Settings.CreateNewDatabaseFile = false;
                 direction = SyncDirection.DownloadOnly;
             }

@@ -79,6 +79,14 @@ namespace DataStation6.Tests
             WriteOn(true, sharedRow, "from server");
             Sync("ServerWins");
             Assert.Equal("from server", ReadOn(false, sharedRow));
+            // the new client file holds the server's items only, not a default site of its own
+            Assert.Equal(CountItems(true), CountItems(false));
+        }
+
+        int CountItems(bool server)
+        {
+            using (var conn = server ? Open(ServerFile, null) : Open(ClientFile, ClientPassword))
+                return Convert.ToInt32(new SqlCeCommand("SELECT COUNT(*) FROM InformationItem", conn).ExecuteScalar());
         }
 
         [Fact]
