@@ -1,7 +1,7 @@
 // Stand-in for Microsoft Sync Framework (Microsoft.Synchronization): the agent that runs one session
 // between the client (local) provider and the server (remote) provider. Per table: take both sides'
 // new anchors, select both sides' changes since the stored anchors, find the rows changed on both
-// sides (a conflict, raised on the provider that would receive the change: the server's on upload,
+// sides to different values (a conflict, raised on the provider that would receive the change: the server's on upload,
 // the client's on download; Continue leaves the row, RetryWithForceWrite writes it), upload, download,
 // and store the anchors read after applying, so that applied rows do not travel back.
 using System;
@@ -107,8 +107,11 @@ namespace Microsoft.Synchronization
                 values["sync_force_write"] = false;
                 if (otherSide.Rows.TryGetValue(pair.Key, out Change other))
                 {
-                    if (pair.Value.Deleted && other.Deleted)
+                    if (pair.Value.Deleted == other.Deleted && (other.Deleted || SameValues(pair.Value.Row, other.Row)))
+                    {
+                        applied++;
                         continue;
+                    }
                     Change clientChange = uploading ? pair.Value : other;
                     Change serverChange = uploading ? other : pair.Value;
                     var conflict = new SyncConflict(TypeOf(clientChange, serverChange), clientChange.AsTable(), serverChange.AsTable());
@@ -121,6 +124,21 @@ namespace Microsoft.Synchronization
                     applied++;
             }
             return applied;
+        }
+
+        /// <summary>Both sides hold the same row (a table without change tracking gives all its rows).</summary>
+        private static bool SameValues(DataRow a, DataRow b)
+        {
+            foreach (DataColumn column in a.Table.Columns)
+            {
+                if (!b.Table.Columns.Contains(column.ColumnName))
+                    continue;
+                object x = a[column], y = b[column.ColumnName];
+                bool same = x is byte[] bx && y is byte[] by ? bx.SequenceEqual(by) : Equals(x, y) || Convert.ToString(x) == Convert.ToString(y);
+                if (!same)
+                    return false;
+            }
+            return true;
         }
 
         private static ConflictType TypeOf(Change client, Change server)
