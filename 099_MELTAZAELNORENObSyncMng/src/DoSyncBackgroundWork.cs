@@ -78,11 +78,13 @@ namespace MELTAZA.ELNOREN.ObDataSync
                 // the first session only downloads.
                 Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(Settings.ClientFile)));
                 if (new MELTAZA.ELNOREN.Jalroren.SqlCeCreate().NewDatabase(Settings.ClientFile, Settings.ClientPassword, true))
-                using (var conn = new SqlCeConnection(clientConnection))
                 {
-                    conn.Open();
-                    foreach (OBSyncTable table in Settings.SyncTables ?? new OBSyncTables())
-                        new SqlCeCommand("DELETE FROM [" + table.TableName + "]", conn).ExecuteNonQuery();
+                    using (var conn = new SqlCeConnection(clientConnection))
+                    {
+                        conn.Open();
+                        foreach (OBSyncTable table in Settings.SyncTables ?? new OBSyncTables())
+                            new SqlCeCommand("DELETE FROM [" + table.TableName + "]", conn).ExecuteNonQuery();
+                    }
                 }
                 Settings.CreateNewDatabaseFile = false;
                 direction = SyncDirection.DownloadOnly;
