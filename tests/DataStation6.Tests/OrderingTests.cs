@@ -4,6 +4,8 @@ using System.Linq;
 using System.Text;
 using MELTAZA.ELNOREN.Data;
 using MELTAZA.ELNOREN.Tools;
+using MapiMail.StandIn;
+using OrderingFormEditor;
 using OrderingService.StandIn;
 using OrderingServiceClient;
 using Xunit;
@@ -147,6 +149,22 @@ namespace DataStation6.Tests
             Assert.Equal("Leeds", created.Fields["City"]);
             Assert.Equal(upload.BatchId, created.BatchId);
             Assert.Equal("bd6 of C100_J1-X2", Encoding.UTF8.GetString(upload.Data));
+        }
+
+        [Fact]
+        public void ForwardedOrderWithoutAnAddressIsRefusedAndWithOneGoesToTheMailProgram()
+        {
+            var reply = new EmailReplyObject { Type = EmailReplyRequestType.Forward, OrderID = "C100_J1-X3", Note = "please make", EmailAddress = "" };
+            int before = MailProgram.Outbox.Count;
+            Assert.False(OrderSending.EmailReply(reply, null));
+            Assert.Equal(before, MailProgram.Outbox.Count);
+
+            reply.EmailAddress = "lab2@example.com";
+            Assert.True(OrderSending.EmailReply(reply, null));
+            var mail = MailProgram.Outbox.Last();
+            Assert.Equal("Order Ref C100_J1-X3", mail.Subject);
+            Assert.Equal("please make", mail.Body);
+            Assert.Equal(new[] { "lab2@example.com" }, mail.To);
         }
     }
 }
