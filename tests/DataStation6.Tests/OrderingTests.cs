@@ -52,10 +52,16 @@ namespace DataStation6.Tests
         /// <summary>A job with its order item, as the order window leaves it, read back as IOrder.</summary>
         static IOrder OrderOfAJob(string reference)
         {
+            IInformationItem orderItem;
+            return OrderOfAJob(reference, out orderItem);
+        }
+
+        static IOrder OrderOfAJob(string reference, out IInformationItem orderItem)
+        {
             var im = InformationManager.GetNewInstance();
             var company = im.AddItem(im.AddItem(null, "Sites", "Sites"), "C100", "Company");
             var job = im.AddItem(im.AddItem(im.AddItem(company, "P7", "Patient"), "D1", "Device"), "J1", "Job");
-            var orderItem = im.AddItem(job, "1", "Order");
+            orderItem = im.AddItem(job, "1", "Order");
             var order = new Order { Reference = reference, EmailAddress = "lab@example.com", ContactPersonEmail = "tech@example.com", OrderNote = "rush", ShippingDate = new DateTime(2027, 1, 15) };
             order.ShippingAddress = new OrderAddress { AddressLine1 = "4 Mill Lane", City = "Leeds", PostcodeZIP = "LS1 4AB", Country = "UK" };
             order.AddPart(2, "Liner", "size 3");
@@ -88,18 +94,29 @@ namespace DataStation6.Tests
         [Fact]
         public void OrderOfAJobIsSentToTheOrderingService()
         {
-            IOrder order = OrderOfAJob("C100_J1-X1");
+            IInformationItem orderItem;
+            IOrder order = OrderOfAJob("C100_J1-X1", out orderItem);
+            // the order file as OrderSending.SendViaService exports it
+            string file = Path.Combine(Path.GetTempPath(), "C100_J1-X1_" + Guid.NewGuid().ToString("N") + ".bd6");
+            var export = new DS6DataExportDS { IncludeOrderData = true, ExportValidChildrenOfParentItems = true };
+            export.Serialize(orderItem, file, true);
+            OrderContent content = ContentOf(order);
+            content.Bd6Data = File.ReadAllBytes(file);
             var client = new OrderingServiceHandler(OrderingServiceConfig.OrderingServiceAddress());
 
             Assert.Equal("success", client.CheckService());
-            Assert.True(client.SendOrderToServiceViaStream(ContentOf(order), null));
+            Assert.True(client.SendOrderToServiceViaStream(content, null));
 
             ReceivedOrder received = service.Orders.Last();
             Assert.Equal("C100_J1-X1", received.Reference);
             Assert.Equal("lab@example.com", received.EmailAddress);
             Assert.Equal(order.Guid.ToString(), received.OrderGuid);
-            Assert.Equal("bd6 of C100_J1-X1", Encoding.UTF8.GetString(received.Data));
             Assert.True(File.Exists(received.Path));
+            File.WriteAllBytes(file, received.Data);
+            IInformationItem orderBack = new DS6DataExportDS().Deserialize(file, true, DS6DataImportTools.DetermineObFileType(file).ToString()).Single();
+            File.Delete(file);
+            Assert.Equal("C100_J1-X1", orderBack.GetValueAsString("Reference"));
+            Assert.Equal("4 Mill Lane", orderBack.GetValueAsString("AddressLine1"));
         }
 
         [Fact]
