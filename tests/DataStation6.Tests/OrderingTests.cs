@@ -99,6 +99,8 @@ namespace DataStation6.Tests
             // the order file as OrderSending.SendViaService exports it
             string file = Path.Combine(Path.GetTempPath(), "C100_J1-X1_" + Guid.NewGuid().ToString("N") + ".bd6");
             var export = new DS6DataExportDS { IncludeOrderData = true, ExportValidChildrenOfParentItems = true };
+            foreach (var pair in new[] { "Companies/Company", "Company/Patient", "Patient/Device", "Device/Job", "Job/Order" })
+                export.AddParentChildExclusion(pair.Split('/')[0], pair.Split('/')[1]);
             export.Serialize(orderItem, file, true);
             OrderContent content = ContentOf(order);
             content.Bd6Data = File.ReadAllBytes(file);
