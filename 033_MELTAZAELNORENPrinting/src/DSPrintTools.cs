@@ -15,7 +15,7 @@ namespace MELTAZA.ELNOREN.Printing
         {
             if (pageTemplate != null && printReport.AvailableSubReports.ContainsKey(subReportName))
             {
-                printReport.AvailableSubReports[subReportName].GetFrameworkElementCopy();
+                return printReport.AvailableSubReports[subReportName].GetFrameworkElementCopy();
             }
 
             return null;

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Windows.Controls;
 using System.Windows.Data;
 using MELTAZA.ELNOREN.Data;
-using MELTAZA.ELNOREN.Manager;
 using MELTAZA.ELNOREN.Jalroren;
 using MELTAZA.ELNOREN.Tools;
 

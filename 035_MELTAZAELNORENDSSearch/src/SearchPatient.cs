@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows.Controls;
 using System.Windows.Data;
 using MELTAZA.ELNOREN.Data;
-using MELTAZA.ELNOREN.Manager;
 using MELTAZA.ELNOREN.Jalroren;
 using MELTAZA.ELNOREN.Tools;
 

@@ -13,6 +13,7 @@ using MELTAZA.ELNOREN.Data;
 using MELTAZA.ELNOREN.Jalroren;
 using ZalnoLio;
 using MELTAZA.ELNOREN.Editors;
+using MELTAZA.ELNOREN.Tools;
 
 
 namespace MELTAZA.ELNOREN.DSSearch

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 
-using MELTAZA.ELNOREN.DSSearchObjects;
 
 namespace MELTAZA.ELNOREN.DSSearch
 {

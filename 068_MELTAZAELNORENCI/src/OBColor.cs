@@ -18,7 +18,7 @@ namespace MELTAZA.ELNOREN.CI
 
             // Setting Source loads the XAML at once, so a missing or unreadable resource file
             // throws here in the constructor, not later in a getter.
-            myresourcedictionary.Source = new Uri("/DrariVel;Component/OBColor.xaml", UriKind.RelativeOrAbsolute);
+            myresourcedictionary.Source = new Uri("/DataStation6;component/OBColor.xaml", UriKind.RelativeOrAbsolute);
         }
 
         public SolidColorBrush ObSegmentsHandleBackBrush

@@ -283,7 +283,7 @@ namespace MELTAZA.ELNOREN.Printing
 
       if (InformationManager != null)
       {
-        IInformationItem appStateItem = InformationManager.GetItemByPath("ApplicationState:ApplicationState");
+        IInformationItem appStateItem = InformationManager.GetItemByPath("ApplicationState:ApplicationState", false);
         if (appStateItem != null)
         {
           result = appStateItem.GetValueAsBool("IsEvvoDorUser");
@@ -593,7 +593,7 @@ namespace MELTAZA.ELNOREN.Printing
 
         if (this.InformationManager != null)
         {
-          IInformationItem appStateItem = this.InformationManager.GetItemByPath("ApplicationState:ApplicationState");
+          IInformationItem appStateItem = this.InformationManager.GetItemByPath("ApplicationState:ApplicationState", false);
           if (appStateItem != null)
           {
             result = appStateItem.GetValueAsBool("PrintingCopyOfOrder");
@@ -612,7 +612,7 @@ namespace MELTAZA.ELNOREN.Printing
 
         if (this.InformationManager != null)
         {
-          IInformationItem appStateItem = this.InformationManager.GetItemByPath("ApplicationState:ApplicationState");
+          IInformationItem appStateItem = this.InformationManager.GetItemByPath("ApplicationState:ApplicationState", false);
           if (appStateItem != null)
           {
             result = appStateItem.GetValueAsBool("PrintingOrder");
@@ -631,7 +631,7 @@ namespace MELTAZA.ELNOREN.Printing
 
         if (this.InformationManager != null)
         {
-          IInformationItem appStateItem = this.InformationManager.GetItemByPath("ApplicationState:ApplicationState");
+          IInformationItem appStateItem = this.InformationManager.GetItemByPath("ApplicationState:ApplicationState", false);
           if (appStateItem != null)
           {
             result = appStateItem.GetValueAsBool("PrintDSSearchResults");
@@ -650,7 +650,7 @@ namespace MELTAZA.ELNOREN.Printing
 
         if (this.InformationManager != null)
         {
-          IInformationItem appStateItem = this.InformationManager.GetItemByPath("ApplicationState:ApplicationState");
+          IInformationItem appStateItem = this.InformationManager.GetItemByPath("ApplicationState:ApplicationState", false);
           if (appStateItem != null)
           {
             result = appStateItem.GetValueAsBool("PrintingCalendarSchedule");
@@ -748,7 +748,7 @@ namespace MELTAZA.ELNOREN.Printing
 
       if (InformationManager != null)
       {
-        IInformationItem appstateItem = InformationManager.GetItemByPath("ApplicationState:ApplicationState");
+        IInformationItem appstateItem = InformationManager.GetItemByPath("ApplicationState:ApplicationState", false);
 
         if (appstateItem != null)
         {

@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using DSSearchPrint;
 using MELTAZA.ELNOREN.Data;
-using MELTAZA.ELNOREN.Interfaces;
 using MELTAZA.ELNOREN.DSSearch;
 
 namespace MELTAZA.ELNOREN.Editors

@@ -2,7 +2,6 @@ using System.Windows.Controls;
 using System.Windows.Markup;
 
 using MELTAZA.ELNOREN.Data;
-using MELTAZA.ELNOREN.DocumentBuilder;
 using MELTAZA.ELNOREN.DSSearch;
 
 namespace MELTAZA.ELNOREN.Editors
