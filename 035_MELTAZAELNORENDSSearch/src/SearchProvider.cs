@@ -76,23 +76,17 @@ namespace MELTAZA.ELNOREN.DSSearch
         }
 
         /// <summary>
-        /// True when the item lies below the site root (and below the related company when one is
-        /// set); with no site root every item counts.
+        /// True when the item lies below the site root; with no site root every item counts.
         /// </summary>
         public static bool ItemIsMemberOfSite(IInformationItem item)
         {
             if (item == null)
                 return false;
-            return IsBelow(item, SiteRootItem) && IsBelow(item, RelatedCompanyItem);
-        }
-
-        private static bool IsBelow(IInformationItem item, IInformationItem ancestor)
-        {
-            if (ancestor == null)
+            if (SiteRootItem == null)
                 return true;
             for (IInformationItem each = item; each != null; each = each.Parent)
             {
-                if (each.Guid == ancestor.Guid)
+                if (each.Guid == SiteRootItem.Guid)
                     return true;
             }
             return false;
