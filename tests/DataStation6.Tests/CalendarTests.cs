@@ -1,0 +1,92 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using MELTAZA.ELNOREN.Calendar;
+using MELTAZA.ELNOREN.Data;
+using MindFusion.Scheduling;
+using Xunit;
+
+namespace DataStation6.Tests
+{
+    // The calendar's model classes without WPF: CalAppointment and the Cal* resources carry WPF
+    // image properties and cannot load under Mono, so appointments are built as CalAppointmentBase.
+    [Collection("InformationManager")]
+    public class CalendarTests
+    {
+        static IInformationItem NewSite(out InformationManager im)
+        {
+            im = InformationManager.GetNewInstance();
+            var site = im.AddItem(null, "Site1", "Site");
+            im.SiteRootItem = site;
+            im.AddItem(site, "SiteSettings", "SiteLocalisationSettings");
+            return site;
+        }
+
+        static Recurrence Weekly(DaysOfWeek days, int occurrences)
+        {
+            return new Recurrence { Pattern = RecurrencePattern.Weekly, Interval = 1, DaysOfWeek = days, RecurrenceEnd = RecurrenceEnd.NumOccurrences, Occurrences = occurrences };
+        }
+
+        [Fact]
+        public void CalManagerLoadsSavedAppointmentsAndRooms()
+        {
+            InformationManager im;
+            var site = NewSite(out im);
+            var calendar = new CalManager(im, site);
+            Assert.Empty(calendar.Rooms);
+
+            // a room as the room dialog saves it, under the calendar's resource item
+            var roomType = im.InformationTypeProvider.AddInformationItemType(CalTypes.RoomType.Guid, CalTypes.RoomType.Name);
+            var room = new InformationItem(roomType.Name, roomType);
+            room.SetValue("RoomName", "Fitting room");
+            var resources = site.GetItem("SiteSettings", "SiteLocalisationSettings", false).GetItem("CalResources", CalTypes.CalResources.Name, false);
+            im.AddItem(resources, room);
+
+            // an appointment with a reminder and a recurrence, written as the calendar writes it
+            var start = new DateTime(2026, 3, 2, 9, 0, 0);
+            var app = new CalAppointmentBase { Id = "APP1", HeaderText = "Fitting", StartTime = start, EndTime = start.AddHours(1) };
+            var item = app.CalInformationItem;
+            app.Recurrence = Weekly(DaysOfWeek.Monday, 3);
+            app.UpdateInformationItem();
+            CalReminder.UpdateReminderInformationItem(item, new Reminder { Message = "Fitting", TimeInterval = TimeSpan.FromMinutes(30), Type = ReminderType.Leading });
+            CalRecurrence.UpdateRecurrenceInformationItem(item, app.Recurrence, "RecurrenceItem");
+            item.SetValue("ROOM_" + room.Guid.ToString("N"), room.Guid.ToString("N"));
+            im.AddItem(CalManager.GetAppointmentRootItem(site), item);
+
+            var reloaded = new CalManager(im, site);
+            Assert.Equal("Fitting room", reloaded.Rooms.Single().GetValueAsString("RoomName"));
+            var saved = reloaded.Appointments.Single();
+            Assert.Equal("Fitting", saved.GetValueAsString("HeaderText"));
+            Assert.Equal(start, saved.GetValue("StartTime"));
+            Assert.Equal(room.Guid.ToString("N"), saved.GetValueAsString("ROOM_" + room.Guid.ToString("N")));
+
+            var reminder = new Reminder();
+            CalReminder.LoadReminderInformation(saved, reminder);
+            Assert.Equal(ReminderType.Leading, reminder.Type);
+            Assert.Equal(TimeSpan.FromMinutes(30), reminder.TimeInterval);
+
+            // a deleted appointment is no longer listed
+            saved.IsDeleted = true;
+            Assert.Empty(new CalManager(im, site).Appointments);
+        }
+
+        [Fact]
+        public void StoredRecurrenceGivesTheSeriesDates()
+        {
+            var start = new DateTime(2026, 3, 2, 9, 0, 0); // a Monday
+            var master = new CalAppointmentBase { StartTime = start, EndTime = start.AddMinutes(45) };
+            var item = master.CalInformationItem;
+            master.Recurrence = Weekly(DaysOfWeek.Monday | DaysOfWeek.Thursday, 5);
+            CalRecurrence.UpdateRecurrenceInformationItem(item, master.Recurrence, "RecurrenceItem");
+
+            var loaded = new CalAppointmentBase { StartTime = start, EndTime = start.AddMinutes(45) };
+            CalRecurrence.AppointmentRecurrence(loaded, item.GetValueAsString("RecurrenceItem"));
+            var schedule = new Schedule();
+            schedule.Items.Add(loaded);
+
+            var dates = schedule.GetAllItems(start.Date, start.Date.AddMonths(1)).Select(i => i.StartTime).ToList();
+            Assert.Equal(new[] { 2, 5, 9, 12, 16 }.Select(d => new DateTime(2026, 3, d, 9, 0, 0)), dates);
+            Assert.All(schedule.GetAllItems(start.Date, start.Date.AddMonths(1)), o => Assert.Equal(RecurrenceState.Occurrence, o.RecurrenceState));
+        }
+    }
+}
