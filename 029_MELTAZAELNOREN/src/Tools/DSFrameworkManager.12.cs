@@ -293,13 +293,27 @@ namespace MELTAZA.ELNOREN.Tools
         }
 
         /// <summary>
-        /// Gives the report the site's header text and the chosen printer.
+        /// Gives the report the standard headers and footer (with the site's header text and logo)
+        /// and the chosen printer.
         /// </summary>
         public void AddStandardHeadersAndFootersToPrintReport(IOBPrintReport printReport)
         {
             if (printReport == null)
                 return;
             printReport.CustomText = LoadSiteWideSetting<string>("PrintHeaderText", printReport.CustomText);
+            PrintDS6 subReports = new PrintDS6() { ResourcesRoot = LoadSiteWideSetting<string>("PrintResourcesRoot", "") };
+            printReport.AvailableSubReports["StandardHeader"] = subReports.GetStandardHeader();
+            printReport.AvailableSubReports["ShortHeader"] = subReports.GetShortHeader();
+            printReport.AvailableSubReports["OrderHeader"] = subReports.GetOrderHeader();
+            printReport.AvailableSubReports["CalendarScheduleHeader"] = subReports.GetCalendarScheduleHeader();
+            foreach (IOBPrintSubReport header in printReport.AvailableSubReports.Values)
+            {
+                if (!string.IsNullOrEmpty(printReport.CustomText))
+                    header.SetCustomText(printReport.CustomText);
+                if (printReport.CustomLogo != null)
+                    header.SetLogo(new System.Drawing.Bitmap(printReport.CustomLogo));
+            }
+            printReport.AvailableSubReports["StandardFooter"] = subReports.GetStandardFooter();
             if (PrintTicket != null)
                 printReport.PrintTicket = PrintTicket;
             if (PrintQueue != null)
