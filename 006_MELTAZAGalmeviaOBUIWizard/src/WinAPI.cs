@@ -25,18 +25,8 @@ namespace MELTAZA.Galmevia.OBUIWizard
 	}
 
 	/// <summary>
-	/// Delegate ButtonClicked. Handles button click events.
-	/// </summary>
-	public delegate void ButtonClicked(object sender, EventArgs e);
-
-	/// <summary>
 	/// Signature for handlers that take a SelectionWizardEventArgs, used when the selection in the
 	/// wizard changes.
 	/// </summary>
 	public delegate void SelectionWizardEventHandler(object sender, SelectionWizardEventArgs e); 
-
-	/// <summary>
-	/// Receives only the new on/off state; no sender is passed.
-	/// </summary>
-	public delegate void StateChanged(bool bState);
 }

@@ -1,6 +1,6 @@
 namespace MELTAZA.Galmevia.Forms
 {
-    using CustomerButtons;
+    using MELTAZA.Galmevia.OBUICustBtns;
     using System;
     using System.ComponentModel;
     using System.Drawing;
@@ -43,18 +43,18 @@ namespace MELTAZA.Galmevia.Forms
             this.m_oCancelBtn.Text = "";
             base.Controls.Add(this.m_oCancelBtn);
             this.m_oCancelBtn.Click += new EventHandler(this.m_oCancelBtn_Click);
-            this.m_oArrBtnLeft = new WizardNavBtn(eWzrdNavBtnStyle.LEFT);
+            this.m_oArrBtnLeft = new WizardNavBtn(eWzrdNavBtnStyle.Left);
             this.m_oArrBtnLeft.m_nBtnWidth = 0x11;
             this.m_oArrBtnLeft.m_nBtnHeigth = 0x13;
-            this.m_oArrBtnLeft.BtnStlye = eWzrdNavBtnStyle.LEFT;
+            this.m_oArrBtnLeft.BtnStlye = eWzrdNavBtnStyle.Left;
             this.m_oArrBtnLeft.TabIndex = 4;
             this.m_oArrBtnLeft.Text = "";
             base.Controls.Add(this.m_oArrBtnLeft);
             this.m_oArrBtnLeft.Click += new EventHandler(this.m_oArrBtnLeft_Click);
-            this.m_oArrBtnRight = new WizardNavBtn(eWzrdNavBtnStyle.RIGHT);
+            this.m_oArrBtnRight = new WizardNavBtn(eWzrdNavBtnStyle.Right);
             this.m_oArrBtnRight.m_nBtnWidth = 0x11;
             this.m_oArrBtnRight.m_nBtnHeigth = 0x13;
-            this.m_oArrBtnRight.BtnStlye = eWzrdNavBtnStyle.RIGHT;
+            this.m_oArrBtnRight.BtnStlye = eWzrdNavBtnStyle.Right;
             this.m_oArrBtnRight.TabIndex = 5;
             this.m_oArrBtnRight.Text = "";
             base.Controls.Add(this.m_oArrBtnRight);

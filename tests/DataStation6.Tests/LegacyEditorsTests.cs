@@ -1,0 +1,49 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Reflection;
+using System.Windows.Forms;
+using MELTAZA.Galmevia.OBUIWizard;
+using Xunit;
+
+namespace DataStation6.Tests
+{
+    public class LegacyEditorsTests
+    {
+        static void Click(Control owner, string field)
+        {
+            Control btn = (Control)owner.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+            typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(btn, new object[] { EventArgs.Empty });
+        }
+
+        [Fact]
+        public void WizardStepsThroughSectionsAndChapters()
+        {
+            var steps = new List<string>();
+            using (var dlg = new TelroDexDlg())
+            {
+                dlg.OnNewSelectionWizardState += (s, e) => steps.Add(e.Chapter + "." + e.Section);
+                dlg.currentChapter = TelroDexDlg.WizzardState.Auswahl;
+                dlg.currentSection = TelroDexDlg.WizzardSection.Schritt1;
+                dlg.Show();
+                Application.DoEvents();
+                Click(dlg, "m_oArrBtnRight");
+                Click(dlg, "m_oArrBtnRight");
+                Assert.Equal(TelroDexDlg.WizzardSection.Schritt3, dlg.currentSection);
+                // past the last step of a chapter the next chapter starts at step 1
+                Click(dlg, "m_oArrBtnRight");
+                Assert.Equal(TelroDexDlg.WizzardState.Setup, dlg.currentChapter);
+                Assert.Equal(TelroDexDlg.WizzardSection.Schritt1, dlg.currentSection);
+                // back from step 1 goes to the previous chapter's first step
+                Click(dlg, "m_oArrBtnLeft");
+                Assert.Equal(TelroDexDlg.WizzardState.Auswahl, dlg.currentChapter);
+                Assert.Equal(new[] { "1.0", "1.1", "1.2", "2.0", "1.0" }, steps.ToArray());
+                using (var bmp = new Bitmap(dlg.Width, dlg.Height))
+                {
+                    dlg.DrawToBitmap(bmp, new Rectangle(0, 0, dlg.Width, dlg.Height));
+                    bmp.Save(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "wizard.png"));
+                }
+            }
+        }
+    }
+}
