@@ -6,8 +6,6 @@ using MELTAZA.Galmevia.DK;
 
 namespace MELTAZA.Galmevia.ARCHIVE
 {
-	public delegate string Translate(object sender, object key);
-
 	public class EMGDlg : System.Windows.Forms.Form
 	{
 		public EMGDlg()

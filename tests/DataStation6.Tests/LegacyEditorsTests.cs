@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Reflection;
 using System.Windows.Forms;
+using MELTAZA.Galmevia.ARCHIVE;
 using MELTAZA.Galmevia.OBUIWizard;
 using Xunit;
 
@@ -43,6 +44,38 @@ namespace DataStation6.Tests
                     dlg.DrawToBitmap(bmp, new Rectangle(0, 0, dlg.Width, dlg.Height));
                     bmp.Save(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "wizard.png"));
                 }
+            }
+        }
+
+        [Fact]
+        public void EmgDialogTakesHandSideAndElectrodeSettings()
+        {
+            using (var dlg = new EMGDlg())
+            {
+                dlg.Show();
+                Application.DoEvents();
+                Control ok = dlg.Controls["OK"], side = dlg.Controls["SideGrp"];
+                // no side chosen yet: OK stays off
+                Assert.False(ok.Enabled);
+                dlg.SetHandSide("x");
+                Assert.Equal(HandSide.None, dlg.Side);
+                Assert.True(side.Enabled);
+                dlg.SetHandSide((byte)EMGDlg.RightHand);
+                Assert.Equal(HandSide.Right, dlg.Side);
+                Assert.False(side.Enabled);
+                Assert.True(ok.Enabled);
+                dlg.SetHandSide(false);
+                Assert.Equal(HandSide.Left, dlg.Side);
+
+                TextBox ch1 = (TextBox)dlg.Controls["EleSettings"].Controls["txtEle1"];
+                ch1.Text = "12";
+                Assert.Equal(12, dlg.GetEleSetting()[0]);
+                ch1.Text = "300";   // no byte: the box is cleared and the setting drops to 0
+                Assert.Equal("", ch1.Text);
+                Assert.Equal(0, dlg.GetEleSetting()[0]);
+
+                typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(ok, new object[] { EventArgs.Empty });
+                Assert.Equal(DialogResult.OK, dlg.DialogResult);
             }
         }
     }
