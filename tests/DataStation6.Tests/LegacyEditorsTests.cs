@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Drawing;
 using System.Reflection;
 using System.Windows.Forms;
 using MELTAZA.Galmevia.ARCHIVE;
@@ -21,13 +20,18 @@ namespace DataStation6.Tests
         public void WizardStepsThroughSectionsAndChapters()
         {
             var steps = new List<string>();
+            using (var owner = new Form { Width = 400, Height = 400 })
             using (var dlg = new TelroDexDlg())
             {
+                owner.Show();
+                dlg.oFrmCompatibility = owner;
                 dlg.OnNewSelectionWizardState += (s, e) => steps.Add(e.Chapter + "." + e.Section);
                 dlg.currentChapter = TelroDexDlg.WizzardState.Auswahl;
                 dlg.currentSection = TelroDexDlg.WizzardSection.Schritt1;
                 dlg.Show();
                 Application.DoEvents();
+                // the wizard places itself relative to its owner
+                Assert.Equal(owner.Top + 116, dlg.Top);
                 Click(dlg, "m_oArrBtnRight");
                 Click(dlg, "m_oArrBtnRight");
                 Assert.Equal(TelroDexDlg.WizzardSection.Schritt3, dlg.currentSection);
@@ -39,11 +43,6 @@ namespace DataStation6.Tests
                 Click(dlg, "m_oArrBtnLeft");
                 Assert.Equal(TelroDexDlg.WizzardState.Auswahl, dlg.currentChapter);
                 Assert.Equal(new[] { "1.0", "1.1", "1.2", "2.0", "1.0" }, steps.ToArray());
-                using (var bmp = new Bitmap(dlg.Width, dlg.Height))
-                {
-                    dlg.DrawToBitmap(bmp, new Rectangle(0, 0, dlg.Width, dlg.Height));
-                    bmp.Save(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "wizard.png"));
-                }
             }
         }
 
