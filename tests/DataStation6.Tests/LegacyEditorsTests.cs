@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.Windows.Forms;
 using MELTAZA.Galmevia.ARCHIVE;
+using MELTAZA.Galmevia.ARCHIVE.EXPIMP;
+using MELTAZA.Galmevia.MYOGRAPH;
 using MELTAZA.Galmevia.OBUIWizard;
 using Xunit;
 
@@ -76,6 +78,44 @@ namespace DataStation6.Tests
                 typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(ok, new object[] { EventArgs.Empty });
                 Assert.Equal(DialogResult.OK, dlg.DialogResult);
             }
+        }
+
+        // what the file dialog's OK does: name the file, then archive
+        static void ArchiveTo(ExportImport archive, string file)
+        {
+            ((FileDialog)typeof(ExportImport).GetField("file", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(archive)).FileName = file;
+            typeof(ExportImport).GetMethod("Archive", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(archive, new object[] { archive, file, 1 });
+        }
+
+        [Fact]
+        public void EmgArchiveRoundTrip()
+        {
+            string file = System.IO.Path.GetTempFileName();
+            var recorded = new OBMyoGraph();
+            recorded.SetEMGBuffer(new byte[] { 10, 200, 20, 190, 30, 180 }, false);
+            var export = new Export(recorded);
+            export["patient"] = "P-17";
+            Assert.Throws<Exception>(() => export["$time"] = 1);   // $ keys belong to the archive
+            ArchiveTo(export, file);
+            Assert.Equal(ErrorCode.None, export.ErrorCode);
+
+            var shown = new OBMyoGraph();
+            shown.SetEMGBuffer(new byte[6], false);
+            var import = new Import(shown);
+            import.CheckVersion += (sender, key, val) => { import.VersionChecked = true; return true; };
+            ArchiveTo(import, file);
+            Assert.Equal(ErrorCode.None, import.ErrorCode);
+            Assert.Equal("P-17", import["patient"]);
+            Assert.Equal(recorded.EMGBuffer, shown.EMGBuffer);
+
+            // a graph of another length cannot take the recording
+            var other = new OBMyoGraph();
+            other.SetEMGBuffer(new byte[4], false);
+            var mismatch = new Import(other);
+            mismatch.CheckVersion += (sender, key, val) => { mismatch.VersionChecked = true; return true; };
+            ArchiveTo(mismatch, file);
+            Assert.Equal(ErrorCode.FileFormatNotMatch, mismatch.ErrorCode);
+            System.IO.File.Delete(file);
         }
     }
 }
