@@ -117,5 +117,34 @@ namespace DataStation6.Tests
             Assert.Equal(ErrorCode.FileFormatNotMatch, mismatch.ErrorCode);
             System.IO.File.Delete(file);
         }
+
+        [Fact]
+        public void MyoDialogOpensStoredSettings()
+        {
+            var stored = new System.Collections.Hashtable();
+            stored["$AmputationSide"] = HandSide.Left;
+            stored["$CH1SETTING"] = "7";            // older archives hold text
+            stored["$CH2SETTING"] = 9.0;
+            stored["$EMGViewPos"] = 3;
+            stored["$EMGViewTime"] = 400;
+            stored["$UNKNOWN"] = 1;                 // other $ keys are skipped
+            stored["Patient"] = "P-17";
+            var ms = new System.IO.MemoryStream();
+            new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(ms, stored);
+
+            var found = new List<string>();
+            using (var dlg = new MyoDlg())
+            {
+                dlg.FindValue += (sender, key, val) => found.Add(key + "=" + val);
+                dlg.Show();
+                Application.DoEvents();
+                dlg.SelectItem(ms.ToArray(), null);
+                Assert.Equal(HandSide.Left, dlg.Side);
+                Assert.Equal(new[] { 7.0, 9.0 }, dlg.GetEleSetting());
+                Assert.Equal(3, dlg.ViewPos);
+                Assert.Equal(new[] { "Patient=P-17" }, found.ToArray());
+                Assert.Equal("9", dlg.Controls["EleSettings"].Controls["txtEle2"].Text);
+            }
+        }
     }
 }
