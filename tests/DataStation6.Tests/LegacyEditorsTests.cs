@@ -83,7 +83,7 @@ namespace DataStation6.Tests
         // what the file dialog's OK does: name the file, then archive
         static void ArchiveTo(ExportImport archive, string file)
         {
-            ((FileDialog)typeof(ExportImport).GetField("file", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(archive)).FileName = file;
+            ((System.Windows.Forms.FileDialog)typeof(ExportImport).GetField("file", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(archive)).FileName = file;
             typeof(ExportImport).GetMethod("Archive", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(archive, new object[] { archive, file, 1 });
         }
 
@@ -145,6 +145,56 @@ namespace DataStation6.Tests
                 Assert.Equal(new[] { "Patient=P-17" }, found.ToArray());
                 Assert.Equal("9", dlg.Controls["EleSettings"].Controls["txtEle2"].Text);
             }
+        }
+
+        static void SetGraph(MyoDlg dlg, OBMyoGraph graph)
+        {
+            typeof(MyoDlg).GetField("ctrl", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(dlg, graph);
+        }
+
+        [Fact]
+        public void EmgSaveAndOpenDialogsRoundTrip()
+        {
+            var headers = new Dictionary<string, byte[]>();
+            var recorded = new OBMyoGraph();
+            recorded.SetEMGBuffer(new byte[] { 1, 2, 3, 4, 5, 6 }, false);
+            using (var save = new MELTAZA.Galmevia.ARCHIVE.SAVE.EMGDialog())
+            {
+                save.Saving += sender => sender["Patient"] = "P-17";
+                save.SaveData += (sender, hdr) => headers[sender.ToString()] = hdr;
+                SetGraph(save, recorded);
+                save.Show();
+                Application.DoEvents();
+                save.SetHandSide(HandSide.Right);
+                save.FileName = "rec1";
+                Click(save, "OK");
+                Assert.Equal(DialogResult.OK, save.DialogResult);
+            }
+            Assert.True(headers.ContainsKey("rec1"));
+
+            var found = new List<string>();
+            var shown = new OBMyoGraph();
+            using (var open = new MELTAZA.Galmevia.ARCHIVE.OPEN.EMGDialog())
+            {
+                open.QueryItems += (sender, name) =>
+                {
+                    if (name == null) foreach (string n in headers.Keys) sender.SetListIem(n, "SIG", DateTime.Now);
+                    else { sender.SetHeader(headers[name]); sender.SetEMGBuffer(recorded.EMGBuffer); }
+                };
+                open.FindValue += (sender, key, val) => found.Add(key + "=" + val);
+                SetGraph(open, shown);
+                open.Show();
+                Application.DoEvents();
+                ListView list = (ListView)open.Controls["lstFile"];
+                Assert.Single(list.Items);
+                list.Items[0].Selected = true;
+                Application.DoEvents();
+                Assert.Equal("rec1", open.FileName);
+                Assert.Equal(HandSide.Right, open.Side);
+                Assert.Equal(new[] { "Patient=P-17" }, found.ToArray());
+                Click(open, "OK");
+            }
+            Assert.Equal(recorded.EMGBuffer, shown.EMGBuffer);
         }
     }
 }

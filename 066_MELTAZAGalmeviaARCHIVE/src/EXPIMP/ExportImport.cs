@@ -147,7 +147,7 @@ namespace MELTAZA.Galmevia.ARCHIVE.EXPIMP
 
         }
 
-        protected FileDialog file;
+        protected System.Windows.Forms.FileDialog file;
         protected MYOGRAPH.OBMyoGraph emgCtrl;
         protected ErrorCode errCode;
 
