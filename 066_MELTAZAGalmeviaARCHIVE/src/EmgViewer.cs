@@ -15,7 +15,7 @@ namespace MELTAZA.Galmevia.ARCHIVE
 
         public EmgViewer()
         {
-            Size = new Size(200, 120);
+            SetBounds(216, 18, 200, 100);
             BackColor = Color.White;
         }
 

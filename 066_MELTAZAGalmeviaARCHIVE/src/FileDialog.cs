@@ -32,14 +32,14 @@ namespace MELTAZA.Galmevia.ARCHIVE
             lstFile.Columns.Add(TranslateItem(lstFile, "Name"), 120);
             lstFile.Columns.Add(TranslateItem(lstFile, "Type"), 80);
             lstFile.Columns.Add(TranslateItem(lstFile, "Time"), 110);
-            lstFile.SetBounds(216, 18, 200, 186);
+            lstFile.SetBounds(0, 144, 208, 120);
             lstFile.SelectedIndexChanged += (s, e) => { if (lstFile.SelectedItems.Count > 0) ShowItem(lstFile.SelectedItems[0].Text); };
             lstFile.AfterLabelEdit += OnAfterLabelEdit;
             lstFile.KeyDown += (s, e) => { if (e.KeyCode == Keys.Delete && lstFile.SelectedItems.Count > 0) DoDelete(lstFile.SelectedItems[0].Text); };
             txtName = new TextBox { Name = "txtName", MaxLength = MaxNameLenght };
-            txtName.SetBounds(216, 210, 200, 20);
+            txtName.SetBounds(216, 244, 200, 20);
             emgInfo = new EmgInfo { Name = "emgInfo" };
-            emgInfo.SetBounds(0, 140, 208, 64);
+            emgInfo.SetBounds(216, 124, 200, 112);
             Controls.AddRange(new Control[] { lstFile, txtName, emgInfo });
         }
 
