@@ -590,7 +590,7 @@ namespace MELTAZA.ELNOREN.Tools
                 for (int i = 0; i < importedItems.Count; i++)
                 {
                     IInformationItem importedItem = importedItems[i];
-                    ImportItemOption importOption = ImportItemOption.Unspecified;
+                    ImportItemOption importOption = ImportItemOption.Cancel;
                     // Retry the merge of this item until the outcome is NoAction. A clone request
                     // swaps in a cloned item and merges that instead. An overwrite request changes
                     // the existing item and then merges the same imported item again. Closing the
@@ -621,15 +621,15 @@ namespace MELTAZA.ELNOREN.Tools
                             importDataMessageWindow.ShowDialog();
                             importOption = importDataMessageWindow.ImportAction;
                             System.Windows.Input.Mouse.OverrideCursor = currentCursor;
-                            if (importOption == ImportItemOption.CloneItem)
+                            if (importOption == ImportItemOption.ImportAgain)
                             {
                                 importedItem = DS6ExportBase.CloneItemForImport(ex.Item);
                             }
-                            else if (importOption == ImportItemOption.OverwriteItem)
+                            else if (importOption == ImportItemOption.Overwrite)
                             {
                                 DS6ExportBase.OverwriteItemForImport(ex.Item, ex.ItemFromInfoMng);
                             }
-                            else if (importOption == ImportItemOption.Unspecified)
+                            else if (importOption == ImportItemOption.Cancel)
                             {
                                 importOption = ImportItemOption.NoAction;
                             }

@@ -740,7 +740,7 @@ namespace MELTAZA.ELNOREN.Forms.WPF
 
                             // Undefined is the stop signal for the loop. Every path that should
                             // end the retries must leave chosenAction at Undefined.
-                            chosenAction = ImportItemOption.Undefined; // no exception, so stop the loop
+                            chosenAction = ImportItemOption.NoAction; // no exception, so stop the loop
                         }
                         catch (JobOverwriteException ex)
                         {
@@ -749,7 +749,7 @@ namespace MELTAZA.ELNOREN.Forms.WPF
                             // asking the user.
                             chosenAction = GetImportActionBasedOnItemType(ex.Item);
 
-                            if (chosenAction == ImportItemOption.Undefined) // need to ask the user
+                            if (chosenAction == ImportItemOption.NoAction) // need to ask the user
                             {
                                 var messageWindow = new ImportDataMessageWindow(ex.Item);
 
@@ -766,7 +766,7 @@ namespace MELTAZA.ELNOREN.Forms.WPF
                             // DoNotImport means importing a copy under a new GUID. The mapping
                             // from old to new GUID is recorded so that the next MergeItem pass
                             // resolves references to the copy.
-                            if (chosenAction == ImportItemOption.DoNotImport) // import item with new GUID
+                            if (chosenAction == ImportItemOption.ImportAgain) // import item with new GUID
                             {
                                 Guid originalItemGuid = ex.Item.Guid;
 
@@ -783,11 +783,11 @@ namespace MELTAZA.ELNOREN.Forms.WPF
                             }
                             else if (chosenAction == ImportItemOption.Cancel) // undo action and terminate
                             {
-                                chosenAction = ImportItemOption.Undefined;
+                                chosenAction = ImportItemOption.NoAction;
                             }
                         }
                     }
-                    while (chosenAction != ImportItemOption.Undefined);
+                    while (chosenAction != ImportItemOption.NoAction);
 
                     // Import stops when chosenAction is set to Undefined
 
@@ -1050,7 +1050,7 @@ namespace MELTAZA.ELNOREN.Forms.WPF
 
         private ImportItemOption GetImportActionBasedOnItemType(IInformationItem item)
         {
-            ImportItemOption importActionOption = ImportItemOption.Undefined;
+            ImportItemOption importActionOption = ImportItemOption.NoAction;
 
             if (item != null)
             {
@@ -1058,7 +1058,7 @@ namespace MELTAZA.ELNOREN.Forms.WPF
                 {
                     case "Job":
                     case "Device":
-                        importActionOption = ImportItemOption.DoNotImport;
+                        importActionOption = ImportItemOption.ImportAgain;
                         break;
                     case "Patient":
                     case "Assessment":
