@@ -58,7 +58,7 @@ namespace MELTAZA.ELNOREN.Data
         public void LoadDataOfItem(IInformationItem item, int populationDepth, IInformationItemType[] excludedTypes, IInformationItemType[] includedTypes) { }
         public void DataBaseMaintenance() { }
         public bool CreateDB() { return Open(); }
-        public bool Log(string accessType, IInformationItem itemAccessed, string reason) { return Open(); }
+        bool IDataLayer.Log(string accessType, IInformationItem itemAccessed, string reason) { return Open(); }
         public bool Log(string accessType, ILoggableItem itemAccessed, string reason) { return Open(); }
         public DataTable GetLogData(int numberOfRows) { return new DataTable(); }
         public int GetLogRowCount() { return 0; }

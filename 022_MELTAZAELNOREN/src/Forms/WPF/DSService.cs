@@ -676,12 +676,12 @@ namespace MELTAZA.ELNOREN.Forms.WPF
             Dictionary<Guid, Guid> companyToPatientMappings = new Dictionary<Guid, Guid>();
 
             OBLogger.WriteOBLog("Import File", "fileType: " + fileType, 0);
-            if (fileType == DSFileType.OB6UnencryptedFile_SingleAssessmentAdded)
+            if (fileType == DSFileType.DS6XFile)
             {
                 OBLogger.WriteOBLog("Import File", "Importing with encryption", 0);
                 importedItems = new DS6DataExportDS().Deserialize(fileName, true, fileType.ToString());
             }
-            else if (fileType == DSFileType.OB6UnencryptedFileB1PatientDevice || fileType == DSFileType.OB6UnencryptedFileB1Job)
+            else if (fileType == DSFileType.DS6XFilePlain)
             {
                 OBLogger.WriteOBLog("Import File", "Importing without encryption", 0);
                 importedItems = new DS6DataExportDS().Deserialize(fileName, false, fileType.ToString());

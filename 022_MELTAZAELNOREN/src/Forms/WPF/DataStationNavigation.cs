@@ -111,14 +111,15 @@ namespace MELTAZA.ELNOREN.Forms.WPF
         }
 
         /// <summary>
-        /// The edition checks read RegisteredEdition from the ApplicationState item: it holds what
-        /// the licence grants.
+        /// The edition checks read RegisteredEdition from the ApplicationState item: the product ID
+        /// (20, 21, 22) of the edition the licence grants, 0 when it grants none.
         /// </summary>
         private void WriteRegisteredEdition()
         {
             IInformationItem applicationState = FrameworkManager.InformationManager.RootItem.GetItemByPath("ApplicationState:ApplicationState", false);
+            SoftwareEdition edition = SynoRa.ValidSoftwareEdition;
             if (applicationState != null)
-                applicationState.SetValue("RegisteredEdition", (int)SynoRa.ValidSoftwareEdition);
+                applicationState.SetValue("RegisteredEdition", edition == SoftwareEdition.Invalid ? 0 : (int)MELTAZA.Galmevia.Registration.DSProductID.standardID + (int)edition - 1);
         }
 
         /// <summary>

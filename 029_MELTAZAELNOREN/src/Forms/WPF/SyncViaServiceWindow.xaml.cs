@@ -773,7 +773,7 @@ namespace MELTAZA.ELNOREN.Forms.WPF
                     // Item creation below must happen in the service instance's context.
                     InformationManager.SetActiveInstanceKey(SERVICE_SYNC_CONNECTION_KEY);
 
-                    IInformationItem localSyncChangeItem = serviceInformationManager.GetItem(requiredSyncChange.SyncChangeGuid, true, ignoreCache: true);
+                    IInformationItem localSyncChangeItem = serviceInformationManager.GetItem(requiredSyncChange.SyncChangeGuid, true, searchForGUIDsDirectly: true);
 
                     if (localSyncChangeItem == null)
                     {
@@ -1039,8 +1039,8 @@ namespace MELTAZA.ELNOREN.Forms.WPF
         /// </summary>
         private void DownloadServerChange(SyncRequirement syncRequirement, IList<SyncRequirement> pendingSyncDownloads)
         {
-            IInformationItem serviceItem = serviceInformationManager.GetItem(syncRequirement.ItemGuid, false, ignoreCache: true);
-            IInformationItem localItem = localInformationManager.GetItem(syncRequirement.ItemGuid, false, ignoreCache: true);
+            IInformationItem serviceItem = serviceInformationManager.GetItem(syncRequirement.ItemGuid, false, searchForGUIDsDirectly: true);
+            IInformationItem localItem = localInformationManager.GetItem(syncRequirement.ItemGuid, false, searchForGUIDsDirectly: true);
 
             if (syncRequirement.ItemIsDeleted)
             {
@@ -1071,7 +1071,7 @@ namespace MELTAZA.ELNOREN.Forms.WPF
                     this.EnsurePropertiesPopulatedForSubItems(serviceItem, this.serviceInformationManager);
 
                     // The clone includes children, so a whole subtree arrives in one save.
-                    IInformationItem downloadedItem = (IInformationItem)serviceItem.Clone(RecursiveChildClones: true, populateHasChildren: false);
+                    IInformationItem downloadedItem = (IInformationItem)serviceItem.Clone(true, false, false);
 
                     InformationManager.SetActiveInstanceKey("");
 
@@ -1134,6 +1134,24 @@ namespace MELTAZA.ELNOREN.Forms.WPF
         /// parent's children as unpopulated, so they reload on next access. The caller's active key
         /// is restored afterwards.
         /// </summary>
+        /// <summary>
+        /// Brings an item up to its copy from the other side: the property values, then each
+        /// sub-item, copied into where the target holds it and added where it does not.
+        /// </summary>
+        private void CopyToItem(IInformationItem source, IInformationItem target, IInformationManager sourceManager, IInformationManager targetManager)
+        {
+            foreach (IItemProperty property in source.Properties.Values)
+                target.SetValue(property.Name, property.Value);
+            foreach (IInformationItem subItem in source.SubItems.Values.ToList())
+            {
+                IInformationItem targetSubItem = target.GetItem(subItem.Guid, false);
+                if (targetSubItem != null)
+                    CopyToItem(subItem, targetSubItem, sourceManager, targetManager);
+                else
+                    targetManager.AddItem(target, subItem);
+            }
+        }
+
         private void RemoveItemFromMemory(string informationManagerInstanceKey, IInformationManager informationManager, IInformationItem itemToRemove)
         {
             string savedKey = InformationManager.GetActiveInstanceKey();
@@ -1230,7 +1248,7 @@ namespace MELTAZA.ELNOREN.Forms.WPF
                         localItem.EnsurePropertiesArePopulated();
                         this.EnsurePropertiesPopulatedForSubItems(localItem, this.localInformationManager);
 
-                        IInformationItem uploadedItem = (IInformationItem)localItem.Clone(RecursiveChildClones: true, populateHasChildren: false);
+                        IInformationItem uploadedItem = (IInformationItem)localItem.Clone(true, false, false);
 
                         InformationManager.SetActiveInstanceKey(SERVICE_SYNC_CONNECTION_KEY);
 
