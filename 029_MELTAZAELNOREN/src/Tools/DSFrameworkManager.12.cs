@@ -5,6 +5,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using MELTAZA.ELNOREN.Data;
+using MELTAZA.ELNOREN.Editors;
 using MELTAZA.ELNOREN.Forms.WPF;
 using MELTAZA.ELNOREN.Plugins;
 using MELTAZA.ELNOREN.Printing;
@@ -97,6 +98,73 @@ namespace MELTAZA.ELNOREN.Tools
             if (string.IsNullOrEmpty(value))
                 value = MachineUserSettings.GetMachineSetting(name);
             return (T)ConvertSetting(value, defaultValue, typeof(T));
+        }
+
+        /// <summary>
+        /// Answers a document editor's RequestSetting, RequestSetSetting and RequestSaveSettings.
+        /// The user sources are the per-user file values, the location sources the site settings
+        /// item, the others the machine values. Without a source a read looks in the user, then the
+        /// location, then the machine values.
+        /// </summary>
+        internal void DoHandleSettingRequest(IDSPluginAction action, IDSPluginActionResponse response)
+        {
+            string name = (string)action.GetActionDataValue("SettingName", null);
+            object value = action.GetActionDataValue("SettingValue", null);
+            object defaultValue = action.GetActionDataValue("DefaultValue", null);
+            SettingSource? requested = (SettingSource?)action.GetActionDataValue("SettingSource", null);
+            SettingSource[] sources = requested.HasValue ? new[] { requested.Value } : new[] { SettingSource.User, SettingSource.LocationSettings, SettingSource.Machine };
+            IInformationItem siteSettings = SiteSettingsRootItem;
+            response.Result = ActionResult.Failure;
+            foreach (SettingSource source in sources)
+            {
+                bool user = source == SettingSource.User || source == SettingSource.UserSettings || source == SettingSource.ApplicationUser || source == SettingSource.UserSpecificLocal || source == SettingSource.Local;
+                bool location = source == SettingSource.LocationSettings || source == SettingSource.ByUserLocationSettings;
+                if (location && siteSettings == null)
+                    continue;
+                if (action.ActionType == "RequestSaveSettings")
+                {
+                    if (location) SaveData(siteSettings, false);
+                    else if (!user) SaveMachineUserSettings();
+                }
+                else if (action.ActionType == "RequestSetSetting")
+                {
+                    if (user) SetUserSetting(name, value);
+                    else if (location) siteSettings.SetValue(name, value);
+                    else SetMachineUserSetting(name, value);
+                }
+                else
+                {
+                    object found = user ? LoadUserSetting(name, null) : location ? siteSettings.GetValue(name, null) : LoadMachineUserSetting(name, null);
+                    if (found == null)
+                        continue;
+                    response.SetResponseDataValue("SettingValue", defaultValue == null || found.GetType() == defaultValue.GetType() ? found : ConvertSetting(found.ToString(), defaultValue));
+                    response.SetResponseDataValue("SettingSource", source);
+                }
+                response.Result = ActionResult.Success;
+                return;
+            }
+        }
+
+        /// <summary>
+        /// Opens a new task for the item in the task editor and saves it when the user confirms.
+        /// </summary>
+        private void DoHandleRequestSetReminder(IDSPluginAction action)
+        {
+            IInformationItem item = action.GetActionDataValue("Item", null) as IInformationItem;
+            ObTaskListItemBuilder.InformationManager = InformationManager;
+            ObTaskListItemBuilder.Authoriser = Authoriser;
+            IObTasklistItem task = ObTaskListItemBuilder.NewObTasklistItem(Authoriser);
+            task.Description = (string)action.GetActionDataValue("Subject", null);
+            task.Remarks = (string)action.GetActionDataValue("Text", null);
+            if (item != null)
+                task.OwnerGuid = item.Guid;
+            ObTaskItemEditor editor = new ObTaskItemEditor(task, Translations) { Owner = MainWindow };
+            if (editor.ShowDialog() == true)
+            {
+                task.AddState(editor.NewStateItem);
+                ObTaskListItemBuilder.SaveObTasklistItem(task, CurrentSiteItem);
+                SaveData(OBTasklistLoader.TaskListRootItem(), true);
+            }
         }
 
         internal static object ConvertSetting(string value, object defaultValue)

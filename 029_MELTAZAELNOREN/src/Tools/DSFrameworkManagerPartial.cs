@@ -226,6 +226,22 @@ namespace MELTAZA.ELNOREN.Tools
                 case "SendFeedback":
                     DoHandleSendFeedback(action, action.Response);
                     break;
+
+                case "RequestSetting":
+                case "RequestSetSetting":
+                case "RequestSaveSettings":
+                    DoHandleSettingRequest(action, action.Response);
+                    break;
+
+                case "RequestSetReminder":
+                    DoHandleRequestSetReminder(action);
+                    break;
+
+                case "RequestViewCalendar":
+                    MELTAZA.ELNOREN.Forms.WPF.CalendarWindow calendarWindow = new MELTAZA.ELNOREN.Forms.WPF.CalendarWindow { FrameworkManager = this, Owner = MainWindow };
+                    calendarWindow.Initialise();
+                    calendarWindow.Show();
+                    break;
             }
         }
 
