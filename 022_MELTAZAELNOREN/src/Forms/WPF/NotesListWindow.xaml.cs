@@ -313,18 +313,19 @@ namespace MELTAZA.ELNOREN.Forms.WPF
 
         private void entriesPluginManager_RequestSaveItems(object sender, RequestSaveItemsEventArgs e)
         {
-            // Saving is handled by the framework manager on the plugins' behalf. UserError means
-            // the manager has already told the user, so the plugin must not show a second message.
+            // Saving is handled by the framework manager on the plugins' behalf.
+            // FailureAndMessageAlreadyShown means the manager has already told the user, so the
+            // plugin must not show a second message.
             SaveResult saveResult = FrameworkManager.SaveData(e.ItemsToSave, e.SaveSubItems, true);
             
-            if (saveResult == SaveResult.OK)
+            if (saveResult == SaveResult.Success)
             {
                 e.Successful = true;
             }
             else
             {
                 e.Successful = false;
-                if (saveResult == SaveResult.UserError)
+                if (saveResult == SaveResult.FailureAndMessageAlreadyShown)
                 {
                     e.ErrorMessageAlreadyShown = true;
                 }
