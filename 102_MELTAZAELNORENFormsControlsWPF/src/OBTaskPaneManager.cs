@@ -442,11 +442,11 @@ namespace MELTAZA.ELNOREN.Forms.Controls.WPF
                     case TaskPaneItemDisplayType.Group:
                     case TaskPaneItemDisplayType.Parent:
                     case TaskPaneItemDisplayType.Header:
-                        Expander expander = new Expander { Content = SubItemsPanel(), Margin = new Thickness(2, 4, 2, 0) };
+                        StackPanel subItems = SubItemsPanel();
+                        TextElement.SetFontWeight(subItems, FontWeights.Normal);
+                        Expander expander = new Expander { Content = subItems, Margin = new Thickness(2, 4, 2, 0), FontWeight = FontWeights.Bold };
                         expander.SetBinding(HeaderedContentControl.HeaderProperty, Bind("Content", BindingMode.OneWay));
                         expander.SetBinding(Expander.IsExpandedProperty, Bind("IsExpanded", BindingMode.TwoWay));
-                        expander.FontWeight = FontWeights.Bold;
-                        ((Control)expander.Content).FontWeight = FontWeights.Normal;
                         element = expander;
                         break;
                     case TaskPaneItemDisplayType.SimpleItem:
