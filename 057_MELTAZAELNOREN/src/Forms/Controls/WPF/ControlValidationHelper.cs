@@ -156,7 +156,7 @@ namespace MELTAZA.ELNOREN.Forms.Controls.WPF
                             b.Path = new PropertyPath("Value");
                             DateValidationRule dtValidityChecker = new DateValidationRule();
                             // An unparsable date is reported as Error.
-                            dtValidityChecker.StatusIfInvalidDate = ValidityStatus.Error;
+                            dtValidityChecker.StatusIfInvalidDate = ValidityStatus.Invalid;
                             bool? displayControl = (bool?)((IPropertiesCollection)FieldCustomisationItem).GetValue(vdp.Fieldname + "-visible", null);
                             if (displayControl ?? true)
                             {
@@ -193,7 +193,7 @@ namespace MELTAZA.ELNOREN.Forms.Controls.WPF
                             }
 
                             DateValidationRule dateValidityChecker = new DateValidationRule();
-                            dateValidityChecker.StatusIfInvalidDate = ValidityStatus.Error;
+                            dateValidityChecker.StatusIfInvalidDate = ValidityStatus.Invalid;
                             dateValidityChecker.RequiresValue = (bool?)((IPropertiesCollection)FieldCustomisationItem).GetValue(vdp.Fieldname + "-required", null);
                             dateValidityChecker.ValidatesOnTargetUpdated = true;
                             existingBinding.ValidationRules.Add(dateValidityChecker);
@@ -281,13 +281,13 @@ namespace MELTAZA.ELNOREN.Forms.Controls.WPF
         public virtual ValidityStatus GetControlsValidity()
         {
             // Starts at OK, so with no recorded controls the result is OK.
-            ValidityStatus status = ValidityStatus.OK;
+            ValidityStatus status = ValidityStatus.Valid;
             if (this.validatedObjects != null)
             {
                 foreach (var element in this.validatedObjects)
                 {
                     // Folds each control's status into the total through CombineStatuses.
-                    status = status.CombineStatuses(GetControlValidity(element));
+                    status = StandardEnumerationHelpers.CombineStatuses(status, GetControlValidity(element));
                 } // foreach (var element in this.validatedObjects)
             }
             return status;
@@ -304,7 +304,7 @@ namespace MELTAZA.ELNOREN.Forms.Controls.WPF
             if (Validation.GetHasError(dependencyObject))
             {
                 // Error is kept if HasError is set but the error list is empty.
-                status = ValidityStatus.Error;
+                status = ValidityStatus.Invalid;
                 var errorCollection = Validation.GetErrors(dependencyObject);
                 if (errorCollection.Count > 0)
                 {
@@ -319,13 +319,13 @@ namespace MELTAZA.ELNOREN.Forms.Controls.WPF
                         if (ei != null)
                         {
                             foundAValidationErrorInfo = true;
-                            status = status.CombineStatuses(ei.ValidityStatus);
+                            status = StandardEnumerationHelpers.CombineStatuses(status, ei.ValidityStatus);
                         } // if (ei != null)
                     } // foreach (ValidationError ve in errorCollection)
 
                     if (!foundAValidationErrorInfo)
                     {
-                        status = ValidityStatus.Error;
+                        status = ValidityStatus.Invalid;
                     } // if (!foundAValidationErrorInfo)
                 } // if (errorCollection.Count > 0)
             }
