@@ -1551,6 +1551,18 @@ namespace MELTAZA.ELNOREN.Editors
         }
 
         /// <summary>
+        /// Asks the host to e-mail the reply of the given kind (EmailReplyRequestType) for the
+        /// order.
+        /// </summary>
+        protected void SendEmailReply(IOrder order, int emailReplyRequestType)
+        {
+            IDSPluginAction action = this.CreatePluginAction("EmailOrderReply");
+            action.SetActionDataValue("Order", order);
+            action.SetActionDataValue("Type", (EmailReplyRequestType)emailReplyRequestType);
+            this.RaiseRequest(action);
+        }
+
+        /// <summary>
         /// Asks the host to export the item.
         /// </summary>
         protected void ExportItem(IInformationItem item)

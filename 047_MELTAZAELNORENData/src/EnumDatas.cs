@@ -19,7 +19,10 @@ namespace MELTAZA.ELNOREN.Data
         CSVFile,
         OBD6File,
         DS5DB,
-        unknown
+        unknown,
+        // What an import from the home screen brought: data, or an order file (.obd).
+        Legacy,
+        Order
     }
 
     /// <summary>

@@ -410,8 +410,28 @@ namespace MELTAZA.ELNOREN.Editors
         /// The merged menu item of the given name, from the menus the editor gives for merging;
         /// null when there is none.
         /// </summary>
+        /// <summary>
+        /// Shows the details editor of the viewable item given as parameter.
+        /// </summary>
+        public static readonly RoutedUICommand ShowItemAdminDetailsCommand = new RoutedUICommand("View / Edit Details", "ShowItemAdminDetailsCommand", typeof(HomeDocumentEditor));
+
+        /// <summary>
+        /// Shows the notes of the viewable item given as parameter.
+        /// </summary>
+        public static readonly RoutedUICommand OpenViewableItemNotesCommand = new RoutedUICommand("Notes", "OpenViewableItemNotesCommand", typeof(HomeDocumentEditor));
+
+        /// <summary>
+        /// The editor's menu, merged into the main window's menu.
+        /// </summary>
+        public Menu Menu { get; set; }
+
         protected MenuItem GetMergeMenuItem(string name)
         {
+            MenuItem inMenu = Menu == null ? null : FindMenuItem(Menu.Items, name);
+            if (inMenu != null)
+            {
+                return inMenu;
+            }
             foreach (ContextMenu menu in GetMenusForMerging())
             {
                 MenuItem found = FindMenuItem(menu.Items, name);
