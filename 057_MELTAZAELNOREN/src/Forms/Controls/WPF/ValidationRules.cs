@@ -29,40 +29,6 @@ namespace MELTAZA.ELNOREN.Forms.Controls.WPF
     }
 
     /// <summary>
-    /// A measurement: a number within Minimum and Maximum (when given); empty only when no value
-    /// is required.
-    /// </summary>
-    public class MeasurementValidationRule : ValidationRule
-    {
-        public int? Minimum { get; set; }
-
-        public int? Maximum { get; set; }
-
-        public bool? RequiresValue { get; set; }
-
-        public override ValidationResult Validate(object value, CultureInfo cultureInfo)
-        {
-            string text = Convert.ToString(value, cultureInfo);
-            if (string.IsNullOrWhiteSpace(text))
-            {
-                return RequiresValue == true
-                    ? new ValidationResult(false, new OBValidationErrorInfo { NoValueProvided = true, ErrorDescription = "Requires a value", ValidityStatus = ValidityStatus.Invalid })
-                    : ValidationResult.ValidResult;
-            }
-            double number;
-            if (!double.TryParse(text, NumberStyles.Float, cultureInfo, out number))
-            {
-                return new ValidationResult(false, new OBValidationErrorInfo { InvalidValue = true, ErrorDescription = "Not a number", ValidityStatus = ValidityStatus.Invalid });
-            }
-            if ((Minimum != null && number < Minimum) || (Maximum != null && number > Maximum))
-            {
-                return new ValidationResult(false, new OBValidationErrorInfo { OutOfRange = true, ErrorDescription = "Out of range", ValidityStatus = ValidityStatus.ValidityWarning });
-            }
-            return ValidationResult.ValidResult;
-        }
-    }
-
-    /// <summary>
     /// A date: empty only when no value is required; text that is no date gives
     /// StatusIfInvalidDate.
     /// </summary>
