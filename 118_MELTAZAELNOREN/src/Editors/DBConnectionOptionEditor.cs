@@ -531,10 +531,10 @@ namespace MELTAZA.ELNOREN.Editors
                 config.SetUserSetting("SqlServerPassword", OBDesCrypto.EncryptedString(txtPassword.Password));
                 config.SetUserSetting("SqlServerCeSite", txtSqlServerCeSite.Text);
                 config.SetUserSetting("SqlServerCeFile", txtSqlServerCeFile.Text);
-                config.SetUserSetting("ConnectDirectlyToDB", ConnectDirectlyToDB);
-                config.SetUserSetting("ConnectToOBService", ConnectToService);
-                config.SetUserSetting("ConnectToSqlCe", ConnectToSqlCe);
-                config.SetUserSetting("CustomConnectionMethod", CustomConnectionMethod);
+                config.SetUserSetting("ConnectDirectlyToDB", ConnectDirectlyToDB.ToString());
+                config.SetUserSetting("ConnectToOBService", ConnectToService.ToString());
+                config.SetUserSetting("ConnectToSqlCe", ConnectToSqlCe.ToString());
+                config.SetUserSetting("CustomConnectionMethod", CustomConnectionMethod.ToString());
                 config.SetUserSetting("OBServiceServer", ServiceAddress);
 
                 config.WriteSettings();
@@ -609,8 +609,8 @@ namespace MELTAZA.ELNOREN.Editors
             try
             {
                 // initialise an information manager
-                InformationManager.SetActiveInstanceKey("CheckSites");
-                InformationManager infoMgr = (InformationManager)InformationManager.GetInstance();
+                MELTAZA.ELNOREN.Data.InformationManager.SetActiveInstanceKey("CheckSites");
+                InformationManager infoMgr = (InformationManager)MELTAZA.ELNOREN.Data.InformationManager.GetInstance();
                 infoMgr.InformationTypeProvider.AddInformationItemType(new Guid("301B7445-8CD8-4B3B-B935-1E19FD0FAC56"), "Sites");
                 infoMgr.InformationTypeProvider.AddInformationItemType(new Guid("810B1F42-8CA7-447E-A099-D31A2331DBDF"), "Site");
                 IInformationItem sitesHolderItem = infoMgr.CreateNewItem(new Guid("B1A70EF4-CA53-4EF5-8D62-C67F023D7500"), "Sites", "Sites");
@@ -656,8 +656,8 @@ namespace MELTAZA.ELNOREN.Editors
             }
             finally
             {
-                InformationManager.SetActiveInstanceKey(string.Empty);
-                InformationManager.RemoveInstanceWithKey("CheckSites");
+                MELTAZA.ELNOREN.Data.InformationManager.SetActiveInstanceKey(string.Empty);
+                MELTAZA.ELNOREN.Data.InformationManager.RemoveInstanceWithKey("CheckSites");
             }
 
             return sites;
@@ -721,8 +721,8 @@ namespace MELTAZA.ELNOREN.Editors
             try
             {
                 // initialise an information manager
-                InformationManager.SetActiveInstanceKey("CheckSites");
-                var infoMgr = InformationManager.GetInstance();
+                MELTAZA.ELNOREN.Data.InformationManager.SetActiveInstanceKey("CheckSites");
+                var infoMgr = MELTAZA.ELNOREN.Data.InformationManager.GetInstance();
 
                 client = new OBDBClient();
                 client.Initialise(infoMgr, null, ServiceAddress);
@@ -767,8 +767,8 @@ namespace MELTAZA.ELNOREN.Editors
             }
             finally
             {
-                InformationManager.SetActiveInstanceKey(string.Empty);
-                InformationManager.RemoveInstanceWithKey("CheckSites");
+                MELTAZA.ELNOREN.Data.InformationManager.SetActiveInstanceKey(string.Empty);
+                MELTAZA.ELNOREN.Data.InformationManager.RemoveInstanceWithKey("CheckSites");
             }
         }
 
