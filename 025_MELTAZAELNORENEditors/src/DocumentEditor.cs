@@ -1428,6 +1428,18 @@ namespace MELTAZA.ELNOREN.Editors
         }
 
         /// <summary>
+        /// Asks the host to close the window or application that holds this editor.
+        /// </summary>
+        public bool RequestCloseMainApp(bool discardChanges = false)
+        {
+            IDSPluginAction action = this.CreatePluginAction("RequestClose");
+            action.SetActionDataValue("Scope", "Application");
+            action.SetActionDataValue("DiscardChanges", discardChanges);
+            IDSPluginActionResponse response = this.RaiseRequest(action);
+            return response != null && response.Result == ActionResult.Success;
+        }
+
+        /// <summary>
         /// Asks the host to show the user messages (validation results); returns the button the
         /// user pressed.
         /// </summary>

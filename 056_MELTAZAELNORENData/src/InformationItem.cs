@@ -1287,9 +1287,18 @@ namespace MELTAZA.ELNOREN.Data
         /// parent and set, and has new sub-item and property dictionaries. Cloned sub-items and
         /// properties are marked added so that they persist as new records.
         /// </summary>
-        public object Clone(bool deepCopy, bool excludeSynchronisableItems = false, bool generateNewItemGuids = true)
+        public object Clone(bool deepCopy, bool excludeSynchronisableItems = false, bool generateNewItemGuids = true, bool deepCloneProperties = false)
         {
             var result = Clone() as InformationItem;
+
+            // A shallow copy with deepCloneProperties gets its own property values, so setting one
+            // leaves the source item as it is.
+            if (!deepCopy && deepCloneProperties)
+            {
+                result.Properties = new Dictionary<string, IItemProperty>();
+                foreach (var property in Properties.Values)
+                    result.Properties.Add(property.Name, property.Clone() as IItemProperty);
+            }
 
             if (deepCopy)
             {

@@ -265,7 +265,7 @@ namespace MELTAZA.ELNOREN.Data
         /// generateNewItemGuids false to keep the same identities, which can clash with the
         /// original if both end up in the cache.
         /// </summary>
-        object Clone(bool deepCopy, bool excludeSynchronisableItems = false, bool generateNewItemGuids = true);
+        object Clone(bool deepCopy, bool excludeSynchronisableItems = false, bool generateNewItemGuids = true, bool deepCloneProperties = false);
 
         #endregion
 
