@@ -19,7 +19,7 @@ namespace MELTAZA.ELNOREN.Editors
     /// editor talks back to the host by raising plugin actions ("Request..."), which the plugin
     /// forwards to its plugin manager.
     /// </summary>
-    public class DocumentEditor : UserControl, INotifyPropertyChanged
+    public partial class DocumentEditor : UserControl, INotifyPropertyChanged
     {
         private IInformationManager informationManager;
         private ITranslationsBindableWrapper providedTranslationHandler;
@@ -978,6 +978,7 @@ namespace MELTAZA.ELNOREN.Editors
 
         public virtual bool PrepareForClose(string closeScope)
         {
+            this.IsClosing = true;
             return true;
         }
 
@@ -998,6 +999,7 @@ namespace MELTAZA.ELNOREN.Editors
 
         public virtual void CloseCancelled()
         {
+            this.IsClosing = false;
         }
 
         /// <summary>
