@@ -596,8 +596,8 @@ namespace MELTAZA.ELNOREN.Plugins
         /// </summary>
         protected IDataBlobProxy CreateDataBlobProxy(IInformationItem jobItem, IInformationItem contentDefinitionItem)
         {
-            DataBlobProxy proxy = new DataBlobProxy();
-            proxy.RelatedInformationItem = jobItem;
+            DataBlobProxy proxy = new DataBlobProxy { InformationManager = this.InformationManager, RelatedInformationItem = jobItem };
+            proxy.Initialise();
             proxy.HideJobsLevel = this.GetStateInformationItem() != null && this.GetStateInformationItem().GetValueAsBool(PluginDataStrings.HideJobsLevel, false);
             return proxy;
         }
