@@ -8,7 +8,7 @@ namespace MELTAZA.ELNOREN.Editors
 {
     /// <summary>
     /// The requests of the document editor that the legacy editor wrapper (063) makes: orders,
-    /// e-mail replies, progress, plugin groups, printing, help and plugin validity.
+    /// progress, plugin groups, printing, help and plugin validity.
     /// </summary>
     public partial class DocumentEditor
     {
@@ -51,17 +51,6 @@ namespace MELTAZA.ELNOREN.Editors
             action.SetActionDataValue("CompanyInfoItem", this.RelatedCompanyItem);
             IDSPluginActionResponse response = this.RaiseRequest(action);
             return response != null && response.Result == ActionResult.Success;
-        }
-
-        /// <summary>
-        /// Asks the host to e-mail the reply of the given EmailReplyRequestType for the order.
-        /// </summary>
-        protected void SendEmailReply(IOrder order, int replyType)
-        {
-            IDSPluginAction action = this.CreatePluginAction("EmailOrderReply");
-            action.SetActionDataValue("Order", order);
-            action.SetActionDataValue("Type", (EmailReplyRequestType)replyType);
-            this.RaiseRequest(action);
         }
 
         /// <summary>
