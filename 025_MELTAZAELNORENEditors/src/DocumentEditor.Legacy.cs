@@ -158,7 +158,7 @@ namespace MELTAZA.ELNOREN.Editors
         protected void RequestPrint(IList<string> flags)
         {
             IDSPluginAction action = this.CreatePluginAction("RequestPrint");
-            action.SetActionDataValue("AppName", this.GroupName);
+            action.SetActionDataValue("AppName", this.AppName);
             action.SetActionDataValue("Flags", flags);
             this.RaiseRequest(action);
         }
