@@ -531,31 +531,39 @@ namespace MELTAZA.ELNOREN.Plugins
         }
 
         /// <summary>
-        /// The order address of the device (custom or standard) for the country, from the
-        /// OrderAddresses.config table, into the response under the index.
+        /// The order group of the device (its custom group, "Custom" appended, or its standard
+        /// one) under the index, with the default addresses of the country's row in the
+        /// OrderAddresses.config table (columns Device, Country, Email, Alias, CC, CCAlias), in
+        /// the keys the ordering options read.
         /// </summary>
         protected void AddResponseValuesForDeviceOrderAddressDetails(IDSPluginActionResponse response, int index, string device, DataSet emailMap, bool custom, string countryID)
         {
-            string orderType = custom ? device + "Custom" : device;
-            string email = null;
+            string groupID = custom ? device + "Custom" : device;
+            DataRow match = null;
             foreach (DataTable table in emailMap.Tables)
             {
-                if (!table.Columns.Contains("Device") || !table.Columns.Contains("Email"))
+                if (!table.Columns.Contains("Device"))
                 {
                     continue;
                 }
                 foreach (DataRow row in table.Rows)
                 {
                     bool countryMatches = !table.Columns.Contains("Country") || Convert.ToString(row["Country"]) == countryID;
-                    if (Convert.ToString(row["Device"]) == orderType && countryMatches)
+                    if (Convert.ToString(row["Device"]) == groupID && countryMatches)
                     {
-                        email = Convert.ToString(row["Email"]);
+                        match = row;
                     }
                 }
             }
-            response.SetResponseDataValue("OrderType" + index, orderType);
-            response.SetResponseDataValue("OrderTypeDisplayName" + index, this.GetDeviceTypeDisplayName(device) + (custom ? " (Custom)" : ""));
-            response.SetResponseDataValue("OrderAddress" + index, email);
+            Func<string, string> column = name => match != null && match.Table.Columns.Contains(name) ? Convert.ToString(match[name]) : "";
+            response.SetResponseDataValue("GroupID" + index, groupID);
+            response.SetResponseDataValue("GroupDescription" + index, this.GetDeviceTypeDisplayName(device) + (custom ? " (Custom)" : ""));
+            response.SetResponseDataValue("GroupDefaultEmailAddress" + index, column("Email"));
+            response.SetResponseDataValue("GroupDefaultEmailAlias" + index, column("Alias"));
+            response.SetResponseDataValue("GroupDefaultCCAddress" + index, column("CC"));
+            response.SetResponseDataValue("GroupDefaultCCAlias" + index, column("CCAlias"));
+            response.SetResponseDataValue("GroupDefaultSendByEmail" + index, true);
+            response.SetResponseDataValue("GroupDefaultSendByFax" + index, false);
         }
 
         protected System.Windows.Forms.Form EnsureCompatibilityShadowFormInitialised()
