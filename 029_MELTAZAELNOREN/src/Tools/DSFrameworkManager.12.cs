@@ -439,5 +439,23 @@ namespace MELTAZA.ELNOREN.Tools
         }
 
         #endregion
+
+        /// <summary>
+        /// Opens the notes list of the item a plugin asks for (RequestNotesView) and selects the
+        /// given note in it.
+        /// </summary>
+        private void pluginManager_ShowNotesList(object sender, DSPluginActionEventArgs e)
+        {
+            IInformationItem item = InformationManager.GetItem((Guid)e.Action.GetActionDataValue("ItemGuid", Guid.Empty));
+            if (item == null)
+                return;
+            NotesListWindow window = new NotesListWindow { Owner = MainWindow };
+            window.RootItem = item;
+            Guid noteGuid = (Guid)e.Action.GetActionDataValue("NoteGuid", Guid.Empty);
+            IInformationItem note = noteGuid == Guid.Empty ? null : InformationManager.GetItem(noteGuid);
+            if (note != null)
+                window.SelectItem(note);
+            window.Show();
+        }
     }
 }

@@ -865,6 +865,7 @@ namespace MELTAZA.ELNOREN.Tools
             whichPluginManager.RequestSavePlugins += new EventHandler<RequestSavePluginsEventArgs>(documentEditorPluginManager_RequestSavePlugins);
             whichPluginManager.RequestSaveItems += new EventHandler<RequestSaveItemsEventArgs>(pluginManager_RequestSaveItems);
             whichPluginManager.RequestCloseApplication += new EventHandler<RequestCloseApplicationEventArgs>(documentEditorPluginManager_RequestCloseApplication);
+            whichPluginManager.ShowNotesList += new EventHandler<DSPluginActionEventArgs>(pluginManager_ShowNotesList);
         }
 
         private void InitialiseHomePlugin()
