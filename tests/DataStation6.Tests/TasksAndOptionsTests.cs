@@ -50,6 +50,18 @@ namespace DataStation6.Tests
             return task;
         }
 
+        // opens the saved database in another session and loads the site into it
+        static IInformationItem LoadSite(IInformationManager reopened, DataLayerCe loader, Guid siteGuid)
+        {
+            Assert.True(loader.Open());
+            var siteAgain = reopened.CreateNewItem(siteGuid, "Site", "Site");
+            siteAgain.PropertiesPopulated = false;
+            siteAgain.SubItemsPopulated = false;
+            reopened.AddItem(null, siteAgain);
+            loader.LoadDataOfItem(siteAgain, 1);
+            return siteAgain;
+        }
+
         static IList<ReminderItem> Scan(IInformationItem site)
         {
             return ReminderTasks.DoWork(site, CancellationToken.None, "AllTasks");
@@ -73,12 +85,7 @@ namespace DataStation6.Tests
             // another session: the site and the job are loaded, then the task list is read
             var reopened = InformationManager.GetNewInstance();
             var loader = new DataLayerCe(dir, "ds.sdf", "pw");
-            Assert.True(loader.Open());
-            var siteAgain = reopened.CreateNewItem(site.Guid, "Site", "Site");
-            siteAgain.PropertiesPopulated = false;
-            siteAgain.SubItemsPopulated = false;
-            reopened.AddItem(null, siteAgain);
-            loader.LoadDataOfItem(siteAgain, 1);
+            var siteAgain = LoadSite(reopened, loader, site.Guid);
             reopened.SiteRootItem = siteAgain;
             Assert.NotNull(reopened.GetItemByPath(@"Site:Site\Company:C1\Patient:P1\Device:D1\Job:J1", false));
             OBTasklistLoader.InitializeInformationManager(reopened);
@@ -191,12 +198,7 @@ namespace DataStation6.Tests
 
                 var reopened = InformationManager.GetNewInstance();
                 var loader = new DataLayerCe(dir, "ds.sdf", "pw");
-                Assert.True(loader.Open());
-                var siteAgain = reopened.CreateNewItem(site.Guid, "Site", "Site");
-                siteAgain.PropertiesPopulated = false;
-                siteAgain.SubItemsPopulated = false;
-                reopened.AddItem(null, siteAgain);
-                loader.LoadDataOfItem(siteAgain, 1);
+                var siteAgain = LoadSite(reopened, loader, site.Guid);
                 var stored = reopened.GetItemByPath(@"Site:Site\" + path, false);
                 loader.Close();
 
