@@ -37,5 +37,16 @@ namespace MELTAZA.Galmevia.MelriRex
         BT_WaitSetBtPair,
         BT_SetPinCode,
         SimpleAuth,
+        // The names the FAPI com layer's editors use for the states above, and its own ones.
+        eConnStateLibDisconnected = Disconnected,
+        eConnStateDeviceLost = DeviceLost,
+        eConnStateConnected = Connected,
+        eConnStateCallingDevice = BT_CallingDevice,
+        eConnStateBluetoothUP = BT_BluetoothUp,
+        eConnStateDongleNotFound = SimpleAuth + 1,
+        eConnStateConnectionLost,
+        eConnStateDeviceDetected,
+        eConnStateDeviceConnected,
+        Single_Device_Steuern,
     }
 }
