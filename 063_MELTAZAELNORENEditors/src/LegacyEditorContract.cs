@@ -254,7 +254,10 @@ namespace MELTAZA.ELNOREN.Forms
         public string BaseHelpFilename { get; private set; }
         public string HelpTopic { get; private set; }
     }
+}
 
+namespace MELTAZA.ELNOREN.Data
+{
     /// <summary>
     /// Library value sets a legacy editor wants saved, deleted or loaded (LibraryValueSetsToProcess),
     /// or all sets of one type (LibraryValueSetDefinition); the host fills LibraryValueSetsReturned.

@@ -56,9 +56,8 @@ namespace MELTAZA.Galmevia.Registration
       eLcrFailed4AnyReason,
 
       /// <summary>
-      /// The names the registration dialog (091) and the PHS editor (111) use for the same results.
+      /// The names the registration dialog (091) uses for the same results.
       /// </summary>
-      eLcrValid = eLcrOK,
       eOK = eLcrOK,
       eLicenseExpired = eLcrExpired,
       eWrongVersion = eLcrFailed4AnyReason

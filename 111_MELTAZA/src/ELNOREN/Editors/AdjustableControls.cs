@@ -22,13 +22,13 @@ using MELTAZA.Galmevia.ARCHIVE.OPEN;
 using MELTAZA.Galmevia.ARCHIVE.PRINT;
 using MELTAZA.Galmevia.phsCommon;
 using MELTAZA.ELNOREN.Data;
-using RalleRex = MELTAZA.Galmevia.RalleRex;
 using OBAppCtrl = MELTAZA.Galmevia.OBAppCtrl;
 using OBUISliders = MELTAZA.Galmevia.OBUISliders;
 using OBUICustBtns = MELTAZA.Galmevia.OBUICustBtns;
 
 namespace MELTAZA.ELNOREN.Editors
 {
+	using RalleRex = MELTAZA.Galmevia.RalleRex;
 	/// <summary>
 	/// [CZ] ovladac V2 obsahuje custom ctrl PHS_ELE_OPT a OBStdSlider
 	/// </summary>

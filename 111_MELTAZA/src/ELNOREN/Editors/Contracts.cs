@@ -8,7 +8,7 @@ namespace MELTAZA.ELNOREN.Editors
 {
     public interface IEditor4AdjCtrls
     {
-        MELTAZA.Galmevia.RalleRex.TelroDex
+        TelroDex
                                   Wizard { get; }
         MELTAZA.Galmevia.FAPIComLayer.FAPI
                               PHScom { get; }
@@ -155,6 +155,13 @@ namespace MELTAZA.ELNOREN.Editors
     public interface ITranslation
     {
         string translate(int nCode);
+    }
+
+    /// <summary>
+    /// Marks an editor that stands for a device (phsEdBASE, the hand); nothing is asked of it.
+    /// </summary>
+    public interface IDevice
+    {
     }
 
 }//EoN

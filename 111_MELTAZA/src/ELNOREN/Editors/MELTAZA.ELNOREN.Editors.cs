@@ -1,21 +1,10 @@
 using System.Windows.Forms;
 
-using MELTAZA.VDK;
-using MELTAZA.VDK.Core;
-using MELTAZA.VDK.CoreUI;
-using MELTAZA.VDK.CoreUI.Editor;
 using MELTAZA.Galmevia.RalleRex;
 using MELTAZA.Galmevia.RalleRex.Encryption;
 using MELTAZA.Galmevia.IEditor;
 using MELTAZA.Galmevia.OBGlobalObjects;
 using MELTAZA.Galmevia.ZalmeZa;
-using MELTAZA.Biofeedback;
-using MELTAZA.Biofeedback.ComponentLayer;
-using MELTAZA.Biofeedback.ComponentLayer.CardioPro;
-using MELTAZA.Biofeedback.ComponentLayer.TMem;
-using MELTAZA.Biofeedback.ComponentLayer.MyoGraph;
-using MELTAZA.Biofeedback.ComponentLayer.RunLib.MPGraph;
-using MELTAZA.Biofeedback.Sensors;
 namespace MELTAZA.ELNOREN.Editors
 {
 	/// <summary>

@@ -13,7 +13,6 @@ using MELTAZA.Galmevia.OBUIMyoBoy4Yoda;
 using MELTAZA.Galmevia.OBUISliders;
 using MELTAZA.Galmevia.OBUIWizard;
 using MELTAZA.Galmevia.OBUIWRCtrl;
-using MELTAZA.Galmevia.OBVDK;
 
 namespace MELTAZA.ELNOREN.Editors
 {

@@ -3111,9 +3111,9 @@ namespace MELTAZA.ELNOREN.Editors
                 m_oLog.Log("attention='" + _strAttention + "'");
                 m_oLog.Log("");
             }
-            // Any result other than Valid, even when nError is not negative, throws an
+            // Any result other than OK, even when nError is not negative, throws an
             // OBEditorLoadException, which the host shows as a load error.
-            if (r != eLicenseCheckResult.eLcrValid)
+            if (r != eLicenseCheckResult.eLcrOK)
             {
                 string strMsg = strMessage + " Internal error: '" + strError + "'";
                 if (m_oLog.AnyLogLevelSwitchedON)
@@ -3153,9 +3153,8 @@ namespace MELTAZA.ELNOREN.Editors
                 if (phsEdBASE._strUserName.Length > 0)
                 {
                     string strObdLibPath = System.IO.Path.Combine(Application.StartupPath, "obdlib.dll");
-                    OBDLibWrap objOBDLwrapper = new OBDLibWrap(strObdLibPath);
+                    MELTAZA.ELNOREN.GalleRo.OBDLibWrapper objOBDLwrapper = new MELTAZA.ELNOREN.GalleRo.OBDLibWrapper();
                     phsEdBASE._nSecurityLevel = objOBDLwrapper.CheckPassword(string.Empty, "YODA", phsEdBASE._strUserName, strUserPass);
-                    objOBDLwrapper.Dispose();
                 }
                 else
                 {
