@@ -50,6 +50,67 @@ namespace DataStation6.Tests
             Assert.False(new DataLayerCe(dir, "ds.sdf", "another password").Open());
         }
 
+        /// <summary>
+        /// A start as DSFrameworkManager.InitialiseDataLayer makes it on the Compact path: the data layer
+        /// is made and tested; on success the configuration is read and the site named "DefaultSite"
+        /// loaded below the Sites root (InitialiseSite). Null when the connection fails.
+        /// </summary>
+        static IInformationItem Start(string dbServer, string dbName, out InformationManager manager)
+        {
+            manager = null;
+            var dataLayer = new DataLayerCe(dbServer, dbName);
+            dataLayer.DataBaseMaintenance();
+            bool connectionOK = dataLayer.Open();
+            dataLayer.Close();
+            if (!connectionOK)
+                return null;
+            dataLayer.InitialiseConfig();
+            dataLayer.DataBaseMaintenance();
+            manager = InformationManager.GetNewInstance();
+            IInformationItem sites = manager.CreateNewItem(new Guid("B1A70EF4-CA53-4EF5-8D62-C67F023D7500"), "Sites", "Sites");
+            sites.PropertiesPopulated = false;
+            sites.SubItemsPopulated = false;
+            manager.AddItem(null, sites);
+            dataLayer.LoadDataOfItem(sites, 1);
+            IInformationItem site = sites.GetItem("DefaultSite", "Site", false);
+            dataLayer.LoadDataOfItem(site, 1);
+            return site;
+        }
+
+        [Fact]
+        public void FirstStartCreatesTheDefaultDatabaseFileAndTheNextStartOpensIt()
+        {
+            // DetermineConnectionValues without a SqlServerCeFile setting: DSFrameworkManager.DefaultCEFilename
+            // (on Mono CommonApplicationData is /usr/share, and the backslashes stay in the file name)
+            string file = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), @"Sample Vendor\Database\ds.sdf");
+            string dbServer = Path.GetDirectoryName(file), dbName = Path.GetFileName(file);
+            File.Delete(file);
+            try
+            {
+                // first start: the test of the connection fails and leaves no file, so AutoCreateDefaultDB
+                // creates it, and the second DataLayerLoader opens it
+                InformationManager manager;
+                Assert.Null(Start(dbServer, dbName, out manager));
+                Assert.False(File.Exists(file));
+                Assert.True(new DataLayerCe(dbServer, dbName).CreateDB());
+                IInformationItem site = Start(dbServer, dbName, out manager);
+                Assert.NotNull(site.GetItem("Companies", "Companies", false));
+
+                // the first start saves the appointment root below the site (AddAppointmentRootToCurrentSite)
+                IInformationItem appointmentRoot = manager.CreateNewItem(Guid.NewGuid(), "AppointmentRootItem", "AppRootItemType");
+                manager.AddItem(site, appointmentRoot);
+                Assert.True(new DataLayerCe(dbServer, dbName).SaveData(appointmentRoot, manager.RootItem.Guid));
+
+                // the next start opens the same file at once and finds it there
+                IInformationItem siteAgain = Start(dbServer, dbName, out manager);
+                Assert.NotNull(siteAgain.GetItem(appointmentRoot.Guid, false));
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
         [Fact]
         public void SavedItemsLoadBackInAnotherSession()
         {

@@ -213,5 +213,78 @@ namespace DataStation6.Tests
                 OBDesCrypto.DesIV = oldIV;
             }
         }
+        [Fact]
+        public void ConfirmationTextOfTheOrderingPageIsTheReplyNoteInTheNextSession()
+        {
+            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "ds6-" + Guid.NewGuid().ToString("N"))).FullName;
+            Assert.True(new SqlCeCreate().NewDatabase(Path.Combine(dir, "ds.sdf"), "pw", true));
+            var im = InformationManager.GetNewInstance();
+            var site = im.AddItem(null, "Site", "Site");
+            im.SiteRootItem = site;
+
+            // as OrderingOptionEditor.HandleSaveComplete writes the custom order defaults in production mode
+            var defaults = site.GetItemByPath(@"SiteLocalisationSettings:SiteSettings\SiteLocalisationSettings:OrderSettings\SiteLocalisationSettings:CustomOrderDefaults", true);
+            defaults.SetValue("EmailConfirmManufacture", "Order %reference% is being made");
+            defaults.SetValue("EmailConfirmManufacturingSend", false);
+            var dataLayer = new DataLayerCe(dir, "ds.sdf", "pw");
+            Assert.True(dataLayer.Open());
+            Assert.True(dataLayer.SaveData(site, im.RootItem.Guid));
+            dataLayer.Close();
+
+            // the e-mail reply window of the next session takes the note from there
+            var reopened = InformationManager.GetNewInstance();
+            var loader = new DataLayerCe(dir, "ds.sdf", "pw");
+            reopened.SiteRootItem = LoadSite(reopened, loader, site.Guid);
+            var order = new Order { Reference = "R-17", ContactPersonEmail = "lab@example.org" };
+            EmailReplyObject reply = MELTAZA.ELNOREN.Editors.EmailReply.CreateReply(EmailReplyRequestType.Manufacturing, reopened, order);
+            loader.Close();
+
+            Assert.Equal("Order R-17 is being made", reply.Note);
+            Assert.Equal("lab@example.org", reply.EmailAddress);
+            Assert.Equal(false, reopened.SiteRootItem.GetItemByPath(@"SiteLocalisationSettings:SiteSettings\SiteLocalisationSettings:OrderSettings\SiteLocalisationSettings:CustomOrderDefaults", false).GetValue("EmailConfirmManufacturingSend"));
+        }
+
+        // DBConnectionOptionEditor.AvailableSiteNames on the Compact path: the sites of the file the
+        // page names, read into an information manager of its own
+        static List<string> SiteNamesInFile(string file)
+        {
+            var sites = new List<string>();
+            InformationManager.SetActiveInstanceKey("CheckSites");
+            try
+            {
+                var infoMgr = (InformationManager)InformationManager.GetInstance();
+                infoMgr.InformationTypeProvider.AddInformationItemType(new Guid("301B7445-8CD8-4B3B-B935-1E19FD0FAC56"), "Sites");
+                infoMgr.InformationTypeProvider.AddInformationItemType(new Guid("810B1F42-8CA7-447E-A099-D31A2331DBDF"), "Site");
+                IInformationItem sitesHolderItem = infoMgr.CreateNewItem(new Guid("B1A70EF4-CA53-4EF5-8D62-C67F023D7500"), "Sites", "Sites");
+                sitesHolderItem.PropertiesPopulated = false;
+                sitesHolderItem.SubItemsPopulated = false;
+                infoMgr.AddItem(null, sitesHolderItem);
+                infoMgr.SiteRootItem = sitesHolderItem;
+                new DataLayerCe(Path.GetDirectoryName(file), Path.GetFileName(file)).LoadSites(sitesHolderItem);
+                foreach (IInformationItem siteItem in sitesHolderItem)
+                    sites.Add(siteItem.ID);
+            }
+            finally
+            {
+                InformationManager.SetActiveInstanceKey(string.Empty);
+                InformationManager.RemoveInstanceWithKey("CheckSites");
+            }
+            return sites;
+        }
+
+        [Fact]
+        public void ConnectionPageFindsNoSiteInAWrongDatabaseFile()
+        {
+            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "ds6-" + Guid.NewGuid().ToString("N"))).FullName;
+            string file = Path.Combine(dir, "ds.sdf");
+            Assert.True(new DataLayerCe(dir, "ds.sdf").CreateDB());
+            Assert.Equal(new[] { "DefaultSite" }, SiteNamesInFile(file));
+
+            // no such file: no site, and the page reports "Error connecting to database"
+            Assert.Empty(SiteNamesInFile(Path.Combine(dir, "missing.sdf")));
+            // a file with another password: the page catches this and reports "Cannot load sites"
+            Assert.True(new SqlCeCreate().NewDatabase(Path.Combine(dir, "other.sdf"), "another password", true));
+            Assert.Throws<System.Data.SqlServerCe.SqlCeException>(() => SiteNamesInFile(Path.Combine(dir, "other.sdf")));
+        }
     }
 }

@@ -52,7 +52,7 @@ namespace MELTAZA.ELNOREN.Tools
         public void SetUserSetting(string name, object value)
         {
             ApplicationSettings settings = new ApplicationSettings(SettingsFileName);
-            settings.SetUserSetting(name, value == null ? null : value.ToString());
+            settings.SetUserSetting(name, value == null ? null : Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture));
             settings.WriteSettings();
         }
 
@@ -69,7 +69,7 @@ namespace MELTAZA.ELNOREN.Tools
         /// </summary>
         public void SetMachineUserSetting(string name, object value)
         {
-            MachineUserSettings.SetMachineSetting(name, value == null ? null : value.ToString());
+            MachineUserSettings.SetMachineSetting(name, value == null ? null : Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture));
         }
 
         public void SaveMachineUserSettings()
@@ -102,9 +102,13 @@ namespace MELTAZA.ELNOREN.Tools
 
         /// <summary>
         /// Answers a document editor's RequestSetting, RequestSetSetting and RequestSaveSettings.
-        /// The user sources are the per-user file values, the location sources the site settings
-        /// item, the others the machine values. Without a source a read looks in the user, then the
-        /// location, then the machine values.
+        /// Each source is the store where this class's own readers look for the same values: the
+        /// application-user, location and machine sources are the per-user values (LoadUserSetting:
+        /// home company, AD user, device tab, hidden jobs, signing prompt, print and calendar), the
+        /// user and by-user-location sources the machine values (LoadMachineUserSetting: MAPI,
+        /// ordering service, database import), the others the site-wide values an administrator
+        /// sets (LoadSiteWideSetting); saving those saves the site settings item. Without a source a
+        /// read looks in that order.
         /// </summary>
         internal void DoHandleSettingRequest(IDSPluginAction action, IDSPluginActionResponse response)
         {
@@ -112,31 +116,36 @@ namespace MELTAZA.ELNOREN.Tools
             object value = action.GetActionDataValue("SettingValue", null);
             object defaultValue = action.GetActionDataValue("DefaultValue", null);
             SettingSource? requested = (SettingSource?)action.GetActionDataValue("SettingSource", null);
-            SettingSource[] sources = requested.HasValue ? new[] { requested.Value } : new[] { SettingSource.User, SettingSource.LocationSettings, SettingSource.Machine };
+            SettingSource[] sources = requested.HasValue ? new[] { requested.Value } : new[] { SettingSource.ApplicationUser, SettingSource.User, SettingSource.Application };
             IInformationItem siteSettings = SiteSettingsRootItem;
             response.Result = ActionResult.Failure;
             foreach (SettingSource source in sources)
             {
-                bool user = source == SettingSource.User || source == SettingSource.UserSettings || source == SettingSource.ApplicationUser || source == SettingSource.UserSpecificLocal || source == SettingSource.Local;
-                bool location = source == SettingSource.LocationSettings || source == SettingSource.ByUserLocationSettings;
-                if (location && siteSettings == null)
+                bool user = source == SettingSource.ApplicationUser || source == SettingSource.LocationSettings || source == SettingSource.Machine;
+                bool siteWide = !user && source != SettingSource.User && source != SettingSource.ByUserLocationSettings;
+                if (siteWide && siteSettings == null && action.ActionType != "RequestSetting")
                     continue;
                 if (action.ActionType == "RequestSaveSettings")
                 {
-                    if (location) SaveData(siteSettings, false);
+                    if (siteWide) SaveData(siteSettings, false);
                     else if (!user) SaveMachineUserSettings();
                 }
                 else if (action.ActionType == "RequestSetSetting")
                 {
                     if (user) SetUserSetting(name, value);
-                    else if (location) siteSettings.SetValue(name, value);
+                    else if (siteWide) siteSettings.SetValue(name, value);
                     else SetMachineUserSetting(name, value);
                 }
                 else
                 {
-                    object found = user ? LoadUserSetting(name, null) : location ? siteSettings.GetValue(name, null) : LoadMachineUserSetting(name, null);
+                    object found = user ? LoadUserSetting(name, null) : siteWide ? LoadSiteWideSetting<string>(name, null) : LoadMachineUserSetting(name, null);
                     if (found == null)
                         continue;
+                    // The stores keep text: without a default a stored true or false comes back as
+                    // bool, as the (bool?) reads of the ordering page expect.
+                    bool flag;
+                    if (defaultValue == null && bool.TryParse(found.ToString(), out flag))
+                        found = flag;
                     response.SetResponseDataValue("SettingValue", defaultValue == null || found.GetType() == defaultValue.GetType() ? found : ConvertSetting(found.ToString(), defaultValue));
                     response.SetResponseDataValue("SettingSource", source);
                 }
@@ -368,7 +377,14 @@ namespace MELTAZA.ELNOREN.Tools
         {
             if (printReport == null)
                 return;
-            printReport.CustomText = LoadSiteWideSetting<string>("PrintHeaderText", printReport.CustomText);
+            // the custom text and logo of the print options page
+            if ((bool)LoadUserSetting("CustomUse", false))
+            {
+                printReport.CustomText = (string)LoadUserSetting("CustomText", printReport.CustomText);
+                string logoPath = (string)LoadUserSetting("CustomLogoPath", string.Empty);
+                if (System.IO.File.Exists(logoPath))
+                    printReport.CustomLogo = System.Drawing.Image.FromFile(logoPath);
+            }
             PrintDS6 subReports = new PrintDS6() { ResourcesRoot = LoadSiteWideSetting<string>("PrintResourcesRoot", "") };
             printReport.AvailableSubReports["StandardHeader"] = subReports.GetStandardHeader();
             printReport.AvailableSubReports["ShortHeader"] = subReports.GetShortHeader();

@@ -296,7 +296,7 @@ namespace MELTAZA.ELNOREN.Editors
         {
             get
             {
-                return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Example Vendor", "Database", "ds.sdf");
+                return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Sample Vendor", "Database", "ds.sdf");
             }
         }
 
