@@ -1479,14 +1479,18 @@ namespace MELTAZA.ELNOREN.Editors
         }
 
         /// <summary>
-        /// Asks the host to create a note on the item; true when it did.
+        /// Asks the host to create a note on the item and opens it in the item's notes; true when
+        /// the note was created.
         /// </summary>
         protected bool CreateNote(Guid targetItemGuid)
         {
             IDSPluginAction action = this.CreatePluginAction("RequestCreateNote");
             action.SetActionDataValue("TargetItemGuid", targetItemGuid);
             IDSPluginActionResponse response = this.RaiseRequest(action);
-            return response != null && response.Result == ActionResult.Success;
+            bool created = response != null && response.Result == ActionResult.Success;
+            if (created)
+                this.OnRequestNotesView(targetItemGuid, (Guid)response.GetResponseDataValue("CreatedNoteItemGuid", Guid.Empty));
+            return created;
         }
 
         /// <summary>

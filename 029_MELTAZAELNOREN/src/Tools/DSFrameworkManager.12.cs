@@ -449,13 +449,166 @@ namespace MELTAZA.ELNOREN.Tools
             IInformationItem item = InformationManager.GetItem((Guid)e.Action.GetActionDataValue("ItemGuid", Guid.Empty));
             if (item == null)
                 return;
-            NotesListWindow window = new NotesListWindow { Owner = MainWindow };
+            NotesListWindow window = new NotesListWindow { Owner = MainWindow, FrameworkManager = this };
+            window.RequestSelectItemInNavigation += (s, a) => a.Success = ItemInNavigation(a.ItemGuid, true, true);
+            window.RequestRefreshItemInNavigation += (s, a) => a.Success = ItemInNavigation(a.ItemGuid, false, false);
             window.RootItem = item;
             Guid noteGuid = (Guid)e.Action.GetActionDataValue("NoteGuid", Guid.Empty);
             IInformationItem note = noteGuid == Guid.Empty ? null : InformationManager.GetItem(noteGuid);
             if (note != null)
                 window.SelectItem(note);
             window.Show();
+        }
+
+        /// <summary>
+        /// A plugin asks the home navigation to select an item (RequestSelectItemInNavigation, with
+        /// the home tab brought to the front unless ActivateHome is false) or to refresh it
+        /// (RequestRefreshItemInNavigation).
+        /// </summary>
+        private void DoHandleRequestItemInNavigation(IDSPluginAction action)
+        {
+            bool select = action.ActionType == "RequestSelectItemInNavigation";
+            bool activateHome = select && (bool)action.GetActionDataValue("ActivateHome", true);
+            action.Response.Result = ItemInNavigation((Guid)action.GetActionDataValue("ItemGuid", Guid.Empty), select, activateHome) ? ActionResult.Success : ActionResult.Failed;
+        }
+
+        private bool ItemInNavigation(Guid itemGuid, bool select, bool activateHome)
+        {
+            if (itemGuid == Guid.Empty || HomeDocumentEditorPlugin == null)
+                return false;
+            if (activateHome)
+                MainDocumentEditorPluginManager.ActivatePlugin(HomeDocumentEditorPlugin, true);
+            IDSPluginAction homeAction = HomeDocumentEditorPlugin.CreateAction(select ? "SelectItem" : "RefreshItem");
+            homeAction.SetActionDataValue("ItemGuid", itemGuid);
+            return HomeDocumentEditorPlugin.PerformAction(homeAction).Result == ActionResult.Success;
+        }
+
+        /// <summary>
+        /// Opens the details editor of the item a plugin asks for (RequestShowAdminDetails): company,
+        /// patient, device or job details, with the item and its ancestors as the related items. A
+        /// second request for the same item brings its editor to the front.
+        /// </summary>
+        private void pluginManager_RequestShowAdminDetails(object sender, DSPluginActionEventArgs e)
+        {
+            IInformationItem item = InformationManager.GetItem((Guid)e.Action.GetActionDataValue("ItemGuid", Guid.Empty));
+            DocumentEditorPlugin plugin = item == null ? null : CreateDetailsEditorPlugin(item.ItemType.Name);
+            if (plugin == null)
+            {
+                e.ActionResponse.Result = ActionResult.Unable;
+                return;
+            }
+            plugin.ID = item.ItemType.Name + "Details:" + item.Guid;
+            IDSPlugin existing = MainDocumentEditorPluginManager.GetPlugin(plugin.ID);
+            if (existing == null)
+            {
+                IDSPluginAction related = plugin.CreateAction("SetRelatedInformationItems");
+                foreach (string typeName in new[] { "Company", "Patient", "Device", "Job" })
+                {
+                    IInformationItem relatedItem = item.ItemType.Name == typeName ? item : item.FindAncestorOfType(typeName);
+                    related.SetActionDataValue(typeName, relatedItem == null ? Guid.Empty : relatedItem.Guid);
+                }
+                plugin.PerformAction(related);
+            }
+            e.ActionResponse.Result = LaunchDocumentEditorPlugin(existing ?? plugin, true) ? ActionResult.Success : ActionResult.Failed;
+        }
+
+        private static DocumentEditorPlugin CreateDetailsEditorPlugin(string itemTypeName)
+        {
+            switch (itemTypeName)
+            {
+                case "Company":
+                    return new CompanyDetailsEditorPlugin();
+                case "Patient":
+                    return new PatientDetailsEditorPlugin();
+                case "Device":
+                    return new DeviceDetailsEditorPlugin();
+                case "Job":
+                    return new JobDetailsEditorPlugin();
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Shows the device selector a plugin asks for (RequestShowDeviceSelector) and answers with
+        /// the device type chosen there. Where the selector stands as a tab of its own, that tab
+        /// comes to the front instead.
+        /// </summary>
+        private void pluginManager_ShowDeviceSelector(object sender, DSPluginActionEventArgs e)
+        {
+            IDSPlugin deviceSelectionPlugin = DeviceSelectionPlugin;
+            if (deviceSelectionPlugin == null)
+            {
+                e.ActionResponse.Result = ActionResult.Unable;
+                return;
+            }
+            if (MainDocumentEditorPluginManager.Plugins.Contains(deviceSelectionPlugin))
+            {
+                MainDocumentEditorPluginManager.ActivatePlugin(deviceSelectionPlugin, true);
+                return;
+            }
+            DeviceSelectionWindow window = new DeviceSelectionWindow
+            {
+                Owner = MainWindow,
+                Language = Language,
+                ApplicationInfoPluginManager = ApplicationInformationPluginManager,
+                QuickCreateMode = (bool)e.Action.GetActionDataValue("QuickCreateMode", false)
+            };
+            bool closed = false;
+            window.Closed += (s, a) => closed = true;
+            window.Initialise(deviceSelectionPlugin);
+            // The selector hides the window once a choice is made (RequestClose).
+            window.ShowDialog();
+            if (!closed)
+                window.Close();
+            DeviceTypeSelection selection = window.Selection;
+            if (selection.ActionType != DeviceSelectionActionType.AddNew)
+                return;
+            e.ActionResponse.SetResponseDataValue("SelectedActionType", selection.ActionType.ToString());
+            e.ActionResponse.SetResponseDataValue("SelectedDeviceType", selection.DeviceType);
+            e.ActionResponse.SetResponseDataValue("DocumentType", selection.DocumentType);
+            e.ActionResponse.SetResponseDataValue("DeviceTypeDisplayName", selection.DeviceTypeDisplayName);
+            e.ActionResponse.SetResponseDataValue("DeviceTypeShortDisplayName", selection.DeviceTypeShortDisplayName);
+            e.ActionResponse.SetResponseDataValue("DeviceTypeParameters", selection.DeviceTypeParameters);
+            e.ActionResponse.Result = ActionResult.Success;
+        }
+
+        /// <summary>
+        /// A broadcast a plugin addresses to the application information plugins ("AppInfo") goes
+        /// to each of them, as a broadcast among their own plugins.
+        /// </summary>
+        private void pluginManager_RequestBroadcast(object sender, RequestBroadcastEventArgs e)
+        {
+            if (e.TargetPluginsType == "AppInfo" && ApplicationInformationPluginManager != null)
+            {
+                e.Action.SetActionDataValue("TargetPluginsType", "Current");
+                ApplicationInformationPluginManager.SimulatePluginRaisingAction(e.Action);
+            }
+        }
+
+        /// <summary>
+        /// The About window: the about pages of every application information plugin
+        /// (GetAboutPlugins), feedback where it is allowed, the home company for the feedback form.
+        /// </summary>
+        public void ShowAboutWindow()
+        {
+            List<IDSPlugin> aboutPlugins = new List<IDSPlugin>();
+            foreach (IDSPlugin plugin in ApplicationInformationPluginManager.OrderedPlugins)
+            {
+                IList<IDSPlugin> pages = plugin.PerformAction(plugin.CreateAction("GetAboutPlugins")).GetResponseDataValue("AboutPlugins", null) as IList<IDSPlugin>;
+                if (pages != null)
+                    aboutPlugins.AddRange(pages);
+            }
+            AboutWindow window = new AboutWindow
+            {
+                Owner = MainWindow,
+                Translations = Translations,
+                AboutPlugins = aboutPlugins,
+                AllowFeedback = AllowFeedback,
+                HomeCompanyItem = InformationManager.GetItem((Guid)LoadUserSetting("HomeCompanyGUID", Guid.Empty))
+            };
+            window.ActionOccurred += pluginManager_ActionOccurred;
+            window.Initialise();
+            window.ShowDialog();
         }
     }
 }

@@ -866,6 +866,9 @@ namespace MELTAZA.ELNOREN.Tools
             whichPluginManager.RequestSaveItems += new EventHandler<RequestSaveItemsEventArgs>(pluginManager_RequestSaveItems);
             whichPluginManager.RequestCloseApplication += new EventHandler<RequestCloseApplicationEventArgs>(documentEditorPluginManager_RequestCloseApplication);
             whichPluginManager.ShowNotesList += new EventHandler<DSPluginActionEventArgs>(pluginManager_ShowNotesList);
+            whichPluginManager.RequestShowAdminDetails += new EventHandler<DSPluginActionEventArgs>(pluginManager_RequestShowAdminDetails);
+            whichPluginManager.ShowDeviceSelector += new EventHandler<DSPluginActionEventArgs>(pluginManager_ShowDeviceSelector);
+            whichPluginManager.RequestBroadcast += new EventHandler<RequestBroadcastEventArgs>(pluginManager_RequestBroadcast);
         }
 
         private void InitialiseHomePlugin()

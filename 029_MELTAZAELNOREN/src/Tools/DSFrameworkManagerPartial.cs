@@ -233,6 +233,11 @@ namespace MELTAZA.ELNOREN.Tools
                     DoHandleSettingRequest(action, action.Response);
                     break;
 
+                case "RequestSelectItemInNavigation":
+                case "RequestRefreshItemInNavigation":
+                    DoHandleRequestItemInNavigation(action);
+                    break;
+
                 case "RequestSetReminder":
                     DoHandleRequestSetReminder(action);
                     break;

@@ -100,6 +100,7 @@ namespace MELTAZA.ELNOREN.Forms.WPF
                 FrameworkManager.CompleteInitialisation();
                 FrameworkManager.RequestCloseApplication += FrameworkManager_RequestCloseApplication;
                 AddSyncMenuItem();
+                AddAboutMenuItem();
 
                 if (serviceAddress != null)
                     StartService(serviceAddress);
@@ -132,6 +133,18 @@ namespace MELTAZA.ELNOREN.Forms.WPF
             MenuItem syncItem = new MenuItem { Header = "Synchronise" };
             syncItem.Click += (s, e) => ShowSyncViaServiceWindow();
             mainMenu.Items.Add(syncItem);
+        }
+
+        /// <summary>
+        /// Help, About opens the About window.
+        /// </summary>
+        private void AddAboutMenuItem()
+        {
+            MenuItem aboutItem = new MenuItem { Header = "About" };
+            aboutItem.Click += (s, e) => FrameworkManager.ShowAboutWindow();
+            MenuItem helpItem = new MenuItem { Header = "Help" };
+            helpItem.Items.Add(aboutItem);
+            mainMenu.Items.Add(helpItem);
         }
 
         /// <summary>

@@ -55,5 +55,6 @@ namespace MELTAZA.ELNOREN.Data
         ValidityWarning = 1,
         ValidityStrongWarning = 10,
         Invalid = 2,
+        DataSourceMismatch,
     }
 }
