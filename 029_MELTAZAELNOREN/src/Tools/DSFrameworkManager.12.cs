@@ -393,6 +393,8 @@ namespace MELTAZA.ELNOREN.Tools
         /// </summary>
         public void PrintNotes(IList<Guid> noteGuids, string notesPath, IEnumerable<string> filters)
         {
+            if (!ShowPrinterSelectionDialog())
+                return;
             IOBPrintReport printReport = new OBPrintReport();
             SetPrintReportAutoText(printReport);
             AddStandardHeadersAndFootersToPrintReport(printReport);
@@ -410,6 +412,8 @@ namespace MELTAZA.ELNOREN.Tools
         private void PrintFromRequest(string appName, IList<string> flags)
         {
             if (ApplicationInformationPluginManager == null)
+                return;
+            if (!ShowPrinterSelectionDialog())
                 return;
             IOBPrintReport printReport = new OBPrintReport();
             SetPrintReportAutoText(printReport);

@@ -803,6 +803,49 @@ namespace MELTAZA.ELNOREN.Tools
             return false;
         }
 
+        /// <summary>
+        /// Lets the user choose the printer, and its settings, for the next report. The choice stays
+        /// in PrintQueue/PrintTicket, which every report then takes; false when cancelled.
+        /// </summary>
+        private bool ShowPrinterSelectionDialog()
+        {
+            PrinterSelectionWindow dlg = new PrinterSelectionWindow();
+            dlg.AvailablePrinters = PrintSettingsHelper.GetAvailablePrinterNames();
+            System.Printing.PrintQueue current = PrintQueue ?? PrintSettingsHelper.GetDefaultPrintQueue();
+            if (current != null)
+            {
+                dlg.SelectedPrinter = current.FullName;
+            }
+            dlg.SetText(Translations[7000, "Print"].Text, "Please select a printer", "Printer settings", Translations[100, "_OK"].TextWithoutAccessors, Translations[101, "_Cancel"].TextWithoutAccessors);
+            dlg.RequestChangePrinterSettings += (sender, e) =>
+            {
+                System.Printing.PrintQueue queue = PrintSettingsHelper.GetPrintQueue(dlg.SelectedPrinter);
+                if (queue != null)
+                {
+                    System.Printing.PrintTicket ticket = (PrintQueue != null && PrintQueue.FullName == queue.FullName) ? PrintTicket : null;
+                    PrintTicket = PrintSettingsHelper.OpenPrinterPropertiesDialog(queue, ticket ?? queue.UserPrintTicket, dlg);
+                    PrintQueue = queue;
+                }
+            };
+            if (MainWindow != null)
+            {
+                dlg.Owner = MainWindow;
+            }
+
+            if (dlg.ShowDialog() != true)
+            {
+                return false;
+            }
+
+            System.Printing.PrintQueue selected = PrintSettingsHelper.GetPrintQueue(dlg.SelectedPrinter);
+            if (selected != null && (PrintQueue == null || PrintQueue.FullName != selected.FullName))
+            {
+                PrintQueue = selected;
+                PrintTicket = selected.UserPrintTicket ?? selected.DefaultPrintTicket;
+            }
+            return true;
+        }
+
 
         private void DoHandleRequestSearchMatchingItems(IDSPluginAction action)
         {
