@@ -2,14 +2,15 @@
 // plus one), the payload, and the 8-bit sum of length and payload. It answers the alive command
 // "v" with its version string, "W addr value" by storing value (answer W 0), "R addr" with the
 // stored value (answer R addr value), and any other command with that command byte and 0xFF.
-// While Silent it takes commands but answers none, like a device switched off.
+// While Silent it takes commands but answers none, like a device switched off. The FAPI commands
+// of the hand prostheses (program values, blocks, TMEM, battery, signals) are in StandInDeviceFapi.cs.
 using System;
 using System.Collections.Generic;
 using System.Text;
 
 namespace DeviceStandIn
 {
-    public class StandInDevice : StandInPeer
+    public partial class StandInDevice : StandInPeer
     {
         private readonly List<byte> received = new List<byte>();
         private readonly byte[] memory = new byte[256];
@@ -93,7 +94,7 @@ namespace DeviceStandIn
                         return new byte[] { cmd[0], cmd[1], memory[cmd[1]] };
                     break;
             }
-            return new byte[] { cmd[0], 0xFF };
+            return AnswerFapi(cmd) ?? new byte[] { cmd[0], 0xFF };
         }
 
         public void Send(byte[] data)
