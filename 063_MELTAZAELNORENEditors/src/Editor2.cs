@@ -47,6 +47,11 @@ namespace MELTAZA.ELNOREN.Editors
             _settings = settings;
         }
 
+        public string GetMachineSetting(string name)
+        {
+            return _settings.GetMachineSetting(name);
+        }
+
         public string GetMachineSetting(string name, string defaultValue)
         {
             return _settings.GetMachineSetting(name, defaultValue);

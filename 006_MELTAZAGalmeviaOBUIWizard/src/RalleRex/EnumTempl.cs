@@ -4,11 +4,14 @@ namespace MELTAZA.Galmevia.RalleRex
 {
     /// <summary>
     /// Base of the legacy typed lists (editors of an application, programs): derived classes add their
-    /// own typed Add into m_aData; callers enumerate, index and count.
+    /// own typed Add into m_aData, which their owners also read and replace directly; callers count,
+    /// index and enumerate. The list is also its own cursor (Reset, MoveNext, Current), as the legacy
+    /// lists were; foreach takes a fresh enumerator, so loops over one list may nest.
     /// </summary>
-    public class EnumTempl : IEnumerable
+    public class EnumTempl : IEnumerable, IEnumerator
     {
-        protected ArrayList m_aData = new ArrayList();
+        public ArrayList m_aData = new ArrayList();
+        private int m_nPos = -1;
 
         public int Count
         {
@@ -23,6 +26,7 @@ namespace MELTAZA.Galmevia.RalleRex
         public void Clear()
         {
             m_aData.Clear();
+            m_nPos = -1;
         }
 
         public void Remove(object oItem)
@@ -38,6 +42,21 @@ namespace MELTAZA.Galmevia.RalleRex
         public IEnumerator GetEnumerator()
         {
             return m_aData.GetEnumerator();
+        }
+
+        public object Current
+        {
+            get { return this[m_nPos]; }
+        }
+
+        public bool MoveNext()
+        {
+            return ++m_nPos < m_aData.Count;
+        }
+
+        public void Reset()
+        {
+            m_nPos = -1;
         }
     }
 }
