@@ -4,6 +4,8 @@ using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using DeviceStandIn;
+using MELTAZA.ELNOREN.Data;
+using MELTAZA.ELNOREN.Editors;
 using MELTAZA.Galmevia.FAPIComLayer;
 using MELTAZA.Galmevia.OBComParser;
 using MELTAZA.Galmevia.RalleRex;
@@ -250,6 +252,41 @@ namespace DataStation6.Tests
             Assert.Equal("Setup", editors[1]);
             Assert.Null(editors[2]);
             Assert.Equal(1, editors.IndexOf("Setup"));
+            // the list's own cursor, as 111 walks it after Reset
+            editors.Reset();
+            Assert.True(editors.MoveNext());
+            Assert.Equal("MyoTest", editors.Current);
+        }
+    
+
+        // A legacy editor as 005/111 derive it from Editor2.
+        class TabEditor : Editor2
+        {
+            public int Prefilled;
+            public TabEditor(IDataAccessible blob) : base(blob) { }
+            protected override void PrefillHistoricalValues() { Prefilled++; }
+            public override PrintableReportDetails[] GetPrintableReportDetails()
+            {
+                return new[] { new PrintableReportDetails(this, "MyoSignalReport", "Signals") };
+            }
+        }
+
+        [Fact]
+        public void Editor2CompletesItsJobOnceAndPreparesOnlyItsOwnReports()
+        {
+            DataBlob blob = new DataBlob();
+            TabEditor editor = new TabEditor(blob), other = new TabEditor(blob);
+            editor.BlobDataRefreshed();
+            editor.BlobDataRefreshed();
+            Assert.Equal(1, editor.Prefilled);
+
+            blob.SetPrintValue("signalbuf", new byte[] { 1 });
+            Assert.False(editor.PreparePrintableReport(other.GetPrintableReportDetails()[0]));
+            Assert.True(blob.PrintValueExists("signalbuf"));
+            Assert.True(editor.PreparePrintableReport(editor.GetPrintableReportDetails()[0]));
+            Assert.False(blob.PrintValueExists("signalbuf"));
+            editor.Dispose();
+            other.Dispose();
         }
     }
 }
