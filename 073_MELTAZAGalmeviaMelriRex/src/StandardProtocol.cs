@@ -246,16 +246,16 @@ namespace MELTAZA.Galmevia.MelriRex
 
 
 		/// <summary>
-		/// The request is sent before the sync state is set, so a very fast reply can arrive before
-		/// it is awaited; returns null on timeout.
+		/// The sync state is set before the request is sent, so even a very fast reply is awaited;
+		/// returns null on timeout.
 		/// </summary>
 		public byte[] SendSync(MemoryStream data, uint timeout)
 		{
-			internalSend(data);
 			byte[] buffer = GetDataFromStream(data);
 			syncCmd = Convert.ToChar(buffer[0]);
 			syncCmdRequested = true;
 			syncCmdReply = null;
+			internalSend(data);
 			if (syncEvent.WaitOne((int)timeout, true) == false)
 			{
 				syncCmdRequested = false;

@@ -41,6 +41,7 @@ namespace MELTAZA.Galmevia.MelriRex
         eConnStateLibDisconnected = Disconnected,
         eConnStateDeviceLost = DeviceLost,
         eConnStateConnected = Connected,
+        Running = Connected,
         eConnStateCallingDevice = BT_CallingDevice,
         eConnStateBluetoothUP = BT_BluetoothUp,
         eConnStateDongleNotFound = SimpleAuth + 1,

@@ -1,6 +1,6 @@
 // Stands in for the FAPI side of a hand prosthesis (the commands of the FAPI com layer, 073
 // FAPIComLayer/FAPI.cs): it keeps program values by command and selector ('g' reads, 's' writes),
-// byte blocks such as the switch matrices ('m', 'M'), four 64-byte TMEM sections ('t', 'T'), and
+// byte blocks such as the switch matrices ('m', 'M'), four 64-byte TMEM sections numbered 1 to 4 ('t', 'T'), and
 // answers battery ('a'), hand side ('h'), calibration ('c'), factory reset ('f', back to
 // FactoryValues) and one signal block for the dump ('d': EMG1, EMG2, battery, speed, wrist rotation).
 using System;
@@ -110,19 +110,19 @@ namespace DeviceStandIn
                         }
                         break;
                     case 't':
-                        if (cmd.Length == 2 && cmd[1] < TmemSections)
+                        if (cmd.Length == 2 && cmd[1] >= 1 && cmd[1] <= TmemSections)
                         {
                             byte[] answer = new byte[TmemSectionSize + 2];
                             answer[0] = cmd[0];
                             answer[1] = cmd[1];
-                            Array.Copy(tmem, cmd[1] * TmemSectionSize, answer, 2, TmemSectionSize);
+                            Array.Copy(tmem, (cmd[1] - 1) * TmemSectionSize, answer, 2, TmemSectionSize);
                             return answer;
                         }
                         break;
                     case 'T':
-                        if (cmd.Length == TmemSectionSize + 2 && cmd[1] < TmemSections)
+                        if (cmd.Length == TmemSectionSize + 2 && cmd[1] >= 1 && cmd[1] <= TmemSections)
                         {
-                            Array.Copy(cmd, 2, tmem, cmd[1] * TmemSectionSize, TmemSectionSize);
+                            Array.Copy(cmd, 2, tmem, (cmd[1] - 1) * TmemSectionSize, TmemSectionSize);
                             return new byte[] { cmd[0], cmd[1], 0 };
                         }
                         break;

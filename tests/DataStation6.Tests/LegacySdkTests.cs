@@ -48,7 +48,8 @@ namespace DataStation6.Tests
             public void DongleProtocolReceived(string strProtocol) { }
             public void LastBluetoothDeviceSave(string strName, string strAddress) { }
             public void CmdFeedbackReceived(FeedbExpected oFeedback) { }
-            public byte[] TMEMsectionEncode(byte bySectionNo, byte[] byaHeader) { return Enumerable.Repeat((byte)(0x10 + bySectionNo), 64).ToArray(); }
+            // as phsTMEM: the header, then the section's content
+            public byte[] TMEMsectionEncode(byte bySectionNo, byte[] byaHeader) { return byaHeader.Concat(Enumerable.Repeat((byte)(0x10 + bySectionNo), 20)).ToArray(); }
 
             public bool SettingsEnquiry_ByteArray(eFAPICommands eCmd, ref byte[] bya) { bya = MatrixOutput; return true; }
             public bool SettingsEnquiry_UInt16(eFAPICommands eCmd, ref ushort unValue) { unValue = ProgramNo; return eCmd == eFAPICommands.devcDeviceProgramNo; }
@@ -102,10 +103,17 @@ namespace DataStation6.Tests
             FAPI fapi = Connect(device, editor);
             try
             {
-                // the base data stack asks for ReadAll when it succeeded, as phsEdBASE's OnNextStack does
-                fapi.OnNextStack += (s, previous) => fapi.CmdStack_ReadAll(true);
+                // the chain as phsEdBASE runs it: base data, then ReadAll, then the TMEM step
+                List<int> steps = new List<int>();
+                fapi.OnNextStack += (s, step) =>
+                {
+                    steps.Add(step);
+                    if (step == (int)eKindOfCmdStack.eStackBaseDataRead) fapi.CmdStack_ReadAll(true);
+                };
                 fapi.CmdStack_BaseDateRead(false);
-                Assert.True(PumpUntil(() => fapi.DownloadOfAllSettingsComplete, 10000));
+                Assert.True(PumpUntil(() => steps.Count == 2, 10000));
+                Assert.True(fapi.DownloadOfAllSettingsComplete);
+                Assert.Equal((int)eKindOfCmdStack.eStackTMEMread, steps[1]);
                 Assert.Equal(eDeviceInfo.HAND_LEFT, fapi.DeviceInfoHAND);
                 Assert.Contains("program 3", editor.Received);
                 Assert.Contains("boost 2 512", editor.Received);
@@ -139,17 +147,17 @@ namespace DataStation6.Tests
             {
                 List<int> progress = new List<int>();
                 List<OnStackFinishedEventArgs> finished = new List<OnStackFinishedEventArgs>();
-                bool next = false;
+                int next = -1;
                 fapi.OnStackProceeding += (s, e) => progress.Add(e._nCostsDonePerc);
                 fapi.OnStackFinished += (s, e) => { finished.Add(e); return true; };
-                fapi.OnNextStack += (s, previous) => next = true;
+                fapi.OnNextStack += (s, step) => next = step;
 
                 fapi.CmdStack_BaseDateRead(false);
                 Assert.True(PumpUntil(() => finished.Count == 1, 10000));
                 Assert.Equal(new[] { 33, 66, 100 }, progress);
                 Assert.Equal((int)eKindOfCmdStack.eStackBaseDataRead, finished[0].m_nKindOfCmdStack);
                 Assert.Equal(3, finished[0].m_nCmdsSucceeded);
-                Assert.True(PumpUntil(() => next, 2000));
+                Assert.True(PumpUntil(() => next == (int)eKindOfCmdStack.eStackBaseDataRead, 2000));
 
                 // program no, boost and event level of both channels go; the refused grip force ends the stack
                 fapi.CmdStack_WriteProgram();
@@ -178,14 +186,16 @@ namespace DataStation6.Tests
                 fapi.CmdStack_TMEMwrite(new byte[] { 1, 2 }, false);
                 Assert.True(PumpUntil(() => done == 1, 10000));
                 byte[] tmem = device.Tmem;
-                Assert.All(tmem.Take(64), b => Assert.Equal(0, b));
-                Assert.All(tmem.Skip(64).Take(64), b => Assert.Equal(0x11, b));
-                Assert.All(tmem.Skip(128).Take(64), b => Assert.Equal(0x12, b));
+                // sections 1 and 2 are the first two of the device's four; the content is padded with 0
+                Assert.All(tmem.Take(20), b => Assert.Equal(0x11, b));
+                Assert.All(tmem.Skip(20).Take(44), b => Assert.Equal(0, b));
+                Assert.All(tmem.Skip(64).Take(20), b => Assert.Equal(0x12, b));
+                Assert.All(tmem.Skip(128), b => Assert.Equal(0, b));
 
                 fapi.CmdStack_TMEMread();
                 Assert.True(PumpUntil(() => done == 2, 10000));
                 Assert.Equal(4, editor.Tmem.Count);
-                Assert.Equal(tmem.Skip(128).Take(64), editor.Tmem[2]);
+                Assert.Equal(tmem.Skip(64).Take(64), editor.Tmem[2]);
             }
             finally
             {

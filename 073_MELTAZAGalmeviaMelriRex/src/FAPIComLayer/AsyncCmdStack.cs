@@ -63,7 +63,8 @@ namespace MELTAZA.Galmevia.FAPIComLayer
     /// Runs a stack of device commands one after another on a worker thread. Each command's answer
     /// goes to its handler; progress, the end of the stack (with how many commands succeeded) and a
     /// follow-up stack are told by events, on the thread that created the stack when it has a
-    /// message loop. A command whose answer fails ends the stack.
+    /// message loop. A command whose answer fails ends the stack; a stack that succeeded may name
+    /// the next step of its chain (OnNextStack).
     /// </summary>
     public class AsyncCmdStack : IDisposable
     {
@@ -147,7 +148,11 @@ namespace MELTAZA.Galmevia.FAPIComLayer
             lock (_oLock) _lstCmds.Add(oCmd);
         }
 
-        /// <summary>Starts the commands added since the last start as one stack; false while another runs.</summary>
+        /// <summary>
+        /// Starts the commands added since the last start as one stack; false while another runs.
+        /// nNextStack (>= 0) is the step of a chain that follows when the stack succeeded: it is
+        /// handed to OnNextStack, whose owner starts that step.
+        /// </summary>
         protected bool StackRun(eKindOfCmdStack eKind, int nNextStack)
         {
             List<StackCmd> lstCmds;
@@ -255,7 +260,7 @@ namespace MELTAZA.Galmevia.FAPIComLayer
             Invoke(() =>
             {
                 if (OnStackFinished != null) OnStackFinished(this, new OnStackFinishedEventArgs((int)eKind, lstCmds.Count, nSucceeded, _nStackTag));
-                if (bSucceeded && nNext >= 0 && OnNextStack != null) OnNextStack(this, (int)eKind);
+                if (bSucceeded && nNext >= 0 && OnNextStack != null) OnNextStack(this, nNext);
                 if (bSucceeded && DumpRestartOnStackSucceeded && !_bProcessing)
                 {
                     DumpRestartOnStackSucceeded = false;

@@ -11,13 +11,14 @@ namespace MELTAZA.Galmevia.FAPIComLayer
     /// value exchange, writing the program the editor holds, TMEM sections, battery, hand side and
     /// calibration. On the wire (payload of the standard protocol, the answer starts with the same
     /// byte): 'g' cmd sel -> 'g' cmd sel lo hi; 's' cmd sel lo hi -> 's' cmd sel 0; 'm' cmd -> 'm'
-    /// cmd block; 'M' cmd block -> 'M' cmd 0; 't' section -> 't' section 64 bytes; 'T' section 64
-    /// bytes -> 'T' section 0; 'a' -> 'a' battery%; 'h' -> 'h' side mounted; 'c' -> 'c' factor(uV per
+    /// cmd block; 'M' cmd block -> 'M' cmd 0; 't' section (1..4) -> 't' section 64 bytes; 'T'
+    /// section 64 bytes -> 'T' section 0; 'a' -> 'a' battery%; 'h' -> 'h' side mounted; 'c' -> 'c' factor(uV per
     /// count, 16 bit) offset(16 bit); 'f' -> 'f' 0 (factory defaults); a refused command is
     /// answered by its byte and 0xFF.
     /// </summary>
     public class FAPI : StdComLayer
     {
+        public const int TMEM_SECTION_FIRST = 1;
         public const int TMEM_SECTION_COUNT = 4;
         public const int TMEM_SECTION_SIZE = 64;
         private const byte SEL_NONE = 0;
@@ -311,7 +312,7 @@ namespace MELTAZA.Galmevia.FAPIComLayer
             StackRun(eKindOfCmdStack.eStackProgramWrite, -1);
         }
 
-        /// <summary>Hand side, calibration and battery; when it succeeded OnNextStack asks for ReadAll.</summary>
+        /// <summary>Hand side, calibration and battery; when it succeeded OnNextStack tells eStackBaseDataRead (ReadAll follows).</summary>
         public void CmdStack_BaseDateRead(bool bProcessingLoadFactoryDefaults)
         {
             _bDownloadOfAllSettingsComplete = false;
@@ -330,7 +331,7 @@ namespace MELTAZA.Galmevia.FAPIComLayer
                 return true;
             });
             StackAddBattery();
-            StackRun(eKindOfCmdStack.eStackBaseDataRead, (int)eKindOfCmdStack.eStackReadAll);
+            StackRun(eKindOfCmdStack.eStackBaseDataRead, (int)eKindOfCmdStack.eStackBaseDataRead);
         }
 
         private void StackAddBattery()
@@ -343,7 +344,10 @@ namespace MELTAZA.Galmevia.FAPIComLayer
             });
         }
 
-        /// <summary>Reads every setting into the value exchange; bDemandingAll also reads the switch matrices.</summary>
+        /// <summary>
+        /// Reads every setting into the value exchange; bDemandingAll also reads the switch matrices.
+        /// When it succeeded OnNextStack tells eStackTMEMread (the TMEM step follows).
+        /// </summary>
         public void CmdStack_ReadAll(bool bDemandingAll)
         {
             const eDeviceCode HAND = eDeviceCode.devcHand;
@@ -376,7 +380,7 @@ namespace MELTAZA.Galmevia.FAPIComLayer
                 StackAddBlockGet(eFAPICommands.oooMatrixOutput, (e, b) => Exchange(x => x.OnValRec_MatrixOutput(e, b)));
             }
             StackAddBattery();
-            StackRun(eKindOfCmdStack.eStackReadAll, -1);
+            StackRun(eKindOfCmdStack.eStackReadAll, (int)eKindOfCmdStack.eStackTMEMread);
         }
 
         protected override void StackFinished(eKindOfCmdStack eKind, bool bSucceeded)
@@ -392,7 +396,7 @@ namespace MELTAZA.Galmevia.FAPIComLayer
         /// <summary>Reads all TMEM sections into the value exchange (OnValRec_TMEMread).</summary>
         public void CmdStack_TMEMread()
         {
-            for (byte bySection = 0; bySection < TMEM_SECTION_COUNT; bySection++)
+            for (byte bySection = TMEM_SECTION_FIRST; bySection < TMEM_SECTION_FIRST + TMEM_SECTION_COUNT; bySection++)
             {
                 byte bySect = bySection;
                 StackAdd("TMEMread " + bySect, 0, () => new byte[] { (byte)'t', bySect }, (nErr, bya) =>
@@ -406,9 +410,9 @@ namespace MELTAZA.Galmevia.FAPIComLayer
         }
 
         /// <summary>
-        /// Writes the given TMEM sections (null: all). The editor encodes each one
-        /// (TMEMsectionEncode(section, header) with the two bytes sent before the content, 't'
-        /// and the section number, and returns the content).
+        /// Writes the given TMEM sections (1..4; null: all). The editor encodes each one:
+        /// TMEMsectionEncode(section, header) gets the command header ('T' and the section number)
+        /// and returns the header followed by the section's content, at most TMEM_SECTION_SIZE bytes.
         /// </summary>
         public void CmdStack_TMEMwrite(byte[] byaSections2Write, bool bProcessingLoadFactoryDefaults)
         {
@@ -416,7 +420,7 @@ namespace MELTAZA.Galmevia.FAPIComLayer
             if (byaSections == null)
             {
                 byaSections = new byte[TMEM_SECTION_COUNT];
-                for (byte i = 0; i < TMEM_SECTION_COUNT; i++) byaSections[i] = i;
+                for (byte i = 0; i < TMEM_SECTION_COUNT; i++) byaSections[i] = (byte)(TMEM_SECTION_FIRST + i);
             }
             foreach (byte bySection in byaSections)
             {
@@ -429,11 +433,11 @@ namespace MELTAZA.Galmevia.FAPIComLayer
         private byte[] TMEMwriteCmd(byte bySection)
         {
             byte[] byaHeader = { (byte)'T', bySection };
-            byte[] byaContent = _fnTMEMsectionEncode == null ? null : _fnTMEMsectionEncode(bySection, byaHeader);
-            if (byaContent == null) return null;
+            byte[] byaSection = _fnTMEMsectionEncode == null ? null : _fnTMEMsectionEncode(bySection, byaHeader);
+            if (byaSection == null || byaSection.Length < 2) return null;
+            // the content is padded with 0 to the section's size
             byte[] byaCmd = new byte[2 + TMEM_SECTION_SIZE];
-            Array.Copy(byaHeader, byaCmd, 2);
-            Array.Copy(byaContent, 0, byaCmd, 2, Math.Min(TMEM_SECTION_SIZE, byaContent.Length));
+            Array.Copy(byaSection, byaCmd, Math.Min(byaCmd.Length, byaSection.Length));
             return byaCmd;
         }
         #endregion
