@@ -57,6 +57,11 @@ namespace MELTAZA.ELNOREN.Editors
             return _settings.GetMachineSetting(name, defaultValue);
         }
 
+        public bool getMachineSettingBoolean(string name, bool defaultValue)
+        {
+            return _settings.GetMachineSettingBoolean(name, defaultValue);
+        }
+
         public int getMachineSettingInt(string name, int defaultValue)
         {
             int value;
@@ -355,8 +360,8 @@ namespace MELTAZA.ELNOREN.Editors
         #endregion
 
         #region menus and settings
-        /// <summary>The editor's own menu; its items are offered to the shell by GetRequiredMenus.</summary>
-        public MenuStrip EditorMenu { get; set; }
+        /// <summary>The editor's own menu (a menu strip or a context menu); its items are offered to the shell by GetRequiredMenus.</summary>
+        public ToolStrip EditorMenu { get; set; }
 
         public virtual ArrayList GetRequiredMenus()
         {

@@ -103,18 +103,23 @@ namespace MELTAZA.Galmevia.RalleRex
         eAppState_SettingsLoaded = 4
     }
 
-    /// <summary>The editors' view of the device link (the driver's own states are MelriRex.ConnectionState).</summary>
+    /// <summary>
+    /// The editors' view of the device link (the driver's own states are MelriRex.ConnectionState):
+    /// inactive, being built (active), up but the settings not yet read (synced with the link), and
+    /// synchronized (connected, online: settings and TMEM read).
+    /// </summary>
     public enum eConnectionState
     {
         eConnState_Disconnected = 0,
         Inactive = eConnState_Disconnected,
         eConnState_Connecting = 1,
+        Active = eConnState_Connecting,
         eConnState_Disconnecting = 2,
-        Active = 3,
-        Connected = Active,
-        Online = Active,
+        eConnState_LinkUp = 3,
+        Synced = eConnState_LinkUp,
         eConnState_Synchronized = 4,
-        Synced = eConnState_Synchronized,
+        Connected = eConnState_Synchronized,
+        Online = eConnState_Synchronized,
         cscSynchronized = eConnState_Synchronized
     }
 

@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
+using MELTAZA.Galmevia.FAPIComLayer;
 using MELTAZA.Galmevia.MelriRex;
 using MELTAZA.Galmevia.OBAppCtrl;
-using MELTAZA.Galmevia.OBComParser;
 using MELTAZA.PETS.VelnoRo;
 
-namespace MELTAZA.Galmevia.FAPIComLayer
+namespace MELTAZA.Galmevia.OBComParser
 {
     /// <summary>
     /// The connection under the FAPI commands: an OBComModul (073) over a serial port or the
@@ -30,7 +30,7 @@ namespace MELTAZA.Galmevia.FAPIComLayer
         private volatile bool _bDumping;
         private int _nDumpBusy;
         private IntPtr _hWnd = IntPtr.Zero;
-        private int _nWndMessage;
+        private uint _nWndMessage;
         private byte[] _byaLastDump;
         private readonly OBArchiveData.DumpRecorder _oRecorder = new OBArchiveData.DumpRecorder(DUMP_RECORD_CAPACITY);
 
@@ -151,7 +151,7 @@ namespace MELTAZA.Galmevia.FAPIComLayer
         }
 
         /// <summary>The window the legacy library posted its notifications to; kept for the editors that ask.</summary>
-        public void SetWindowMessage(IntPtr hWnd, int nMessage)
+        public void SetWindowMessage(IntPtr hWnd, uint nMessage)
         {
             _hWnd = hWnd;
             _nWndMessage = nMessage;
