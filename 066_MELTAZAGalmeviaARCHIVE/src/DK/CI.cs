@@ -9,6 +9,8 @@ namespace MELTAZA.Galmevia.DK
 	public abstract class CI
 	{
 		public static Font stdFont = new Font("Arial",8.25f,FontStyle.Regular,GraphicsUnit.Point,0);
+		public static Color DarkOrange = Color.FromArgb(255,140,0);
+		public static Color ColorDarkOrange = DarkOrange;
 	}
 
 	/// <summary>
