@@ -47,7 +47,7 @@ namespace MELTAZA.Galmevia.OBUICustBtns
         public GPBtn(int nExternalID)
         {
             ExternalID = nExternalID;
-            Size = new Size(56, 20);
+            Size = new Size(56, 22);
         }
 
         public int ExternalID { get; private set; }
@@ -64,8 +64,8 @@ namespace MELTAZA.Galmevia.OBUICustBtns
             set
             {
                 m_bSelected = value;
-                BackColor = value ? Color.DarkOrange : SystemColors.Control;
-                UseVisualStyleBackColor = !value;
+                if (value) BackColor = Color.DarkOrange;
+                else ResetBackColor();
             }
         }
     }

@@ -56,7 +56,7 @@ namespace SwitchMatrix
 
         private static readonly string[] s_astrEvents = { "4CH", "CoCo", "Long CoCo", "Pulse blue", "Pulse red", "Long open", "Time out" };
         private static readonly Color s_clrConfirmed = Color.DarkOrange, s_clrRequested = Color.NavajoWhite;
-        private const int RowHeight = 22, FirstColWidth = 90, ColWidth = 60;
+        private const int RowHeight = 24, FirstColWidth = 90, ColWidth = 60;
         private readonly Button[] m_aColBtn = new Button[2];
         private readonly Button[] m_aEventBtn = new Button[7];
         private readonly Label[,] m_aCell = new Label[7, 2];
@@ -115,6 +115,7 @@ namespace SwitchMatrix
             if (bOff) timer.Items.Add("Off");
             for (double d = from; d <= to + step / 2; d += step)
                 timer.Items.Add(d.ToString("F2", CultureInfo.CurrentCulture));
+            timer.SelectedIndex = 0;
         }
 
         public void SetMatrixStateToGUIMatrix(byte nState, bool bReceived)
@@ -137,14 +138,14 @@ namespace SwitchMatrix
             Color state = m_bReceived ? s_clrConfirmed : s_clrRequested;
             for (int col = 0; col < 2; col++)
             {
-                m_aColBtn[col].BackColor = col == m_nState ? state : SystemColors.Control;
-                m_aColBtn[col].UseVisualStyleBackColor = col != m_nState;
+                if (col == m_nState) m_aColBtn[col].BackColor = state;
+                else m_aColBtn[col].ResetBackColor();
             }
             for (int row = 0; row < 7; row++)
             {
                 bool bEvent = row + 1 == m_nEvent;
-                m_aEventBtn[row].BackColor = bEvent ? Color.LightSkyBlue : SystemColors.Control;
-                m_aEventBtn[row].UseVisualStyleBackColor = !bEvent;
+                if (bEvent) m_aEventBtn[row].BackColor = Color.LightSkyBlue;
+                else m_aEventBtn[row].ResetBackColor();
                 for (int col = 0; col < 2; col++)
                     m_aCell[row, col].BackColor = bEvent && col == m_nState ? state : SystemColors.Window;
             }
