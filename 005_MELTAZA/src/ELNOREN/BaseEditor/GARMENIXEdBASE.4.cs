@@ -300,8 +300,8 @@ namespace MELTAZA.ELNOREN.BaseEditor
 
 								strInfo = GetTranslation(1038, strInfo);
 								strInfo = string.Format(strInfo, nDistance, nCompHead, nCompBody, nCountFav,
-									this.ProgramNameNow, ACTIVE_PROG.DateAndTime.ToString(),
-									this.ProgramNameOfTMEM, datum.ToString());
+									ProgramNameNow, ACTIVE_PROG.DateAndTime.ToString(),
+									ProgramNameOfTMEM, datum.ToString());
 								
 								string strCaption = GetTranslation(5017, "HINWEIS");
 
@@ -490,11 +490,11 @@ namespace MELTAZA.ELNOREN.BaseEditor
 				{
 					if (pTargetTab.IsCustomizing || pTargetTab.IsSetup || pTargetTab.IsMyoTest) 
 					{
-						pTargetTab.SignalFromDumpData(BaseTab.nSignal1, BaseTab.nSignal2, BaseTab.DumpedVelocityNaddelValue);
+						pTargetTab.SignalFromDumpData(nSignal1, nSignal2, BaseTab.DumpedVelocityNaddelValue);
 
 						if (pTargetTab.BuMatrixState != null)
 						{
-                            pTargetTab.BuMatrixState.ImageIndex = BaseTab.nState;
+                            pTargetTab.BuMatrixState.ImageIndex = nState;
 						}
 					}
 
@@ -508,11 +508,11 @@ namespace MELTAZA.ELNOREN.BaseEditor
 
 					SetMatrixStateToGUIMatrix();
 
-					ArbeitsbereichCtrl(BaseTab.HandFarbeDirectionNibble, BaseTab._nHABALK);
+					ArbeitsbereichCtrl(HandFarbeDirectionNibble, _nHABALK);
 				}
 			#endregion
 			#region Error Dump
-			if(!this.ErrorIsActive)
+			if(!ErrorIsActive)
 			{    
 				// Check for active errors
 				// XOR für alle errors
@@ -529,29 +529,29 @@ namespace MELTAZA.ELNOREN.BaseEditor
 					GARMENIXEdBASE.ErrorDump = 0 ;
 					ErrorIsActive = true;
 					
-					if((errdump & BaseTab.ErrorDumpBitmask[(int)eErrorBitNo.ERRORBIT_ACCUVOLTAGE])>0) //AccuVoltageLower10DauerNot
-						strText = strText + BaseTab.ErrorDumpText[(int)eErrorBitNo.ERRORBIT_ACCUVOLTAGE] + Environment.NewLine;
+					if((errdump & ErrorDumpBitmask[(int)eErrorBitNo.ERRORBIT_ACCUVOLTAGE])>0) //AccuVoltageLower10DauerNot
+						strText = strText + ErrorDumpText[(int)eErrorBitNo.ERRORBIT_ACCUVOLTAGE] + Environment.NewLine;
 
-					if((errdump & BaseTab.ErrorDumpBitmask[(int)eErrorBitNo.ERRORBIT_ACCUMINIMUMTIME])>0) // AccuVoltageLower10DauerNot
-						strText = strText + BaseTab.ErrorDumpText[(int)eErrorBitNo.ERRORBIT_ACCUMINIMUMTIME] + Environment.NewLine;
+					if((errdump & ErrorDumpBitmask[(int)eErrorBitNo.ERRORBIT_ACCUMINIMUMTIME])>0) // AccuVoltageLower10DauerNot
+						strText = strText + ErrorDumpText[(int)eErrorBitNo.ERRORBIT_ACCUMINIMUMTIME] + Environment.NewLine;
 
-					if((errdump & BaseTab.ErrorDumpBitmask[(int)eErrorBitNo.ERRORBIT_WRONGROM])>0) // WrongROM
-						strText = strText + BaseTab.ErrorDumpText[(int)eErrorBitNo.ERRORBIT_WRONGROM] + Environment.NewLine;
+					if((errdump & ErrorDumpBitmask[(int)eErrorBitNo.ERRORBIT_WRONGROM])>0) // WrongROM
+						strText = strText + ErrorDumpText[(int)eErrorBitNo.ERRORBIT_WRONGROM] + Environment.NewLine;
 
-					if((errdump & BaseTab.ErrorDumpBitmask[(int)eErrorBitNo.ERRORBIT_SWITCHMATRIX])>0)// Switchmatrix
-						strText = strText + BaseTab.ErrorDumpText[(int)eErrorBitNo.ERRORBIT_SWITCHMATRIX] + Environment.NewLine;
+					if((errdump & ErrorDumpBitmask[(int)eErrorBitNo.ERRORBIT_SWITCHMATRIX])>0)// Switchmatrix
+						strText = strText + ErrorDumpText[(int)eErrorBitNo.ERRORBIT_SWITCHMATRIX] + Environment.NewLine;
 
-					if((errdump & BaseTab.ErrorDumpBitmask[(int)eErrorBitNo.ERRORBIT_MUSWARNING])>0)
-						strText = strText + BaseTab.ErrorDumpText[(int)eErrorBitNo.ERRORBIT_MUSWARNING] + Environment.NewLine;
+					if((errdump & ErrorDumpBitmask[(int)eErrorBitNo.ERRORBIT_MUSWARNING])>0)
+						strText = strText + ErrorDumpText[(int)eErrorBitNo.ERRORBIT_MUSWARNING] + Environment.NewLine;
 
-					if((errdump & BaseTab.ErrorDumpBitmask[(int)eErrorBitNo.ERRORBIT_HARDWAREFAIT])>0)
-						strText = strText + BaseTab.ErrorDumpText[(int)eErrorBitNo.ERRORBIT_HARDWAREFAIT] + Environment.NewLine;
+					if((errdump & ErrorDumpBitmask[(int)eErrorBitNo.ERRORBIT_HARDWAREFAIT])>0)
+						strText = strText + ErrorDumpText[(int)eErrorBitNo.ERRORBIT_HARDWAREFAIT] + Environment.NewLine;
 
-					if((errdump & BaseTab.ErrorDumpBitmask[(int)eErrorBitNo.ERRORBIT_PROGRAMMING])>0)
-						strText = strText + BaseTab.ErrorDumpText[(int)eErrorBitNo.ERRORBIT_PROGRAMMING] + Environment.NewLine;
+					if((errdump & ErrorDumpBitmask[(int)eErrorBitNo.ERRORBIT_PROGRAMMING])>0)
+						strText = strText + ErrorDumpText[(int)eErrorBitNo.ERRORBIT_PROGRAMMING] + Environment.NewLine;
 
-					if((errdump & BaseTab.ErrorDumpBitmask[(int)eErrorBitNo.ERRORBIT_UNKNOWNERROR])>0)
-						strText = strText + BaseTab.ErrorDumpText[(int)eErrorBitNo.ERRORBIT_UNKNOWNERROR] + Environment.NewLine;
+					if((errdump & ErrorDumpBitmask[(int)eErrorBitNo.ERRORBIT_UNKNOWNERROR])>0)
+						strText = strText + ErrorDumpText[(int)eErrorBitNo.ERRORBIT_UNKNOWNERROR] + Environment.NewLine;
 
 					m_oLog.Log("Error dump: " + strText);
 
@@ -628,16 +628,16 @@ namespace MELTAZA.ELNOREN.BaseEditor
 			{
 				// Example: the bytes 04 12 AA BB CC give the line "12 AABBCC" with dots between
 				// the payload bytes, that is "12 AA.BB.CC".
-				aordnung = (byte)(BaseTab.byReadErrorArray[idx] -1);
+				aordnung = (byte)(byReadErrorArray[idx] -1);
 
 				if (aordnung < 32)
 				{
-					arry = BaseTab.byReadErrorArray[(idx +1)];	
+					arry = byReadErrorArray[(idx +1)];	
 					wort+= arry.ToString("X2") + " ";
 
 					for (int i = 0; i < aordnung; i++)
 					{
-						string h =string.Format("{0:X2}",BaseTab.byReadErrorArray[(idx + 2 + i)]);
+						string h =string.Format("{0:X2}",byReadErrorArray[(idx + 2 + i)]);
 
 						wort += h;
 
@@ -650,7 +650,7 @@ namespace MELTAZA.ELNOREN.BaseEditor
 					wort += Environment.NewLine;
 				}
 
-				if(BaseTab.byReadErrorArray[(idx +33)]== 0)
+				if(byReadErrorArray[(idx +33)]== 0)
 				{
 					anotendeser24byte = false;
 				}

@@ -11,7 +11,6 @@ using MELTAZA.Galmevia;
 using MELTAZA.Galmevia.RalleRex;
 using System.Diagnostics;	// Trace
 using MELTAZA.Galmevia.OBAppCtrl;
-using MELTAZA.Galmevia.MyoArchive;
 using MELTAZA.Galmevia.FAPIComLayer;
 using MELTAZA.Galmevia.OBComParser;
 using MELTAZA.Galmevia.OBUISliders;
@@ -271,7 +270,7 @@ namespace MELTAZA.ELNOREN.BaseEditor
             // The GUI matrix only follows state reports while the default program number is 0.
             // nStateSetIsReceived is true only during the call, so the control can treat this
             // value as coming from the device.
-            if (0 == this.AlternateProgram)
+            if (0 == AlternateProgram)
             {
 			    nStateSetIsReceived = true;
                 _oSwitchMatrix.SetMatrixStateToGUIMatrix(byMatrixState, nStateSetIsReceived);

@@ -18,7 +18,6 @@ namespace MELTAZA.ELNOREN.BaseEditor
 	using MELTAZA.Galmevia.OBUIWRCtrl;
 	using MELTAZA.Galmevia.OBUIMyoBoy4GARMENIX;
 	using MELTAZA.Galmevia.OBMyoArchiveData;
-	using MELTAZA.Galmevia.OBMyoGraph;
 	using MELTAZA.Galmevia.OBComParser;
 	using MELTAZA.Galmevia.OBVDK35;
 	using MELTAZA.Galmevia.OBUIAppCtrl;
@@ -46,31 +45,31 @@ namespace MELTAZA.ELNOREN.BaseEditor
 		{
 			get 
 			{
-				return this._oSwitchMatrix;
+				return _oSwitchMatrix;
 			}
 
 			set	
 			{
-				this._oSwitchMatrix = value;
+				_oSwitchMatrix = value;
 
-				if(this._oSwitchMatrix != null)
+				if(_oSwitchMatrix != null)
 				{
-					this._oSwitchMatrix.buttonA_ColEvent += new SwitchMatrixCtrl.buttonA_ColDelegate(this._oSwitchMatrix_buttonA_ColEvent);
-					this._oSwitchMatrix.buttonB_ColEvent += new SwitchMatrixCtrl.buttonB_ColDelegate(this._oSwitchMatrix_buttonB_ColEvent);
-					this._oSwitchMatrix.tableBtn4CHEvent += new SwitchMatrixCtrl.tblBtn4CHDelegate(this._oSwitchMatrix_tableBtn4CHEvent);
-					this._oSwitchMatrix.tableBtnCocoEvent += new SwitchMatrixCtrl.tblBtnCocoDelegate(this._oSwitchMatrix_tableBtnCocoEvent);
-					this._oSwitchMatrix.tableBtnLongCocoEvent += new SwitchMatrixCtrl.tblBtnLongCocoDelegate(this._oSwitchMatrix_tableBtnLongCocoEvent);
-					this._oSwitchMatrix.tableBtnLongOpenEvent += new SwitchMatrixCtrl.tblBtnLongOpenDelegate(this._oSwitchMatrix_tableBtnLongOpenEvent);
-					this._oSwitchMatrix.tableBtnPulseBlueEvent += new SwitchMatrixCtrl.tblBtnPulseBlueDelegate(this._oSwitchMatrix_tableBtnPulseBlueEvent);
-					this._oSwitchMatrix.tableBtnPulseRedEvent += new SwitchMatrixCtrl.tblBtnPulseRedDelegate(this._oSwitchMatrix_tableBtnPulseRedEvent);
-					this._oSwitchMatrix.tableBtnTimeOutEvent += new SwitchMatrixCtrl.tblBtnTimeOutDelegate(this._oSwitchMatrix_tableBtnTimeOutEvent);
-					this._oSwitchMatrix.MyoUmschaltZeit.SelectedItemChanged += new System.EventHandler(this.MyoUmschaltZeit_SelectedItemChanged);
-					this._oSwitchMatrix.MyoUmschaltZeit.MouseClick += new System.Windows.Forms.MouseEventHandler(this.MyoUmschaltZeit_MouseClick);
-					this._oSwitchMatrix.MyoUmschaltZeit.Enter += new System.EventHandler(this.MyoUmschaltZeit_Enter);
+					_oSwitchMatrix.buttonA_ColEvent += new SwitchMatrixCtrl.buttonA_ColDelegate(this._oSwitchMatrix_buttonA_ColEvent);
+					_oSwitchMatrix.buttonB_ColEvent += new SwitchMatrixCtrl.buttonB_ColDelegate(this._oSwitchMatrix_buttonB_ColEvent);
+					_oSwitchMatrix.tableBtn4CHEvent += new SwitchMatrixCtrl.tblBtn4CHDelegate(this._oSwitchMatrix_tableBtn4CHEvent);
+					_oSwitchMatrix.tableBtnCocoEvent += new SwitchMatrixCtrl.tblBtnCocoDelegate(this._oSwitchMatrix_tableBtnCocoEvent);
+					_oSwitchMatrix.tableBtnLongCocoEvent += new SwitchMatrixCtrl.tblBtnLongCocoDelegate(this._oSwitchMatrix_tableBtnLongCocoEvent);
+					_oSwitchMatrix.tableBtnLongOpenEvent += new SwitchMatrixCtrl.tblBtnLongOpenDelegate(this._oSwitchMatrix_tableBtnLongOpenEvent);
+					_oSwitchMatrix.tableBtnPulseBlueEvent += new SwitchMatrixCtrl.tblBtnPulseBlueDelegate(this._oSwitchMatrix_tableBtnPulseBlueEvent);
+					_oSwitchMatrix.tableBtnPulseRedEvent += new SwitchMatrixCtrl.tblBtnPulseRedDelegate(this._oSwitchMatrix_tableBtnPulseRedEvent);
+					_oSwitchMatrix.tableBtnTimeOutEvent += new SwitchMatrixCtrl.tblBtnTimeOutDelegate(this._oSwitchMatrix_tableBtnTimeOutEvent);
+					_oSwitchMatrix.MyoUmschaltZeit.SelectedItemChanged += new System.EventHandler(this.MyoUmschaltZeit_SelectedItemChanged);
+					_oSwitchMatrix.MyoUmschaltZeit.MouseClick += new System.Windows.Forms.MouseEventHandler(this.MyoUmschaltZeit_MouseClick);
+					_oSwitchMatrix.MyoUmschaltZeit.Enter += new System.EventHandler(this.MyoUmschaltZeit_Enter);
 
-					this._oSwitchMatrix.NeutralUmschaltZeit.SelectedItemChanged += new System.EventHandler(this.NeutralUmschaltZeit_SelectedItemChanged);
-					this._oSwitchMatrix.AufUmschaltZeit.SelectedItemChanged += new System.EventHandler(this.AufUmschaltZeit_SelectedItemChanged);
-					this._oSwitchMatrix.RueckUmschaltZeit.SelectedItemChanged += new System.EventHandler(this.RueckUmschaltZeit_SelectedItemChanged);
+					_oSwitchMatrix.NeutralUmschaltZeit.SelectedItemChanged += new System.EventHandler(this.NeutralUmschaltZeit_SelectedItemChanged);
+					_oSwitchMatrix.AufUmschaltZeit.SelectedItemChanged += new System.EventHandler(this.AufUmschaltZeit_SelectedItemChanged);
+					_oSwitchMatrix.RueckUmschaltZeit.SelectedItemChanged += new System.EventHandler(this.RueckUmschaltZeit_SelectedItemChanged);
 				}
 
 			}       
@@ -97,9 +96,9 @@ namespace MELTAZA.ELNOREN.BaseEditor
 			short tmp;
 			double dTemp;
 			string strTemp;
-			if(this._oSwitchMatrix.RueckUmschaltZeit.SelectedItem != null)
+			if(_oSwitchMatrix.RueckUmschaltZeit.SelectedItem != null)
 			{
-				strTemp	=	this._oSwitchMatrix.RueckUmschaltZeit.SelectedItem.ToString();
+				strTemp	=	_oSwitchMatrix.RueckUmschaltZeit.SelectedItem.ToString();
 			}
 			else return;
 			// "Off" is stored as -1. The cast to ushort below turns it into 65535 on the wire, so
@@ -115,13 +114,13 @@ namespace MELTAZA.ELNOREN.BaseEditor
 				// neither "Off" nor a number throws out of this handler instead of sending 0.
 				tmp				= (short)(ConvertDoubleValueToFractional(dTemp));
 			}
-			this.ACTIVE_PROG.RueckSchaltzeit		=	tmp;
+			ACTIVE_PROG.RueckSchaltzeit		=	tmp;
 			// The program field is written before the device command, so the local program holds
 			// the new value even if the send fails.
-			this._oAPScom.SwitchbackTimerSet(eDeviceCode.OBU1,(ushort)tmp);
+			_oAPScom.SwitchbackTimerSet(eDeviceCode.OBU1,(ushort)tmp);
 			// While suspendTimerTMEMUpdate is set, the value still goes to the device, but the
 			// who-changed-it stamp is not touched.
-			if(!this.suspendTimerTMEMUpdate)
+			if(!suspendTimerTMEMUpdate)
 				this.SteuerCustomValuesChangedthisLocal	=	true;
 		}
 	
@@ -130,9 +129,9 @@ namespace MELTAZA.ELNOREN.BaseEditor
 			short tmp;
 			double dTemp;
 			string strTemp;
-			if(this._oSwitchMatrix.AufUmschaltZeit.SelectedItem != null)
+			if(_oSwitchMatrix.AufUmschaltZeit.SelectedItem != null)
 			{
-				strTemp	=	this._oSwitchMatrix.AufUmschaltZeit.SelectedItem.ToString();
+				strTemp	=	_oSwitchMatrix.AufUmschaltZeit.SelectedItem.ToString();
 			}
 			else return;
 			if(strTemp=="Off")
@@ -145,10 +144,10 @@ namespace MELTAZA.ELNOREN.BaseEditor
 				tmp				= (short)(ConvertDoubleValueToFractional(dTemp));
 			}
 
-			this.ACTIVE_PROG.LangesAufUmschaltzeit	=	tmp;
+			ACTIVE_PROG.LangesAufUmschaltzeit	=	tmp;
 
-			this._oAPScom.LongOpenTimerSet(eDeviceCode.OBU1,(ushort)tmp);
-			if(!this.suspendTimerTMEMUpdate)
+			_oAPScom.LongOpenTimerSet(eDeviceCode.OBU1,(ushort)tmp);
+			if(!suspendTimerTMEMUpdate)
 				this.SteuerCustomValuesChangedthisLocal	=	true;
 		}
 
@@ -166,9 +165,9 @@ namespace MELTAZA.ELNOREN.BaseEditor
 			{
 				strTemp	=	_oSwitchMatrix.NeutralUmschaltZeit.SelectedItem.ToString();
 			}
-			else if(this._oNeutalPosTimer.SelectedItem != null && curtab.IsSetup)
+			else if(_oNeutalPosTimer.SelectedItem != null && curtab.IsSetup)
 			{
-				strTemp	=	this._oNeutalPosTimer.SelectedItem.ToString();
+				strTemp	=	_oNeutalPosTimer.SelectedItem.ToString();
 			}
 			else return;
 
@@ -182,19 +181,19 @@ namespace MELTAZA.ELNOREN.BaseEditor
 				tmp				= (short)(ConvertDoubleValueToFractional(dTemp));
 			}
 
-			this.ACTIVE_PROG.NeutralPositionszeit	=	tmp;
+			ACTIVE_PROG.NeutralPositionszeit	=	tmp;
 
-			this._oAPScom.NeutralPosTimerSet(eDeviceCode.OBU1,(ushort)tmp);
-			if(!this.suspendTimerTMEMUpdate)
+			_oAPScom.NeutralPosTimerSet(eDeviceCode.OBU1,(ushort)tmp);
+			if(!suspendTimerTMEMUpdate)
 				this.SteuerCustomValuesChangedthisLocal	=	true;
 		}
 	
 		private void MyoUmschaltZeit_SelectedItemChanged(object sender, System.EventArgs e)
 		{
 			string strTemp;
-			if(this._oSwitchMatrix.MyoUmschaltZeit.SelectedItem != null)
+			if(_oSwitchMatrix.MyoUmschaltZeit.SelectedItem != null)
 			{
-				strTemp	=	this._oSwitchMatrix.MyoUmschaltZeit.SelectedItem.ToString();
+				strTemp	=	_oSwitchMatrix.MyoUmschaltZeit.SelectedItem.ToString();
 			}
 			else return;
 			short tmp;
@@ -202,9 +201,9 @@ namespace MELTAZA.ELNOREN.BaseEditor
 			// but is sent with no device code.
 			double dTemp			= GARMENIXEdBASE.ToDouble(strTemp,true);
 			tmp						= (short)(ConvertDoubleValueToFractional(dTemp));
-			this.ACTIVE_PROG.MyoUmschaltzeit	=	tmp;
-			this._oAPScom.MyoTimerLongCoCoSet((ushort)tmp);
-			if(!this.suspendTimerTMEMUpdate)
+			ACTIVE_PROG.MyoUmschaltzeit	=	tmp;
+			_oAPScom.MyoTimerLongCoCoSet((ushort)tmp);
+			if(!suspendTimerTMEMUpdate)
 				this.SteuerCustomValuesChangedthisLocal	=	true;
 
 		}
@@ -246,37 +245,37 @@ namespace MELTAZA.ELNOREN.BaseEditor
 
 		private void _oSwitchMatrix_tableBtnTimeOutEvent(object sender, SwitchMatrixCtrl.tableBtnTimeOutEventArgs e)
 		{
-			this._oAPScom.TriggerInputEvent((byte) eTriggerInput.TimeOut);
+			_oAPScom.TriggerInputEvent((byte) eTriggerInput.TimeOut);
 		}
 
 		private void _oSwitchMatrix_tableBtnPulseRedEvent(object sender, SwitchMatrixCtrl.tableBtnPulseRedEventArgs e)
 		{
-			this._oAPScom.TriggerInputEvent((byte) eTriggerInput.PulseRed);
+			_oAPScom.TriggerInputEvent((byte) eTriggerInput.PulseRed);
 		}
 
 		private void _oSwitchMatrix_tableBtnPulseBlueEvent(object sender, SwitchMatrixCtrl.tableBtnPulseBlueEventArgs e)
 		{
-			this._oAPScom.TriggerInputEvent((byte) eTriggerInput.PulseBlue);
+			_oAPScom.TriggerInputEvent((byte) eTriggerInput.PulseBlue);
 		}
 
 		private void _oSwitchMatrix_tableBtnLongCocoEvent(object sender, SwitchMatrixCtrl.tableBtnLongCocoEventArgs e)
 		{
-			this._oAPScom.TriggerInputEvent((byte) eTriggerInput.LongCoCo);
+			_oAPScom.TriggerInputEvent((byte) eTriggerInput.LongCoCo);
 		}
 
 		private void _oSwitchMatrix_tableBtnLongOpenEvent(object sender, SwitchMatrixCtrl.tableBtnLongOpenEventArgs e)
 		{
-			this._oAPScom.TriggerInputEvent((byte) eTriggerInput.LongOpen);
+			_oAPScom.TriggerInputEvent((byte) eTriggerInput.LongOpen);
 		}
 
 		private void _oSwitchMatrix_tableBtnCocoEvent(object sender, SwitchMatrixCtrl.tableBtnCocoEventArgs e)
 		{
-			this._oAPScom.TriggerInputEvent((byte) eTriggerInput.CoCo);
+			_oAPScom.TriggerInputEvent((byte) eTriggerInput.CoCo);
 		}
 
 		private void _oSwitchMatrix_tableBtn4CHEvent(object sender, SwitchMatrixCtrl.tableBtn4CHEventArgs e)
 		{
-			this._oAPScom.TriggerInputEvent((byte) eTriggerInput.FourChannelStart);
+			_oAPScom.TriggerInputEvent((byte) eTriggerInput.FourChannelStart);
 		}
 
 		private void _oSwitchMatrix_buttonB_ColEvent(object sender, SwitchMatrixCtrl.buttonB_ColEventArgs e)
@@ -364,13 +363,13 @@ namespace MELTAZA.ELNOREN.BaseEditor
 				// The left slider drives channel one and the right slider drives channel two.
 				if(eSide == OBBoostCtrl.eSliderSide.Left)
 				{
-					this._oAPScom.BoostSet(eChannel.One,(ushort)nValue);
-					this.ACTIVE_PROG.Boost_CH1		=	(short)nValue;
+					_oAPScom.BoostSet(eChannel.One,(ushort)nValue);
+					ACTIVE_PROG.Boost_CH1		=	(short)nValue;
 				}
 				else
 				{
-					this._oAPScom.BoostSet(eChannel.Two,(ushort)nValue);
-					this.ACTIVE_PROG.Boost_CH2		=	(short)nValue;
+					_oAPScom.BoostSet(eChannel.Two,(ushort)nValue);
+					ACTIVE_PROG.Boost_CH2		=	(short)nValue;
 				}
 			}
 		}
@@ -425,7 +424,7 @@ namespace MELTAZA.ELNOREN.BaseEditor
 					// gives 307 (307.2 truncated). This reads the slider's Value, not the clamped
 					// local.
 					ushort maxSpeed	= (ushort)(this._oSpeedSlider.Value * 10.24);
-					this._oAPScom.MaxSpeedSet(eDeviceCode.OBU1,maxSpeed);
+					_oAPScom.MaxSpeedSet(eDeviceCode.OBU1,maxSpeed);
 					this.SteuerCustomValuesChangedthisLocal	=	true;
 				}
 			}
@@ -595,12 +594,12 @@ namespace MELTAZA.ELNOREN.BaseEditor
 			for(i=0;i<5;i++)	// Wegen Embedded Software muessen die Stdprogs auf der PC-Seite korrigiert werden
 			{					// Da zur Compile-PRAEZision  der Schwelle 'ADC2<Voltage_Factor>' und 'ADC2<Voltage_Offset>'
 				// verwendet wird, muessen die Werte zur Laufzeit berechnet und Korrigiert werden
-				STANDARD_PROGS[i].CocoSchwelleCH1	=	(short)(((double)this.ConvertFractionalValueToDouble(STANDARD_PROGS[i].CocoSchwelleCH1)/this.ACTIVE_PROG.ADC2Voltage_Factor)+this.ACTIVE_PROG.ADC2Voltage_Offset);
+				STANDARD_PROGS[i].CocoSchwelleCH1	=	(short)(((double)this.ConvertFractionalValueToDouble(STANDARD_PROGS[i].CocoSchwelleCH1)/ACTIVE_PROG.ADC2Voltage_Factor)+ACTIVE_PROG.ADC2Voltage_Offset);
 				// Each threshold is converted from fractional to double, divided by the voltage
 				// factor, offset, and truncated to short.
-				STANDARD_PROGS[i].CocoSchwelleCH2	=	(short)(((double)this.ConvertFractionalValueToDouble(STANDARD_PROGS[i].CocoSchwelleCH2)/this.ACTIVE_PROG.ADC2Voltage_Factor)+this.ACTIVE_PROG.ADC2Voltage_Offset);
-				STANDARD_PROGS[i].Schwelle_2u4CH1	=	(short)(((double)this.ConvertFractionalValueToDouble(STANDARD_PROGS[i].Schwelle_2u4CH1)/this.ACTIVE_PROG.ADC2Voltage_Factor)+this.ACTIVE_PROG.ADC2Voltage_Offset);
-				STANDARD_PROGS[i].Schwelle_2u4CH2	=	(short)(((double)this.ConvertFractionalValueToDouble(STANDARD_PROGS[i].Schwelle_2u4CH2)/this.ACTIVE_PROG.ADC2Voltage_Factor)+this.ACTIVE_PROG.ADC2Voltage_Offset);
+				STANDARD_PROGS[i].CocoSchwelleCH2	=	(short)(((double)this.ConvertFractionalValueToDouble(STANDARD_PROGS[i].CocoSchwelleCH2)/ACTIVE_PROG.ADC2Voltage_Factor)+ACTIVE_PROG.ADC2Voltage_Offset);
+				STANDARD_PROGS[i].Schwelle_2u4CH1	=	(short)(((double)this.ConvertFractionalValueToDouble(STANDARD_PROGS[i].Schwelle_2u4CH1)/ACTIVE_PROG.ADC2Voltage_Factor)+ACTIVE_PROG.ADC2Voltage_Offset);
+				STANDARD_PROGS[i].Schwelle_2u4CH2	=	(short)(((double)this.ConvertFractionalValueToDouble(STANDARD_PROGS[i].Schwelle_2u4CH2)/ACTIVE_PROG.ADC2Voltage_Factor)+ACTIVE_PROG.ADC2Voltage_Offset);
 			}
 
 		}
@@ -626,20 +625,20 @@ namespace MELTAZA.ELNOREN.BaseEditor
 				if (value == true)
 				{
 
-					this.strProgramTitle	=	this.SetProgramTitle();
+					strProgramTitle	=	this.SetProgramTitle();
 					string tmpDate			=  DateTime.Today.Date.ToShortDateString();
 					// The stamp is redone when today's short date does not appear in the stored
 					// time string, or when a different user is working. Both strings come from the
 					// same culture, so the short date is contained in DateTime.Now.ToString().
-					if (this.DatetimeOfTMEM.IndexOf(tmpDate) < 0 || this.UserNameOfTMEM != this.UserNameNow)
+					if (DatetimeOfTMEM.IndexOf(tmpDate) < 0 || UserNameOfTMEM != UserNameNow)
 					{
-						if(((StdComLayer)this._oAPScom).ConnectionState == MELTAZA.Galmevia.MelriRex.ConnectionState.Single_Device_Steuern)
+						if(((StdComLayer)_oAPScom).ConnectionState == MELTAZA.Galmevia.MelriRex.ConnectionState.Single_Device_Steuern)
 						{
-							this.ProgKeyOfTMEM					=	this.ACTIVE_PROG.KeyName;
-							this.ProgramNameOfTMEM				=	this.strProgramTitle;
-							this.DatetimeOfTMEM					=	System.DateTime.Now.ToString();
-							this.UserNameOfTMEM					=	UserNameNow;
-							this.CompanyNameOfTMEM				=	CompanyNameNow;
+							ProgKeyOfTMEM					=	ACTIVE_PROG.KeyName;
+							ProgramNameOfTMEM				=	strProgramTitle;
+							DatetimeOfTMEM					=	System.DateTime.Now.ToString();
+							UserNameOfTMEM					=	UserNameNow;
+							CompanyNameOfTMEM				=	CompanyNameNow;
                             WriteUnicodeStringToTMEM(UserNameOfTMEM, CompanyNameOfTMEM, ProgKeyOfTMEM, DatetimeOfTMEM, ProgramNameOfTMEM);
                             // This blocks the calling thread, which here is the UI thread, for 200
                             // ms after the write to the device.
@@ -723,13 +722,13 @@ namespace MELTAZA.ELNOREN.BaseEditor
 
 					// The command is skipped only when there is no com layer, or when it is both
 					// disconnected and still processing its stack.
-					if(this._oAPScom == null || (!((StdComLayer)this._oAPScom).ConnState_Connected && ((AsyncCmdStack)this._oAPScom).StackProcessing))
+					if(_oAPScom == null || (!((StdComLayer)_oAPScom).ConnState_Connected && ((AsyncCmdStack)_oAPScom).StackProcessing))
 						return;
 					
-					((StdComLayer)this._oAPScom).DumpStart((int)eDumpSource.DUMP_FROM_BOOSTER_PLUS_ABLEITUNG);
+					((StdComLayer)_oAPScom).DumpStart((int)eDumpSource.DUMP_FROM_BOOSTER_PLUS_ABLEITUNG);
 					// The interval is in milliseconds, so 1000.0 is one second.
-					this.watch4DumpIfRunningTimer.Interval	= 1000.0;
-					this.watch4DumpIfRunningTimer.Start();
+					watch4DumpIfRunningTimer.Interval	= 1000.0;
+					watch4DumpIfRunningTimer.Start();
 				}
 				else
 				{
@@ -737,11 +736,11 @@ namespace MELTAZA.ELNOREN.BaseEditor
 						this._oBtnDumpStart.Text	=	StartDumpText;
 
 
-					if(this._oAPScom == null || (!((StdComLayer)this._oAPScom).ConnState_Connected && ((AsyncCmdStack)this._oAPScom).StackProcessing))
+					if(_oAPScom == null || (!((StdComLayer)_oAPScom).ConnState_Connected && ((AsyncCmdStack)_oAPScom).StackProcessing))
 						return;
 					
-					((StdComLayer)this._oAPScom).DumpStop(3);
-					this.watch4DumpIfRunningTimer.Stop();
+					((StdComLayer)_oAPScom).DumpStop(3);
+					watch4DumpIfRunningTimer.Stop();
 				}
 			}
 		}
@@ -770,19 +769,19 @@ namespace MELTAZA.ELNOREN.BaseEditor
 		{
 			// The stop uses the same guard as the start. If the connection drops while the button
 			// is held, no stop is sent from here.
-			if(this._oAPScom == null || (!((StdComLayer)this._oAPScom).ConnState_Connected && ((AsyncCmdStack)this._oAPScom).StackProcessing))
+			if(_oAPScom == null || (!((StdComLayer)_oAPScom).ConnState_Connected && ((AsyncCmdStack)_oAPScom).StackProcessing))
 				return;
 			
-			this._oAPScom.HandMoveManual(eMotionDirection.CLOSE,eMotionState.mStop);
+			_oAPScom.HandMoveManual(eMotionDirection.CLOSE,eMotionState.mStop);
 		}
 
 		private void _oBtnSchliessenLateral_MouseDown(object sender, MouseEventArgs e)
 		{
 
-			if(this._oAPScom == null || (!((StdComLayer)this._oAPScom).ConnState_Connected && ((AsyncCmdStack)this._oAPScom).StackProcessing))
+			if(_oAPScom == null || (!((StdComLayer)_oAPScom).ConnState_Connected && ((AsyncCmdStack)_oAPScom).StackProcessing))
 				return;
 			
-			this._oAPScom.HandMoveManual(eMotionDirection.CLOSE,eMotionState.mStart);
+			_oAPScom.HandMoveManual(eMotionDirection.CLOSE,eMotionState.mStart);
 		}
 
 		private void _oBtnSchliessenLateral_Click(object sender, System.EventArgs e)
@@ -809,18 +808,18 @@ namespace MELTAZA.ELNOREN.BaseEditor
 
 		private void _oBtnSchliessenSpitz_MouseUp(object sender, MouseEventArgs e)
 		{
-			if(this._oAPScom == null || (!((StdComLayer)this._oAPScom).ConnState_Connected && ((AsyncCmdStack)this._oAPScom).StackProcessing))
+			if(_oAPScom == null || (!((StdComLayer)_oAPScom).ConnState_Connected && ((AsyncCmdStack)_oAPScom).StackProcessing))
 				return;
 			
-			this._oAPScom.HandMoveManual(eMotionDirection.CLOSE_APEX,eMotionState.mStop);
+			_oAPScom.HandMoveManual(eMotionDirection.CLOSE_APEX,eMotionState.mStop);
 		}
 
 		private void _oBtnSchliessenSpitz_MouseDown(object sender, MouseEventArgs e)
 		{
-			if(this._oAPScom == null || (!((StdComLayer)this._oAPScom).ConnState_Connected && ((AsyncCmdStack)this._oAPScom).StackProcessing))
+			if(_oAPScom == null || (!((StdComLayer)_oAPScom).ConnState_Connected && ((AsyncCmdStack)_oAPScom).StackProcessing))
 				return;
 			
-			this._oAPScom.HandMoveManual(eMotionDirection.CLOSE_APEX,eMotionState.mStart);
+			_oAPScom.HandMoveManual(eMotionDirection.CLOSE_APEX,eMotionState.mStart);
 		}
 
 		private void _oBtnSchliessenSpitz_Click(object sender, System.EventArgs e)
@@ -848,18 +847,18 @@ namespace MELTAZA.ELNOREN.BaseEditor
 
 		private void _oBtnOeffnenSpitz_MouseUp(object sender, MouseEventArgs e)
 		{
-			if(this._oAPScom == null || (!((StdComLayer)this._oAPScom).ConnState_Connected && ((AsyncCmdStack)this._oAPScom).StackProcessing))
+			if(_oAPScom == null || (!((StdComLayer)_oAPScom).ConnState_Connected && ((AsyncCmdStack)_oAPScom).StackProcessing))
 				return;
 			
-			this._oAPScom.HandMoveManual(eMotionDirection.OPEN_APEX,eMotionState.mStop);
+			_oAPScom.HandMoveManual(eMotionDirection.OPEN_APEX,eMotionState.mStop);
 		}
 
 		private void _oBtnOeffnenSpitz_MouseDown(object sender, MouseEventArgs e)
 		{
-			if(this._oAPScom == null || (!((StdComLayer)this._oAPScom).ConnState_Connected && ((AsyncCmdStack)this._oAPScom).StackProcessing))
+			if(_oAPScom == null || (!((StdComLayer)_oAPScom).ConnState_Connected && ((AsyncCmdStack)_oAPScom).StackProcessing))
 				return;
 			
-			this._oAPScom.HandMoveManual(eMotionDirection.OPEN_APEX,eMotionState.mStart);
+			_oAPScom.HandMoveManual(eMotionDirection.OPEN_APEX,eMotionState.mStart);
 		}
 
 		private void _oBtnOeffnenSpitz_Click(object sender, System.EventArgs e)
@@ -887,18 +886,18 @@ namespace MELTAZA.ELNOREN.BaseEditor
 
 		private void _oBtnOeffnenLateral_MouseUp(object sender, MouseEventArgs e)
 		{
-			if(this._oAPScom == null || (!((StdComLayer)this._oAPScom).ConnState_Connected && ((AsyncCmdStack)this._oAPScom).StackProcessing))
+			if(_oAPScom == null || (!((StdComLayer)_oAPScom).ConnState_Connected && ((AsyncCmdStack)_oAPScom).StackProcessing))
 				return;
 			
-			this._oAPScom.HandMoveManual(eMotionDirection.OPEN,eMotionState.mStop);
+			_oAPScom.HandMoveManual(eMotionDirection.OPEN,eMotionState.mStop);
 		}
 
 		private void _oBtnOeffnenLateral_MouseDown(object sender, MouseEventArgs e)
 		{
-			if(this._oAPScom == null || (!((StdComLayer)this._oAPScom).ConnState_Connected && ((AsyncCmdStack)this._oAPScom).StackProcessing))
+			if(_oAPScom == null || (!((StdComLayer)_oAPScom).ConnState_Connected && ((AsyncCmdStack)_oAPScom).StackProcessing))
 				return;
 			
-			this._oAPScom.HandMoveManual(eMotionDirection.OPEN,eMotionState.mStart);
+			_oAPScom.HandMoveManual(eMotionDirection.OPEN,eMotionState.mStart);
 		}
 
 		private void _oBtnOeffnenLateral_Click(object sender, System.EventArgs e)
@@ -912,14 +911,14 @@ namespace MELTAZA.ELNOREN.BaseEditor
 		public WRCtrl wrCtrl1
 		{
 			get {
-				return this._owrCtrl1;
+				return _owrCtrl1;
 			}
 
 			set {
-				this._owrCtrl1	=	value;
-				if(this._owrCtrl1 != null)
+				_owrCtrl1	=	value;
+				if(_owrCtrl1 != null)
 				{
-					this._owrCtrl1.OperationHIchanged  += new WRCtrl.OperationHIchangedHandle(this._owrCtrl1_OperationHIchanged);
+					_owrCtrl1.OperationHIchanged  += new WRCtrl.OperationHIchangedHandle(this._owrCtrl1_OperationHIchanged);
 				}
 			}
 
@@ -930,21 +929,21 @@ namespace MELTAZA.ELNOREN.BaseEditor
 			// The control reports whole percent, which is scaled to 0..1 before conversion, so 75
 			// becomes 0.75. The stored fractional value is then sent as the upper operating-range
 			// threshold for closing on channel one.
-			this.ACTIVE_PROG.ObereArbeitsbereichSchwelle_ZU_CH1	= (short)(this.ConvertDoubleValueToFractional(((double)nNewValue/100.0)));
-			this._oAPScom.OperationLevelSet(eDeviceCode.OBU1,eKindOfThreshold.OPERATIONRANGE_THRESHOLD,eMotionDirection.CLOSE,(ushort)this.ACTIVE_PROG.ObereArbeitsbereichSchwelle_ZU_CH1);
+			ACTIVE_PROG.ObereArbeitsbereichSchwelle_ZU_CH1	= (short)(this.ConvertDoubleValueToFractional(((double)nNewValue/100.0)));
+			_oAPScom.OperationLevelSet(eDeviceCode.OBU1,eKindOfThreshold.OPERATIONRANGE_THRESHOLD,eMotionDirection.CLOSE,(ushort)ACTIVE_PROG.ObereArbeitsbereichSchwelle_ZU_CH1);
 		}
 
 		public WRCtrl wrCtrl2
 		{
 			get {
-				return this._owrCtrl2;
+				return _owrCtrl2;
 			}
 
 			set {
-				this._owrCtrl2	=	value;
-				if(this._owrCtrl2 != null)
+				_owrCtrl2	=	value;
+				if(_owrCtrl2 != null)
 				{
-					this._owrCtrl2.OperationHIchanged   +=new WRCtrl.OperationHIchangedHandle(this._owrCtrl2_OperationHIchanged);
+					_owrCtrl2.OperationHIchanged   +=new WRCtrl.OperationHIchangedHandle(this._owrCtrl2_OperationHIchanged);
 				}
 			}
 
@@ -954,22 +953,22 @@ namespace MELTAZA.ELNOREN.BaseEditor
 		{
 			// This is the upper threshold for opening on channel one, with the same percent
 			// scaling.
-			this.ACTIVE_PROG.ObereArbeitsbereichSchwelle_AUF_CH1	= (short)(this.ConvertDoubleValueToFractional(((double)nNewValue/100.0)));
-			this._oAPScom.OperationLevelSet(eDeviceCode.OBU1,eKindOfThreshold.OPERATIONRANGE_THRESHOLD,eMotionDirection.OPEN,(ushort)this.ACTIVE_PROG.ObereArbeitsbereichSchwelle_AUF_CH1);
+			ACTIVE_PROG.ObereArbeitsbereichSchwelle_AUF_CH1	= (short)(this.ConvertDoubleValueToFractional(((double)nNewValue/100.0)));
+			_oAPScom.OperationLevelSet(eDeviceCode.OBU1,eKindOfThreshold.OPERATIONRANGE_THRESHOLD,eMotionDirection.OPEN,(ushort)ACTIVE_PROG.ObereArbeitsbereichSchwelle_AUF_CH1);
 
 		}
 
 		public WRCtrl wrCtrl3
 		{
 			get {
-				return this._owrCtrl3;
+				return _owrCtrl3;
 			}
 
 			set {
-				this._owrCtrl3	=	value;
-				if(this._owrCtrl3 != null)
+				_owrCtrl3	=	value;
+				if(_owrCtrl3 != null)
 				{
-					this._owrCtrl3.OperationHIchanged   += new WRCtrl.OperationHIchangedHandle(this._owrCtrl3_OperationHIchanged);
+					_owrCtrl3.OperationHIchanged   += new WRCtrl.OperationHIchangedHandle(this._owrCtrl3_OperationHIchanged);
 				}
 			}
 
@@ -978,22 +977,22 @@ namespace MELTAZA.ELNOREN.BaseEditor
 		private void _owrCtrl3_OperationHIchanged(int nNewValue)
 		{
 			// Channel two's closing threshold is sent with the CLOSE_APEX direction.
-			this.ACTIVE_PROG.ObereArbeitsbereichSchwelle_ZU_CH2	= (short)(this.ConvertDoubleValueToFractional(((double)nNewValue/100.0)));
-			this._oAPScom.OperationLevelSet(eDeviceCode.OBU1,eKindOfThreshold.OPERATIONRANGE_THRESHOLD,eMotionDirection.CLOSE_APEX,(ushort)this.ACTIVE_PROG.ObereArbeitsbereichSchwelle_ZU_CH2);
+			ACTIVE_PROG.ObereArbeitsbereichSchwelle_ZU_CH2	= (short)(this.ConvertDoubleValueToFractional(((double)nNewValue/100.0)));
+			_oAPScom.OperationLevelSet(eDeviceCode.OBU1,eKindOfThreshold.OPERATIONRANGE_THRESHOLD,eMotionDirection.CLOSE_APEX,(ushort)ACTIVE_PROG.ObereArbeitsbereichSchwelle_ZU_CH2);
 
 		}
 
 		public WRCtrl wrCtrl4
 		{
 			get {
-				return this._owrCtrl4;
+				return _owrCtrl4;
 			}
 
 			set {
-				this._owrCtrl4	=	value;
-				if(this._owrCtrl4 != null)
+				_owrCtrl4	=	value;
+				if(_owrCtrl4 != null)
 				{ 
-					this._owrCtrl4.OperationHIchanged  += new WRCtrl.OperationHIchangedHandle(this._owrCtrl4_OperationHIchanged);
+					_owrCtrl4.OperationHIchanged  += new WRCtrl.OperationHIchangedHandle(this._owrCtrl4_OperationHIchanged);
 				}
 			}
 		}
@@ -1001,8 +1000,8 @@ namespace MELTAZA.ELNOREN.BaseEditor
 		private void _owrCtrl4_OperationHIchanged(int nNewValue)
 		{
 			// Channel two's opening threshold is sent with the OPEN_APEX direction.
-			this.ACTIVE_PROG.ObereArbeitsbereichSchwelle_AUF_CH2	= (short)(this.ConvertDoubleValueToFractional(((double)nNewValue/100.0)));
-			this._oAPScom.OperationLevelSet(eDeviceCode.OBU1,eKindOfThreshold.OPERATIONRANGE_THRESHOLD,eMotionDirection.OPEN_APEX,(ushort)this.ACTIVE_PROG.ObereArbeitsbereichSchwelle_AUF_CH2);
+			ACTIVE_PROG.ObereArbeitsbereichSchwelle_AUF_CH2	= (short)(this.ConvertDoubleValueToFractional(((double)nNewValue/100.0)));
+			_oAPScom.OperationLevelSet(eDeviceCode.OBU1,eKindOfThreshold.OPERATIONRANGE_THRESHOLD,eMotionDirection.OPEN_APEX,(ushort)ACTIVE_PROG.ObereArbeitsbereichSchwelle_AUF_CH2);
 
 		}
 

@@ -15,7 +15,6 @@ using MELTAZA.Galmevia.OBUIWizard;
 using MELTAZA.Galmevia.OBHandGTL;
 using MELTAZA.Galmevia.OBComParser;
 using MELTAZA.Galmevia.MelriRex;
-using MELTAZA.Galmevia.OBMyoGraph;
 using MELTAZA.Galmevia.OBUIBatteryState;
 using MELTAZA.Galmevia.OBUIWRCtrl;
 using MELTAZA.Galmevia.OBUISliders;
