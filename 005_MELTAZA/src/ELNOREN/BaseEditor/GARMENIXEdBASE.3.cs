@@ -2,27 +2,18 @@ using System;
 using System.Data;
 using System.IO;
 using System.Text;
-using MELTAZA.Galmevia.APSOBVDK;
-using MELTAZA.Galmevia.APSOBAppCtrl;
 using MELTAZA.Galmevia.OBAppCtrl;
 using MELTAZA.Galmevia.FAPIComLayer;
 using MELTAZA.Galmevia.OBComParser;
-using MELTAZA.Galmevia.OBLIB;
 using MELTAZA.Galmevia.RalleRex;
-using MELTAZA.Galmevia.RalleRexControls;
 using MELTAZA.Galmevia.OBUIBatteryState;
 using MELTAZA.ELNOREN;
 using MELTAZA.ELNOREN.BaseEditor;
-using MELTAZA.ELNOREN.OOP.CommunicationDataDef.CloseProtocol;
-using MELTAZA.ELNOREN.OOP.CommunicationData;
-using MELTAZA.ELNOREN.OOP.CommunicationDataDef;
 using System.Windows.Forms;
-using BluetoothLibrary;
 using MELTAZA.Galmevia.MelriRex;
 using System.Runtime.Serialization.Formatters;
 using System.Runtime.Serialization.Formatters.Soap;
 using System.Reflection;
-using DBUtilities;
 using MELTAZA.ELNOREN.Data;
 
 namespace MELTAZA.ELNOREN.BaseEditor
@@ -874,7 +865,7 @@ namespace MELTAZA.ELNOREN.BaseEditor
         /// </summary>
         public bool UpdateOBProgramFromCommunicationValues()
         {
-            if (_oAPScom.ConnectionState == ConnectionState.Running)
+            if (_oAPScom.ConnectionState == MELTAZA.Galmevia.MelriRex.ConnectionState.Connected)
             {
 
                 //1.Buffer abholen und invalidate

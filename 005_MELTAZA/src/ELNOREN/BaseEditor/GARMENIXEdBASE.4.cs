@@ -3,16 +3,14 @@ using System.Drawing;
 using System.Collections;
 using System.Windows.Forms;
 using System.Threading;
-using MELTAZA.Galmevia.BASE;
 using MELTAZA.Galmevia.OBAppCtrl;
 using MELTAZA.Galmevia.OBComParser;
 using MELTAZA.Galmevia.FAPIComLayer;
 using MELTAZA.Galmevia.RalleRex;
-using MELTAZA.Galmevia.Dongle.BaseStation;
 using MELTAZA.Galmevia.GARMENIX;
-using MELTAZA.Galmevia.GARMENIX.MyoBoy4GARMENIX;
 using MELTAZA.Galmevia.GARMENIX.MYOGRAPH;
 using MELTAZA.ELNOREN.Editors;
+using MELTAZA.ELNOREN.Forms;
 using MELTAZA.ELNOREN.Tools;
 using MELTAZA.ELNOREN.Data;
 using MELTAZA.ZalmeZa;
@@ -464,7 +462,7 @@ namespace MELTAZA.ELNOREN.BaseEditor
 		#region inherited from ICommonCustomComLayer::SaveLastBluetoothDevice   
 	    public void LastBluetoothDeviceSave(string strLastBTDeviceName, string strLastBTDeviceAddress)
 		{
-			m_oLog.Log("Saving last used bluetooth device: Name=" + strLastBTDeviceName +
+			m_oLog.LogWithTime("Saving last used bluetooth device: Name=" + strLastBTDeviceName +
 					   " BT-Address=" + strLastBTDeviceAddress, eLogLevel.SERVICE);
 		}
 		#endregion  

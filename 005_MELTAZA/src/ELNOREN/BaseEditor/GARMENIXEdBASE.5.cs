@@ -14,12 +14,10 @@ using MELTAZA.Galmevia.OBAppCtrl;
 using MELTAZA.Galmevia.FAPIComLayer;
 using MELTAZA.Galmevia.OBComParser;
 using MELTAZA.Galmevia.OBUISliders;
-using MELTAZA.ELNOREN.HtmlHelpSystem;
 using MELTAZA.ELNOREN.Forms;
 using MELTAZA.ELNOREN.Tools;
 using System.Data.SqlClient;
 using MELTAZA.ELNOREN.BaseEditor;
-using OBUICustomCtrls.WizardPageCtrls;
 using MELTAZA.Galmevia.UICtrls.MyoBoy;
 using OBUIClasses;
 namespace MELTAZA.ELNOREN.BaseEditor
@@ -833,7 +831,7 @@ namespace MELTAZA.ELNOREN.BaseEditor
                IsCustomizedUmschaltmethode = false;
                // Returns the user to the connection tab, where the connection has to be set up
                // again.
-               OnTabSwitchRequest(new MELTAZA.ELNOREN.Editors.TabSwitchRequestedEventArgs("EdGARMENIXConn"));
+               OnTabSwitchRequest(new MELTAZA.ELNOREN.Forms.TabSwitchRequestedEventArgs("EdGARMENIXConn"));
             }
         }
                   

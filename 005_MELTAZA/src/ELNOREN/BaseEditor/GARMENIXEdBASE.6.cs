@@ -11,23 +11,17 @@ namespace MELTAZA.ELNOREN.BaseEditor
 	using System.Windows.Forms;
 	using MELTAZA.Galmevia;
 	using MELTAZA.Galmevia.OBUIWizard;
-	using MELTAZA.Galmevia.OBUIControls;
 	using MELTAZA.Galmevia.OBMotionView;
 	using MELTAZA.Galmevia.OBArchiveData;
 	using MELTAZA.Galmevia.OBUISliders;
 	using MELTAZA.Galmevia.OBUIWRCtrl;
 	using MELTAZA.Galmevia.OBUIMyoBoy4GARMENIX;
-	using MELTAZA.Galmevia.OBMyoArchiveData;
 	using MELTAZA.Galmevia.OBComParser;
-	using MELTAZA.Galmevia.OBVDK35;
-	using MELTAZA.Galmevia.OBUIAppCtrl;
 	using MELTAZA.Galmevia.MelriRex;
 	using MELTAZA.Galmevia.FAPIComLayer;
+	using MELTAZA.Galmevia.RalleRex;
 	using MELTAZA.Galmevia.IEditor;
-	using OperationRangeConfigurator;
-	using OACDataBlob.Controls;
 	using SwitchMatrix;
-	using DBUtilities;
 
 	/// <summary>
 	/// UC04-1 Programm editieren (TAB-PAGE MAIN),
@@ -632,7 +626,7 @@ namespace MELTAZA.ELNOREN.BaseEditor
 					// same culture, so the short date is contained in DateTime.Now.ToString().
 					if (DatetimeOfTMEM.IndexOf(tmpDate) < 0 || UserNameOfTMEM != UserNameNow)
 					{
-						if(((StdComLayer)_oAPScom).ConnectionState == MELTAZA.Galmevia.MelriRex.ConnectionState.Single_Device_Steuern)
+						if(((StdComLayer)_oAPScom).ConnectionState == MELTAZA.Galmevia.MelriRex.ConnectionState.Connected)
 						{
 							ProgKeyOfTMEM					=	ACTIVE_PROG.KeyName;
 							ProgramNameOfTMEM				=	strProgramTitle;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using MELTAZA.ELNOREN.Data;
+using MELTAZA.Galmevia.RalleRex;
 
 namespace MELTAZA.ELNOREN.BaseEditor
 {
@@ -172,6 +173,63 @@ namespace MELTAZA.ELNOREN.BaseEditor
             {
                 get { return items.ToArray(); }
             }
+        }
+
+        /// <summary>
+        /// A tab of the GARMENIX editor. The first tab made builds what all tabs share: the log, the
+        /// list of editors, the communication with the hand and its timers.
+        /// </summary>
+        public GARMENIXEdBASE(int nTabCode, string strTabName, int nTabBtnTranslationCode)
+        {
+            m_nTabCode = nTabCode;
+            m_strTabName = strTabName;
+            m_strTabBtnCaption = strTabName;
+            m_nTabBtnTranslationCode = nTabBtnTranslationCode;
+            if (m_oLog == null)
+                OpenLog();
+            if (_oGarmenixEditors == null)
+                _oGarmenixEditors = new garmenixEditors();
+            _oGarmenixEditors.Add(this);
+            if (_oAPScom == null)
+            {
+                _oAPScom = new GARMENIXCommunication(this, m_oLog, "", "");
+                _oAPScom.OnStackProceeding += _oAPScom_OnStackProceeding;
+                _oAPScom.OnStackFinished += _oAPScom_OnStackFinished;
+                _oAPScom.OnNextStack += _oAPScom_OnNextStack;
+                _oTransformerCH1 = new Transformer();
+                _oTransformerCH2 = new Transformer();
+                MakePostMessage_WriteStackAll = new System.Timers.Timer(100) { AutoReset = false, SynchronizingObject = this };
+                MakePostMessage_WriteStackAll.Elapsed += (s, e) => WriteActiveProgramToHand();
+                MakePostMessage_FactoryReset = new System.Timers.Timer(100) { AutoReset = false, SynchronizingObject = this };
+                MakePostMessage_FactoryReset.Elapsed += (s, e) =>
+                {
+                    bFactoryResetRequested = false;
+                    _oAPScom.ResetToFactoryDefaults();
+                };
+                watch4DumpIfRunningTimer = new System.Timers.Timer(1000) { SynchronizingObject = this };
+                watch4DumpIfRunningTimer.Elapsed += (s, e) =>
+                {
+                    // No new dump block for a second: the dump is started again.
+                    if (validblockscnt == oldvalidblockscnt && !_oAPScom.StackProcessing)
+                        _oAPScom.DumpStart((int)eDumpSource.DUMP_FROM_BOOSTER_PLUS_ABLEITUNG);
+                    oldvalidblockscnt = validblockscnt;
+                };
+            }
+            MyoViewTimer = new System.Windows.Forms.Timer();
+            MyoViewTimer.Tick += (s, e) => OnDrawEMGData();
+        }
+
+        /// <summary>
+        /// Writes the active program to the hand: its transition and output matrices, speed and the
+        /// boost of both channels.
+        /// </summary>
+        public void WriteActiveProgramToHand()
+        {
+            SendTransitionMatrixToEmbedded();
+            SendOutputMatrixToEmbedded(ACTIVE_PROG.CH1 == AufZu.AUF ? UseWhichChannelAndWhichButtonText.CH1_Oeffnen : UseWhichChannelAndWhichButtonText.CH1_Schliessen);
+            _oAPScom.MaxSpeedSet(eDeviceCode.OBU1, (ushort)(ACTIVE_PROG.Geschwindigkeitsbegrenzung * 10.24));
+            _oAPScom.BoostSet(eChannel.CH1, (ushort)ACTIVE_PROG.Boost_CH1);
+            _oAPScom.BoostSet(eChannel.CH2, (ushort)ACTIVE_PROG.Boost_CH2);
         }
 
         /// <summary>All GARMENIX editors of the job (the tabs), in the order they were made.</summary>

@@ -12,7 +12,6 @@ using MELTAZA.Galmevia.RalleRex;
 using MELTAZA.Galmevia.OBAppCtrl;
 using MELTAZA.Galmevia.OBUIWizard;
 
-using MELTAZA.Galmevia.OBHandGTL;
 using MELTAZA.Galmevia.OBComParser;
 using MELTAZA.Galmevia.MelriRex;
 using MELTAZA.Galmevia.OBUIBatteryState;
@@ -23,7 +22,6 @@ using MELTAZA.ELNOREN.Data;
 using MELTAZA.Galmevia;
 using MELTAZA.ELNOREN.BaseEditor;
 using MELTAZA.ELNOREN.Forms.Controls;
-using MELTAZA.ELNOREN.Graph;
 
 namespace MELTAZA.ELNOREN.BaseEditor
 {
@@ -1228,11 +1226,9 @@ namespace MELTAZA.ELNOREN.BaseEditor
             // written by WriteUnicodeStringToTMEM, for 256 bytes in total.
             for (int i = 0; i < 4; i++)
             {
-                // The flag is set after the request is sent, so a reply that cleared it before
-                // this point would be overwritten and the loop would run until the budget is used
-                // up.
-                _oAPScom.TMEM_read((byte)(i * 0x40), 0x40);
+                // The flag is set before the request is sent, so the reply clears it.
                 ReadTMEMPending = true;
+                _oAPScom.TMEM_read((byte)(i * 0x40), 0x40);
                 while (ReadTMEMPending)
                 {
                     Application.DoEvents();

@@ -63,3 +63,41 @@ namespace MELTAZA.ELNOREN.BaseEditor
     {
     }
 }
+
+namespace MELTAZA.ELNOREN.BaseEditor
+{
+    /// <summary>The inputs of the switch matrix an event button triggers on the hand.</summary>
+    public enum eTriggerInput : byte { TimeOut, PulseRed, PulseBlue, LongCoCo, LongOpen, CoCo, FourChannelStart }
+
+    /// <summary>The two states of the switch matrix (A column deactivated, B column activated).</summary>
+    public enum eState : byte { Deactivated, Activated }
+
+    /// <summary>Start or stop of a manual hand movement.</summary>
+    public enum eMotionState : byte { mStop, mStart }
+
+    /// <summary>Who stopped the dump (the stack tag of the stop).</summary>
+    public enum eDumpCalledFrom { FROM_ERROR_RECEIVED = 1 }
+
+    /// <summary>What the dump sends (the stack tag of the start).</summary>
+    public enum eDumpSource { DUMP_FROM_BOOSTER_PLUS_ABLEITUNG = 2 }
+
+    /// <summary>The bits of the hand's error dump, indexes of ErrorDumpBitmask and ErrorDumpText.</summary>
+    public enum eErrorBitNo
+    {
+        ERRORBIT_ACCUVOLTAGE,
+        ERRORBIT_ACCUMINIMUMTIME,
+        ERRORBIT_WRONGROM,
+        ERRORBIT_SWITCHMATRIX,
+        ERRORBIT_MUSWARNING,
+        ERRORBIT_HARDWAREFAIT,
+        ERRORBIT_PROGRAMMING,
+        ERRORBIT_UNKNOWNERROR
+    }
+
+    /// <summary>
+    /// Regulates the editor-window controls for greater or smaller panels (GARMENIXEdBASE._oAdjCtrls).
+    /// </summary>
+    public class AdjustableControls
+    {
+    }
+}

@@ -23,6 +23,14 @@ namespace MELTAZA.ELNOREN.BaseEditor
             // Returns the index the editor was stored at; duplicates are not checked and are added
             // again.
             return m_aData.Add(oGarmenixEditor);
-        }       
+        }
+
+        /// <summary>
+        /// Starts the enumeration of the editors over; each foreach takes a fresh enumerator of the
+        /// list, so there is no position to rewind.
+        /// </summary>
+        public void Reset()
+        {
+        }
     }
 }
