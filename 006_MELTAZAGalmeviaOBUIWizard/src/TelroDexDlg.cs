@@ -345,6 +345,15 @@ namespace MELTAZA.Galmevia.OBUIWizard
         public event SelectionWizardEventHandler OnNewSelectionWizardState;
 
         /// <summary>
+        /// A wizard that falls back to the given form as its owner (the host's compatibility form).
+        /// </summary>
+        public TelroDexDlg(Form oFrmCompatibility)
+            : this()
+        {
+            m_FrmCompatibility = oFrmCompatibility;
+        }
+
+        /// <summary>
         /// The auto-scale mode is set before InitializeComponent, and again inside it, so all of
         /// the fixed pixel layouts in ResizeMe are used unscaled.
         /// </summary>

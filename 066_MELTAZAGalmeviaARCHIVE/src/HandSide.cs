@@ -1,4 +1,4 @@
 namespace MELTAZA.Galmevia.ARCHIVE
 {
-    public enum HandSide { None, Left, Right }
+    public enum HandSide { None, Left, Right, HAND_LEFT = Left, HAND_RIGHT = Right }
 }

@@ -7,6 +7,7 @@ using MELTAZA.Galmevia.RalleRex;
 
 namespace MELTAZA.Galmevia.Details
 {
+  using ZalmeZa = MELTAZA.ELNOREN.Data.ZalmeZa; // not the namespace MELTAZA.Galmevia.ZalmeZa
   /// <summary>
   /// Answers the host's about requests: builds the details panel, supplies the splash-screen title,
   /// and owns the panel it last created.

@@ -1431,7 +1431,7 @@ namespace MELTAZA.ELNOREN.Editors
 				}
 				MatrixOutputSet(eMdir);
 
-				_IMyEditor.Editor.ProgramRelevantSettingChanged(phsEdBASE_20091024.eProgramRelevantSettings.MatrixOutput);
+				_IMyEditor.Editor.ProgramRelevantSettingChanged(2); // debug code 2: matrix output
 
 				_oPHScom.MatrixOutputSet(_byaMatrixOutput);
 			}

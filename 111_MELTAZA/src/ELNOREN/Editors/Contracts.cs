@@ -158,6 +158,27 @@ namespace MELTAZA.ELNOREN.Editors
     }
 
     /// <summary>
+    /// The tabs the program manager addresses by role: EdCmb is the one with the program selection
+    /// (combo boxes, show-all box, program list), the selection tab.
+    /// </summary>
+    public enum eTabDesignations
+    {
+        EdCmb = Agreements.PHS_SELECTION_CODE,
+    }
+
+    /// <summary>
+    /// The tags the editor gives the FAPI command stacks it starts (StackTag), to tell on finishing
+    /// which of its own tasks a stack belonged to.
+    /// </summary>
+    public enum eStackTag
+    {
+        eStackTag_None = 0,
+        eStackTag_Dumping = 1,
+        eStackTag_DumpStop = 2,
+        eStackTag_ProgramLoadSetup = 3,
+    }
+
+    /// <summary>
     /// Marks an editor that stands for a device (phsEdBASE, the hand); nothing is asked of it.
     /// </summary>
     public interface IDevice
