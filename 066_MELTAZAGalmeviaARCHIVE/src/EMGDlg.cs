@@ -12,7 +12,7 @@ namespace MELTAZA.Galmevia.ARCHIVE
 		{
             // Autoscaling is off, so the fixed pixel layout is not rescaled by the font change.
             AutoScaleMode=AutoScaleMode.None;
-			Font = CI.stdFont;
+			Font = DK.CI.stdFont;
 			InitializeComponent();
 			FormBorderStyle = FormBorderStyle.FixedDialog;
 			MaximizeBox = false;

@@ -66,6 +66,8 @@ namespace MELTAZA.ELNOREN.Tools
         FocalXRes = 0xA20E,
         FocalYRes = 0xA20F,
         FocalResUnit = 0xA210,
-        SubjectLoc = 0xA214
+        SubjectLoc = 0xA214,
+        DigitalZoomRatio = 0xA404,
+        LensSpecification = 0xA432
     }
 }

@@ -200,7 +200,7 @@ namespace MELTAZA.Galmevia.GARMENIX.MYOGRAPH
         protected override void OnSetting()
         {
             base.OnSetting();
-            GridColor = CI.DarkOrange;
+            GridColor = DK.CI.DarkOrange;
             BlockTime = 10;
             // The mask 0xC000 is applied as the channel mask for the electrodes; change it
             // together with the block layout.
@@ -220,7 +220,7 @@ namespace MELTAZA.Galmevia.GARMENIX.MYOGRAPH
             ToolStyle = MELTAZA.Galmevia.MYOGRAPH.ToolStyle.RECT;
             base.SetSignalVersion(1, 0, 0);
             base.DrawStyle = MELTAZA.Galmevia.MYOGRAPH.DrawStyle.GARMENIX;
-            this.ForeColor = CI.ColorDarkOrange;
+            this.ForeColor = DK.CI.ColorDarkOrange;
             WAColor = Color.FromArgb(220, 220, 220);
 
             base.SetEleColor(0, GARMENIXEdBASE.SignalsColorMap[0]);
