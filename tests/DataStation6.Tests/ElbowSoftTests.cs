@@ -16,7 +16,7 @@ namespace DataStation6.Tests
 {
     public class PhotoSelectorTests : IDisposable
     {
-        static readonly string Folder = MakePhotos();
+        readonly string Folder = MakePhotos();
         readonly Form form = new Form { Width = 700, Height = 640 };
         readonly OBPhotoSelector selector = new OBPhotoSelector { Dock = DockStyle.Fill };
         readonly List<PhotoSelectedEventArgs> selected = new List<PhotoSelectedEventArgs>();
@@ -106,6 +106,7 @@ namespace DataStation6.Tests
         public void Dispose()
         {
             form.Dispose();
+            Directory.Delete(Folder, true);
         }
 
         // drags the listed photo onto a slot; message boxes are answered with the given button
