@@ -2875,7 +2875,7 @@ namespace MELTAZA.ELNOREN.Editors
                 stateItem.SetValue("OptionsHighlightHideBeforeDate", true);
             }
             IDSPluginAction actionForOptions = CreatePluginAction("ShowOptionsDialog");
-            actionForOptions.SetActionDataValue("ID", "StandardDSGeneral");
+            actionForOptions.SetActionDataValue("OptionsID", "StandardDSGeneral");
             OnActionOccurred(new DSPluginActionEventArgs(actionForOptions));
             if (stateItem != null)
             {

@@ -93,6 +93,7 @@ namespace MELTAZA.ELNOREN.Forms.WPF
                 else
                     FrameworkManager.HomeDocumentEditorPlugin = new HomeDocumentEditorPlugin();
 
+                FrameworkManager.RequestShowOptionsDialog += FrameworkManager_RequestShowOptionsDialog;
                 FrameworkManager.InitialiseInformationItemTypes();
                 FrameworkManager.CreatePluginManagers();
                 FrameworkManager.Initialise(owner);
@@ -150,6 +151,16 @@ namespace MELTAZA.ELNOREN.Forms.WPF
                 System.Diagnostics.Process.Start(System.Reflection.Assembly.GetEntryAssembly().Location, string.Join(" ", CommandLine.Skip(1).Select(a => "\"" + a + "\"")));
                 CloseDataStation();
             }
+        }
+
+        /// <summary>
+        /// The options dialog the framework manager asks for (home editor, -HC start).
+        /// </summary>
+        private void FrameworkManager_RequestShowOptionsDialog(object sender, ShowOptionsDialogEventArgs e)
+        {
+            MELTAZA.ELNOREN.Forms.OptionsWindow window = new MELTAZA.ELNOREN.Forms.OptionsWindow(FrameworkManager) { Owner = Window.GetWindow(this) };
+            window.Initialise(e.OptionEditorID);
+            e.Success = window.ShowDialog() == true;
         }
 
         private static string GetServiceAddress()
