@@ -72,7 +72,8 @@ namespace MELTAZA.ELNOREN.Forms.WPF
             splash.Show();
             try
             {
-                bool classic = RalleRexUtils.CommandLineContains("-classic", CommandLine);
+                // the appearance the general options page stores takes effect at the next start
+                bool classic = RalleRexUtils.CommandLineContains("-classic", CommandLine) || (string)FrameworkManager.LoadUserSetting("Appearance", "standard") == "classic";
                 string serviceAddress = GetServiceAddress();
                 FrameworkManager.MainWindow = owner;
                 FrameworkManager.MainMenu = mainMenu;
@@ -147,10 +148,13 @@ namespace MELTAZA.ELNOREN.Forms.WPF
             if (window.SyncOccurred)
                 FrameworkManager.RefreshHomeTabLists();
             if (window.RestartRequired && CheckSaveAndClose())
-            {
-                System.Diagnostics.Process.Start(System.Reflection.Assembly.GetEntryAssembly().Location, string.Join(" ", CommandLine.Skip(1).Select(a => "\"" + a + "\"")));
-                CloseDataStation();
-            }
+                Restart();
+        }
+
+        private void Restart()
+        {
+            System.Diagnostics.Process.Start(System.Reflection.Assembly.GetEntryAssembly().Location, string.Join(" ", CommandLine.Skip(1).Select(a => "\"" + a + "\"")));
+            CloseDataStation();
         }
 
         /// <summary>
@@ -161,6 +165,22 @@ namespace MELTAZA.ELNOREN.Forms.WPF
             MELTAZA.ELNOREN.Forms.OptionsWindow window = new MELTAZA.ELNOREN.Forms.OptionsWindow(FrameworkManager) { Owner = Window.GetWindow(this) };
             window.Initialise(e.OptionEditorID);
             e.Success = window.ShowDialog() == true;
+
+            // the pages mark what takes effect only after a restart (appearance, connection, restored database)
+            IInformationItem state = FrameworkManager.InformationManager.RootItem.GetItemByPath("ApplicationState:ApplicationState", false);
+            string[] restartFlags = { "RequestAppRestart", "RequestAppRestartForConnection", "CloseCEConnectionAndRestart" };
+            if (!e.Success || state == null || !restartFlags.Any(flag => state.GetValueAsBool(flag, false)))
+                return;
+            // a restored database is put in place by the next start (DSFrameworkManager.RestoreCeDatabase)
+            string restoreFile = state.GetValueAsString("SqlCeRestoreFile", string.Empty);
+            if (state.GetValueAsBool("CloseCEConnectionAndRestart", false) && File.Exists(restoreFile))
+                File.Copy(restoreFile, Path.Combine(Path.GetTempPath(), "3A72A91F-32E9-4E9C-9CF7-CE194DCCA6D1"), true);
+            foreach (string flag in restartFlags)
+                state.SetValue(flag, false);
+            ITranslationsBindableWrapper translations = FrameworkManager.Translations;
+            string message = translations[99531, "Some changes will only take effect when the Data Station is restarted."].Text + Environment.NewLine + Environment.NewLine + translations[99532, "Restart now?"].Text;
+            if (MessageBox.Show(message, translations[99532, "Restart Required"].Text, MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes && CheckSaveAndClose())
+                Restart();
         }
 
         private static string GetServiceAddress()
