@@ -187,8 +187,13 @@ namespace MELTAZA.ELNOREN.Plugins
         {
         }
 
+        /// <summary>
+        /// None by default; the database connection options page takes the IDs of a completed answer.
+        /// </summary>
         protected virtual void DoGetDBConnectionSettingIDs(IDSPluginAction action, IDSPluginActionResponse response)
         {
+            response.SetResponseDataValue("DBConnectionSettingsCount", 0);
+            response.Result = ActionResult.Completed;
         }
 
         protected virtual void DoGetSupportedOrderTypes(IDSPluginAction action, IDSPluginActionResponse response)
