@@ -81,8 +81,8 @@ namespace DataStation6.Tests
         public void FirstStartCreatesTheDefaultDatabaseFileAndTheNextStartOpensIt()
         {
             // DetermineConnectionValues without a SqlServerCeFile setting: DSFrameworkManager.DefaultCEFilename
-            // (on Mono CommonApplicationData is /usr/share, and the backslashes stay in the file name)
-            string file = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), @"Sample Vendor\Database\ds.sdf");
+            // (CommonApplicationData\Sample Vendor\Database\ds.sdf; on Mono CommonApplicationData is /usr/share)
+            string file = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Sample Vendor", "Database", "ds.sdf");
             string dbServer = Path.GetDirectoryName(file), dbName = Path.GetFileName(file);
             File.Delete(file);
             try
@@ -92,6 +92,7 @@ namespace DataStation6.Tests
                 InformationManager manager;
                 Assert.Null(Start(dbServer, dbName, out manager));
                 Assert.False(File.Exists(file));
+                Directory.CreateDirectory(dbServer);
                 Assert.True(new DataLayerCe(dbServer, dbName).CreateDB());
                 IInformationItem site = Start(dbServer, dbName, out manager);
                 Assert.NotNull(site.GetItem("Companies", "Companies", false));
