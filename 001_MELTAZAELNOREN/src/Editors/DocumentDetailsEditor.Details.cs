@@ -125,8 +125,8 @@ namespace MELTAZA.ELNOREN.Editors
         }
 
         /// <summary>
-        /// The editor's task pane context: add the sub item the item takes, view or create its
-        /// notes, export, delete, quick create and calendar.
+        /// The editor's task pane context: add the sub item the item takes (for a company also a
+        /// company or group), view or create its notes, export, delete, quick create and calendar.
         /// </summary>
         protected virtual void UpdateDetailsTaskPane()
         {
@@ -144,6 +144,8 @@ namespace MELTAZA.ELNOREN.Editors
             {
                 case "Company":
                     section.Add("Details:AddPatient", TaskPaneItemDisplayType.Task, GetTranslation(10112, "Add Patient")).Clicked += taskPanePatientAdd_Clicked;
+                    section.Add("Details:AddCompany", TaskPaneItemDisplayType.Task, GetTranslation(10101, "Add Company")).Clicked += taskPaneCompanyAdd_Clicked;
+                    section.Add("Details:AddGroup", TaskPaneItemDisplayType.Task, GetTranslation(10100, "Add Group")).Clicked += taskPaneGroupAdd_Clicked;
                     break;
                 case "Patient":
                     section.Add("Details:AddDevice", TaskPaneItemDisplayType.Task, GetTranslation(10106, "Add Device")).Clicked += taskPaneDeviceAdd_Clicked;
