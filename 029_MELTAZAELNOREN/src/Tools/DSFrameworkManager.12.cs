@@ -607,7 +607,8 @@ namespace MELTAZA.ELNOREN.Tools
 
         /// <summary>
         /// The About window: the about pages of every application information plugin
-        /// (GetAboutPlugins), feedback where it is allowed, the home company for the feedback form.
+        /// (GetAboutPlugins), the first of them shown, feedback where it is allowed, the home company
+        /// for the feedback form.
         /// </summary>
         public void ShowAboutWindow()
         {
@@ -628,6 +629,8 @@ namespace MELTAZA.ELNOREN.Tools
             };
             window.ActionOccurred += pluginManager_ActionOccurred;
             window.Initialise();
+            if (window.PluginViewableItems.Count > 0)
+                window.PluginViewableItems[0].IsActive = true;
             window.ShowDialog();
         }
     }
