@@ -23,6 +23,7 @@ namespace MELTAZA.ELNOREN.Data
         private string simpleFilter = "";
         private bool isExpanded;
         private bool isSelected;
+        private bool useAdvancedFilter;
         private IOBAuth authoriser;
 
         protected ViewableItem()
@@ -194,7 +195,21 @@ namespace MELTAZA.ELNOREN.Data
 
         public DateTime DateFilter { get; set; }
 
-        public bool UseAdvancedFilter { get; set; }
+        /// <summary>
+        /// Switching between the simple and the advanced filter filters the sub-items again.
+        /// </summary>
+        public bool UseAdvancedFilter
+        {
+            get { return useAdvancedFilter; }
+            set
+            {
+                if (useAdvancedFilter != value)
+                {
+                    useAdvancedFilter = value;
+                    RefreshFilterNow();
+                }
+            }
+        }
 
         public IList<IFlexibleFilterItem> AdvancedFilter { get; set; }
 
@@ -395,8 +410,9 @@ namespace MELTAZA.ELNOREN.Data
         }
 
         /// <summary>
-        /// The sub-item list: keeps the owner's Guid index and ParentItem links in step, and holds
-        /// back change notifications while the owner suppresses them.
+        /// The sub-item list: keeps the owner's Guid index and ParentItem links in step, holds back
+        /// change notifications while the owner suppresses them and otherwise has the owner's
+        /// filtered lists read again.
         /// </summary>
         private class ViewableItemCollection : ObservableCollection<IViewableItem>
         {
@@ -452,9 +468,14 @@ namespace MELTAZA.ELNOREN.Data
             protected override void OnCollectionChanged(NotifyCollectionChangedEventArgs e)
             {
                 if (Suppress)
+                {
                     pending = true;
+                }
                 else
+                {
                     base.OnCollectionChanged(e);
+                    owner.RefreshFilterNow();
+                }
             }
         }
     }
