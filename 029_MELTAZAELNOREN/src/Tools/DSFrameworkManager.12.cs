@@ -632,6 +632,7 @@ namespace MELTAZA.ELNOREN.Tools
             if (window.PluginViewableItems.Count > 0)
                 window.PluginViewableItems[0].IsActive = true;
             window.ShowDialog();
+            window.ActionOccurred -= pluginManager_ActionOccurred;
         }
     }
 }

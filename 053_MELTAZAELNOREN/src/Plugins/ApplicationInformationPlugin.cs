@@ -20,8 +20,6 @@ namespace MELTAZA.ELNOREN.Plugins
     /// </summary>
     public abstract class ApplicationInformationPlugin : DSPlugin
     {
-        private IList<IDSPlugin> aboutPlugins;
-
         #region Host-supplied state
 
         public IInformationManager InformationManager { get; set; }
@@ -384,15 +382,12 @@ namespace MELTAZA.ELNOREN.Plugins
         #region About plugins
 
         /// <summary>
-        /// The about pages this application supplies; kept once loaded unless forceReload.
+        /// The about pages this application supplies: a new list, to which subclasses add theirs
+        /// (and which they keep, where they keep their pages).
         /// </summary>
         protected virtual IList<IDSPlugin> GetAboutPlugins(bool forceReload = false)
         {
-            if (this.aboutPlugins == null || forceReload)
-            {
-                this.aboutPlugins = new List<IDSPlugin>();
-            }
-            return this.aboutPlugins;
+            return new List<IDSPlugin>();
         }
 
         protected virtual void DoGetAboutPlugins(IDSPluginAction action, IDSPluginActionResponse response)

@@ -187,6 +187,8 @@ namespace MELTAZA.ELNOREN.Forms.WPF
                 {
                     this.grdMain.Children.Remove(control);
                 }
+                // The plugin outlives the window: its later actions go to the next window only.
+                DeviceSelectionPlugin.ActionOccurred -= deviceSelectorPlugin_ActionOccurred;
             }
         }
 
