@@ -11,7 +11,7 @@ namespace MELTAZA.ELNOREN.Editors
     {
         public override string EditorName
         {
-            get { return "CompanyDetailsEditorPlugin"; }
+            get { return "CompanyDetailEditor"; }
         }
 
         protected override IInformationItem DetailsItem

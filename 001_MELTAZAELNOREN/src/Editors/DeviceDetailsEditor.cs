@@ -11,7 +11,7 @@ namespace MELTAZA.ELNOREN.Editors
     {
         public override string EditorName
         {
-            get { return "DeviceDetailsEditorPlugin"; }
+            get { return "DeviceDetailEditor"; }
         }
 
         protected override IInformationItem DetailsItem

@@ -126,7 +126,8 @@ namespace MELTAZA.ELNOREN.Editors
 
         /// <summary>
         /// The editor's task pane context: add the sub item the item takes, view or create its
-        /// notes, export, delete, quick create and calendar.
+        /// notes, export, print the details page (the host's print of this editor), delete, quick
+        /// create and calendar.
         /// </summary>
         protected virtual void UpdateDetailsTaskPane()
         {
@@ -159,6 +160,7 @@ namespace MELTAZA.ELNOREN.Editors
                 AddItemTask(section, "Details:Reminder", GetTranslation(10115, "Job Reminder"), item).Clicked += taskPaneJobReminder_Clicked;
             }
             AddItemTask(section, "Details:Export", GetTranslation(10116, "Export"), item).Clicked += taskPaneItemExport_Clicked;
+            AddItemTask(section, "Details:Print", GetTranslation(1005, "Print"), item).Clicked += (sender, e) => RequestPrint(null);
             AddItemTask(section, "Details:Delete", GetTranslation(20016, "Delete Item"), item).Clicked += taskPaneItemDelete_Clicked;
 
             if (QuickCreateSupportedByInstalledApplications)

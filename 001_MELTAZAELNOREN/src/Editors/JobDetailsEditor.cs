@@ -11,7 +11,7 @@ namespace MELTAZA.ELNOREN.Editors
     {
         public override string EditorName
         {
-            get { return "JobDetailsEditorPlugin"; }
+            get { return "JobDetailEditor"; }
         }
 
         protected override IInformationItem DetailsItem

@@ -11,7 +11,7 @@ namespace MELTAZA.ELNOREN.Editors
     {
         public override string EditorName
         {
-            get { return "PatientDetailsEditorPlugin"; }
+            get { return "PatientDetailEditor"; }
         }
 
         protected override IInformationItem DetailsItem

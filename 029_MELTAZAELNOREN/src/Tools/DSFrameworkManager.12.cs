@@ -405,25 +405,35 @@ namespace MELTAZA.ELNOREN.Tools
         }
 
         /// <summary>
-        /// Prints the given notes with the path and the filters they were listed under.
+        /// Prints the given notes with the path and the filters they were listed under: the
+        /// application-information plugin that prints notes (PreparePrintReportForNotes) fills the report.
         /// </summary>
         public void PrintNotes(IList<Guid> noteGuids, string notesPath, IEnumerable<string> filters)
         {
-            if (!ShowPrinterSelectionDialog())
+            if (ApplicationInformationPluginManager == null || !ShowPrinterSelectionDialog())
                 return;
             IOBPrintReport printReport = new OBPrintReport();
             SetPrintReportAutoText(printReport);
             AddStandardHeadersAndFootersToPrintReport(printReport);
-            PrintNotes notes = new PrintNotes(InformationManager, printReport, noteGuids) { NotesTargetPath = notesPath, Filters = filters };
-            if (notes.Initialise())
+            foreach (IDSPlugin plugin in ApplicationInformationPluginManager.Plugins)
             {
-                notes.PrepareReport();
-                PrintReportDocument(printReport, "Notes");
+                IDSPluginAction action = plugin.CreateAction("PreparePrintReportForNotes");
+                action.SetActionDataValue("PrintReport", printReport);
+                action.SetActionDataValue("Notes", noteGuids);
+                action.SetActionDataValue("NotesTargetPath", notesPath);
+                action.SetActionDataValue("Filters", filters);
+                if (plugin.PerformAction(action).Result == ActionResult.Success)
+                {
+                    PrintReportDocument(printReport, "Notes");
+                    return;
+                }
             }
         }
 
         /// <summary>
-        /// Prints what the application-information plugins of <paramref name="appName"/> put into a report.
+        /// Prints what the application-information plugins put into a report for the active editor
+        /// (the report's target plugin): each plugin prints the target itself (details pages) or,
+        /// for a request naming <paramref name="appName"/> and its flags, what the request asks for.
         /// </summary>
         private void PrintFromRequest(string appName, IList<string> flags)
         {
@@ -432,14 +442,14 @@ namespace MELTAZA.ELNOREN.Tools
             if (!ShowPrinterSelectionDialog())
                 return;
             IOBPrintReport printReport = new OBPrintReport();
+            printReport.TargetPlugin = MainDocumentEditorPluginManager.GetActivePlugin();
             SetPrintReportAutoText(printReport);
             AddStandardHeadersAndFootersToPrintReport(printReport);
             foreach (IDSPlugin plugin in ApplicationInformationPluginManager.Plugins)
             {
-                if (!string.IsNullOrEmpty(appName) && GetPluginParentAppName(plugin) != appName)
-                    continue;
                 IDSPluginAction action = plugin.CreateAction("PreparePrintReport");
                 action.SetActionDataValue("PrintReport", printReport);
+                action.SetActionDataValue("AppName", appName);
                 action.SetActionDataValue("Flags", flags);
                 plugin.PerformAction(action);
             }

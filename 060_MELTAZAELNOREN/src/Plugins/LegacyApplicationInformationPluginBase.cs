@@ -199,6 +199,26 @@ namespace MELTAZA.ELNOREN.Plugins
         {
         }
 
+        /// <summary>
+        /// A print the host makes from an editor's request (RequestPrint) carries the application
+        /// and the flags of what to print: the request hooks answer it; any other print the base.
+        /// </summary>
+        protected override void DoPreparePrintReport(IDSPluginAction action, IDSPluginActionResponse response)
+        {
+            IOBPrintReport report = action.GetActionDataValue("PrintReport") as IOBPrintReport;
+            string appName = action.GetActionDataValue("AppName", "") as string;
+            IList<string> flags = action.GetActionDataValue("Flags", null) as IList<string>;
+            if (flags == null)
+            {
+                base.DoPreparePrintReport(action, response);
+            }
+            else if (report != null && this.CheckCanPrintFromRequest(report, appName, flags))
+            {
+                this.PreparePrintReportFromRequest(report, appName, flags);
+                response.Result = report.ReportOK ? ActionResult.Success : ActionResult.Failure;
+            }
+        }
+
         protected virtual void DoOpenDefaultDocument(IDSPluginAction action, IDSPluginActionResponse response)
         {
         }
