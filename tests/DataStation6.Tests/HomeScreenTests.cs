@@ -57,6 +57,20 @@ namespace DataStation6.Tests
         }
 
         [Fact]
+        public void StaffRolesSortByTheirNameInTheLanguageOrElseByTheirID()
+        {
+            var im = InformationManager.GetNewInstance();
+            im.SiteRootItem = im.AddItem(null, "Site1", "Site");
+            var staffTypes = StaffRoleHelper.GetStaffTypesItem(im);
+            im.AddItem(staffTypes, "PT", "Category").SetValue("DisplayName_English", "Prosthetist");
+            im.AddItem(staffTypes, "OT", "Category");
+            im.AddItem(staffTypes, "AD", "Category").SetValue("DisplayName_English", "Administrator");
+
+            Assert.Equal(new[] { "Administrator", "OT", "Prosthetist" }, StaffRoleHelper.GetAvailableStaffRoles(im, "English").Select(x => x.StaffRoleDisplayName));
+            Assert.Equal(new[] { "AD", "OT", "PT" }, StaffRoleHelper.GetAvailableStaffRoles(im, "Deutsch").Select(x => x.StaffRoleDisplayName));
+        }
+
+        [Fact]
         public void NoteIsAddedUnderAJobUnlessTheJobIsClosed()
         {
             var im = InformationManager.GetNewInstance();
