@@ -11,16 +11,13 @@ using MELTAZA.Galmevia;
 using MELTAZA.Galmevia.RalleRex;
 using System.Diagnostics;	// Trace
 using MELTAZA.Galmevia.OBAppCtrl;
-using MELTAZA.Galmevia.MyoArchive;
 using MELTAZA.Galmevia.FAPIComLayer;
 using MELTAZA.Galmevia.OBComParser;
 using MELTAZA.Galmevia.OBUISliders;
-using MELTAZA.ELNOREN.HtmlHelpSystem;
 using MELTAZA.ELNOREN.Forms;
 using MELTAZA.ELNOREN.Tools;
 using System.Data.SqlClient;
 using MELTAZA.ELNOREN.BaseEditor;
-using OBUICustomCtrls.WizardPageCtrls;
 using MELTAZA.Galmevia.UICtrls.MyoBoy;
 using OBUIClasses;
 namespace MELTAZA.ELNOREN.BaseEditor
@@ -271,7 +268,7 @@ namespace MELTAZA.ELNOREN.BaseEditor
             // The GUI matrix only follows state reports while the default program number is 0.
             // nStateSetIsReceived is true only during the call, so the control can treat this
             // value as coming from the device.
-            if (0 == this.AlternateProgram)
+            if (0 == AlternateProgram)
             {
 			    nStateSetIsReceived = true;
                 _oSwitchMatrix.SetMatrixStateToGUIMatrix(byMatrixState, nStateSetIsReceived);
@@ -834,7 +831,7 @@ namespace MELTAZA.ELNOREN.BaseEditor
                IsCustomizedUmschaltmethode = false;
                // Returns the user to the connection tab, where the connection has to be set up
                // again.
-               OnTabSwitchRequest(new MELTAZA.ELNOREN.Editors.TabSwitchRequestedEventArgs("EdGARMENIXConn"));
+               OnTabSwitchRequest(new MELTAZA.ELNOREN.Forms.TabSwitchRequestedEventArgs("EdGARMENIXConn"));
             }
         }
                   
