@@ -105,20 +105,20 @@ namespace MELTAZA.Galmevia.RalleRex
 
     /// <summary>
     /// The editors' view of the device link (the driver's own states are MelriRex.ConnectionState):
-    /// inactive, being built (active), up but the settings not yet read (synced with the link), and
-    /// synchronized (connected, online: settings and TMEM read).
+    /// inactive, connecting (the editors' "connected" while the link is built), disconnecting, the
+    /// link up and active while the settings are read, and synchronized (online: settings and TMEM read).
     /// </summary>
     public enum eConnectionState
     {
         eConnState_Disconnected = 0,
         Inactive = eConnState_Disconnected,
         eConnState_Connecting = 1,
-        Active = eConnState_Connecting,
+        Connected = eConnState_Connecting,
         eConnState_Disconnecting = 2,
         eConnState_LinkUp = 3,
-        Synced = eConnState_LinkUp,
+        Active = eConnState_LinkUp,
         eConnState_Synchronized = 4,
-        Connected = eConnState_Synchronized,
+        Synced = eConnState_Synchronized,
         Online = eConnState_Synchronized,
         cscSynchronized = eConnState_Synchronized
     }
