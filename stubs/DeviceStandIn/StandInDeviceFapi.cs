@@ -1,6 +1,7 @@
 // Stands in for the FAPI side of a hand prosthesis (the commands of the FAPI com layer, 073
 // FAPIComLayer/FAPI.cs): it keeps program values by command and selector ('g' reads, 's' writes),
-// byte blocks such as the switch matrices ('m', 'M'), four 64-byte TMEM sections numbered 1 to 4 ('t', 'T'), and
+// byte blocks such as the switch matrices ('m', 'M'), 64-byte TMEM sections 0 to 4 ('t', 'T'; the
+// GARMENIX hand numbers its four blocks 0-3 by address, the PHS hand 1-4), error records ('e'), and
 // answers battery ('a'), hand side ('h'), calibration ('c'), factory reset ('f', back to
 // FactoryValues) and one signal block for the dump ('d': EMG1, EMG2, battery, speed, wrist rotation).
 using System;
@@ -11,7 +12,8 @@ namespace DeviceStandIn
     public partial class StandInDevice
     {
         public const int TmemSectionSize = 64;
-        public const int TmemSections = 4;
+        public const int TmemSections = 5;
+        public const int ErrorRecordSize = 33;
 
         private readonly object fapiLock = new object();
         private readonly Dictionary<int, ushort> values = new Dictionary<int, ushort>();
@@ -31,6 +33,9 @@ namespace DeviceStandIn
         public short Speed;
         public int WristRotation;
         public byte WristRotationInfo;
+
+        /// <summary>The error records the device keeps ('e' index; a missing one reads as zeros).</summary>
+        public readonly List<byte[]> ErrorRecords = new List<byte[]>();
 
         /// <summary>The FAPI commands that came, in order.</summary>
         public readonly List<byte[]> FapiCommands = new List<byte[]>();
@@ -110,20 +115,31 @@ namespace DeviceStandIn
                         }
                         break;
                     case 't':
-                        if (cmd.Length == 2 && cmd[1] >= 1 && cmd[1] <= TmemSections)
+                        if (cmd.Length == 2 && cmd[1] < TmemSections)
                         {
                             byte[] answer = new byte[TmemSectionSize + 2];
                             answer[0] = cmd[0];
                             answer[1] = cmd[1];
-                            Array.Copy(tmem, (cmd[1] - 1) * TmemSectionSize, answer, 2, TmemSectionSize);
+                            Array.Copy(tmem, cmd[1] * TmemSectionSize, answer, 2, TmemSectionSize);
                             return answer;
                         }
                         break;
                     case 'T':
-                        if (cmd.Length == TmemSectionSize + 2 && cmd[1] >= 1 && cmd[1] <= TmemSections)
+                        if (cmd.Length == TmemSectionSize + 2 && cmd[1] < TmemSections)
                         {
-                            Array.Copy(cmd, 2, tmem, (cmd[1] - 1) * TmemSectionSize, TmemSectionSize);
+                            Array.Copy(cmd, 2, tmem, cmd[1] * TmemSectionSize, TmemSectionSize);
                             return new byte[] { cmd[0], cmd[1], 0 };
+                        }
+                        break;
+                    case 'e':
+                        if (cmd.Length == 2)
+                        {
+                            byte[] answer = new byte[ErrorRecordSize + 2];
+                            answer[0] = cmd[0];
+                            answer[1] = cmd[1];
+                            if (cmd[1] < ErrorRecords.Count)
+                                Array.Copy(ErrorRecords[cmd[1]], 0, answer, 2, Math.Min(ErrorRecordSize, ErrorRecords[cmd[1]].Length));
+                            return answer;
                         }
                         break;
                     case 'a':

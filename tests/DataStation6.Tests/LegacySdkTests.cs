@@ -186,16 +186,17 @@ namespace DataStation6.Tests
                 fapi.CmdStack_TMEMwrite(new byte[] { 1, 2 }, false);
                 Assert.True(PumpUntil(() => done == 1, 10000));
                 byte[] tmem = device.Tmem;
-                // sections 1 and 2 are the first two of the device's four; the content is padded with 0
-                Assert.All(tmem.Take(20), b => Assert.Equal(0x11, b));
-                Assert.All(tmem.Skip(20).Take(44), b => Assert.Equal(0, b));
-                Assert.All(tmem.Skip(64).Take(20), b => Assert.Equal(0x12, b));
-                Assert.All(tmem.Skip(128), b => Assert.Equal(0, b));
+                // only sections 1 and 2 are written; the content is padded with 0
+                Assert.All(tmem.Take(64), b => Assert.Equal(0, b));
+                Assert.All(tmem.Skip(64).Take(20), b => Assert.Equal(0x11, b));
+                Assert.All(tmem.Skip(84).Take(44), b => Assert.Equal(0, b));
+                Assert.All(tmem.Skip(128).Take(20), b => Assert.Equal(0x12, b));
+                Assert.All(tmem.Skip(192), b => Assert.Equal(0, b));
 
                 fapi.CmdStack_TMEMread();
                 Assert.True(PumpUntil(() => done == 2, 10000));
                 Assert.Equal(4, editor.Tmem.Count);
-                Assert.Equal(tmem.Skip(64).Take(64), editor.Tmem[2]);
+                Assert.Equal(tmem.Skip(128).Take(64), editor.Tmem[2]);
             }
             finally
             {

@@ -113,7 +113,7 @@ namespace MELTAZA.ELNOREN.BaseEditor
             if (nPreviousCmdStack == (int)eKindOfCmdStack.eStackBaseDataRead)
             {
                 StackAddValueGet(eFAPICommands.MatrixStateDemandedGet, (byte)eDeviceCode.devcHand, (nErr, unValue) => _oEditor.OnValRec_DefaultParamGet(nErr, (byte)unValue));
-                RunWhenFree(eKindOfCmdStack.PREPARE_REGISTERS_BEFORE_DUMP, (int)eKindOfCmdStack.DEVICEINFO_GET);
+                RunWhenFree(eKindOfCmdStack.PREPARE_REGISTERS_BEFORE_DUMP, (int)eKindOfCmdStack.PREPARE_REGISTERS_BEFORE_DUMP);
             }
         }
 
@@ -142,7 +142,7 @@ namespace MELTAZA.ELNOREN.BaseEditor
             GARMENIXEdBASE.loReadTMEMArrayIdx = 0;
             for (int i = 0; i < FAPI.TMEM_SECTION_COUNT; i++)
                 StackAddTMEMread((byte)(i * TMEM_BLOCK));
-            RunWhenFree(eKindOfCmdStack.DEVICEINFO_GET, (int)eKindOfCmdStack.eStackNone);
+            RunWhenFree(eKindOfCmdStack.DEVICEINFO_GET, (int)eKindOfCmdStack.DEVICEINFO_GET);
         }
 
         private void StackAddTMEMread(byte byOffset)
