@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
+using MELTAZA.ELNOREN;
 using MELTAZA.Galmevia.MYOGRAPH;
 using MELTAZA.Galmevia.OBUICustBtns;
 using MELTAZA.Galmevia.OBUISliders;
@@ -254,6 +255,30 @@ namespace DataStation6.Tests
                     File.Delete(file);
                 }
             }
+        }
+
+        static string Answer(string shown, string typed, DialogResult result)
+        {
+            using (var dlg = new SimpleInputDialog("Name of the favourite"))
+            {
+                dlg.inputMessage = shown;
+                dlg.Shown += (s, e) =>
+                {
+                    foreach (Control c in dlg.Controls)
+                        if (c is TextBox) c.Text = typed;
+                    dlg.DialogResult = result;
+                };
+                dlg.ShowDialog();
+                return dlg.inputMessage;
+            }
+        }
+
+        [Fact]
+        public void InputDialogGivesTheEntryOnlyOnOk()
+        {
+            // the favourite prompt asks again until it gets a new name or an empty answer
+            Assert.Equal("Fav 1", Answer("Prog", "Fav 1", DialogResult.OK));
+            Assert.Equal("", Answer("Prog", "Fav 1", DialogResult.Cancel));
         }
     }
 }

@@ -50,7 +50,7 @@ namespace MELTAZA.Galmevia.OBUICustBtns
             Size = new Size(56, 22);
         }
 
-        public int ExternalID { get; private set; }
+        internal int ExternalID { get; private set; }
 
         public string ToolTipText
         {
