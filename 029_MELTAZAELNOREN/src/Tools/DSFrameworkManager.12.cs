@@ -464,7 +464,7 @@ namespace MELTAZA.ELNOREN.Tools
         /// Opens the notes list of the item a plugin asks for (RequestNotesView) and selects the
         /// given note in it.
         /// </summary>
-        private void pluginManager_ShowNotesList(object sender, DSPluginActionEventArgs e)
+        internal void pluginManager_ShowNotesList(object sender, DSPluginActionEventArgs e)
         {
             IInformationItem item = InformationManager.GetItem((Guid)e.Action.GetActionDataValue("ItemGuid", Guid.Empty));
             if (item == null)

@@ -26,6 +26,7 @@ namespace MELTAZA.ELNOREN.Forms.WPF
         private readonly StackPanel taskPanePanel = new StackPanel { Width = 220 };
         private readonly Grid documentEditorPanel = new Grid();
         private ServiceHost serviceHost;
+        private SearchWindow searchWindow;
         private bool started;
 
         public DataStationNavigation()
@@ -102,6 +103,8 @@ namespace MELTAZA.ELNOREN.Forms.WPF
                 FrameworkManager.CompleteInitialisation();
                 FrameworkManager.RequestCloseApplication += FrameworkManager_RequestCloseApplication;
                 AddSyncMenuItem();
+                if (FrameworkManager.ConnectionOK)
+                    AddSearchMenuItem();
                 AddAboutMenuItem();
 
                 if (serviceAddress != null)
@@ -194,6 +197,36 @@ namespace MELTAZA.ELNOREN.Forms.WPF
             string message = translations[99531, "Some changes will only take effect when the Data Station is restarted."].Text + Environment.NewLine + Environment.NewLine + translations[99532, "Restart now?"].Text;
             if (MessageBox.Show(message, translations[99532, "Restart Required"].Text, MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes && CheckSaveAndClose())
                 Restart();
+        }
+
+        private void AddSearchMenuItem()
+        {
+            MenuItem searchItem = new MenuItem { Header = FrameworkManager.Translations[1303, "Search"].Text };
+            searchItem.Click += (s, e) => ShowSearchWindow();
+            mainMenu.Items.Add(searchItem);
+        }
+
+        /// <summary>
+        /// The search window with the search plugin; it hides when closed and is shown again. A found
+        /// item is selected in the home editor, a note opens the notes list.
+        /// </summary>
+        public void ShowSearchWindow()
+        {
+            if (searchWindow == null)
+            {
+                searchWindow = new SearchWindow { FrameworkManager = FrameworkManager, LanguageOB = FrameworkManager.Language, DataLayer = FrameworkManager.DataLayer, Owner = Window.GetWindow(this) };
+                searchWindow.RequestSelectItemInNavigation += (s, e) =>
+                {
+                    IDSPluginAction select = new DSPluginAction("RequestSelectItemInNavigation");
+                    select.SetActionDataValue("ItemGuid", e.ItemGuid);
+                    FrameworkManager.HandleActionOccurred(select);
+                    e.Success = select.Response.Result == ActionResult.Success;
+                };
+                searchWindow.ShowNotesList += FrameworkManager.pluginManager_ShowNotesList;
+                searchWindow.Initialise();
+            }
+            searchWindow.Show();
+            searchWindow.Activate();
         }
 
         private static string GetServiceAddress()
