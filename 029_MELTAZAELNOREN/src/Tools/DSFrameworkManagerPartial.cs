@@ -233,6 +233,12 @@ namespace MELTAZA.ELNOREN.Tools
                     DoHandleSettingRequest(action, action.Response);
                     break;
 
+                case "RequestChangeLanguage":
+                    // the general options page has stored the language; the switch reaches the translations and the plugins
+                    Language = (string)action.GetActionDataValue("Language", Language);
+                    action.Response.Result = ActionResult.Success;
+                    break;
+
                 case "RequestSelectItemInNavigation":
                 case "RequestRefreshItemInNavigation":
                     DoHandleRequestItemInNavigation(action);

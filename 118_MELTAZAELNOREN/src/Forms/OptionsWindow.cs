@@ -63,6 +63,8 @@ namespace MELTAZA.ELNOREN.Forms
                 PluginContainer = pagePanel
             };
             FrameworkManager.AddStandardPluginManagerEventHandlers(optionsPluginManager);
+            // the pages' setting, language and save requests go to the framework manager, as the main editors' do
+            optionsPluginManager.ActionOccurred += (s, e) => FrameworkManager.HandleActionOccurred(e.Action);
             var pages = new Dictionary<string, IDSPlugin>
             {
                 { "StandardDSGeneral", new DSGeneralOptionEditorPlugin() },

@@ -126,6 +126,10 @@ namespace MELTAZA.ELNOREN.Forms.WPF
                     // Preview always answers ReturnDirectly.
                     action.Response.Result = this.CalendarPrintPreview(action);
                     break;
+                default:
+                    // the calendar's settings (those of the calendar view options page) and its other requests
+                    FrameworkManager.HandleActionOccurred(action);
+                    break;
             }
         }
 
