@@ -107,8 +107,9 @@ namespace MELTAZA.ELNOREN.Tools
         /// home company, AD user, device tab, hidden jobs, signing prompt, print and calendar), the
         /// user and by-user-location sources the machine values (LoadMachineUserSetting: MAPI,
         /// ordering service, database import), the others the site-wide values an administrator
-        /// sets (LoadSiteWideSetting); saving those saves the site settings item. Without a source a
-        /// read looks in that order.
+        /// sets (LoadSiteWideSetting); saving those, or the local sources, saves the site settings
+        /// with the user and machine preferences below them. Without a source a read looks in that
+        /// order.
         /// </summary>
         internal void DoHandleSettingRequest(IDSPluginAction action, IDSPluginActionResponse response)
         {
@@ -127,7 +128,7 @@ namespace MELTAZA.ELNOREN.Tools
                     continue;
                 if (action.ActionType == "RequestSaveSettings")
                 {
-                    if (siteWide) SaveData(siteSettings, false);
+                    if (siteWide) SaveData(siteSettings, true);
                     else if (!user) SaveMachineUserSettings();
                 }
                 else if (action.ActionType == "RequestSetSetting")
