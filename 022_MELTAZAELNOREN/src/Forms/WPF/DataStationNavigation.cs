@@ -174,7 +174,7 @@ namespace MELTAZA.ELNOREN.Forms.WPF
         }
 
         /// <summary>
-        /// The options dialog the framework manager asks for (home editor, -HC start).
+        /// The options dialog the framework manager asks for (home editor, -HC start) or the menu opens.
         /// </summary>
         private void FrameworkManager_RequestShowOptionsDialog(object sender, ShowOptionsDialogEventArgs e)
         {
@@ -204,6 +204,9 @@ namespace MELTAZA.ELNOREN.Forms.WPF
             MenuItem searchItem = new MenuItem { Header = FrameworkManager.Translations[1303, "Search"].Text };
             searchItem.Click += (s, e) => ShowSearchWindow();
             mainMenu.Items.Add(searchItem);
+            MenuItem optionsItem = new MenuItem { Header = "Options" };
+            optionsItem.Click += (s, e) => FrameworkManager_RequestShowOptionsDialog(this, new ShowOptionsDialogEventArgs());
+            mainMenu.Items.Add(optionsItem);
         }
 
         /// <summary>
