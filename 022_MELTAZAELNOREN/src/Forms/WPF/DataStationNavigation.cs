@@ -104,7 +104,7 @@ namespace MELTAZA.ELNOREN.Forms.WPF
                 FrameworkManager.RequestCloseApplication += FrameworkManager_RequestCloseApplication;
                 AddSyncMenuItem();
                 if (FrameworkManager.ConnectionOK)
-                    AddSearchMenuItem();
+                    AddSearchAndOptionsMenuItems();
                 AddAboutMenuItem();
 
                 if (serviceAddress != null)
@@ -199,7 +199,7 @@ namespace MELTAZA.ELNOREN.Forms.WPF
                 Restart();
         }
 
-        private void AddSearchMenuItem()
+        private void AddSearchAndOptionsMenuItems()
         {
             MenuItem searchItem = new MenuItem { Header = FrameworkManager.Translations[1303, "Search"].Text };
             searchItem.Click += (s, e) => ShowSearchWindow();
