@@ -443,7 +443,7 @@ namespace MELTAZA.ELNOREN.Editors
             if (LoadingProgress != null) LoadingProgress(this, e);
         }
 
-        protected virtual void OnTabSwitchRequest(MELTAZA.ELNOREN.Forms.TabSwitchRequestedEventArgs e)
+        protected virtual void OnTabSwitchRequest(TabSwitchRequestedEventArgs e)
         {
             if (TabSwitchRequested != null) TabSwitchRequested(this, e);
         }

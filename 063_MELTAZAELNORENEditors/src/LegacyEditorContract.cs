@@ -145,24 +145,6 @@ namespace MELTAZA.ELNOREN.Forms
 
     public delegate void ProgressEventHandler(object sender, ProgressEventArgs e);
 
-    public class TabSwitchRequestedEventArgs : EventArgs
-    {
-        public TabSwitchRequestedEventArgs(string targetTabName) : this(targetTabName, true)
-        {
-        }
-
-        public TabSwitchRequestedEventArgs(string targetTabName, bool saveCurrentTab)
-        {
-            TargetTabName = targetTabName;
-            SaveCurrentTab = saveCurrentTab;
-        }
-
-        public string TargetTabName { get; private set; }
-        public bool SaveCurrentTab { get; private set; }
-    }
-
-    public delegate void TabSwitchRequestedEventHandler(object sender, TabSwitchRequestedEventArgs e);
-
     public class ValidityStatusChangedEventArgs : EventArgs
     {
         public ValidityStatusChangedEventArgs(ValidStatus newStatus)
@@ -280,6 +262,25 @@ namespace MELTAZA.ELNOREN.Data
 namespace MELTAZA.ELNOREN.Editors
 {
     using MELTAZA.ELNOREN.Forms;
+
+    /// <summary>A tab switch asked by a legacy editor; the editors name it in MELTAZA.ELNOREN.Editors.</summary>
+    public class TabSwitchRequestedEventArgs : EventArgs
+    {
+        public TabSwitchRequestedEventArgs(string targetTabName) : this(targetTabName, true)
+        {
+        }
+
+        public TabSwitchRequestedEventArgs(string targetTabName, bool saveCurrentTab)
+        {
+            TargetTabName = targetTabName;
+            SaveCurrentTab = saveCurrentTab;
+        }
+
+        public string TargetTabName { get; private set; }
+        public bool SaveCurrentTab { get; private set; }
+    }
+
+    public delegate void TabSwitchRequestedEventHandler(object sender, TabSwitchRequestedEventArgs e);
 
     /// <summary>
     /// A legacy (DS5) WinForms editor as the shell's LegacyEditorWrapper drives it: the editor is a

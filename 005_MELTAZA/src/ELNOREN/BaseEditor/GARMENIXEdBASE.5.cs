@@ -831,7 +831,7 @@ namespace MELTAZA.ELNOREN.BaseEditor
                IsCustomizedUmschaltmethode = false;
                // Returns the user to the connection tab, where the connection has to be set up
                // again.
-               OnTabSwitchRequest(new MELTAZA.ELNOREN.Forms.TabSwitchRequestedEventArgs("EdGARMENIXConn"));
+               OnTabSwitchRequest(new MELTAZA.ELNOREN.Editors.TabSwitchRequestedEventArgs("EdGARMENIXConn"));
             }
         }
                   
