@@ -174,6 +174,32 @@ namespace DataStation6.Tests
         }
 
         [Fact]
+        public void StackEventsComeOnTheFormsThreadThatCreatedTheComLayer()
+        {
+            SynchronizationContext previous = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+            StandInDevice device = new StandInDevice("", "", "v001-1 hand");
+            EditorSide editor = new EditorSide();
+            FAPI fapi = Connect(device, editor);
+            try
+            {
+                List<int> threads = new List<int>();
+                bool finished = false;
+                fapi.OnStackProceeding += (s, e) => threads.Add(Thread.CurrentThread.ManagedThreadId);
+                fapi.OnStackFinished += (s, e) => { threads.Add(Thread.CurrentThread.ManagedThreadId); finished = true; return true; };
+                fapi.MaxGripForceSet(eDeviceCode.devcHand, 640);
+                Assert.True(PumpUntil(() => finished, 10000));
+                Assert.Equal(new[] { Thread.CurrentThread.ManagedThreadId, Thread.CurrentThread.ManagedThreadId }, threads);
+                Assert.Equal(640, device.GetValue((byte)eFAPICommands.devcMaxGripForce, (byte)eDeviceCode.devcHand));
+            }
+            finally
+            {
+                fapi.DisposeEx();
+                SynchronizationContext.SetSynchronizationContext(previous);
+            }
+        }
+
+        [Fact]
         public void TmemSectionsAreWrittenByTheEditorsEncoderAndReadBack()
         {
             StandInDevice device = new StandInDevice("", "", "v001-1 hand");

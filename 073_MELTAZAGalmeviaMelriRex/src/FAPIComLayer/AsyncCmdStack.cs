@@ -276,6 +276,13 @@ namespace MELTAZA.Galmevia.FAPIComLayer
             else fn();
         }
 
+        /// <summary>Hands a callback to the creating thread without waiting for it (when that thread has a message loop).</summary>
+        protected void Post(Action fn)
+        {
+            if (_oContext != null && _oContext.GetType() != typeof(SynchronizationContext)) _oContext.Post(_ => fn(), null);
+            else fn();
+        }
+
         public virtual void Dispose()
         {
             CancelCmd();

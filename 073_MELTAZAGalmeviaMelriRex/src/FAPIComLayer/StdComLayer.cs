@@ -258,7 +258,8 @@ namespace MELTAZA.Galmevia.OBComParser
                 DumpValues oValues = DumpValues.Parse(byaBlock);
                 _oRecorder.Add(oValues);
                 oValues.Reset();
-                if (_ICustom != null) Invoke(() => _ICustom.ValidDumpDataBlockReceived(oValues));
+                // posted, not waited for: a form stopping the dump waits for this tick to end
+                if (_ICustom != null) Post(() => _ICustom.ValidDumpDataBlockReceived(oValues));
             }
             finally
             {
