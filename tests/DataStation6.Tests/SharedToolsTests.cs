@@ -234,5 +234,43 @@ namespace DataStation6.Tests
             }
             Assert.Equal("-open" + Environment.NewLine + "patient.bd6" + Environment.NewLine, received);
         }
+
+        class HoverBox : System.Windows.Forms.TextBox
+        {
+            public void Hover() { OnMouseHover(EventArgs.Empty); }
+        }
+
+        static System.Windows.Forms.Form OpenTip()
+        {
+            foreach (System.Windows.Forms.Form f in System.Windows.Forms.Application.OpenForms)
+                if (f.GetType().Name == "OBMsgForm")
+                    return f;
+            return null;
+        }
+
+        [Fact]
+        public void MessageTipOpensOnHoverWithItsTextAndNoneOnceTheTextIsCleared()
+        {
+            using (var owner = new System.Windows.Forms.Form())
+            {
+                var box = new HoverBox();
+                owner.Controls.Add(box);
+                owner.Show();
+                var tip = new OBMsgTip { ShowTitleBar = true };
+                tip.SetOBMsgTip(box, "The patient ID must not be empty.");
+
+                // the tip form reads its image list from its resources when it is created
+                box.Hover();
+                System.Windows.Forms.Form shown = OpenTip();
+                Assert.NotNull(shown);
+                Assert.Equal("The patient ID must not be empty.", shown.Controls["lblShowText"].Text);
+                shown.Close();
+                System.Windows.Forms.Application.DoEvents();
+
+                tip.SetOBMsgTip(box, "");
+                box.Hover();
+                Assert.Null(OpenTip());
+            }
+        }
     }
 }

@@ -227,6 +227,19 @@ namespace MELTAZA.ELNOREN.Tools
             return result == true ? LoginEventArgsSimple.Ok : LoginEventArgsSimple.Cancel;
         }
 
+        /// <summary>
+        /// The start-up prompt of the signing options page (StartupAlwaysPrompt: the site's value,
+        /// or the user's own where they may override the signing behaviour, as for signing): false
+        /// when the user cancels the log-on or logs out.
+        /// </summary>
+        public bool ConfirmUserAtStartup()
+        {
+            bool prompt = LoadSiteWideSetting("StartupAlwaysPrompt", false);
+            if (Authoriser != null && Authoriser.IsAuthorisedTo("CanOverrideSigningBehaviour"))
+                prompt = (bool)LoadUserSetting("StartupAlwaysPrompt", prompt);
+            return !prompt || LoginUser(false) == LoginEventArgsSimple.Ok;
+        }
+
         #endregion
 
         #region Plugin requests
@@ -614,6 +627,57 @@ namespace MELTAZA.ELNOREN.Tools
                 e.Action.SetActionDataValue("TargetPluginsType", "Current");
                 ApplicationInformationPluginManager.SimulatePluginRaisingAction(e.Action);
             }
+        }
+
+        /// <summary>
+        /// The filterable tree of all companies the home editor holds.
+        /// </summary>
+        public void ShowFullHierarchyWindow()
+        {
+            HomeDocumentEditor home = HomeDocumentEditorPlugin.PerformAction("GetControl").GetResponseDataValue("Control", null) as HomeDocumentEditor;
+            if (home != null)
+                new FullHierarchyWindow { Owner = MainWindow, Companies = home.ViewableCompanies }.Show();
+        }
+
+        /// <summary>
+        /// The orders whose sending failed: each is sent again through the ordering service
+        /// (ResendOrder), the window shows the upload's progress and then lists what still waits.
+        /// The window drops an order's file once the resend, which runs on without waiting, has
+        /// answered. In the "shutdown" layout true means the user cancelled the closing.
+        /// </summary>
+        public bool ShowOrderSendingWindow(string layout)
+        {
+            OrderSendingWindow window = new OrderSendingWindow { Owner = MainWindow, Translations = Translations, Message = "These orders have not been sent yet." };
+            window.Layout(layout);
+            System.Windows.Threading.DispatcherFrame sending = null;
+            EventHandler<DSPluginActionEventArgs> resendAction = (s, e) =>
+            {
+                if (e.Action.ActionType == "ResendOrderProgress")
+                    window.ShowProgress(Convert.ToDouble(e.Action.GetActionDataValue("BytesRead")), Convert.ToDouble(e.Action.GetActionDataValue("Length")), Convert.ToDouble(e.Action.GetActionDataValue("TotalBytesRead")));
+                else if (e.Action.ActionType == "ResendOrder" && sending != null)
+                {
+                    window.Success((bool)e.Action.Response.GetResponseDataValue("Success", false));
+                    sending.Continue = false;
+                }
+            };
+            window.SendOrder += (s, e) =>
+            {
+                IDSPluginAction resend = new DSPluginAction("ResendOrder");
+                resend.SetActionDataValue("OrderGuid", e.OrderGuid);
+                resend.SetActionDataValue("OrderFileName", e.OrderFileName);
+                sending = new System.Windows.Threading.DispatcherFrame();
+                HandleActionOccurred(resend);
+                // without a connection the answer is there at once
+                if (resend.Response.GetResponseDataValue("OrderingService", null) == null)
+                    System.Windows.Threading.Dispatcher.PushFrame(sending);
+                sending = null;
+                e.Success = (bool)resend.Response.GetResponseDataValue("Success", false);
+            };
+            FrameWorkManagerAction += resendAction;
+            bool? result = window.ShowDialog();
+            FrameWorkManagerAction -= resendAction;
+            InitialisePendingOrders();
+            return result == true;
         }
 
         /// <summary>

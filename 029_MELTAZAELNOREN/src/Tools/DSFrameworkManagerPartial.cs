@@ -248,6 +248,11 @@ namespace MELTAZA.ELNOREN.Tools
                     DoHandleRequestSetReminder(action);
                     break;
 
+                case "RequestAppRestart":
+                    // the shell restarts the program (DataStationNavigation)
+                    FrameWorkManagerAction?.Invoke(this, new DSPluginActionEventArgs(action));
+                    break;
+
                 case "RequestViewCalendar":
                     MELTAZA.ELNOREN.Forms.WPF.CalendarWindow calendarWindow = new MELTAZA.ELNOREN.Forms.WPF.CalendarWindow { FrameworkManager = this, Owner = MainWindow };
                     calendarWindow.Initialise();

@@ -100,11 +100,20 @@ namespace MELTAZA.ELNOREN.Forms.WPF
                 FrameworkManager.CreatePluginManagers();
                 FrameworkManager.Initialise(owner);
                 WriteRegisteredEdition();
+                if (!FrameworkManager.ConfirmUserAtStartup())
+                {
+                    CloseDataStation();
+                    return;
+                }
                 FrameworkManager.CompleteInitialisation();
                 FrameworkManager.RequestCloseApplication += FrameworkManager_RequestCloseApplication;
+                FrameworkManager.FrameWorkManagerAction += FrameworkManager_FrameWorkManagerAction;
                 AddSyncMenuItem();
                 if (FrameworkManager.ConnectionOK)
+                {
                     AddSearchAndOptionsMenuItems();
+                    AddHierarchyAndOrdersMenuItems();
+                }
                 AddAboutMenuItem();
 
                 if (serviceAddress != null)
@@ -167,10 +176,27 @@ namespace MELTAZA.ELNOREN.Forms.WPF
                 Restart();
         }
 
-        private void Restart()
+        /// <summary>
+        /// Starts the program anew once this instance has ended (a -OneInstanceOnly start would
+        /// hand its command line to a running one); with clearConnectionParams the connection
+        /// switches of the command line stay out, so the saved connection takes effect.
+        /// </summary>
+        private void Restart(bool clearConnectionParams = false)
         {
-            System.Diagnostics.Process.Start(System.Reflection.Assembly.GetEntryAssembly().Location, string.Join(" ", CommandLine.Skip(1).Select(a => "\"" + a + "\"")));
+            string[] connectionSwitches = { "-connectDirectly", "-connectToOBService", "-connectToSQLCE", "-obServiceServer:", "-dbServer:", "-dbName:", "-site:", "-sqlServerCEFile:" };
+            string[] args = CommandLine.Skip(1).Where(a => !clearConnectionParams || !connectionSwitches.Any(c => a.StartsWith(c, StringComparison.OrdinalIgnoreCase))).ToArray();
+            Application.Current.Exit += (s, e) => System.Diagnostics.Process.Start(System.Reflection.Assembly.GetEntryAssembly().Location, string.Join(" ", args.Select(a => "\"" + a + "\"")));
             CloseDataStation();
+        }
+
+        /// <summary>
+        /// A page asks for the restart at once (RequestAppRestart: the connection page where no
+        /// application state holds the restart flags).
+        /// </summary>
+        private void FrameworkManager_FrameWorkManagerAction(object sender, DSPluginActionEventArgs e)
+        {
+            if (e.Action.ActionType == "RequestAppRestart" && CheckSaveAndClose())
+                Restart((bool)e.Action.GetActionDataValue("ClearConnectionParams", false));
         }
 
         /// <summary>
@@ -207,6 +233,19 @@ namespace MELTAZA.ELNOREN.Forms.WPF
             MenuItem optionsItem = new MenuItem { Header = "Options" };
             optionsItem.Click += (s, e) => FrameworkManager_RequestShowOptionsDialog(this, new ShowOptionsDialogEventArgs());
             mainMenu.Items.Add(optionsItem);
+        }
+
+        /// <summary>
+        /// Full Hierarchy opens the tree of all companies, Send Orders the orders that still wait.
+        /// </summary>
+        private void AddHierarchyAndOrdersMenuItems()
+        {
+            MenuItem hierarchyItem = new MenuItem { Header = "Full Hierarchy" };
+            hierarchyItem.Click += (s, e) => FrameworkManager.ShowFullHierarchyWindow();
+            mainMenu.Items.Add(hierarchyItem);
+            MenuItem ordersItem = new MenuItem { Header = "Send Orders" };
+            ordersItem.Click += (s, e) => FrameworkManager.ShowOrderSendingWindow("normal");
+            mainMenu.Items.Add(ordersItem);
         }
 
         /// <summary>
@@ -310,26 +349,12 @@ namespace MELTAZA.ELNOREN.Forms.WPF
         }
 
         /// <summary>
-        /// With orders still waiting to be sent the user chooses: send them now (the order-sending
-        /// window), close anyway, or stay. True cancels the close.
+        /// With orders still waiting to be sent the order-sending window lets the user send them,
+        /// send them later (the program closes) or cancel the closing. True cancels the close.
         /// </summary>
         public bool CheckPendingOrdersWhenClosing()
         {
-            if (FrameworkManager.HasPendingOrders <= 0)
-                return false;
-            MessageBoxResult answer = MessageBox.Show(
-                "There are orders that have not been sent. Send them now?",
-                GetRegisteredApplicationName(), MessageBoxButton.YesNoCancel, MessageBoxImage.Question);
-            if (answer == MessageBoxResult.Cancel)
-                return true;
-            if (answer == MessageBoxResult.Yes)
-            {
-                OrderSendingWindow window = new OrderSendingWindow { Owner = Window.GetWindow(this) };
-                window.ShowDialog();
-                FrameworkManager.InitialisePendingOrders();
-                return true;
-            }
-            return false;
+            return FrameworkManager.HasPendingOrders > 0 && FrameworkManager.ShowOrderSendingWindow("shutdown");
         }
 
         /// <summary>
