@@ -249,8 +249,9 @@ namespace MELTAZA.ELNOREN.Forms.WPF
         }
 
         /// <summary>
-        /// The search window with the search plugin; it hides when closed and is shown again. A found
-        /// item is selected in the home editor, a note opens the notes list.
+        /// The search window with the search plugin; the plugin's RequestClose hides it and it is shown
+        /// again, a window the user closed is made anew. A found item is selected in the home editor,
+        /// a note opens the notes list.
         /// </summary>
         public void ShowSearchWindow()
         {
@@ -265,6 +266,7 @@ namespace MELTAZA.ELNOREN.Forms.WPF
                     e.Success = select.Response.Result == ActionResult.Success;
                 };
                 searchWindow.ShowNotesList += FrameworkManager.pluginManager_ShowNotesList;
+                searchWindow.Closed += (s, e) => searchWindow = null;
                 searchWindow.Initialise();
             }
             searchWindow.Show();
