@@ -103,18 +103,23 @@ namespace MELTAZA.Galmevia.RalleRex
         eAppState_SettingsLoaded = 4
     }
 
-    /// <summary>The editors' view of the device link (the driver's own states are MelriRex.ConnectionState).</summary>
+    /// <summary>
+    /// The editors' view of the device link (the driver's own states are MelriRex.ConnectionState):
+    /// inactive, connecting (the editors' "connected" while the link is built), disconnecting, the
+    /// link up and active while the settings are read, and synchronized (online: settings and TMEM read).
+    /// </summary>
     public enum eConnectionState
     {
         eConnState_Disconnected = 0,
         Inactive = eConnState_Disconnected,
         eConnState_Connecting = 1,
+        Connected = eConnState_Connecting,
         eConnState_Disconnecting = 2,
-        Active = 3,
-        Connected = Active,
-        Online = Active,
+        eConnState_LinkUp = 3,
+        Active = eConnState_LinkUp,
         eConnState_Synchronized = 4,
         Synced = eConnState_Synchronized,
+        Online = eConnState_Synchronized,
         cscSynchronized = eConnState_Synchronized
     }
 
