@@ -144,7 +144,7 @@ namespace MELTAZA.ELNOREN.BaseEditor
 
         #region Felder #
 
-        public static string encryptedUserName;
+        public static string encryptedUserName = "";
 
         #endregion
 
