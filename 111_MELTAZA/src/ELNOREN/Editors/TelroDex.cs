@@ -7,7 +7,6 @@ using MELTAZA.Galmevia.RalleRex;
 using MELTAZA.Galmevia.OBCtrlFrame;
 using MELTAZA.Galmevia.OBUIAttention;
 using MELTAZA.Galmevia.OBUIBatteryState;
-using MELTAZA.Galmevia.OBUIConnProgCtrl;
 using MELTAZA.Galmevia.OBUICustBtns;
 using MELTAZA.Galmevia.OBUIMyoBoy4Yoda;
 using MELTAZA.Galmevia.OBUISliders;
