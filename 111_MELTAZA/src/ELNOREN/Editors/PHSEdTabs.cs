@@ -4,7 +4,8 @@ namespace MELTAZA.ELNOREN.Editors
 {
     // The four tabs of the PHS editor as the legacy job mapping (060, AddMyolinoSoftMappings) names
     // them; the host creates each from phsEditors.dll with the job's data blob, MyoTest first
-    // (tab 1 builds the objects the other tabs share).
+    // (tab 1 builds the objects the other tabs share). Each initialises itself when built (Editor2):
+    // MyoTest checks the licence there, and a refusal (OBEditorLoadException) stops the loading.
 
     public class PHSEdMyoTest : phsEdBASE
     {
@@ -12,6 +13,7 @@ namespace MELTAZA.ELNOREN.Editors
             : base(Agreements.PHS_MYOTEST_CODE, Agreements.PHS_MYOTEST, 341, true)
         {
             SetDataBlob(dataBlob);
+            Initialise();
         }
     }
 
@@ -21,6 +23,7 @@ namespace MELTAZA.ELNOREN.Editors
             : base(Agreements.PHS_SELECTION_CODE, Agreements.PHS_SELECTION, 342, false)
         {
             SetDataBlob(dataBlob);
+            Initialise();
         }
     }
 
@@ -30,6 +33,7 @@ namespace MELTAZA.ELNOREN.Editors
             : base(Agreements.PHS_SETUP_CODE, Agreements.PHS_SETUP, 343, true)
         {
             SetDataBlob(dataBlob);
+            Initialise();
         }
     }
 
@@ -39,6 +43,7 @@ namespace MELTAZA.ELNOREN.Editors
             : base(Agreements.PHS_CUSTOMIZING_CODE, Agreements.PHS_CUSTOMIZING, 344, true)
         {
             SetDataBlob(dataBlob);
+            Initialise();
         }
     }
 }
