@@ -13,7 +13,6 @@ namespace MELTAZA.Galmevia.RalleRex
 		public static Font OBStdFont12b = new Font("Arial",12,FontStyle.Bold,GraphicsUnit.Pixel,0);
 		public static Font OBStdFont14 = new Font("Arial",14,FontStyle.Regular,GraphicsUnit.Pixel,0);
 		public static Font OBStdFont16b = new Font("Arial",16,FontStyle.Bold,GraphicsUnit.Pixel,0);
-		public static Font OBStdFont12b = new Font("Arial",12,FontStyle.Bold,GraphicsUnit.Pixel,0);
 		public static Font OBFont4Caption1 = OBStdFont16b;
 		public static Font OBFont4Caption2 = new Font("Arial",14,FontStyle.Bold,GraphicsUnit.Pixel,0);
 	}

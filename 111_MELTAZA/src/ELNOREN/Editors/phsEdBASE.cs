@@ -2885,8 +2885,8 @@ namespace MELTAZA.ELNOREN.Editors
 
         public bool LastBluetoothDeviceRead(ref string strLastBTDeviceName, ref string strLastBTDeviceAddress)
         {
-            strLastBTDeviceName = AppSettings.GetMachineSetting("LastBluetoothDevice_Name");
-            strLastBTDeviceAddress = AppSettings.GetMachineSetting("LastBluetoothDevice_Address");
+            strLastBTDeviceName = AppSettings.GetMachineSetting("LastBluetoothDevice_Name", "");
+            strLastBTDeviceAddress = AppSettings.GetMachineSetting("LastBluetoothDevice_Address", "");
             // Both name and address must be present; otherwise false is returned with the values
             // that were read.
             if ((strLastBTDeviceName.Length > 0) && (strLastBTDeviceAddress.Length > 0))

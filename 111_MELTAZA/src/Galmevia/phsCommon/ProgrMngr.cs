@@ -8,7 +8,6 @@ using MELTAZA.ELNOREN.Editors;
 using MELTAZA.Galmevia.OBAppCtrl;
 using MELTAZA.Galmevia.RalleRex;
 using MELTAZA.Galmevia.OBComParser;
-using MELTAZA.Galmevia.FAPIComLayer;
 
 
 
