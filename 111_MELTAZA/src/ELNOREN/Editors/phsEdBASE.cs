@@ -1586,7 +1586,7 @@ namespace MELTAZA.ELNOREN.Editors
             {
                 return false;
             }
-            base.OnTabSwitchRequest(new TabSwitchRequestedEventArgs(TabNameGetByTabCode(nTabCode)));
+            base.OnTabSwitchRequest(new MELTAZA.ELNOREN.Forms.TabSwitchRequestedEventArgs(TabNameGetByTabCode(nTabCode)));
             return true;
         }
 
@@ -2885,8 +2885,8 @@ namespace MELTAZA.ELNOREN.Editors
 
         public bool LastBluetoothDeviceRead(ref string strLastBTDeviceName, ref string strLastBTDeviceAddress)
         {
-            strLastBTDeviceName = AppSettings.GetMachineSetting("LastBluetoothDevice_Name");
-            strLastBTDeviceAddress = AppSettings.GetMachineSetting("LastBluetoothDevice_Address");
+            strLastBTDeviceName = AppSettings.GetMachineSetting("LastBluetoothDevice_Name", "");
+            strLastBTDeviceAddress = AppSettings.GetMachineSetting("LastBluetoothDevice_Address", "");
             // Both name and address must be present; otherwise false is returned with the values
             // that were read.
             if ((strLastBTDeviceName.Length > 0) && (strLastBTDeviceAddress.Length > 0))
