@@ -285,7 +285,7 @@ namespace MELTAZA.Galmevia.FAPIComLayer
                 {
                     WrcEnquiry fn = _IExchange == null ? null : Delegate.CreateDelegate(typeof(WrcEnquiry), _IExchange, "SettingsEnquiry_WRC", false, false) as WrcEnquiry;
                     ushort unValue = 0;
-                    return fn != null && fn(eCmd, eDeviceCode.eDEVC_Wrist, eKot, eMdir, ref unValue) ? unValue : (ushort?)null;
+                    return fn != null && fn(eCmd, eDeviceCode.devcHand, eKot, eMdir, ref unValue) ? unValue : (ushort?)null;
                 });
             }
         }
@@ -362,7 +362,7 @@ namespace MELTAZA.Galmevia.FAPIComLayer
             }
             StackAddValueGet(eFAPICommands.devcMaxGripForce, (byte)HAND, (e, v) => Exchange(x => x.OnValRec_MaxGripForce(e, HAND, v)));
             StackAddValueGet(eFAPICommands.DirectGripSingleActivationGet, (byte)HAND, (e, v) => Exchange(x => x.OnValRec_MaxSpeed(e, HAND, v)));
-            StackAddValueGet(eFAPICommands.ChannelSwitchGet, (byte)HAND, (e, v) => Exchange(x => x.OnValRec_ChannelSwitch(e, HAND, eMotionDirection.None, v)));
+            StackAddValueGet(eFAPICommands.ChannelSwitchGet, (byte)HAND, (e, v) => Exchange(x => x.OnValRec_ChannelSwitch(e, HAND, (eMotionDirection)v, v)));
             StackAddValueGet(eFAPICommands.DeviceSwitchModeGet, (byte)HAND, (e, v) => Exchange(x => x.OnValRec_DeviceEnabled(e, HAND, v != 0)));
             StackAddValueGet(eFAPICommands.OpenHiLevelGet, (byte)HAND, (e, v) => Exchange(x => x.OnValRec_OpenHiLevel(e, HAND, v)));
             StackAddValueGet(eFAPICommands.MyoTimerLongCoCoGet, (byte)HAND, (e, v) => Exchange(x => x.OnValRec_MyoTimerLongCoCo(e, HAND, v)));
@@ -372,7 +372,9 @@ namespace MELTAZA.Galmevia.FAPIComLayer
                 {
                     eKindOfThreshold eKot = eK;
                     eMotionDirection eMdir = eM;
-                    StackAddValueGet(eFAPICommands.OperationLevelGet, Sel(eKot, eMdir), (e, v) => Exchange(x => x.OnValRec_OperationLevel(e, eDeviceCode.eDEVC_Wrist, eKot, eMdir, v)));
+                    // the levels the wrist rotation writes (static ON and HI of each direction)
+                    eFAPICommands eCmd = eKot == eKindOfThreshold.On ? eFAPICommands.devcStaticOperationONlevel : eFAPICommands.devcStaticOperationHIlevel;
+                    StackAddValueGet(eCmd, Sel(eKot, eMdir), (e, v) => Exchange(x => x.OnValRec_OperationLevel(e, HAND, eKot, eMdir, v)));
                 }
             if (bDemandingAll)
             {
