@@ -1586,7 +1586,7 @@ namespace MELTAZA.ELNOREN.Editors
             {
                 return false;
             }
-            base.OnTabSwitchRequest(new MELTAZA.ELNOREN.Forms.TabSwitchRequestedEventArgs(TabNameGetByTabCode(nTabCode)));
+            base.OnTabSwitchRequest(new TabSwitchRequestedEventArgs(TabNameGetByTabCode(nTabCode)));
             return true;
         }
 
