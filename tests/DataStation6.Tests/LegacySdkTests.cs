@@ -47,7 +47,9 @@ namespace DataStation6.Tests
             public void ValidDumpDataBlockReceived(DumpValues oDumpValues) { lock (Dumps) Dumps.Add(oDumpValues); }
             public void DongleProtocolReceived(string strProtocol) { }
             public void LastBluetoothDeviceSave(string strName, string strAddress) { }
-            public void CmdFeedbackReceived(FeedbExpected oFeedback) { }
+            public Func<bool> StackProcessing = () => false;
+            public readonly List<string> Feedbacks = new List<string>();
+            public void CmdFeedbackReceived(FeedbExpected oFeedback) { lock (Feedbacks) Feedbacks.Add(oFeedback.m_nCommandIdentification + " " + StackProcessing()); }
             // as phsTMEM: the header, then the section's content
             public byte[] TMEMsectionEncode(byte bySectionNo, byte[] byaHeader) { return byaHeader.Concat(Enumerable.Repeat((byte)(0x10 + bySectionNo), 20)).ToArray(); }
 
@@ -187,10 +189,17 @@ namespace DataStation6.Tests
                 bool finished = false;
                 fapi.OnStackProceeding += (s, e) => threads.Add(Thread.CurrentThread.ManagedThreadId);
                 fapi.OnStackFinished += (s, e) => { threads.Add(Thread.CurrentThread.ManagedThreadId); finished = true; return true; };
+                editor.StackProcessing = () => fapi.StackProcessing;
                 fapi.MaxGripForceSet(eDeviceCode.devcHand, 640);
                 Assert.True(PumpUntil(() => finished, 10000));
                 Assert.Equal(new[] { Thread.CurrentThread.ManagedThreadId, Thread.CurrentThread.ManagedThreadId }, threads);
                 Assert.Equal(640, device.GetValue((byte)eFAPICommands.devcMaxGripForce, (byte)eDeviceCode.devcHand));
+
+                // a single command is acknowledged outside any stack (phsEdBASE then marks the program changed), a stack's are not
+                finished = false;
+                fapi.CmdStack_HandProgramSet();
+                Assert.True(PumpUntil(() => finished, 10000));
+                Assert.Equal(new[] { (int)eFAPICommands.devcMaxGripForce + " False", (int)eFAPICommands.devcDeviceProgramNo + " True" }, editor.Feedbacks);
             }
             finally
             {

@@ -103,7 +103,15 @@ namespace MELTAZA.Galmevia.FAPIComLayer
             _oContext = SynchronizationContext.Current;
         }
 
+        /// <summary>A stack of commands runs; a single command (eStackSingleCmd) does not count, as the
+        /// legacy layer sent those outside its stacks.</summary>
         public bool StackProcessing
+        {
+            get { return _bProcessing && _eStackKind != eKindOfCmdStack.eStackSingleCmd; }
+        }
+
+        /// <summary>A stack or a single command is being sent.</summary>
+        protected bool Busy
         {
             get { return _bProcessing; }
         }

@@ -245,7 +245,7 @@ namespace MELTAZA.Galmevia.OBComParser
 
         private void DumpTick(object oState)
         {
-            if (!_bDumping || StackProcessing || !ConnState_Connected) return;
+            if (!_bDumping || Busy || !ConnState_Connected) return;
             if (Interlocked.Exchange(ref _nDumpBusy, 1) != 0) return;
             try
             {
