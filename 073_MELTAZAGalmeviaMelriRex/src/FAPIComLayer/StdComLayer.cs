@@ -43,6 +43,7 @@ namespace MELTAZA.Galmevia.OBComParser
             if (!string.IsNullOrEmpty(strLastBTDeviceName)) _oCom.PortSettings.BluetoothName = strLastBTDeviceName;
             if (!string.IsNullOrEmpty(strLastBTDeviceAddress)) _oCom.PortSettings.BluetoothAddress = strLastBTDeviceAddress;
             _oCom.ConnectionStateChanged += _oCom_ConnectionStateChanged;
+            _oCom.Driver.DongleProtocolReceived += Driver_DongleProtocolReceived;
             _fnConnectionStateChanged = Bind<Action<ConnectionState>>(ICustom, "ConnectionStateChanged");
             _fnCmdFailedAsk4RetryAbort = Bind<Func<RalleRex.FeedbExpected, bool>>(ICustom, "CmdFailedAsk4RetryAbort");
         }
@@ -166,6 +167,11 @@ namespace MELTAZA.Galmevia.OBComParser
             if (_fnConnectionStateChanged != null) Invoke(() => _fnConnectionStateChanged(e.NewState));
         }
 
+        private void Driver_DongleProtocolReceived(object sender, ProtocolReceivedEventArgs e)
+        {
+            if (_ICustom != null && e.Data != null) Post(() => _ICustom.DongleProtocolReceived(System.Text.Encoding.ASCII.GetString(e.Data)));
+        }
+
         protected override byte[] CmdTransmit(byte[] byaCmd)
         {
             if (!ConnState_Connected) return null;
@@ -278,6 +284,7 @@ namespace MELTAZA.Galmevia.OBComParser
             StopDumpTimer();
             base.Dispose();
             _oCom.ConnectionStateChanged -= _oCom_ConnectionStateChanged;
+            _oCom.Driver.DongleProtocolReceived -= Driver_DongleProtocolReceived;
             _oCom.Dispose();
         }
     }
