@@ -220,6 +220,30 @@ namespace MELTAZA.ELNOREN.BaseEditor
         }
 
         /// <summary>
+        /// The last tab of the job to go takes the shared communication with it (the next job's
+        /// first tab builds it again).
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && _oGarmenixEditors != null)
+            {
+                _oGarmenixEditors.Remove(this);
+                if (_oGarmenixEditors.Count == 0 && _oAPScom != null)
+                {
+                    _oAPScom.OnStackProceeding -= _oAPScom_OnStackProceeding;
+                    _oAPScom.OnStackFinished -= _oAPScom_OnStackFinished;
+                    _oAPScom.OnNextStack -= _oAPScom_OnNextStack;
+                    _oAPScom.DisposeEx();
+                    _oAPScom = null;
+                    MakePostMessage_WriteStackAll.Dispose();
+                    MakePostMessage_FactoryReset.Dispose();
+                    watch4DumpIfRunningTimer.Dispose();
+                }
+            }
+            base.Dispose(disposing);
+        }
+
+        /// <summary>
         /// Writes the active program to the hand: its transition and output matrices, speed and the
         /// boost of both channels.
         /// </summary>
