@@ -10,7 +10,6 @@ using MELTAZA.Galmevia.RalleRex;
 using MELTAZA.Galmevia.GARMENIX;
 using MELTAZA.Galmevia.GARMENIX.MYOGRAPH;
 using MELTAZA.ELNOREN.Editors;
-using MELTAZA.ELNOREN.Forms;
 using MELTAZA.ELNOREN.Tools;
 using MELTAZA.ELNOREN.Data;
 using MELTAZA.ZalmeZa;
