@@ -276,12 +276,19 @@ namespace MELTAZA.ELNOREN.BaseEditor
 
         /// <summary>
         /// Starts the stack once the one running has ended (the editor asks for the next block from
-        /// the answer of the last one); on the thread of a form the messages go on meanwhile.
+        /// the answer of the last one); on the thread of a form the messages go on meanwhile. A single
+        /// command is sent outside the stacks (StackProcessing stays false): it is waited for until acknowledged.
         /// </summary>
         private void RunWhenFree(eKindOfCmdStack eKind, int nNextStack)
         {
             DateTime dtEnd = DateTime.Now.AddMilliseconds(CMD_TIMEOUT_MS);
             while (!StackRun(eKind, nNextStack) && DateTime.Now < dtEnd)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(1);
+            }
+            dtEnd = DateTime.Now.AddMilliseconds(CMD_TIMEOUT_MS);
+            while (eKind == eKindOfCmdStack.eStackSingleCmd && Busy && DateTime.Now < dtEnd)
             {
                 Application.DoEvents();
                 System.Threading.Thread.Sleep(1);
