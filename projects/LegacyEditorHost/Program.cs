@@ -3,16 +3,19 @@
 // LegacyApplicationInformationPluginBase.InitialiseLegacyEditors): the job's data blob (a job data set
 // written as XML with its schema, as DS5 jobs store it) goes into a DataBlobProxy, the editor is
 // registered as owner, its DLL is loaded by path, its class created with the proxy, filled from the blob,
-// shown and activated; on close its values go back into the blob, which is written back to the file.
+// shown and activated (a refusal to load is shown in a message box, as 060 shows it, exit code 1); on close
+// its values go back into the blob, which is written back to the file.
 using System;
 using System.Data;
 using System.Globalization;
 using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
+using MELTAZA.ELNOREN;
 using MELTAZA.ELNOREN.Data;
 using MELTAZA.ELNOREN.Editors;
 using MELTAZA.ELNOREN.Forms;
+using MELTAZA.ELNOREN.Tools;
 
 namespace LegacyEditorHost
 {
@@ -28,7 +31,22 @@ namespace LegacyEditorHost
             }
             Application.EnableVisualStyles();
             DataBlobProxy blob = LoadBlob(args[2]);
-            IEditor editor = CreateEditor(args[0], args[1], blob);
+            IEditor editor;
+            try
+            {
+                editor = CreateEditor(args[0], args[1], blob);
+            }
+            catch (Exception ex) when (ex is OBEditorLoadException || ex is TargetInvocationException && ex.InnerException is OBEditorLoadException)
+            {
+                // the editor refused to load (e.g. its licence): shown as 060 shows it, the job is not opened
+                OBEditorLoadException editorLoadException = ex as OBEditorLoadException ?? (OBEditorLoadException)ex.InnerException;
+                if (!string.IsNullOrEmpty(editorLoadException.UserMessage))
+                {
+                    OBFileUtilities.WriteOBLog("EditorLoadException occurred", "Error loading editor: " + editorLoadException.EditorName + " - Message: " + editorLoadException.UserMessage);
+                    MessageBox.Show(editorLoadException.UserMessage, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                }
+                return 1;
+            }
             Form form = HostForm(editor, blob, args[2]);
             Application.Run(form);
             return 0;
