@@ -50,6 +50,15 @@ namespace DataStation6.Tests
             return task;
         }
 
+        // saves the site into the database file of the folder, as the host's save does
+        static void SaveSite(string dir, IInformationManager im, IInformationItem site)
+        {
+            var dataLayer = new DataLayerCe(dir, "ds.sdf", "pw");
+            Assert.True(dataLayer.Open());
+            Assert.True(dataLayer.SaveData(site, im.RootItem.Guid));
+            dataLayer.Close();
+        }
+
         // opens the saved database in another session and loads the site into it
         static IInformationItem LoadSite(IInformationManager reopened, DataLayerCe loader, Guid siteGuid)
         {
@@ -77,10 +86,7 @@ namespace DataStation6.Tests
             var auth = SignIn(im, out site, out job);
             var due = new DateTime(2026, 3, 2, 9, 0, 0);
             var task = AddTask(auth, site, job, "Check the fitting", due);
-            var dataLayer = new DataLayerCe(dir, "ds.sdf", "pw");
-            Assert.True(dataLayer.Open());
-            Assert.True(dataLayer.SaveData(site, im.RootItem.Guid));
-            dataLayer.Close();
+            SaveSite(dir, im, site);
 
             // another session: the site and the job are loaded, then the task list is read
             var reopened = InformationManager.GetNewInstance();
@@ -191,10 +197,7 @@ namespace DataStation6.Tests
                 var definition = site.GetItemByPath(path, true);
                 definition.SetValue("Server", @"srv\sqlexpress");
                 definition.SetValue("PE", Convert.ToBase64String(OBDesCrypto.EncryptString("s3cret!")));
-                var dataLayer = new DataLayerCe(dir, "ds.sdf", "pw");
-                Assert.True(dataLayer.Open());
-                Assert.True(dataLayer.SaveData(site, im.RootItem.Guid));
-                dataLayer.Close();
+                SaveSite(dir, im, site);
 
                 var reopened = InformationManager.GetNewInstance();
                 var loader = new DataLayerCe(dir, "ds.sdf", "pw");
@@ -226,10 +229,7 @@ namespace DataStation6.Tests
             var defaults = site.GetItemByPath(@"SiteLocalisationSettings:SiteSettings\SiteLocalisationSettings:OrderSettings\SiteLocalisationSettings:CustomOrderDefaults", true);
             defaults.SetValue("EmailConfirmManufacture", "Order %reference% is being made");
             defaults.SetValue("EmailConfirmManufacturingSend", false);
-            var dataLayer = new DataLayerCe(dir, "ds.sdf", "pw");
-            Assert.True(dataLayer.Open());
-            Assert.True(dataLayer.SaveData(site, im.RootItem.Guid));
-            dataLayer.Close();
+            SaveSite(dir, im, site);
 
             // the e-mail reply window of the next session takes the note from there
             var reopened = InformationManager.GetNewInstance();
