@@ -21,7 +21,7 @@ namespace DataStation6.Tests
         }
 
         // Channels, adapter commands and device timeouts run on Forms timers: pump messages.
-        static bool PumpUntil(Func<bool> done, int timeoutMs)
+        internal static bool PumpUntil(Func<bool> done, int timeoutMs)
         {
             DateTime end = DateTime.Now.AddMilliseconds(timeoutMs);
             while (!done())

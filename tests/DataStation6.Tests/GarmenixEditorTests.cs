@@ -23,19 +23,6 @@ namespace DataStation6.Tests
     {
         static readonly string Dll = typeof(GARMENIX_Conn).Assembly.Location;
 
-        static bool PumpUntil(Func<bool> done, int timeoutMs)
-        {
-            DateTime end = DateTime.Now.AddMilliseconds(timeoutMs);
-            while (!done())
-            {
-                if (DateTime.Now > end)
-                    return false;
-                Application.DoEvents();
-                Thread.Sleep(5);
-            }
-            return true;
-        }
-
         /// <summary>A hand holding the MultiGrip program: channel 1 closes, sounds 2 and 1.</summary>
         static StandInDevice Hand()
         {
@@ -57,7 +44,7 @@ namespace DataStation6.Tests
             // a new job: the program of the hand is taken without asking which one to keep
             GARMENIXEdBASE.IsNeueAufgabe = true;
             conn.ConnectHand();
-            Assert.True(PumpUntil(() => conn.MyDataBlob.JobValueExists("ACTIVE_PROG") && !GARMENIXEdBASE._oAPScom.StackProcessing, 20000), conn.lblStackInfo.Text);
+            Assert.True(DeviceCommunicationTests.PumpUntil(() => conn.MyDataBlob.JobValueExists("ACTIVE_PROG") && !GARMENIXEdBASE._oAPScom.StackProcessing, 20000), conn.lblStackInfo.Text);
         }
 
         static string BlobFile()
@@ -92,7 +79,7 @@ namespace DataStation6.Tests
                 Assert.Equal(GARMENIXEdBASE.AufZu.ZU, GARMENIXEdBASE.ACTIVE_PROG.CH1);
 
                 PressLeft(myoTest.SpeedSlider, 10);
-                Assert.True(PumpUntil(() => !GARMENIXEdBASE._oAPScom.StackProcessing, 5000));
+                Assert.True(DeviceCommunicationTests.PumpUntil(() => !GARMENIXEdBASE._oAPScom.StackProcessing, 5000));
                 GARMENIXEdBASE._oAPScom.Disconnect();
                 form.Close();
             }

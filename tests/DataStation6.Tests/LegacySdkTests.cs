@@ -21,19 +21,6 @@ namespace DataStation6.Tests
             Application.DoEvents();
         }
 
-        static bool PumpUntil(Func<bool> done, int timeoutMs)
-        {
-            DateTime end = DateTime.Now.AddMilliseconds(timeoutMs);
-            while (!done())
-            {
-                if (DateTime.Now > end)
-                    return false;
-                Application.DoEvents();
-                Thread.Sleep(5);
-            }
-            return true;
-        }
-
         // The editor side as 005/111 implement it: it answers the com layer and keeps what it gets.
         class EditorSide : ICustomComLayer, ICommonCustomComLayer, IFapiValueExchange
         {
@@ -87,7 +74,7 @@ namespace DataStation6.Tests
             FAPI fapi = new FAPI(editor, null, editor, "", "", editor);
             fapi.DataSources = new IVirtualDataSource[] { new StandInPort("USB Serial Port (COM4)", device) };
             Assert.Equal(MELTAZA.Galmevia.MelriRex.OBComModul.ErrorCode.NO_ERROR, fapi.Connect());
-            Assert.True(PumpUntil(() => fapi.ConnState_Connected, 10000));
+            Assert.True(DeviceCommunicationTests.PumpUntil(() => fapi.ConnState_Connected, 10000));
             return fapi;
         }
 
@@ -113,7 +100,7 @@ namespace DataStation6.Tests
                     if (step == (int)eKindOfCmdStack.eStackBaseDataRead) fapi.CmdStack_ReadAll(true);
                 };
                 fapi.CmdStack_BaseDateRead(false);
-                Assert.True(PumpUntil(() => steps.Count == 2, 10000));
+                Assert.True(DeviceCommunicationTests.PumpUntil(() => steps.Count == 2, 10000));
                 Assert.True(fapi.DownloadOfAllSettingsComplete);
                 Assert.Equal((int)eKindOfCmdStack.eStackTMEMread, steps[1]);
                 Assert.Equal(eDeviceInfo.HAND_LEFT, fapi.DeviceInfoHAND);
@@ -126,7 +113,7 @@ namespace DataStation6.Tests
                 bool finished = false;
                 fapi.OnStackFinished += (s, e) => finished = true;
                 fapi.CmdStack_WriteProgram();
-                Assert.True(PumpUntil(() => finished, 10000));
+                Assert.True(DeviceCommunicationTests.PumpUntil(() => finished, 10000));
                 Assert.Equal(7, device.GetValue((byte)eFAPICommands.devcDeviceProgramNo, (byte)eDeviceCode.devcHand));
                 Assert.Equal(400, device.GetValue((byte)eFAPICommands.devcChannelBoosting, (byte)eChannel.CH2));
                 Assert.Equal(12, device.GetValue((byte)eFAPICommands.devcEventLevel, (byte)eChannel.CH2));
@@ -155,15 +142,15 @@ namespace DataStation6.Tests
                 fapi.OnNextStack += (s, step) => next = step;
 
                 fapi.CmdStack_BaseDateRead(false);
-                Assert.True(PumpUntil(() => finished.Count == 1, 10000));
+                Assert.True(DeviceCommunicationTests.PumpUntil(() => finished.Count == 1, 10000));
                 Assert.Equal(new[] { 33, 66, 100 }, progress);
                 Assert.Equal((int)eKindOfCmdStack.eStackBaseDataRead, finished[0].m_nKindOfCmdStack);
                 Assert.Equal(3, finished[0].m_nCmdsSucceeded);
-                Assert.True(PumpUntil(() => next == (int)eKindOfCmdStack.eStackBaseDataRead, 2000));
+                Assert.True(DeviceCommunicationTests.PumpUntil(() => next == (int)eKindOfCmdStack.eStackBaseDataRead, 2000));
 
                 // program no, boost and event level of both channels go; the refused grip force ends the stack
                 fapi.CmdStack_WriteProgram();
-                Assert.True(PumpUntil(() => finished.Count == 2, 10000));
+                Assert.True(DeviceCommunicationTests.PumpUntil(() => finished.Count == 2, 10000));
                 Assert.Equal(7, finished[1].m_nCmdCount);
                 Assert.Equal(5, finished[1].m_nCmdsSucceeded);
                 Assert.False(fapi.StackProcessing);
@@ -191,14 +178,14 @@ namespace DataStation6.Tests
                 fapi.OnStackFinished += (s, e) => { threads.Add(Thread.CurrentThread.ManagedThreadId); finished = true; return true; };
                 editor.StackProcessing = () => fapi.StackProcessing;
                 fapi.MaxGripForceSet(eDeviceCode.devcHand, 640);
-                Assert.True(PumpUntil(() => finished, 10000));
+                Assert.True(DeviceCommunicationTests.PumpUntil(() => finished, 10000));
                 Assert.Equal(new[] { Thread.CurrentThread.ManagedThreadId, Thread.CurrentThread.ManagedThreadId }, threads);
                 Assert.Equal(640, device.GetValue((byte)eFAPICommands.devcMaxGripForce, (byte)eDeviceCode.devcHand));
 
                 // a single command is acknowledged outside any stack (phsEdBASE then marks the program changed), a stack's are not
                 finished = false;
                 fapi.CmdStack_HandProgramSet();
-                Assert.True(PumpUntil(() => finished, 10000));
+                Assert.True(DeviceCommunicationTests.PumpUntil(() => finished, 10000));
                 Assert.Equal(new[] { (int)eFAPICommands.devcMaxGripForce + " False", (int)eFAPICommands.devcDeviceProgramNo + " True" }, editor.Feedbacks);
             }
             finally
@@ -219,7 +206,7 @@ namespace DataStation6.Tests
                 int done = 0;
                 fapi.OnStackFinished += (s, e) => { done++; return true; };
                 fapi.CmdStack_TMEMwrite(new byte[] { 1, 2 }, false);
-                Assert.True(PumpUntil(() => done == 1, 10000));
+                Assert.True(DeviceCommunicationTests.PumpUntil(() => done == 1, 10000));
                 byte[] tmem = device.Tmem;
                 // only sections 1 and 2 are written; the content is padded with 0
                 Assert.All(tmem.Take(64), b => Assert.Equal(0, b));
@@ -229,7 +216,7 @@ namespace DataStation6.Tests
                 Assert.All(tmem.Skip(192), b => Assert.Equal(0, b));
 
                 fapi.CmdStack_TMEMread();
-                Assert.True(PumpUntil(() => done == 2, 10000));
+                Assert.True(DeviceCommunicationTests.PumpUntil(() => done == 2, 10000));
                 Assert.Equal(4, editor.Tmem.Count);
                 Assert.Equal(tmem.Skip(128).Take(64), editor.Tmem[2]);
             }
@@ -250,7 +237,7 @@ namespace DataStation6.Tests
                 bool restarted = false, pausedDuringStack = false;
                 fapi.OnDumpRestart += s => { pausedDuringStack = !fapi.Dumping; restarted = true; fapi.DumpStart(0); };
                 fapi.DumpStart(0);
-                Assert.True(PumpUntil(() => { lock (editor.Dumps) return editor.Dumps.Count > 0; }, 10000));
+                Assert.True(DeviceCommunicationTests.PumpUntil(() => { lock (editor.Dumps) return editor.Dumps.Count > 0; }, 10000));
                 DumpValues values;
                 lock (editor.Dumps) values = editor.Dumps[0];
                 Assert.Equal(600, values["EMG1"].m_nValue);
@@ -259,7 +246,7 @@ namespace DataStation6.Tests
                 Assert.Equal(600, FAPI.MergeBytes(fapi.DPATbuffer[1], fapi.DPATbuffer[2]));
 
                 fapi.BoostSet(eChannel.CH1, 123);
-                Assert.True(PumpUntil(() => restarted, 10000));
+                Assert.True(DeviceCommunicationTests.PumpUntil(() => restarted, 10000));
                 Assert.True(pausedDuringStack);
                 Assert.Equal(123, device.GetValue((byte)eFAPICommands.devcChannelBoosting, (byte)eChannel.CH1));
                 Assert.True(fapi.Dumping);
