@@ -516,7 +516,7 @@ namespace MELTAZA.ELNOREN.Tools
             action.Response.Result = ItemInNavigation((Guid)action.GetActionDataValue("ItemGuid", Guid.Empty), select, activateHome) ? ActionResult.Success : ActionResult.Failed;
         }
 
-        private bool ItemInNavigation(Guid itemGuid, bool select, bool activateHome)
+        internal bool ItemInNavigation(Guid itemGuid, bool select, bool activateHome)
         {
             if (itemGuid == Guid.Empty || HomeDocumentEditorPlugin == null)
                 return false;

@@ -258,13 +258,7 @@ namespace MELTAZA.ELNOREN.Forms.WPF
             if (searchWindow == null)
             {
                 searchWindow = new SearchWindow { FrameworkManager = FrameworkManager, LanguageOB = FrameworkManager.Language, DataLayer = FrameworkManager.DataLayer, Owner = Window.GetWindow(this) };
-                searchWindow.RequestSelectItemInNavigation += (s, e) =>
-                {
-                    IDSPluginAction select = new DSPluginAction("RequestSelectItemInNavigation");
-                    select.SetActionDataValue("ItemGuid", e.ItemGuid);
-                    FrameworkManager.HandleActionOccurred(select);
-                    e.Success = select.Response.Result == ActionResult.Success;
-                };
+                searchWindow.RequestSelectItemInNavigation += (s, e) => e.Success = FrameworkManager.ItemInNavigation(e.ItemGuid, true, true);
                 searchWindow.ShowNotesList += FrameworkManager.pluginManager_ShowNotesList;
                 searchWindow.Closed += (s, e) => searchWindow = null;
                 searchWindow.Initialise();
