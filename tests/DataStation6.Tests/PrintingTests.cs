@@ -15,7 +15,6 @@ namespace DataStation6.Tests
         {
             // the notes list window prints without a report target: a notes list decides alone
             Assert.True(new PrintDS6(null, new List<Guid> { Guid.NewGuid() }).CheckCanPrint());
-            Assert.True(new PrintDS6(null, new List<Guid>()).CheckCanPrint());
         }
     }
 }

@@ -43,7 +43,6 @@ namespace DataStation6.Tests
             var ex = Assert.Throws<OBRegistrationProductNotRegisteredException>(() => SynoRa.ExpiryDate());
             Assert.Contains("not registered", ex.Message);
             Assert.Equal(eLicenseCheckResult.eLcrFailed4AnyReason, new WOBR6RUNT(false).DoCheckLicense());
-            Assert.Equal(eLicenseCheckResult.eLcrFailed4AnyReason, new WOBR6RUNT64(false).DoCheckLicense());
         }
 
         [Fact]

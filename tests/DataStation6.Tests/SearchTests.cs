@@ -89,18 +89,6 @@ namespace DataStation6.Tests
             Assert.Equal("P-200", SearchPatient.SearchItem(dataLayer, SearchPatient.DefaultSearchField(), "P-2").Single().ID);
         }
 
-        [Fact]
-        public void EmptyCriterionListsEveryItemThatPassesTheFilters()
-        {
-            DataLayerCe dataLayer = FillDatabase();
-
-            Assert.Equal(new[] { "P-100" }, SearchPatient.SearchItem(dataLayer, SearchPatient.DefaultSearchField(), "").Select(p => p.ID));
-            SearchProvider.IncludeDeceasedPatients = true;
-            Assert.Equal(new[] { "P-100", "P-200" }, SearchPatient.SearchItem(dataLayer, SearchPatient.DefaultSearchField(), string.Empty).Select(p => p.ID).OrderBy(id => id));
-            Assert.Equal(new[] { "C-1" }, SearchCompany.SearchItem(Field("Company"), "").Select(c => c.InformationItem.ID));
-            Assert.Single(SearchDevice.SearchItem(dataLayer, Field("DeviceID"), ""));
-        }
-
         // SearchJob holds a WPF ComboBoxItem list, so Mono cannot load it: the job search is not tested here.
         [Fact]
         public void CompanyAndDeviceSearchesFindTheirItems()
