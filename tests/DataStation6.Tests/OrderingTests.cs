@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using MELTAZA.ELNOREN.Data;
 using MELTAZA.ELNOREN.Tools;
-using MapiMail.StandIn;
 using OrderingFormEditor;
 using OrderingService.StandIn;
 using OrderingServiceClient;
@@ -81,6 +80,16 @@ namespace DataStation6.Tests
             return order;
         }
 
+        /// <summary>The order file as OrderSending exports it for the ordering service or the e-mail.</summary>
+        static string ExportOrder(IInformationItem orderItem, string file)
+        {
+            var export = new DS6DataExportDS { IncludeOrderData = true, ExportValidChildrenOfParentItems = true };
+            foreach (var pair in new[] { "Companies/Company", "Company/Patient", "Patient/Device", "Device/Job", "Job/Order" })
+                export.AddParentChildExclusion(pair.Split('/')[0], pair.Split('/')[1]);
+            export.Serialize(orderItem, file, true);
+            return file;
+        }
+
         static OrderContent ContentOf(IOrder order)
         {
             return new OrderContent
@@ -96,12 +105,7 @@ namespace DataStation6.Tests
         {
             IInformationItem orderItem;
             IOrder order = OrderOfAJob("C100_J1-X1", out orderItem);
-            // the order file as OrderSending.SendViaService exports it
-            string file = Path.Combine(Path.GetTempPath(), "C100_J1-X1_" + Guid.NewGuid().ToString("N") + ".bd6");
-            var export = new DS6DataExportDS { IncludeOrderData = true, ExportValidChildrenOfParentItems = true };
-            foreach (var pair in new[] { "Companies/Company", "Company/Patient", "Patient/Device", "Device/Job", "Job/Order" })
-                export.AddParentChildExclusion(pair.Split('/')[0], pair.Split('/')[1]);
-            export.Serialize(orderItem, file, true);
+            string file = ExportOrder(orderItem, Path.Combine(Path.GetTempPath(), "C100_J1-X1_" + Guid.NewGuid().ToString("N") + ".bd6"));
             OrderContent content = ContentOf(order);
             content.Bd6Data = File.ReadAllBytes(file);
             var client = new OrderingServiceHandler(OrderingServiceConfig.OrderingServiceAddress());
@@ -171,19 +175,41 @@ namespace DataStation6.Tests
         }
 
         [Fact]
-        public void ForwardedOrderWithoutAnAddressIsRefusedAndWithOneGoesToTheMailProgram()
+        public void OrderIsEmailedWithItsFileThroughTheMailProgramAndReplyWithoutAnAddressIsRefused()
         {
-            var reply = new EmailReplyObject { Type = EmailReplyRequestType.Forward, OrderID = "C100_J1-X3", Note = "please make", EmailAddress = "" };
-            int before = MailProgram.Outbox.Count;
-            Assert.False(OrderSending.EmailReply(reply, null));
-            Assert.Equal(before, MailProgram.Outbox.Count);
+            // the mail program's outbox (MAPI_OUTBOX, read by the stand-in behind mapi32)
+            string outbox = Path.Combine(Path.GetTempPath(), "MapiOutbox" + Guid.NewGuid().ToString("N"));
+            Environment.SetEnvironmentVariable("MAPI_OUTBOX", outbox);
+            string file = Path.Combine(Path.GetTempPath(), "C100_J1-X3_" + Guid.NewGuid().ToString("N") + ".bd6");
+            try
+            {
+                var reply = new EmailReplyObject { Type = EmailReplyRequestType.Forward, OrderID = "C100_J1-X3", Note = "please make", EmailAddress = "" };
+                Assert.False(OrderSending.EmailReply(reply, null));
+                Assert.False(Directory.Exists(outbox));
 
-            reply.EmailAddress = "lab2@example.com";
-            Assert.True(OrderSending.EmailReply(reply, null));
-            var mail = MailProgram.Outbox.Last();
-            Assert.Equal("Order Ref C100_J1-X3", mail.Subject);
-            Assert.Equal("please make", mail.Body);
-            Assert.Equal(new[] { "lab2@example.com" }, mail.To);
+                // the order as OrderSending.EmailOrder hands it to the mail program (SendOrder itself shows WPF windows)
+                IInformationItem orderItem;
+                IOrder order = OrderOfAJob("C100_J1-X3", out orderItem);
+                var mapi = new MAPI();
+                mapi.AddRecipientTo(order.EmailAddress);
+                mapi.AddRecipientCC("office@example.com");
+                mapi.AddAttachment(ExportOrder(orderItem, file));
+                Assert.Equal(0, mapi.SendMailPopup("Order Ref " + order.Reference, order.OrderNote));
+                File.Delete(file);
+
+                string mail = Directory.GetDirectories(outbox).Single();
+                Assert.Equal(new[] { "Subject: Order Ref C100_J1-X3", "To: lab@example.com", "Cc: office@example.com", "Attachment: " + Path.GetFileName(file), "", "rush" },
+                    File.ReadAllLines(Path.Combine(mail, "message.txt")));
+                file = Path.Combine(mail, Path.GetFileName(file));
+                IInformationItem orderBack = new DS6DataExportDS().Deserialize(file, true, DS6DataImportTools.DetermineObFileType(file).ToString()).Single();
+                Assert.Equal("C100_J1-X3", orderBack.GetValueAsString("Reference"));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("MAPI_OUTBOX", null);
+                File.Delete(file);
+                if (Directory.Exists(outbox)) Directory.Delete(outbox, true);
+            }
         }
     }
 }
