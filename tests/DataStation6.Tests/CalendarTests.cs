@@ -28,6 +28,30 @@ namespace DataStation6.Tests
         }
 
         [Fact]
+        public void InvitationReachesOutlookAndIsReadBackWithItsAnswers()
+        {
+            // the meeting request as WinAppointment builds it, through the program's Outlook wrapper
+            string id = Guid.NewGuid().ToString("N");
+            var start = new DateTime(2026, 3, 4, 10, 0, 0);
+            var invite = new MELTAZA.ELNOREN.ObOutlook.WelrozoInvite { InviteAppID = id, InviteSubject = "Fitting", InviteBody = "Patient: P7", InviteLocation = "Fitting room", InviteStart = start, InviteEnd = start.AddHours(1) };
+            invite.InviteRecipients.Add(new MELTAZA.ELNOREN.ObOutlook.WelrozoRecipient { Name = "Ann Smith", EmailAddress = "ann@example.com" });
+            var outlook = new MELTAZA.ELNOREN.ObOutlook.WelrozoOutlook();
+            outlook.Initialize();
+            outlook.CreateMeetingRequest(invite);
+            Assert.Null(outlook.LookForMeetingChanges(id));
+            outlook.SendMeetingRequest();
+
+            // a window opened later reads the meeting and the answers back from Outlook
+            var later = new MELTAZA.ELNOREN.ObOutlook.WelrozoOutlook();
+            var meeting = later.LookForMeetingChanges(id);
+            Assert.Equal(new object[] { "Fitting", "Fitting room", start, start.AddHours(1) }, new object[] { meeting.InviteSubject, meeting.InviteLocation, meeting.InviteStart, meeting.InviteEnd });
+            var status = new MELTAZA.ELNOREN.ObOutlook.WelrozoInviteStatus { WelrozoAppID = id };
+            later.CheckInviteStatus(status);
+            var answer = status.InviteRecipients.Single();
+            Assert.Equal(new[] { "Ann Smith", "ann@example.com", "None" }, new[] { answer.Name, answer.EmailAddress, answer.UserResponse });
+        }
+
+        [Fact]
         public void CalManagerLoadsSavedAppointmentsAndRooms()
         {
             InformationManager im;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Outlook = Microsoft.Office.Interop.Outlook;
 
 namespace MELTAZA.ELNOREN.ObOutlook
 {
@@ -77,32 +78,51 @@ namespace MELTAZA.ELNOREN.ObOutlook
     /// <summary>
     /// Meeting requests through Outlook. CreateMeetingRequest prepares the request of one
     /// appointment (replacing an earlier one with the same id), SendMeetingRequest sends it.
+    /// The appointment's id is kept on the Outlook meeting as the user property WelrozoAppID.
     /// </summary>
     public class WelrozoOutlook : IWelrozoOutlook
     {
-        private Outlook.StandIn.Application outlook;
-        private Outlook.StandIn.MeetingItem pending;
+        private const string AppIdProperty = "WelrozoAppID";
+
+        private static readonly Dictionary<Outlook.OlResponseStatus, string> responses = new Dictionary<Outlook.OlResponseStatus, string>
+        {
+            { Outlook.OlResponseStatus.olResponseAccepted, "Accepted" },
+            { Outlook.OlResponseStatus.olResponseTentative, "Tentative" },
+            { Outlook.OlResponseStatus.olResponseDeclined, "Declined" },
+            { Outlook.OlResponseStatus.olResponseOrganized, "Organizer" },
+            { Outlook.OlResponseStatus.olResponseNone, "None" },
+            { Outlook.OlResponseStatus.olResponseNotResponded, "NotResponded" }
+        };
+
+        private Outlook.Application outlook;
+        private Outlook.AppointmentItem pending;
 
         public void Initialize()
         {
             if (outlook == null)
-                outlook = new Outlook.StandIn.Application();
+                outlook = new Outlook.Application();
         }
 
         public void CreateMeetingRequest(IObInviteData invite)
         {
             Initialize();
-            Outlook.StandIn.MeetingItem meeting = outlook.FindMeeting(invite.InviteAppID) ?? new Outlook.StandIn.MeetingItem();
-            meeting.Tag = invite.InviteAppID;
+            Outlook.AppointmentItem meeting = FindMeeting(invite.InviteAppID);
+            if (meeting == null)
+            {
+                meeting = (Outlook.AppointmentItem)outlook.CreateItem(Outlook.OlItemType.olAppointmentItem);
+                meeting.MeetingStatus = Outlook.OlMeetingStatus.olMeeting;
+                meeting.UserProperties.Add(AppIdProperty, Outlook.OlUserPropertyType.olText).Value = invite.InviteAppID;
+            }
             meeting.Subject = invite.InviteSubject;
             meeting.Body = invite.InviteBody;
             meeting.Location = invite.InviteLocation;
             meeting.Start = invite.InviteStart;
             meeting.End = invite.InviteEnd;
-            meeting.Recipients.Clear();
+            while (meeting.Recipients.Count > 0)
+                meeting.Recipients.Remove(1);
             foreach (IInviteRecipient recipient in invite.InviteRecipients)
             {
-                meeting.Recipients.Add(new Outlook.StandIn.Recipient { Name = recipient.Name, Address = recipient.EmailAddress, MeetingResponseStatus = "NotResponded" });
+                meeting.Recipients.Add(string.IsNullOrEmpty(recipient.EmailAddress) ? recipient.Name : recipient.Name + " <" + recipient.EmailAddress + ">");
             }
             pending = meeting;
         }
@@ -111,7 +131,7 @@ namespace MELTAZA.ELNOREN.ObOutlook
         {
             if (pending != null)
             {
-                outlook.Send(pending);
+                pending.Send();
                 pending = null;
             }
         }
@@ -123,12 +143,12 @@ namespace MELTAZA.ELNOREN.ObOutlook
         public IObInviteData LookForMeetingChanges(string appointmentId)
         {
             Initialize();
-            Outlook.StandIn.MeetingItem meeting = outlook.FindMeeting(appointmentId);
+            Outlook.AppointmentItem meeting = FindMeeting(appointmentId);
             if (meeting == null)
                 return null;
             WelrozoInvite invite = new WelrozoInvite
             {
-                InviteAppID = meeting.Tag,
+                InviteAppID = appointmentId,
                 InviteSubject = meeting.Subject,
                 InviteBody = meeting.Body,
                 InviteLocation = meeting.Location,
@@ -144,7 +164,7 @@ namespace MELTAZA.ELNOREN.ObOutlook
         {
             Initialize();
             inviteStatus.InviteRecipients.Clear();
-            Outlook.StandIn.MeetingItem meeting = outlook.FindMeeting(inviteStatus.WelrozoAppID);
+            Outlook.AppointmentItem meeting = FindMeeting(inviteStatus.WelrozoAppID);
             if (meeting != null)
                 inviteStatus.InviteRecipients.AddRange(Recipients(meeting));
         }
@@ -152,16 +172,31 @@ namespace MELTAZA.ELNOREN.ObOutlook
         public void OpenOutlookMeeting(WelrozoInviteStatus inviteStatus)
         {
             Initialize();
-            Outlook.StandIn.MeetingItem meeting = outlook.FindMeeting(inviteStatus.WelrozoAppID);
+            Outlook.AppointmentItem meeting = FindMeeting(inviteStatus.WelrozoAppID);
             if (meeting != null)
-                outlook.Display(meeting);
+                meeting.Display();
         }
 
-        private static List<IInviteRecipient> Recipients(Outlook.StandIn.MeetingItem meeting)
+        /// <summary>
+        /// The meeting in Outlook's calendar that carries the appointment's id, or null.
+        /// </summary>
+        private Outlook.AppointmentItem FindMeeting(string appointmentId)
+        {
+            foreach (object item in outlook.Session.GetDefaultFolder(Outlook.OlDefaultFolders.olFolderCalendar).Items)
+            {
+                Outlook.AppointmentItem meeting = item as Outlook.AppointmentItem;
+                Outlook.UserProperty id = meeting == null ? null : meeting.UserProperties.Find(AppIdProperty);
+                if (id != null && appointmentId == id.Value as string)
+                    return meeting;
+            }
+            return null;
+        }
+
+        private static List<IInviteRecipient> Recipients(Outlook.AppointmentItem meeting)
         {
             List<IInviteRecipient> result = new List<IInviteRecipient>();
-            foreach (Outlook.StandIn.Recipient recipient in meeting.Recipients)
-                result.Add(new WelrozoRecipient { Name = recipient.Name, EmailAddress = recipient.Address, UserResponse = recipient.MeetingResponseStatus });
+            foreach (Outlook.Recipient recipient in meeting.Recipients)
+                result.Add(new WelrozoRecipient { Name = recipient.Name, EmailAddress = recipient.Address, UserResponse = responses[recipient.MeetingResponseStatus] });
             return result;
         }
     }
@@ -196,7 +231,11 @@ namespace MELTAZA.ELNOREN.ObOutlook
                 ErrorMessage = "No address";
                 return false;
             }
-            new Outlook.StandIn.Application().Send(new Outlook.StandIn.MailItem { To = ToAddress, Subject = EmailSubject, Body = EmailBody });
+            Outlook.MailItem mail = (Outlook.MailItem)new Outlook.Application().CreateItem(Outlook.OlItemType.olMailItem);
+            mail.To = ToAddress;
+            mail.Subject = EmailSubject;
+            mail.Body = EmailBody;
+            mail.Send();
             return true;
         }
     }
