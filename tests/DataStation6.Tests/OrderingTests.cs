@@ -187,14 +187,14 @@ namespace DataStation6.Tests
                 Assert.False(OrderSending.EmailReply(reply, null));
                 Assert.False(Directory.Exists(outbox));
 
-                // the order as OrderSending.EmailOrder hands it to the mail program (SendOrder itself shows WPF windows)
+                // SendOrder's MAPI step, EmailOrder, hands the exported file to the mail program (SendOrder itself shows WPF windows)
                 IInformationItem orderItem;
                 IOrder order = OrderOfAJob("C100_J1-X3", out orderItem);
-                var mapi = new MAPI();
-                mapi.AddRecipientTo(order.EmailAddress);
-                mapi.AddRecipientCC("office@example.com");
-                mapi.AddAttachment(ExportOrder(orderItem, file));
-                Assert.Equal(0, mapi.SendMailPopup("Order Ref " + order.Reference, order.OrderNote));
+                order.ContactPersonFirstName = "Tom";
+                order.CCEmailAddress = "office@example.com";
+                ExportOrder(orderItem, file);
+                var emailOrder = typeof(OrderSending).GetMethod("EmailOrder", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+                Assert.True((bool)emailOrder.Invoke(new OrderSending(null), new object[] { order, Path.GetDirectoryName(file), Path.GetFileName(file) }));
                 File.Delete(file);
 
                 string mail = Directory.GetDirectories(outbox).Single();
