@@ -254,7 +254,7 @@ namespace MELTAZA.ELNOREN.Tools
                     break;
 
                 case "RequestViewCalendar":
-                    MELTAZA.ELNOREN.Forms.WPF.CalendarWindow calendarWindow = new MELTAZA.ELNOREN.Forms.WPF.CalendarWindow { FrameworkManager = this, Owner = MainWindow };
+                    MELTAZA.ELNOREN.Forms.WPF.CalendarWindow calendarWindow = new MELTAZA.ELNOREN.Forms.WPF.CalendarWindow { FrameworkManager = this, Owner = MainWindow, Translations = Translations };
                     calendarWindow.Initialise();
                     calendarWindow.Show();
                     break;
