@@ -1,11 +1,13 @@
 // Stand-in for the MindFusion.Scheduling.Wpf Calendar view (no package registry serves it): a plain
 // WPF control with the members the calendar parts (010 CalAppointmentPresenter, 015 CalUICtrl) use.
-// It lists the items of the shown range, raises the item events for clicks and keys, and checks
-// reminders on a timer; the drawing of the vendor's day, week, month and resource views is left out.
+// It lists the days of the shown range, each followed by its items, selects a clicked day, raises the
+// item and date events for clicks and keys, and checks reminders on a timer; the drawing of the
+// vendor's day, week, month and resource views is left out.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Globalization;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -58,6 +60,7 @@ namespace MindFusion.Scheduling.Wpf
             AllowInplaceCreate = true;
             AllowInplaceEdit = true;
             RemindersCheckInterval = TimeSpan.FromMinutes(1);
+            list.ItemStringFormat = "D";
             list.SelectionChanged += List_SelectionChanged;
             list.PreviewMouseLeftButtonDown += List_MouseDown;
             list.KeyDown += List_KeyDown;
@@ -73,7 +76,6 @@ namespace MindFusion.Scheduling.Wpf
         public event EventHandler<ItemConfirmEventArgs> ItemCreating;
         public event EventHandler<ItemEventArgs> ItemCreated;
         public event EventHandler<ItemEventArgs> ItemDeleted;
-        public event EventHandler<ItemConfirmEventArgs> ItemDeleting;
         public event EventHandler<ItemModifyConfirmEventArgs> ItemModifying;
         public event EventHandler<ItemModifiedEventArgs> ItemModified;
         public event EventHandler ItemSelectionComplete;
@@ -176,13 +178,20 @@ namespace MindFusion.Scheduling.Wpf
             return arrangeBounds;
         }
 
+        /// <summary>Lists each shown day (a DateTime row) followed by the items that start on it.</summary>
         void Refresh()
         {
             DateTime from, to;
             GetVisibleRange(out from, out to);
             List<Item> items = new List<Item>(Schedule.GetAllItems(from, to));
             items.Sort((a, b) => a.StartTime.CompareTo(b.StartTime));
-            list.ItemsSource = items;
+            List<object> rows = new List<object>();
+            for (DateTime day = from; day < to; day = day.AddDays(1))
+            {
+                rows.Add(day);
+                rows.AddRange(items.FindAll(i => i.StartTime.Date == day || (day == from && i.StartTime < from)));
+            }
+            list.ItemsSource = rows;
         }
 
         void Items_Changed(object sender, ItemEventArgs e)
@@ -200,72 +209,41 @@ namespace MindFusion.Scheduling.Wpf
         void List_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             ItemSelection.Clear();
-            foreach (Item item in list.SelectedItems) ItemSelection.Add(item);
+            foreach (Item item in list.SelectedItems.OfType<Item>()) ItemSelection.Add(item);
             if (ItemSelectionComplete != null) ItemSelectionComplete(this, EventArgs.Empty);
         }
 
+        /// <summary>A click on an item raises ItemClick; a click on a day selects the day, as a click on
+        /// a cell of the vendor's views selects the cell, and raises DateClick.</summary>
         void List_MouseDown(object sender, MouseButtonEventArgs e)
         {
             clicks = e.ClickCount;
             FrameworkElement source = e.OriginalSource as FrameworkElement;
-            Item item = source != null ? source.DataContext as Item : null;
-            if (item != null)
+            object row = source != null ? source.DataContext : null;
+            Selection.Reset();
+            if (row is Item)
             {
-                if (ItemClick != null) ItemClick(this, new ItemMouseEventArgs(item, clicks, e.LeftButton));
+                if (ItemClick != null) ItemClick(this, new ItemMouseEventArgs((Item)row, clicks, e.LeftButton));
             }
-            else if (DateClick != null)
+            else if (row is DateTime)
             {
-                DateClick(this, new ResourceDateEventArgs(Date, null, clicks, e.LeftButton));
+                Selection.Ranges.Add((DateTime)row);
+                if (DateClick != null) DateClick(this, new ResourceDateEventArgs((DateTime)row, null, clicks, e.LeftButton));
             }
         }
 
-        /// <summary>Delete removes the selected items after ItemDeleting allows it.</summary>
+        /// <summary>Delete removes the selected items.</summary>
         void List_KeyDown(object sender, KeyEventArgs e)
         {
             if (e.Key != Key.Delete) return;
             foreach (Item item in new List<Item>(ItemSelection))
             {
-                ItemConfirmEventArgs confirm = new ItemConfirmEventArgs(item);
-                if (ItemDeleting != null) ItemDeleting(this, confirm);
-                if (!confirm.Confirm) continue;
                 Item master = item.Recurrence != null ? item.Recurrence.Master : item;
                 if (item.RecurrenceState == RecurrenceState.Occurrence) item.Recurrence.MarkException(item, true);
                 else Schedule.Items.Remove(master);
                 if (ItemDeleted != null) ItemDeleted(this, new ItemEventArgs(item));
             }
             Refresh();
-        }
-
-        /// <summary>Creates an item of InteractiveItemType in the given time, as a drag in the view
-        /// would, and raises ItemCreating and ItemCreated.</summary>
-        public Item CreateItem(DateTime start, DateTime end)
-        {
-            Item item = (Item)Activator.CreateInstance(InteractiveItemType ?? typeof(Appointment));
-            item.StartTime = start;
-            item.EndTime = end;
-            ItemConfirmEventArgs confirm = new ItemConfirmEventArgs(item);
-            if (ItemCreating != null) ItemCreating(this, confirm);
-            if (!confirm.Confirm) return null;
-            Schedule.Items.Add(item);
-            if (ItemCreated != null) ItemCreated(this, new ItemEventArgs(item));
-            return item;
-        }
-
-        /// <summary>Moves an item, as a drag in the view would, and raises ItemModifying and
-        /// ItemModified.</summary>
-        public bool MoveItem(Item item, DateTime newStart)
-        {
-            ItemModifyConfirmEventArgs confirm = new ItemModifyConfirmEventArgs(item, newStart, newStart + item.Duration);
-            if (ItemModifying != null) ItemModifying(this, confirm);
-            if (!confirm.Confirm) return false;
-            DateTime oldStart = item.StartTime, oldEnd = item.EndTime;
-            TimeSpan duration = item.Duration;
-            item.StartTime = newStart;
-            item.EndTime = newStart + duration;
-            if (item.RecurrenceState == RecurrenceState.Occurrence) item.Recurrence.MarkException(item, false);
-            if (ItemModified != null) ItemModified(this, new ItemModifiedEventArgs(item, oldStart, oldEnd));
-            Refresh();
-            return true;
         }
     }
 
