@@ -139,6 +139,12 @@ namespace MindFusion.Scheduling
             endTime = end;
         }
 
+        internal void SetTexts(string header, string description)
+        {
+            headerText = header;
+            descriptionText = description;
+        }
+
         /// <summary>True when the item lies in the range: it starts no later than the range ends and
         /// ends after the range starts.</summary>
         public bool Intersects(DateTime from, DateTime to)

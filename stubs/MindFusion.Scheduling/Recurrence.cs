@@ -188,11 +188,7 @@ namespace MindFusion.Scheduling
                 }
                 else if (!occurrences.TryGetValue(start, out item))
                 {
-                    item = (Item)Activator.CreateInstance(Master.GetType());
-                    item.CopyFrom(Master, true);
-                    item.occurrenceOf = this;
-                    item.occurrenceDate = start;
-                    item.SetTimes(start, start + duration);
+                    item = NewOccurrence(start, start, start + duration);
                     occurrences[start] = item;
                 }
                 if (item.Intersects(from, to)) result.Add(item);
@@ -200,6 +196,20 @@ namespace MindFusion.Scheduling
             return result;
         }
 
+        /// <summary>An occurrence of the series at the given date: a copy of the master with the given
+        /// times.</summary>
+        Item NewOccurrence(DateTime date, DateTime start, DateTime end)
+        {
+            Item item = (Item)Activator.CreateInstance(Master.GetType());
+            item.CopyFrom(Master, true);
+            item.occurrenceOf = this;
+            item.occurrenceDate = date;
+            item.SetTimes(start, end);
+            return item;
+        }
+
+        /// <summary>Writes the pattern, the dates of the deleted occurrences and, for each changed
+        /// occurrence, its date with its times and texts.</summary>
         public void SaveTo(XmlElement element, XmlSerializationContext context)
         {
             context.WriteInt("pattern", (int)Pattern, element);
@@ -212,10 +222,20 @@ namespace MindFusion.Scheduling
             context.WriteDateTime("endDate", EndDate, element);
             foreach (RecurrenceException exception in exceptions)
             {
-                if (!exception.IsDeleted) continue;
-                XmlElement deleted = element.OwnerDocument.CreateElement("deleted");
-                deleted.InnerText = XmlConvert.ToString(exception.Date, XmlDateTimeSerializationMode.RoundtripKind);
-                element.AppendChild(deleted);
+                if (exception.IsDeleted)
+                {
+                    XmlElement deleted = element.OwnerDocument.CreateElement("deleted");
+                    deleted.InnerText = XmlConvert.ToString(exception.Date, XmlDateTimeSerializationMode.RoundtripKind);
+                    element.AppendChild(deleted);
+                    continue;
+                }
+                XmlElement changed = element.OwnerDocument.CreateElement("changed");
+                context.WriteDateTime("date", exception.Date, changed);
+                context.WriteDateTime("startTime", exception.Item.StartTime, changed);
+                context.WriteDateTime("endTime", exception.Item.EndTime, changed);
+                context.WriteString("headerText", exception.Item.HeaderText, changed);
+                context.WriteString("descriptionText", exception.Item.DescriptionText, changed);
+                element.AppendChild(changed);
             }
         }
 
@@ -235,6 +255,14 @@ namespace MindFusion.Scheduling
             {
                 DateTime date = XmlConvert.ToDateTime(node.InnerText, XmlDateTimeSerializationMode.RoundtripKind);
                 exceptions.Add(new RecurrenceException { Date = date, IsDeleted = true });
+            }
+            foreach (XmlElement node in element.SelectNodes("changed"))
+            {
+                DateTime date = context.ReadDateTime("date", node);
+                Item item = NewOccurrence(date, context.ReadDateTime("startTime", node), context.ReadDateTime("endTime", node));
+                item.SetTexts(context.ReadString("headerText", node), context.ReadString("descriptionText", node));
+                item.isException = true;
+                exceptions.Add(new RecurrenceException { Date = date, Item = item });
             }
         }
 

@@ -71,22 +71,30 @@ namespace DataStation6.Tests
         }
 
         [Fact]
-        public void StoredRecurrenceGivesTheSeriesDates()
+        public void MovedOccurrenceOfAWeeklySeriesSurvivesTheStore()
         {
-            var start = new DateTime(2026, 3, 2, 9, 0, 0); // a Monday
-            var master = new CalAppointmentBase { StartTime = start, EndTime = start.AddMinutes(45) };
+            var start = new DateTime(2026, 1, 1, 9, 30, 0); // a Thursday
+            var master = new CalAppointmentBase { HeaderText = "Fitting", StartTime = start, EndTime = start.AddMinutes(30) };
             var item = master.CalInformationItem;
-            master.Recurrence = Weekly(DaysOfWeek.Monday | DaysOfWeek.Thursday, 5);
+            master.Recurrence = Weekly(DaysOfWeek.Thursday, 5);
+            var schedule = new Schedule();
+            schedule.Items.Add(master);
+            // the occurrence of 29 Jan is moved to 30 Jan 14:00 and renamed, and kept as a changed occurrence (WinAppointment)
+            var moved = schedule.GetAllItems(new DateTime(2026, 1, 29), new DateTime(2026, 1, 30)).Single();
+            moved.StartTime = new DateTime(2026, 1, 30, 14, 0, 0);
+            moved.EndTime = moved.StartTime.AddMinutes(30);
+            moved.HeaderText = "Fitting, moved";
+            master.Recurrence.MarkException(moved, false);
             CalRecurrence.UpdateRecurrenceInformationItem(item, master.Recurrence, "RecurrenceItem");
 
-            var loaded = new CalAppointmentBase { StartTime = start, EndTime = start.AddMinutes(45) };
+            var loaded = new CalAppointmentBase { HeaderText = "Fitting", StartTime = start, EndTime = start.AddMinutes(30) };
             CalRecurrence.AppointmentRecurrence(loaded, item.GetValueAsString("RecurrenceItem"));
-            var schedule = new Schedule();
-            schedule.Items.Add(loaded);
-
-            var dates = schedule.GetAllItems(start.Date, start.Date.AddMonths(1)).Select(i => i.StartTime).ToList();
-            Assert.Equal(new[] { 2, 5, 9, 12, 16 }.Select(d => new DateTime(2026, 3, d, 9, 0, 0)), dates);
-            Assert.All(schedule.GetAllItems(start.Date, start.Date.AddMonths(1)), o => Assert.Equal(RecurrenceState.Occurrence, o.RecurrenceState));
+            var reloadedSchedule = new Schedule();
+            reloadedSchedule.Items.Add(loaded);
+            var shown = reloadedSchedule.GetAllItems(new DateTime(2026, 1, 29), new DateTime(2026, 1, 31)).Single();
+            Assert.Equal(new DateTime(2026, 1, 30, 14, 0, 0), shown.StartTime);
+            Assert.Equal("Fitting, moved", shown.HeaderText);
+            Assert.Equal(RecurrenceState.Exception, shown.RecurrenceState);
         }
     }
 }
