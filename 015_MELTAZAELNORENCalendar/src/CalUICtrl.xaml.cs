@@ -1768,24 +1768,6 @@ namespace MELTAZA.ELNOREN.Calendar
             return dialogResult;
         }
 
-        /// <summary>
-        /// Opens the room or car list (the menu item's Tag names which) to add, edit and delete them,
-        /// then asks the host to save the calendar's resource item with what was changed there.
-        /// </summary>
-        private void EditResources_Click(object sender, RoutedEventArgs e)
-        {
-            ResourceDlgs whichDialog = (ResourceDlgs)Enum.Parse(typeof(ResourceDlgs), (string)((MenuItem)sender).Tag);
-            ResourceWin resourceWin = new ResourceWin(whichDialog) { Owner = Window.GetWindow(this) };
-            resourceWin.CalendarManager = this.calMng;
-            resourceWin.ShowDialog();
-            IInformationItem siteSettings = this.calMng.InfoManager.SiteRootItem.GetItem("SiteSettings", "SiteLocalisationSettings", false);
-            IInformationItem resources = siteSettings != null ? siteSettings.GetItem("CalResources", CalTypes.CalResources.Name, false) : null;
-            if (resources != null)
-            {
-                OnRequestSave(resources, true, true);
-            }
-        }
-
         private void PatientDetails_Click(object sender, RoutedEventArgs e)
         {
             CalContactViewableItem item = this.lbPatients.SelectedItem as CalContactViewableItem;
