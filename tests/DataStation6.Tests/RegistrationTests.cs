@@ -40,8 +40,8 @@ namespace DataStation6.Tests
             var manager = Manager();
             Assert.Equal(0, manager.DefineProductId());
             Assert.Equal("", manager.LoadLicenceKey((int)DSProductID.productionID));
-            var ex = Assert.Throws<OBRegistrationProductNotRegisteredException>(() => SynoRa.ExpiryDate());
-            Assert.Contains("not registered", ex.Message);
+            // the start's expiry check (DataStationNavigation.CloseDsWhenProductionVersionHasExpired): no licence, no expiry date
+            Assert.False(SynoRa.HasExpiryDate());
             Assert.Equal(eLicenseCheckResult.eLcrFailed4AnyReason, new WOBR6RUNT(false).DoCheckLicense());
             Assert.Equal(eLicenseCheckResult.eLcrFailed4AnyReason, new WOBR6RUNT64(false).DoCheckLicense());
         }

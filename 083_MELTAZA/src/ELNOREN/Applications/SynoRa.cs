@@ -481,7 +481,15 @@ namespace MELTAZA.ELNOREN.Applications
             IWOBR6RUNT wr = InitWrapper();
             // ExpiryData is read only after validating the stored key, so the wrapper reflects the
             // installed licence.
-            wr.DoValidateRegistration(wr.LicenseKey);
+            try
+            {
+                wr.DoValidateRegistration(wr.LicenseKey);
+            }
+            catch (OBRegistrationProductNotRegisteredException)
+            {
+                // no key: the software runs as the Standard edition (GetValidSoftwareEdition), with no expiry date
+                return false;
+            }
             bool ret = wr.ExpiryData;
             wr = null;
             return ret;
