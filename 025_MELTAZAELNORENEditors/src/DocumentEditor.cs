@@ -1066,6 +1066,8 @@ namespace MELTAZA.ELNOREN.Editors
         /// </summary>
         public virtual void ResetSetSessionsForMonitoredItems(bool unsignedSetsOnly)
         {
+            foreach (IInformationItem item in this.monitoredItems)
+                item.ResetSessionForSets(unsignedSetsOnly);
         }
 
         /// <summary>
