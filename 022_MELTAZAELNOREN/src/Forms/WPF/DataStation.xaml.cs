@@ -2,6 +2,7 @@ namespace MELTAZA.ELNOREN.Forms.WPF
 {
     using System;
     using System.Diagnostics;
+    using System.Linq;
     using System.Text;
     using System.Windows;
     using RalleRex;
@@ -53,6 +54,11 @@ namespace MELTAZA.ELNOREN.Forms.WPF
         private void SingleInstance()
         {
             string[] arguments = Environment.GetCommandLineArgs();
+
+            // A restart (DataStationNavigation.Restart) begins once the instance that started it has ended.
+            foreach (string arg in arguments.Where(a => a.StartsWith("-restartAfter:")))
+                foreach (Process process in Process.GetProcesses().Where(p => p.Id.ToString() == arg.Substring("-restartAfter:".Length)))
+                    process.WaitForExit();
 
             // The count below is taken per user SID, so instances in other user sessions do not
             // count, and each user gets one window.

@@ -177,14 +177,16 @@ namespace MELTAZA.ELNOREN.Forms.WPF
         }
 
         /// <summary>
-        /// Starts the program anew once this instance has ended (a -OneInstanceOnly start would
-        /// hand its command line to a running one); with clearConnectionParams the connection
-        /// switches of the command line stay out, so the saved connection takes effect.
+        /// Starts the program anew; the new start (-restartAfter:this process's id) waits until this
+        /// instance has ended (a -OneInstanceOnly start would hand its command line to a running one);
+        /// with clearConnectionParams the connection switches of the command line stay out, so the
+        /// saved connection takes effect.
         /// </summary>
         private void Restart(bool clearConnectionParams = false)
         {
             string[] connectionSwitches = { "-connectDirectly", "-connectToOBService", "-connectToSQLCE", "-obServiceServer:", "-dbServer:", "-dbName:", "-site:", "-sqlServerCEFile:" };
-            string[] args = CommandLine.Skip(1).Where(a => !clearConnectionParams || !connectionSwitches.Any(c => a.StartsWith(c, StringComparison.OrdinalIgnoreCase))).ToArray();
+            string[] args = CommandLine.Skip(1).Where(a => !a.StartsWith("-restartAfter:") && (!clearConnectionParams || !connectionSwitches.Any(c => a.StartsWith(c, StringComparison.OrdinalIgnoreCase))))
+                .Concat(new[] { "-restartAfter:" + System.Diagnostics.Process.GetCurrentProcess().Id }).ToArray();
             Application.Current.Exit += (s, e) => System.Diagnostics.Process.Start(System.Reflection.Assembly.GetEntryAssembly().Location, string.Join(" ", args.Select(a => "\"" + a + "\"")));
             CloseDataStation();
         }
