@@ -49,11 +49,16 @@ namespace System.Data.SqlServerCe
             if (string.IsNullOrEmpty(file) || !File.Exists(file))
                 throw new SqlCeException("The database file cannot be found. Check the path to the database. [ Data Source = " + file + " ]", 25046);
             inner = SqliteEngine.OpenFile(file, false);
-            if (!SqliteEngine.PasswordMatches(inner, CeConnectionString.Get(connectionString, "password")))
+            try
+            {
+                if (!SqliteEngine.PasswordMatches(inner, CeConnectionString.Get(connectionString, "password")))
+                    throw new SqlCeException("The specified password does not match the database password. [ Data Source = " + file + " ]", 25028);
+            }
+            catch
             {
                 inner.Dispose();
                 inner = null;
-                throw new SqlCeException("The specified password does not match the database password. [ Data Source = " + file + " ]", 25028);
+                throw;
             }
         }
 

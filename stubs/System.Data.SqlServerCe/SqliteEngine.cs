@@ -79,6 +79,10 @@ namespace System.Data.SqlServerCe
                 cmd.CommandText = "SELECT value FROM __ce_meta WHERE name = 'password'";
                 object stored;
                 try { stored = cmd.ExecuteScalar(); }
+                catch (SqliteException e) when (e.SqliteErrorCode == 26) // SQLITE_NOTADB: refused, as SQL Server Compact refuses it
+                {
+                    throw new SqlCeException("The file is not a valid database file. [ Data Source = " + conn.DataSource + " ]", 25017);
+                }
                 catch (SqliteException) { return true; } // a plain SQLite file carries no password
                 return stored == null || stored is DBNull || (string)stored == Hash(password);
             }

@@ -27,29 +27,6 @@ namespace DataStation6.Tests
             return dataLayer;
         }
 
-        [Fact]
-        public void CreatedDatabaseOpensOnlyWithItsPassword()
-        {
-            string dir;
-            DataLayerCe dataLayer = NewDatabase(out dir);
-            Assert.True(dataLayer.DataAdapter.FindTable("InformationItem"));
-            Assert.Equal("dt_guid", dataLayer.DataAdapter.QueryDT("select * from DataTypes", true).Select("DataTypeName = 'System.Guid'")[0]["TableName"]);
-
-            // it holds the site the program opens a new local database with, below the Sites root item
-            InformationManager manager = InformationManager.GetNewInstance();
-            IInformationItem sites = manager.CreateNewItem(new Guid("B1A70EF4-CA53-4EF5-8D62-C67F023D7500"), "Sites", "Sites");
-            sites.PropertiesPopulated = false;
-            sites.SubItemsPopulated = false;
-            manager.AddItem(null, sites);
-            dataLayer.LoadDataOfItem(sites, 1);
-            IInformationItem site = sites.GetItem("DefaultSite", "Site", false);
-            Assert.NotNull(site.GetItem("Companies", "Companies", false));
-            dataLayer.Close();
-
-            Assert.False(new DataLayerCe(dir, "ds.sdf").CreateDB());
-            Assert.False(new DataLayerCe(dir, "ds.sdf", "another password").Open());
-        }
-
         /// <summary>
         /// A start as DSFrameworkManager.InitialiseDataLayer makes it on the Compact path: the data layer
         /// is made and tested; on success the configuration is read and the site named "DefaultSite"
@@ -78,7 +55,7 @@ namespace DataStation6.Tests
         }
 
         [Fact]
-        public void FirstStartCreatesTheDefaultDatabaseFileAndTheNextStartOpensIt()
+        public void FirstStartCreatesTheDefaultDatabaseFileThatOpensOnlyWithItsPassword()
         {
             // DetermineConnectionValues without a SqlServerCeFile setting: DSFrameworkManager.DefaultCEFilename
             // (CommonApplicationData\Sample Vendor\Database\ds.sdf; on Mono CommonApplicationData is /usr/share)
@@ -96,6 +73,10 @@ namespace DataStation6.Tests
                 Assert.True(new DataLayerCe(dbServer, dbName).CreateDB());
                 IInformationItem site = Start(dbServer, dbName, out manager);
                 Assert.NotNull(site.GetItem("Companies", "Companies", false));
+                var dataLayer = new DataLayerCe(dbServer, dbName);
+                Assert.True(dataLayer.DataAdapter.FindTable("InformationItem"));
+                Assert.Equal("dt_guid", dataLayer.DataAdapter.QueryDT("select * from DataTypes", true).Select("DataTypeName = 'System.Guid'")[0]["TableName"]);
+                dataLayer.Close();
 
                 // the first start saves the appointment root below the site (AddAppointmentRootToCurrentSite)
                 IInformationItem appointmentRoot = manager.CreateNewItem(Guid.NewGuid(), "AppointmentRootItem", "AppRootItemType");
@@ -105,11 +86,23 @@ namespace DataStation6.Tests
                 // the next start opens the same file at once and finds it there
                 IInformationItem siteAgain = Start(dbServer, dbName, out manager);
                 Assert.NotNull(siteAgain.GetItem(appointmentRoot.Guid, false));
+                Assert.False(new DataLayerCe(dbServer, dbName).CreateDB());
+                Assert.False(new DataLayerCe(dbServer, dbName, "another password").Open());
             }
             finally
             {
                 File.Delete(file);
             }
+        }
+
+        [Fact]
+        public void FileThatIsNotADatabaseGivesTheConnectionError()
+        {
+            // SQL Server Compact refuses to open it: TestDataLayerConnection fails and no site is loaded
+            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "ds6-" + Guid.NewGuid().ToString("N"))).FullName;
+            File.WriteAllText(Path.Combine(dir, "ds.sdf"), "Company;Patient;Device" + Environment.NewLine);
+            InformationManager manager;
+            Assert.Null(Start(dir, "ds.sdf", out manager));
         }
 
         [Fact]
