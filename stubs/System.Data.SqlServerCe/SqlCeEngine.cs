@@ -3,8 +3,6 @@ namespace System.Data.SqlServerCe
 {
     public sealed class SqlCeEngine : IDisposable
     {
-        public SqlCeEngine() { }
-
         public SqlCeEngine(string connectionString) { LocalConnectionString = connectionString; }
 
         public string LocalConnectionString { get; set; }

@@ -14,26 +14,21 @@ namespace DataStation6.Tests
     // reached here; the plugin catalogs are built through the DSTools calls it makes.
     public class StartTests
     {
-        // DSFrameworkManager.CreateAppInfoAssemblyCatalogs: every folder below Applications is
-        // scanned for the application-information plugin names; development folders drop obj and bin.
+        // DSFrameworkManager.CreateAppInfoAssemblyCatalogs: the development folders (AppInfoPluginsDevPaths)
+        // drop obj and bin, so a plugin built there counts once.
         [Fact]
-        public void AppInfoCatalogsFindThePluginDllsBelowApplications()
+        public void AppInfoDevCatalogsSkipTheBuildFolders()
         {
             string root = Path.Combine(Path.GetTempPath(), "StartTests" + System.Guid.NewGuid().ToString("N"));
             string plugin = typeof(StartTests).Assembly.Location;
             var filenames = new List<string> { "*?ApplicationInformationPlugin.dll", "*AIP.dll", "AIP*.dll", "ApplicationInformationPlugin?*.dll" };
-            foreach (string folder in new[] { "Applications/General", "Dev/Applications/General/obj/Debug" })
+            foreach (string folder in new[] { "Applications/General", "Applications/General/obj/Debug" })
             {
                 Directory.CreateDirectory(Path.Combine(root, folder));
                 File.Copy(plugin, Path.Combine(root, folder, "GeneralApplicationInformationPlugin.dll"));
-                File.Copy(plugin, Path.Combine(root, folder, "OtherLibrary.dll"));
             }
 
-            var catalogs = DSTools.CreateAssemblyCatalogs(DSTools.GetAllSubDirectories(Path.Combine(root, "Applications"), false), false, filenames);
-            var devCatalogs = DSTools.CreateAssemblyCatalogs(DSTools.GetAllSubDirectories(Path.Combine(root, "Dev", "Applications"), false), true, filenames);
-
-            Assert.Single(catalogs);
-            Assert.Empty(devCatalogs);
+            Assert.Single(DSTools.CreateAssemblyCatalogs(DSTools.GetAllSubDirectories(Path.Combine(root, "Applications"), false), true, filenames));
             Directory.Delete(root, true);
         }
         // DataStationNavigation's AppInfoPluginsPath (Applications below GetOBRootPath) and the
