@@ -222,9 +222,8 @@ namespace MELTAZA.ELNOREN.Editors
             _oTT.Dispose();
             if (m_nTabCode == 1)
             {
-                // frmDummy is created in OnLoad. This line assumes tab 1 has been loaded before it
-                // is disposed.
-                frmDummy.ShutdownMessage -= dummyShutdownEventHandler;
+                // frmDummy is created in OnLoad; a tab 1 refused before it was loaded (its licence) has none.
+                if (frmDummy != null) frmDummy.ShutdownMessage -= dummyShutdownEventHandler;
                 frmDummy = null;
                 _oAdjCtrls = null;
                 _oPHScom.OnStackProceeding -= _oPHScom_OnStackProceeding;
