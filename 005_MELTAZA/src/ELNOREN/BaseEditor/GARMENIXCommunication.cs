@@ -11,7 +11,8 @@ namespace MELTAZA.ELNOREN.BaseEditor
     /// The GARMENIX hand's protocol on the FAPI com layer: once connected it reads the base data
     /// (hand side, calibration, battery), then the registers before a dump (the default program) and,
     /// on the editor's DeviceInfoGet, the program of the hand into Buffer (program number, state
-    /// transition matrix, output matrix, feedback sounds) and the four TMEM blocks. Single values
+    /// transition matrix, output matrix, feedback sounds), its speed, boost, thresholds, timers and
+    /// co-contraction levels into the editor, and the four TMEM blocks. Single values
     /// (timers, speed, boost, thresholds, state, trigger inputs, manual moves) go out as FAPI value
     /// sets; the matrices and TMEM blocks as FAPI blocks; the error records are read with 'e' index
     /// (answer 'e' index and a 33-byte record).
@@ -121,6 +122,17 @@ namespace MELTAZA.ELNOREN.BaseEditor
         public void DeviceInfoGet(eDeviceCode eDevc)
         {
             StackAddValueGet(eFAPICommands.devcDeviceProgramNo, (byte)eDevc, (nErr, unValue) => _oBuffer.unDeviceProgrNr = unValue);
+            StackAddValueGet(eFAPICommands.DirectGripSingleActivationGet, (byte)eDevc, (nErr, unValue) => _oEditor.OnValRec_MaxSpeed(nErr, eDevc, unValue));
+            StackAddValueGet(eFAPICommands.NeutralPosTimerGet, (byte)eDevc, (nErr, unValue) => _oEditor.OnValRec_NeutralPosTimer(nErr, eDevc, unValue));
+            StackAddValueGet(eFAPICommands.LongOpenTimerGet, (byte)eDevc, (nErr, unValue) => _oEditor.OnValRec_LongOpenTimer(nErr, eDevc, unValue));
+            StackAddValueGet(eFAPICommands.SwitchbackTimerGet, (byte)eDevc, (nErr, unValue) => _oEditor.OnValRec_SwitchbackTimer(nErr, eDevc, unValue));
+            foreach (eChannel eCh in new[] { eChannel.CH1, eChannel.CH2 })
+            {
+                StackAddValueGet(eFAPICommands.devcChannelBoosting, (byte)eCh, (nErr, unValue) => _oEditor.OnValRec_Boost(nErr, eCh, unValue));
+                StackAddValueGet(eFAPICommands.ThresholdADCGet, (byte)eCh, (nErr, unValue) => _oEditor.OnValRec_ThresholdONHI(nErr, eKindOfThreshold.On, eCh, unValue));
+                StackAddValueGet(eFAPICommands.ThresholdHiADCGet, (byte)eCh, (nErr, unValue) => _oEditor.OnValRec_ThresholdONHI(nErr, eKindOfThreshold.Hi, eCh, unValue));
+                StackAddValueGet(eFAPICommands.ThresholdCocoADCGet, (byte)eCh, (nErr, unValue) => _oEditor.OnValRec_CocoLevel(nErr, eCh, unValue));
+            }
             StackAddBlockGet(eFAPICommands.TransitionMatrixGet, (nErr, bya) =>
             {
                 _oBuffer.byaSTM = bya;

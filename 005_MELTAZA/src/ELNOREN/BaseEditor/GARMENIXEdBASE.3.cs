@@ -458,8 +458,8 @@ namespace MELTAZA.ELNOREN.BaseEditor
                 success &= MyDataBlob.SetJobValue("FirmWareVersions", myversion, Category.Serialized, tmptag);
             }
 
-            // The Bluetooth name and address are written only when they are known, so an earlier
-            // value in the job record stays in place otherwise.
+            // The Bluetooth name and address of the port settings: the job's own device until a
+            // connection replaces it (GetActiveProgramFromDataBlob), so an unchanged one is written back.
             if (_oAPScom.CommPort.PortSettings.BluetoothName != null)
             {
                 success &= MyDataBlob.SetJobValue("BluetoothName", _oAPScom.CommPort.PortSettings.BluetoothName, Category.Serialized, tmptag);

@@ -283,11 +283,14 @@ namespace MELTAZA.ELNOREN.BaseEditor
         }
 
         /// <summary>
-        /// Reads the active program and the selections back from the job's data blob, as
-        /// SetActiveProgramToDataBlob wrote them. A job without a stored program keeps the current one.
+        /// Reads the active program, the selections and the Bluetooth device (into the port settings)
+        /// back from the job's data blob, as SetActiveProgramToDataBlob wrote them. A job without a
+        /// stored program keeps the current one.
         /// </summary>
         public bool GetActiveProgramFromDataBlob()
         {
+            _oAPScom.MelriRex_BTname = (string)MyDataBlob.GetJobValue("BluetoothName", _oAPScom.MelriRex_BTname);
+            _oAPScom.MelriRex_BTaddress = (string)MyDataBlob.GetJobValue("BluetoothAddress", _oAPScom.MelriRex_BTaddress);
             if (!MyDataBlob.JobValueExists("ACTIVE_PROG"))
                 return false;
 
