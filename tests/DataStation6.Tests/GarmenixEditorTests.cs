@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Threading;
@@ -7,6 +9,7 @@ using System.Windows.Forms;
 using DeviceStandIn;
 using MELTAZA.ELNOREN.BaseEditor;
 using MELTAZA.ELNOREN.Data;
+using MELTAZA.ELNOREN.Editors;
 using MELTAZA.Galmevia.FAPIComLayer;
 using MELTAZA.Galmevia.RalleRex;
 using MELTAZA.PETS.VelnoRo;
@@ -22,6 +25,13 @@ namespace DataStation6.Tests
     public class GarmenixEditorTests
     {
         static readonly string Dll = typeof(GARMENIX_Conn).Assembly.Location;
+        /// <summary>The legacy root of the build (LegacyApps below the program's root) with the shipped package definitions.</summary>
+        internal static readonly string LegacyRoot = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(GarmenixEditorTests).Assembly.Location), "..", "..", "..", "..", "projects", "DataStation6", "LegacyApps"));
+
+        static IList<IEditor> Editors(DataBlobProxy blob, params Type[] classes)
+        {
+            return Host.CreateEditors(classes.Select(x => new[] { Dll, x.FullName }).ToList(), blob);
+        }
 
         /// <summary>A hand holding the MultiGrip program: channel 1 closes, sounds 2 and 1.</summary>
         static StandInDevice Hand()
@@ -60,23 +70,26 @@ namespace DataStation6.Tests
         }
 
         [Fact]
-        public void ConnectReadTheProgramChangeTheSpeedAndSaveToTheBlob()
+        public void PackageConnectsReadsTheHandChangesTheSpeedAndSavesToTheBlob()
         {
             string file = BlobFile();
             DataBlobProxy blob = Host.LoadBlob(file);
-            GARMENIX_Conn conn = (GARMENIX_Conn)Host.CreateEditor(Dll, typeof(GARMENIX_Conn).FullName, blob);
-            GARMENIX_MyoTest myoTest = (GARMENIX_MyoTest)Host.CreateEditor(Dll, typeof(GARMENIX_MyoTest).FullName, blob);
+            // as the shell opens a GARMENIX job: the editors its package definition names, together, Conn first
+            IList<IEditor> editors = Host.CreatePackageEditors(LegacyRoot, "GARMENIX", blob);
+            Assert.Equal(new[] { typeof(GARMENIX_Conn), typeof(GARMENIX_MyoTest), typeof(GARMENIX_Selection), typeof(GARMENIX_Setup), typeof(GARMENIX_Customizing) }, editors.Select(x => x.GetType()));
+            GARMENIX_MyoTest myoTest = (GARMENIX_MyoTest)editors[1];
             StandInDevice hand = Hand();
-            using (Form form = Host.HostForm(conn, blob, file))
+            hand.SetValue((byte)eFAPICommands.DirectGripSingleActivationGet, (byte)eDeviceCode.OBU1, (ushort)(70 * 10.24));
+            using (Form form = Host.HostForm(editors, blob, file))
             {
-                form.Controls.Add(myoTest);
-                myoTest.Visible = false;
                 form.Show();
-                Connect(conn, hand);
+                Connect((GARMENIX_Conn)editors[0], hand);
                 Assert.Equal(GARMENIXEdBASE.SteeringMethod._MULTI, GARMENIXEdBASE.ACTIVE_PROG.Steuerungsmethode);
                 Assert.Equal(GARMENIXEdBASE.Sounds.SOUND2, GARMENIXEdBASE.ACTIVE_PROG.SoundOnSwitching_CH1);
                 Assert.Equal(2, GARMENIXEdBASE.ACTIVE_PROG.TransitionMatrix[1, 0]);
                 Assert.Equal(GARMENIXEdBASE.AufZu.ZU, GARMENIXEdBASE.ACTIVE_PROG.CH1);
+                // the hand's own speed, not the job's 100 %
+                Assert.Equal(70, myoTest.SpeedSlider.Value);
 
                 PressLeft(myoTest.SpeedSlider, 10);
                 Assert.True(DeviceCommunicationTests.PumpUntil(() => !GARMENIXEdBASE._oAPScom.StackProcessing, 5000));
@@ -84,9 +97,9 @@ namespace DataStation6.Tests
                 form.Close();
             }
 
-            Assert.Equal((ushort)(90 * 10.24), hand.GetValue((byte)eFAPICommands.DirectGripSingleActivationGet, (byte)eDeviceCode.OBU1));
+            Assert.Equal((ushort)(60 * 10.24), hand.GetValue((byte)eFAPICommands.DirectGripSingleActivationGet, (byte)eDeviceCode.OBU1));
             DataBlobProxy saved = Host.LoadBlob(file);
-            Assert.Equal("90", saved.GetJobValue("Geschwindigkeitsbegrenzung"));
+            Assert.Equal("60", saved.GetJobValue("Geschwindigkeitsbegrenzung"));
             Assert.Equal("_MULTI", saved.GetJobValue("Steuerungsmethode"));
             Assert.Equal("00210000000000", saved.GetJobValue("TransitionMatrix[2x7]"));
             File.Delete(file);
@@ -95,7 +108,7 @@ namespace DataStation6.Tests
         [Fact]
         public void ProgramOfTheDatabaseIsComparedWithTheProgramOfTheProsthesis()
         {
-            using (GARMENIX_Selection editor = (GARMENIX_Selection)Host.CreateEditor(Dll, typeof(GARMENIX_Selection).FullName, Host.LoadBlob(BlobFile())))
+            using (GARMENIX_Selection editor = (GARMENIX_Selection)Editors(Host.LoadBlob(BlobFile()), typeof(GARMENIX_Selection))[0])
             {
                 GARMENIXEdBASE.ACTIVE_PROG = new GARMENIXEdBASE.OBProgram(true, "MultiGrip", "Prog1", 2, DateTime.Now, true, "", GARMENIXEdBASE.AufZu.ZU, 100,
                     GARMENIXEdBASE.Sounds.SOUND2, GARMENIXEdBASE.Sounds.SOUND1, GARMENIXEdBASE.SteeringMethod._MULTI, 1024, 1024, 1024, 1024, 1024, 1024,
@@ -139,8 +152,9 @@ namespace DataStation6.Tests
             StandInDevice hand = Hand();
             string file = BlobFile();
             DataBlobProxy blob = Host.LoadBlob(file);
-            GARMENIX_Conn conn = (GARMENIX_Conn)Host.CreateEditor(Dll, typeof(GARMENIX_Conn).FullName, blob);
-            using (Form form = Host.HostForm(conn, blob, file))
+            IList<IEditor> editors = Editors(blob, typeof(GARMENIX_Conn));
+            GARMENIX_Conn conn = (GARMENIX_Conn)editors[0];
+            using (Form form = Host.HostForm(editors, blob, file))
             {
                 form.Show();
                 Connect(conn, hand);
@@ -156,29 +170,28 @@ namespace DataStation6.Tests
         }
 
         [Fact]
-        public void BluetoothDeviceOfTheJobIsStoredInTheBlobAndTriedFirst()
+        public void BluetoothDeviceOfTheJobIsKeptThroughASessionWithoutConnectionAndTriedFirst()
         {
             string file = BlobFile();
             DataBlobProxy blob = Host.LoadBlob(file);
-            using (GARMENIX_Conn conn = (GARMENIX_Conn)Host.CreateEditor(Dll, typeof(GARMENIX_Conn).FullName, blob))
+            blob.SetJobValue("BluetoothName", "Hand_SN0001", Category.Serialized, "EdCommon");
+            blob.SetJobValue("BluetoothAddress", "00:07:80:4c:90:8f", Category.Serialized, "EdCommon");
+            Host.SaveBlob(blob, file);
+
+            // a session that never connects: the job's device is in the port settings, tried first, and written back
+            DataBlobProxy next = Host.LoadBlob(file);
+            IList<IEditor> editors = Editors(next, typeof(GARMENIX_Conn), typeof(GARMENIX_MyoTest));
+            Assert.Equal("Hand_SN0001", GARMENIXEdBASE._oAPScom.MelriRex_BTname);
+            Assert.Equal("00:07:80:4c:90:8f", GARMENIXEdBASE._oAPScom.MelriRex_BTaddress);
+            using (Form form = Host.HostForm(editors, next, file))
             {
-                GARMENIXEdBASE._oAPScom.MelriRex_BTname = "Hand_SN0001";
-                GARMENIXEdBASE._oAPScom.MelriRex_BTaddress = "00:07:80:4c:90:8f";
-                Assert.True(conn.SetActiveProgramToDataBlob());
-                Host.SaveBlob(blob, file);
+                form.Show();
+                form.Close();
             }
 
-            // the next session takes the stored device for its connection
-            DataBlobProxy next = Host.LoadBlob(file);
-            Assert.Equal("Hand_SN0001", next.GetJobValue("BluetoothName"));
-            using (GARMENIX_Conn conn = (GARMENIX_Conn)Host.CreateEditor(Dll, typeof(GARMENIX_Conn).FullName, next))
-            {
-                Assert.Equal("", GARMENIXEdBASE._oAPScom.MelriRex_BTname);
-                GARMENIXEdBASE._oAPScom.DataSources = new IVirtualDataSource[0];
-                conn.ConnectHand();
-                Assert.Equal("Hand_SN0001", GARMENIXEdBASE._oAPScom.MelriRex_BTname);
-                Assert.Equal("00:07:80:4c:90:8f", GARMENIXEdBASE._oAPScom.MelriRex_BTaddress);
-            }
+            DataBlobProxy saved = Host.LoadBlob(file);
+            Assert.Equal("Hand_SN0001", saved.GetJobValue("BluetoothName"));
+            Assert.Equal("00:07:80:4c:90:8f", saved.GetJobValue("BluetoothAddress"));
             File.Delete(file);
         }
     }

@@ -13,6 +13,7 @@ using MELTAZA.Galmevia.phsCommon;
 using MELTAZA.Galmevia.RalleRex;
 using MELTAZA.Galmevia.TMEM;
 using Xunit;
+using Host = LegacyEditorHost.Program;
 
 namespace DataStation6.Tests
 {
@@ -63,14 +64,16 @@ namespace DataStation6.Tests
         }
 
         [Fact]
-        public void EditorIsRefusedAsItsLicenceSays()
+        public void PackageIsRefusedAsItsLicenceSaysAndTheRefusedEditorGoesQuietly()
         {
-            // as 060 creates it: the class by name from phsEditors.dll, with the job's data blob
-            Type myoTest = typeof(phsEdBASE).Assembly.GetType("MELTAZA.ELNOREN.Editors.PHSEdMyoTest", true);
-            var ex = Assert.Throws<TargetInvocationException>(() => Activator.CreateInstance(myoTest, new DataBlobProxy()));
+            // as 060 opens a MyolinoSoft job: the editors its package definition names, the first checks the licence
+            var ex = Assert.Throws<TargetInvocationException>(() => Host.CreatePackageEditors(GarmenixEditorTests.LegacyRoot, "MyolinoSoft", new DataBlobProxy()));
             var refusal = Assert.IsType<OBEditorLoadException>(ex.InnerException);
             // the stand-in answers "not registered" (0x80100216): a failed check, not an expired licence
             Assert.Equal("The license check of MyolinoSoft failed. Please contact the EvvoDor Support to solve this problem. ErrorCode= 0x80100216.", refusal.UserMessage);
+            // the half-built editor (kept in the editors' list) is disposed as its finalizer does it, without an exception
+            var built = (phsEditors)typeof(phsEdBASE).GetField("m_oEditors", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            ((phsEdBASE)Assert.Single(built.m_aData.ToArray())).Dispose();
         }
 
         [Fact]
