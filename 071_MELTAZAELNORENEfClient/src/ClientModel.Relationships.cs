@@ -1,8 +1,8 @@
 using System.Data.Metadata.Edm;
 using System.Data.Objects.DataClasses;
 
-// The entity classes of the client and server models are found by their attributes; the links of
-// the client model (ClientModel.csdl) between an item and its type, users and property values.
+// The entity classes of the client model are found by their attributes; the links of the client
+// model (ClientModel.csdl) between an item and its type, users and property values.
 [assembly: EdmSchemaAttribute()]
 [assembly: EdmRelationshipAttribute("ClientModel", "InformationItemdt_bigint", "InformationItem", RelationshipMultiplicity.One, typeof(MELTAZA.ELNOREN.EfClient.InformationItem), "dt_bigint", RelationshipMultiplicity.Many, typeof(MELTAZA.ELNOREN.EfClient.dt_bigint), true)]
 [assembly: EdmRelationshipAttribute("ClientModel", "InformationItemdt_int", "InformationItem", RelationshipMultiplicity.One, typeof(MELTAZA.ELNOREN.EfClient.InformationItem), "dt_int", RelationshipMultiplicity.Many, typeof(MELTAZA.ELNOREN.EfClient.dt_int), true)]
@@ -10,7 +10,7 @@ using System.Data.Objects.DataClasses;
 [assembly: EdmRelationshipAttribute("ClientModel", "InformationItemdt_bit", "InformationItem", RelationshipMultiplicity.One, typeof(MELTAZA.ELNOREN.EfClient.InformationItem), "dt_bit", RelationshipMultiplicity.Many, typeof(MELTAZA.ELNOREN.EfClient.dt_bit), true)]
 [assembly: EdmRelationshipAttribute("ClientModel", "InformationItemdt_xml", "InformationItem", RelationshipMultiplicity.One, typeof(MELTAZA.ELNOREN.EfClient.InformationItem), "dt_xml", RelationshipMultiplicity.Many, typeof(MELTAZA.ELNOREN.EfClient.dt_xml), true)]
 [assembly: EdmRelationshipAttribute("ClientModel", "InformationItemTypeInformationItem", "InformationItemType", RelationshipMultiplicity.One, typeof(MELTAZA.ELNOREN.EfClient.InformationItemType), "InformationItem", RelationshipMultiplicity.Many, typeof(MELTAZA.ELNOREN.EfClient.InformationItem), true)]
-[assembly: EdmRelationshipAttribute("ClientModel", "InformationItemInformationItemUsers", "InformationItem", RelationshipMultiplicity.One, typeof(MELTAZA.ELNOREN.EfClient.InformationItem), "InformationItemUsers", RelationshipMultiplicity.Many, typeof(MELTAZA.ELNOREN.EfClient.InformationItemUsers), true)]
+[assembly: EdmRelationshipAttribute("ClientModel", "InformationItemInformationItemUsers", "InformationItem", RelationshipMultiplicity.ZeroOrOne, typeof(MELTAZA.ELNOREN.EfClient.InformationItem), "InformationItemUsers", RelationshipMultiplicity.Many, typeof(MELTAZA.ELNOREN.EfClient.InformationItemUsers), true)]
 [assembly: EdmRelationshipAttribute("ClientModel", "InformationItemdt_nvarCharMax", "InformationItem", RelationshipMultiplicity.One, typeof(MELTAZA.ELNOREN.EfClient.InformationItem), "dt_nvarCharMax", RelationshipMultiplicity.Many, typeof(MELTAZA.ELNOREN.EfClient.dt_nvarCharMax), true)]
 [assembly: EdmRelationshipAttribute("ClientModel", "InformationItemdt_datetime", "InformationItem", RelationshipMultiplicity.One, typeof(MELTAZA.ELNOREN.EfClient.InformationItem), "dt_datetime", RelationshipMultiplicity.Many, typeof(MELTAZA.ELNOREN.EfClient.dt_datetime), true)]
 [assembly: EdmRelationshipAttribute("ClientModel", "InformationItemdt_float", "InformationItem", RelationshipMultiplicity.One, typeof(MELTAZA.ELNOREN.EfClient.InformationItem), "dt_float", RelationshipMultiplicity.Many, typeof(MELTAZA.ELNOREN.EfClient.dt_float), true)]
