@@ -32,7 +32,7 @@ namespace Microsoft.Synchronization
 
         public SyncStatistics Synchronize()
         {
-            var statistics = new SyncStatistics { SyncStartTime = DateTime.Now };
+            var statistics = new SyncStatistics();
             LocalProvider.Open();
             RemoteProvider.Open();
             try
@@ -48,7 +48,6 @@ namespace Microsoft.Synchronization
                 LocalProvider.Connection.Close();
                 RemoteProvider.Connection.Close();
             }
-            statistics.SyncCompleteTime = DateTime.Now;
             return statistics;
         }
 
@@ -70,16 +69,12 @@ namespace Microsoft.Synchronization
             if (upload)
             {
                 statistics.TotalChangesUploaded += clientChanges.Count;
-                int applied = Apply(RemoteProvider, server, clientChanges, serverChanges, true);
-                statistics.UploadChangesApplied += applied;
-                statistics.UploadChangesFailed += clientChanges.Count - applied;
+                statistics.UploadChangesApplied += Apply(RemoteProvider, server, clientChanges, serverChanges, true);
             }
             if (download)
             {
                 statistics.TotalChangesDownloaded += serverChanges.Count;
-                int applied = Apply(LocalProvider, client, serverChanges, clientChanges, false);
-                statistics.DownloadChangesApplied += applied;
-                statistics.DownloadChangesFailed += serverChanges.Count - applied;
+                statistics.DownloadChangesApplied += Apply(LocalProvider, client, serverChanges, clientChanges, false);
             }
 
             LocalProvider.WriteAnchors(table.TableName, LocalProvider.NewAnchor(SyncParameters), RemoteProvider.NewAnchor(SyncParameters));

@@ -52,17 +52,13 @@ namespace Microsoft.Synchronization.Data
         public int PercentCompleted { get; private set; }
     }
 
-    /// <summary>Counts of one session: changes selected on each side, applied, and failed or left by a conflict.</summary>
+    /// <summary>Counts of one session: changes selected on each side and applied.</summary>
     public class SyncStatistics
     {
-        public DateTime SyncStartTime { get; internal set; }
-        public DateTime SyncCompleteTime { get; internal set; }
         public int TotalChangesUploaded { get; internal set; }
         public int UploadChangesApplied { get; internal set; }
-        public int UploadChangesFailed { get; internal set; }
         public int TotalChangesDownloaded { get; internal set; }
         public int DownloadChangesApplied { get; internal set; }
-        public int DownloadChangesFailed { get; internal set; }
     }
 
     /// <summary>A table taking part in a session.</summary>

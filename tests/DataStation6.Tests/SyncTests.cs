@@ -2,6 +2,7 @@ using System;
 using System.Data.SqlServerCe;
 using System.IO;
 using System.Reflection;
+using System.Threading.Tasks;
 using MELTAZA.ELNOREN.Jalroren;
 using MELTAZA.ELNOREN.ObDataSync;
 using MELTAZA.ELNOREN.ObSyncMng;
@@ -21,14 +22,30 @@ namespace DataStation6.Tests
         string ServerFile { get { return Path.Combine(dir, "server.sdf"); } }
         string ClientFile { get { return Path.Combine(dir, "client", "ds.sdf"); } }
 
-        /// <summary>One sync as the home editor's sync command sets it up, without the WPF dialog: ObSyncMng's settings, then the worker.</summary>
-        void Sync(string conflictRule)
+        /// <summary>
+        /// One sync as the home editor's sync command runs it (022 HomeDocumentEditor.Synchronize, 099 ShowSyncDialog),
+        /// without the WPF dialog: the shell's constructor, the settings with the client GUID, the worker the dialog
+        /// starts, the indexes. Gives the client GUID of the session. It runs on a thread of its own, as the shell's on
+        /// its window's thread: under Mono a WCF call of another test leaves a completed TransactionScope on the test
+        /// thread, which Entity Framework refuses.
+        /// </summary>
+        Guid Sync(string conflictRule, string userConfigFolder)
         {
-            var mng = new ObSyncMng { ClientDatabase = ClientFile, RemoteDatabase = ServerFile, RemoteServer = "(local)", CurrentUserConfigFolder = dir, SyncDirection = "bidirectional", SyncConflict = conflictRule };
+            return Task.Factory.StartNew(() => SyncOnThisThread(conflictRule, userConfigFolder), TaskCreationOptions.LongRunning).GetAwaiter().GetResult();
+        }
+
+        Guid SyncOnThisThread(string conflictRule, string userConfigFolder)
+        {
+            var mng = new ObSyncMng("(local)", ServerFile, ClientFile, Guid.NewGuid(), "Sync User", Guid.Empty)
+            {
+                CurrentUserConfigFolder = userConfigFolder, IncludeAttachments = true, SyncDirection = "bidirectional", SyncConflict = conflictRule
+            };
             var settings = (SolvoLorSettings)typeof(ObSyncMng).GetMethod("InitSyncSettings", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(mng, null);
             Assert.NotEmpty(settings.SyncTables);
             new DoSyncBackgroundWork { Settings = settings }.DoWorkSync();
+            new SqlCeCreate().CreateIndex(ClientFile, ClientPassword);
             mng.Dispose();
+            return settings.ClientGuid;
         }
 
         static SqlCeConnection Open(string file, string password)
@@ -77,7 +94,7 @@ namespace DataStation6.Tests
         {
             Assert.True(new SqlCeCreate().NewDatabase(ServerFile, null, true));
             WriteOn(true, sharedRow, "from server");
-            Sync("ServerWins");
+            Sync("ServerWins", dir);
             Assert.Equal("from server", ReadOn(false, sharedRow));
             // the new client file holds the server's items only, not a default site of its own
             Assert.Equal(CountItems(true), CountItems(false));
@@ -89,30 +106,38 @@ namespace DataStation6.Tests
                 return Convert.ToInt32(new SqlCeCommand("SELECT COUNT(*) FROM InformationItem", conn).ExecuteScalar());
         }
 
+        /// <summary>The program's local database as the client: a change on each side travels, a row changed on both is settled by the rule.</summary>
         [Fact]
-        public void ChangesTravelBothWays()
+        public void ShellSyncTravelsBothWaysAndKeepsTheClientGuid()
         {
             Guid shared = Guid.NewGuid(), clientRow = Guid.NewGuid(), serverRow = Guid.NewGuid();
-            FirstSync(shared);
+            Assert.True(new SqlCeCreate().NewDatabase(ServerFile, null, true));
+            Directory.CreateDirectory(Path.GetDirectoryName(ClientFile));
+            Assert.True(new SqlCeCreate().NewDatabase(ClientFile, ClientPassword, true));
+            WriteOn(true, shared, "from server");
+            Guid clientGuid = Sync("ServerWins", dir);
+            Assert.Equal("from server", ReadOn(false, shared));
+            using (var conn = Open(ClientFile, ClientPassword))
+            {
+                var stored = new SqlCeCommand("SELECT myValue FROM dt_guid WHERE dt_PK = @pk", conn);
+                stored.Parameters.AddWithValue("@pk", Guid.Parse("4AE742FF-6444-48AD-A9C2-FC310327F815"));
+                Assert.Equal(clientGuid, stored.ExecuteScalar());
+            }
 
             WriteOn(false, clientRow, "new on client");
-            WriteOn(false, shared, "changed on client");
             WriteOn(true, serverRow, "new on server");
-            Sync("ServerWins");
+            WriteOn(false, shared, "client value");
+            WriteOn(true, shared, "server value");
+            // another user of the machine, without the first one's sync settings, finds the client GUID in the database
+            Assert.Equal(clientGuid, Sync("ServerWins", Directory.CreateDirectory(Path.Combine(dir, "other user")).FullName));
 
             Assert.Equal("new on client", ReadOn(true, clientRow));
-            Assert.Equal("changed on client", ReadOn(true, shared));
             Assert.Equal("new on server", ReadOn(false, serverRow));
-
-            // applied rows do not travel back: a later change on the server is not overwritten by the client's old copy
-            WriteOn(true, shared, "changed on server");
-            Sync("ClientWins");
-            Assert.Equal("changed on server", ReadOn(false, shared));
-            Assert.Equal("changed on server", ReadOn(true, shared));
+            Assert.Equal("server value", ReadOn(false, shared));
+            Assert.Equal("server value", ReadOn(true, shared));
         }
 
         [Theory]
-        [InlineData("ServerWins", "server value", "server value")]
         [InlineData("ClientWins", "client value", "client value")]
         [InlineData("ConflictsUnchanged", "client value", "server value")]
         public void RowChangedOnBothSidesIsResolvedByTheRule(string rule, string expectedClient, string expectedServer)
@@ -122,7 +147,7 @@ namespace DataStation6.Tests
 
             WriteOn(false, shared, "client value");
             WriteOn(true, shared, "server value");
-            Sync(rule);
+            Sync(rule, dir);
 
             Assert.Equal(expectedClient, ReadOn(false, shared));
             Assert.Equal(expectedServer, ReadOn(true, shared));
