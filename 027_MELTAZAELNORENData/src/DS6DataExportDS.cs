@@ -551,7 +551,7 @@ namespace MELTAZA.ELNOREN.Data
         }
 
 
-        protected void SetItemPropertiesCollection(DataRow[] propertiesCollection, IInformationItem item)
+        protected virtual void SetItemPropertiesCollection(DataRow[] propertiesCollection, IInformationItem item)
         {
             foreach (var propertyRow in propertiesCollection)
             {
@@ -691,7 +691,7 @@ namespace MELTAZA.ELNOREN.Data
             }
         }
 
-        private bool ItemTypeIsExcluded(IInformationItem item)
+        protected virtual bool ItemTypeIsExcluded(IInformationItem item)
         {
             bool typeIsExcluded = false;
             if (item != null)
@@ -823,14 +823,13 @@ namespace MELTAZA.ELNOREN.Data
             foreach (var itemPropertyPair in item.Properties)
             {
                 var itemProperty = itemPropertyPair.Value;
-                if (itemProperty.HasValue && PropertyIsIncludedForItem(item, itemProperty.Name) &&
-                    !ExcludedCompanyProperties.Contains(itemProperty.Name))
+                if (itemProperty.HasValue && PropertyIsIncludedForItem(item, itemProperty.Name))
                 {
                     DataRow dataRow = dtItemProperties.NewRow();
 
                     dataRow["InformationItemGuid"] = item.Guid;
                     dataRow["PropertyName"] = itemProperty.Name;
-                    dataRow["PropertyValue"] = ObjToString(itemProperty.Value);
+                    dataRow["PropertyValue"] = PropertyValueText(itemProperty.Value);
                     dataRow["PropertyType"] = ValueType(itemProperty);
 
                     dtItemProperties.Rows.Add(dataRow);
@@ -838,9 +837,9 @@ namespace MELTAZA.ELNOREN.Data
             }
         }
 
-        private bool PropertyIsIncludedForItem(IInformationItem item, string propertyName)
+        protected virtual bool PropertyIsIncludedForItem(IInformationItem item, string propertyName)
         {
-            bool propertyIsIncludedForItem = true;
+            bool propertyIsIncludedForItem = !ExcludedCompanyProperties.Contains(propertyName);
             if (string.Compare(item.ItemType.Name, "Patient", StringComparison.OrdinalIgnoreCase) == 0)
             {
                 propertyIsIncludedForItem = false;
@@ -866,6 +865,14 @@ namespace MELTAZA.ELNOREN.Data
         }
 
 
+
+        /// <summary>
+        /// The text a property value is written as.
+        /// </summary>
+        protected virtual string PropertyValueText(object value)
+        {
+            return ObjToString(value);
+        }
 
         private static string ValueType(IItemProperty property)
         {
@@ -1115,7 +1122,7 @@ namespace MELTAZA.ELNOREN.Data
             ds.Relations.Add(dataRelation);
         }
 
-        private DataSet ds = null;
+        protected DataSet ds = null;
 
         private static DataSet NewDataSet()
         {

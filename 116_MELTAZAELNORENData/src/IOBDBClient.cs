@@ -56,4 +56,18 @@ namespace MELTAZA.ELNOREN.Data
     public interface IOBDBSessionInfo
     {
     }
+
+    /// <summary>
+    /// A session the service has seen lately: who, from where, and when it last called.
+    /// </summary>
+    public class OBDBSessionInfo : IOBDBSessionInfo
+    {
+        public Guid SessionID { get; set; }
+
+        public string UserName { get; set; }
+
+        public string MachineName { get; set; }
+
+        public DateTime LastAccess { get; set; }
+    }
 }
