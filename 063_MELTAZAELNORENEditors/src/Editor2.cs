@@ -265,7 +265,7 @@ namespace MELTAZA.ELNOREN.Editors
         #region activation
         public virtual string MyName
         {
-            get { return GetType().Name; }
+            get { return string.IsNullOrEmpty(Name) ? GetType().Name : Name; }
         }
 
         public virtual string MyDisplayName

@@ -80,6 +80,7 @@ namespace DataStation6.Tests
             GARMENIX_MyoTest myoTest = (GARMENIX_MyoTest)editors[1];
             StandInDevice hand = Hand();
             hand.SetValue((byte)eFAPICommands.DirectGripSingleActivationGet, (byte)eDeviceCode.OBU1, (ushort)(70 * 10.24));
+            hand.SetValue((byte)eFAPICommands.NeutralPosTimerGet, (byte)eDeviceCode.OBU1, (ushort)(1.5 * 1024));
             using (Form form = Host.HostForm(editors, blob, file))
             {
                 form.Show();
@@ -90,6 +91,10 @@ namespace DataStation6.Tests
                 Assert.Equal(GARMENIXEdBASE.AufZu.ZU, GARMENIXEdBASE.ACTIVE_PROG.CH1);
                 // the hand's own speed, not the job's 100 %
                 Assert.Equal(70, myoTest.SpeedSlider.Value);
+                // the hand's neutral position timer (1.5 s), in the program and on the Customizing tab's switch matrix
+                Assert.Equal(new object[] { (short)(1.5 * 1024), 1.5.ToString("F2") }, new object[] { GARMENIXEdBASE.ACTIVE_PROG.NeutralPositionszeit, ((GARMENIX_Customizing)editors[4]).SwitchMatrix.NeutralUmschaltZeit.Text });
+                // the new job's request for the MyoTest tab, found by its name
+                Assert.True(myoTest.IsActive);
 
                 PressLeft(myoTest.SpeedSlider, 10);
                 Assert.True(DeviceCommunicationTests.PumpUntil(() => !GARMENIXEdBASE._oAPScom.StackProcessing, 5000));

@@ -110,7 +110,7 @@ namespace SwitchMatrix
             ShowSelection();
         }
 
-        private static void FillTimes(DomainUpDown timer, bool bOff, double from, double to, double step)
+        public static void FillTimes(DomainUpDown timer, bool bOff, double from, double to, double step)
         {
             if (bOff) timer.Items.Add("Off");
             for (double d = from; d <= to + step / 2; d += step)

@@ -183,6 +183,7 @@ namespace MELTAZA.ELNOREN.BaseEditor
         {
             m_nTabCode = nTabCode;
             m_strTabName = strTabName;
+            Name = strTabName;
             m_strTabBtnCaption = strTabName;
             m_nTabBtnTranslationCode = nTabBtnTranslationCode;
             if (m_oLog == null)

@@ -109,7 +109,7 @@ namespace MELTAZA.ELNOREN.BaseEditor
             : base(2, "EdGARMENIXMyoTest", 31001)
         {
             Size = new Size(NominalEditorWidth, NominalEditorHeight);
-            Controls.Add(new MyoBoy { Location = new Point(16, 16), Size = new Size(300, 400) });
+            Controls.Add(MyoBoy = new MyoBoy { Location = new Point(16, 16), Size = new Size(300, 400) });
             Controls.Add(new MyoGraph { Left = 330, Width = 660 });
             Controls.Add(new BatteryStateCtrl { Location = new Point(16, 430), Size = new Size(60, 24) });
             SpeedSlider = new OBStdSlider { Location = new Point(16, 470), Size = new Size(300, 40), Minimum = 0, Maximum = 100, Name = "SpeedSlider" };
@@ -181,15 +181,16 @@ namespace MELTAZA.ELNOREN.BaseEditor
         }
     }
 
-    /// <summary>Setup: the switch matrix of the program and its timers.</summary>
+    /// <summary>Setup: the neutral position timer of the program.</summary>
     public class GARMENIX_Setup : GARMENIXEdBASE
     {
         public GARMENIX_Setup(IDataAccessible dataBlob)
             : base(4, "EdGARMENIXSetup", 31005)
         {
             Size = new Size(NominalEditorWidth, NominalEditorHeight);
-            SwitchMatrix = new SwitchMatrixCtrl { Location = new Point(16, 16), Size = new Size(600, 400) };
-            Controls.Add(SwitchMatrix);
+            DomainUpDown neutralPosTimer = new DomainUpDown { Location = new Point(106, 16), Size = new Size(118, 22), ReadOnly = true };
+            SwitchMatrixCtrl.FillTimes(neutralPosTimer, true, 0.5, 10.0, 0.5);
+            Controls.AddRange(new Control[] { new Label { Text = "Neutral", Location = new Point(16, 19), Size = new Size(88, 20) }, NeutalPosTimer = neutralPosTimer });
             SetDataBlob(dataBlob);
         }
 
@@ -199,7 +200,7 @@ namespace MELTAZA.ELNOREN.BaseEditor
         }
     }
 
-    /// <summary>Customizing: the working range of opening and closing on both channels.</summary>
+    /// <summary>Customizing: the working range of opening and closing on both channels, the switch matrix and its timers.</summary>
     public class GARMENIX_Customizing : GARMENIXEdBASE
     {
         public GARMENIX_Customizing(IDataAccessible dataBlob)
@@ -210,7 +211,8 @@ namespace MELTAZA.ELNOREN.BaseEditor
             wrCtrl2 = new MELTAZA.Galmevia.OBUIWRCtrl.WRCtrl { Location = new Point(150, 16), Size = new Size(120, 300) };
             wrCtrl3 = new MELTAZA.Galmevia.OBUIWRCtrl.WRCtrl { Location = new Point(284, 16), Size = new Size(120, 300) };
             wrCtrl4 = new MELTAZA.Galmevia.OBUIWRCtrl.WRCtrl { Location = new Point(418, 16), Size = new Size(120, 300) };
-            Controls.AddRange(new Control[] { wrCtrl1, wrCtrl2, wrCtrl3, wrCtrl4 });
+            SwitchMatrix = new SwitchMatrixCtrl { Location = new Point(560, 16) };
+            Controls.AddRange(new Control[] { wrCtrl1, wrCtrl2, wrCtrl3, wrCtrl4, SwitchMatrix });
             SetDataBlob(dataBlob);
         }
 
