@@ -2791,7 +2791,7 @@ namespace MELTAZA.ELNOREN.Data
 					{
 						object obj = row[BlobColumn_Value];
 
-						if (sMode == SerialiseMode.smSerialiseComplexElementsOnly || (obj.GetType().IsClass &&
+						if (sMode == SerialiseMode.smSerialiseAllElements || (obj.GetType().IsClass &&
 							obj.GetType() != typeof(string) && obj.GetType().IsSerializable))
 						{
 							soap = SerialiseObject(obj);

@@ -135,6 +135,13 @@ namespace DataStation6.Tests
             table.Rows.Add("JobDetails", "JobGUID", jobGuid.ToString(), null);
             table.Rows.Add("JobDetails", "CustomersJobRef", "JOB-4", null);
             table.Rows.Add("JobDetails", "JobType", "TFSocket", null);
+            // the job's data blob, its complex values serialised as the legacy editors saved them
+            var blob = new DataBlob();
+            blob.SetJobValue("Sizes", new[] { 3, 4 }, Category.Device, "Test");
+            var jobData = new StringWriter();
+            DataSet jobDataSet = blob.GetJobDataSet();
+            jobDataSet.WriteXml(jobData, XmlWriteMode.WriteSchema);
+            table.Rows.Add("DataBlob", "JobData", jobData.ToString(), null);
             string file = Path.Combine(NewFolder(), "JOB-4.bd4");
             DS6DataExportSecurity.EncryptDataSet(file, ds, "BD4XFile");
 
@@ -149,6 +156,8 @@ namespace DataStation6.Tests
             Assert.Equal("Jones", patient.GetValue("LastName"));
             Assert.Equal(companyGuid, patient.Parent.Guid);
             Assert.Equal("Northwind Clinic", patient.Parent.GetValue("Name"));
+            // the blob goes into the job's LegacyJobData item serialised once, as it was
+            Assert.Equal(jobDataSet.Tables["BlobDataTable"].Rows[0]["Value"], job.GetItemByPath("LegacyBlobData:LegacyJobData", false).GetValue("SERIALISED_BY_PROXY_Sizes"));
         }
 
         [Fact]

@@ -136,9 +136,9 @@ namespace DataStation6.Tests
             Assert.Equal(42.5, proxy.GetJobValue("ArmLength"));
             Assert.True(proxy.UpdateInformationManager());
 
-            // the blob keeps its values serialised in the job's LegacyJobData item
+            // the blob keeps its values in the job's LegacyJobData item, a plain value as it is
             var blobData = job.GetItemByPath("LegacyBlobData:LegacyJobData", false);
-            Assert.True(blobData.ValueExists("SERIALISED_BY_PROXY_ArmLength"));
+            Assert.True(blobData.ValueExists("ArmLength"));
 
             var reader = new DataBlobProxy { InformationManager = im, RelatedInformationItem = job };
             Assert.True(reader.Initialise());
