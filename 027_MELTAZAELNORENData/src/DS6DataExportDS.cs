@@ -839,7 +839,7 @@ namespace MELTAZA.ELNOREN.Data
 
         protected virtual bool PropertyIsIncludedForItem(IInformationItem item, string propertyName)
         {
-            bool propertyIsIncludedForItem = !ExcludedCompanyProperties.Contains(propertyName);
+            bool propertyIsIncludedForItem = true;
             if (string.Compare(item.ItemType.Name, "Patient", StringComparison.OrdinalIgnoreCase) == 0)
             {
                 propertyIsIncludedForItem = false;
@@ -861,7 +861,7 @@ namespace MELTAZA.ELNOREN.Data
                     propertyIsIncludedForItem = true;
                 }
             }
-            return propertyIsIncludedForItem;
+            return propertyIsIncludedForItem && !ExcludedCompanyProperties.Contains(propertyName);
         }
 
 
