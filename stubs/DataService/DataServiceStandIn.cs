@@ -50,6 +50,12 @@ namespace DataService.StandIn
             public readonly Dictionary<Guid, OBDBSessionInfo> Sessions = new Dictionary<Guid, OBDBSessionInfo>();
             public readonly Dictionary<Guid, ChangeNotification> Notifiers = new Dictionary<Guid, ChangeNotification>();
             public readonly Dictionary<string, Guid> Locks = new Dictionary<string, Guid>();
+
+            /// <summary>The sessions that called in the last ten minutes.</summary>
+            public IEnumerable<OBDBSessionInfo> ActiveSessions
+            {
+                get { return Sessions.Values.Where(x => x.LastAccess > DateTime.Now.AddMinutes(-10)); }
+            }
         }
 
         /// <summary>The Compact data layer of a site's database, with the protected calls the service needs.</summary>
@@ -313,14 +319,14 @@ namespace DataService.StandIn
                     Reply(context, 200, store.ClearLogData(date("before")).ToString());
                     return;
                 case "sessions":
-                    Reply(context, new XElement("Sessions", site.Sessions.Values.Where(x => x.LastAccess > DateTime.Now.AddMinutes(-10)).Select(x =>
+                    Reply(context, new XElement("Sessions", site.ActiveSessions.Select(x =>
                         new XElement("Session", new XAttribute("Id", x.SessionID), new XAttribute("User", x.UserName ?? ""),
                                      new XAttribute("Machine", x.MachineName ?? ""), new XAttribute("LastAccess", x.LastAccess)))));
                     return;
                 case "info":
                     Reply(context, 200, "Data service stand-in at " + BaseAddress + ", store " + StoreFolder + ", sites: " + string.Join(", ", sites.Keys)
                                         + "; site " + site.Name + ": " + store.GetLogRowCount() + " access log entries, "
-                                        + site.Sessions.Values.Count(x => x.LastAccess > DateTime.Now.AddMinutes(-10)) + " active sessions.");
+                                        + site.ActiveSessions.Count() + " active sessions.");
                     return;
                 case "uploadlog":
                     string logs = Directory.CreateDirectory(Path.Combine(StoreFolder, "Logs", site.Name)).FullName;
