@@ -23,6 +23,7 @@ namespace MELTAZA.ELNOREN.Editors
     {
         private IInformationManager informationManager;
         private ITranslationsBindableWrapper providedTranslationHandler;
+        private ITranslationsBindableWrapper ownTranslationHandler;
         private string displayName;
         private string groupDisplayName;
         private bool editorAvailable = true;
@@ -85,9 +86,9 @@ namespace MELTAZA.ELNOREN.Editors
                     this.languageOB = value;
                     if (this.IsInitialisedPlugin)
                     {
-                        if (this.ProvidedTranslationHandler != null && !string.IsNullOrEmpty(value))
+                        if (this.Translations != null && !string.IsNullOrEmpty(value))
                         {
-                            this.ProvidedTranslationHandler.ChangeLanguage(value);
+                            this.Translations.ChangeLanguage(value);
                         }
                         this.HandleLanguageChange();
                     }
@@ -128,7 +129,7 @@ namespace MELTAZA.ELNOREN.Editors
         }
 
         /// <summary>
-        /// The folder of the translation database; editors with their own texts override it.
+        /// The translation database file; editors with their own texts override it.
         /// </summary>
         protected virtual string TextDBPath
         {
@@ -160,11 +161,12 @@ namespace MELTAZA.ELNOREN.Editors
         }
 
         /// <summary>
-        /// The translations the editor's bindings and GetTranslation read.
+        /// The translations the editor's bindings and GetTranslation read: the provided handler,
+        /// else those loaded from TextDBPath at InitialiseTranslationHandling.
         /// </summary>
         public ITranslationsBindableWrapper Translations
         {
-            get { return this.providedTranslationHandler; }
+            get { return this.providedTranslationHandler ?? this.ownTranslationHandler; }
         }
 
         /// <summary>
@@ -702,13 +704,20 @@ namespace MELTAZA.ELNOREN.Editors
         }
 
         /// <summary>
-        /// Switches the provided translations to the editor's language.
+        /// Without a provided handler, loads the editor's own text file in its language (a missing
+        /// file is logged, and each text then shows its ID and default text); then switches the
+        /// translations to that language.
         /// </summary>
         protected virtual bool InitialiseTranslationHandling()
         {
-            if (this.ProvidedTranslationHandler != null && !string.IsNullOrEmpty(this.LanguageOB))
+            if (this.ProvidedTranslationHandler == null && this.ownTranslationHandler == null && !string.IsNullOrEmpty(this.TextDBPath))
             {
-                this.ProvidedTranslationHandler.ChangeLanguage(this.LanguageOB);
+                this.ownTranslationHandler = new TranslationsBindableWrapper(this.TextDBPath, this.LanguageOB);
+                this.OnPropertyChanged("Translations");
+            }
+            if (this.Translations != null && !string.IsNullOrEmpty(this.LanguageOB))
+            {
+                this.Translations.ChangeLanguage(this.LanguageOB);
             }
             return true;
         }
@@ -1159,9 +1168,9 @@ namespace MELTAZA.ELNOREN.Editors
         /// </summary>
         public string GetTranslation(int translationID, string defaultText, bool useCommonTexts)
         {
-            if (this.ProvidedTranslationHandler != null)
+            if (this.Translations != null)
             {
-                ITextItem text = this.ProvidedTranslationHandler[translationID, defaultText];
+                ITextItem text = this.Translations[translationID, defaultText];
                 if (text != null && !string.IsNullOrEmpty(text.Text))
                 {
                     return text.Text;
