@@ -683,7 +683,7 @@ namespace MELTAZA.ELNOREN.Tools
         /// <summary>
         /// The About window: the about pages of every application information plugin
         /// (GetAboutPlugins), the first of them shown, feedback where it is allowed, the home company
-        /// for the feedback form.
+        /// for the feedback form, the log upload (UploadLogFiles) on a data-service site.
         /// </summary>
         public void ShowAboutWindow()
         {
@@ -700,9 +700,11 @@ namespace MELTAZA.ELNOREN.Tools
                 Translations = Translations,
                 AboutPlugins = aboutPlugins,
                 AllowFeedback = AllowFeedback,
+                AllowUploadLogs = UseOBDBService,
                 HomeCompanyItem = InformationManager.GetItem((Guid)LoadUserSetting("HomeCompanyGUID", Guid.Empty))
             };
             window.ActionOccurred += pluginManager_ActionOccurred;
+            window.RequestUploadLogFiles += (s, a) => UploadLogFiles();
             window.Initialise();
             if (window.PluginViewableItems.Count > 0)
                 window.PluginViewableItems[0].IsActive = true;
