@@ -232,9 +232,12 @@ namespace MELTAZA.ELNOREN.Plugins
 
         #region Opening legacy jobs
 
+        /// <summary>
+        /// One wrapper plugin for each legacy editor, in the editors' order, over the job's blob.
+        /// </summary>
         protected virtual IList<LegacyEditorWrapperPlugin> WrapLegacyEditors(IDataBlobProxy dataBlobProxy, IList<IEditor> legacyEditors, bool defaultLegacyHandling = false)
         {
-            return new List<LegacyEditorWrapperPlugin>();
+            return legacyEditors.Select(x => new LegacyEditorWrapperPlugin(x, dataBlobProxy, defaultLegacyHandling)).ToList();
         }
 
         protected virtual void SetLegacyAppName(IInformationItem contentDefinitionItem, IList<LegacyEditorWrapperPlugin> legacyEditorWrappers)
@@ -619,7 +622,7 @@ namespace MELTAZA.ELNOREN.Plugins
 
         protected LegacyAboutWrapperPlugin CreateLegacyAboutWrapperPluginFromDLL(string className, string dllPath)
         {
-            Type aboutType = Assembly.LoadFrom(dllPath).GetType(className, false);
+            Type aboutType = File.Exists(dllPath) ? Assembly.LoadFrom(dllPath).GetType(className, false) : null;
             IAboutPlugin legacyAbout = aboutType == null ? null : Activator.CreateInstance(aboutType) as IAboutPlugin;
             return legacyAbout == null ? null : new LegacyAboutWrapperPlugin(legacyAbout, this.GetLegacyOBRootPath());
         }
