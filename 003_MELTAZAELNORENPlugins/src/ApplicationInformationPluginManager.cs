@@ -77,6 +77,10 @@ namespace MELTAZA.ELNOREN.Plugins
                 if (deviceTaskPaneContext != null)
                 {
                     deviceTaskPaneContext.PrepareToActivate -= deviceTaskPaneContext_PrepareToActivate;
+                    if ((deviceTaskPaneContext == jobTaskPaneContext) && (value != jobTaskPaneContext))
+                    {
+                        jobTaskPaneContext.PrepareToActivate += jobTaskPaneContext_PrepareToActivate;
+                    }
                 }
 
                 deviceTaskPaneContext = value;
