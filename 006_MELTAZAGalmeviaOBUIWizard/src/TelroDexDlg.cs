@@ -147,9 +147,9 @@ namespace MELTAZA.Galmevia.OBUIWizard
                 // updated.
                 m_currentSection = value;
                 SelectionWizardEventArgs e = new SelectionWizardEventArgs((int)m_currentChapter, (int)m_currentSection, false, false);
-                // OnNewSelectionWizardState is raised without a null check. With no subscriber
-                // this throws a NullReferenceException, and the rest of the setter is skipped.
-                OnNewSelectionWizardState(this, e);
+                // OnNewSelectionWizardState is only raised when a subscriber is attached.
+                if (OnNewSelectionWizardState != null)
+                    OnNewSelectionWizardState(this, e);
                 
                 // Step columns are addressed as the section offset plus step times nSections. For
                 // step 2 the title sits at 6 + 2*3 = 12. This only works because nSections also
@@ -588,6 +588,7 @@ namespace MELTAZA.Galmevia.OBUIWizard
                 if (m_oBottomBtn.Text.Length > 0)
                 {
                     SizeF size = g.MeasureString(m_oBottomBtn.Text, m_oDrawFont);
+                    m_oBottomBtn.Visible = true;
                     m_oBottomBtn.Height = 22;
                     if (m_bAttentionDlgMode)
                         m_oBottomBtn.Top = cy - 4 - m_oBottomBtn.Height;
@@ -597,8 +598,8 @@ namespace MELTAZA.Galmevia.OBUIWizard
                 }
                 else
                 {
-                    // A bottom button without text is collapsed to zero size and hidden. No branch
-                    // in this method makes it visible again.
+                    // A bottom button without text is collapsed to zero size and hidden. It is
+                    // shown again once it has text.
                     m_oBottomBtn.Top = 0;
                     m_oBottomBtn.Left = 0;
                     m_oBottomBtn.Width = 0;
@@ -678,7 +679,7 @@ namespace MELTAZA.Galmevia.OBUIWizard
                 if (m_oBottomBtn.Text.Length > 0)
                     nTop = m_oBottomBtn.Top - 8 - m_oChkLastDevice.Height;
                 else if (!m_bAttentionDlgMode)
-                    nTop = m_oBottomBtn.Top - 8 - DRHTABH;
+                    nTop = cy - 8 - DRHTABH - m_oChkLastDevice.Height;
                 else
                     nTop = cy - 8 - m_oChkLastDevice.Height;
                 m_oChkLastDevice.Top = nTop;
