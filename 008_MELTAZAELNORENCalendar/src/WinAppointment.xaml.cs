@@ -1679,11 +1679,11 @@ namespace MELTAZA.ELNOREN.Calendar
                 var calContact = contactItem.MfContact;
                 if (contactItem.ItemIsChecked)
                 {
-                    changed = calApp.ContactAdd(calContact);
+                    changed |= calApp.ContactAdd(calContact);
                 }
                 else
                 {
-                    changed = calApp.ContactRemove(calContact);
+                    changed |= calApp.ContactRemove(calContact);
                 }
             }
 
