@@ -407,15 +407,17 @@ namespace MELTAZA.ELNOREN.Calendar
                     appItem = new InformationItem(app.Id, CalTypes.AppointmentType);
                     app.CalInformationItem = appItem;
                 }
+                // The cached list is read first, so any pending rebuild runs before the new item
+                // is stored and cannot load it a second time.
+                IList<CalAppointment> appointmentList = this.AppointmentsMf;
+
                 // The information item is attached under the site's appointment root before the
                 // in-memory list changes, so a reload afterwards finds it in the store.
                 this.InfoManager.AddItem(appRootItem, appItem);
 
                 // The new appointment is added to the cached list directly rather than by forcing
-                // a reload; if RefreshPending is set, this read rebuilds the list first, and the
-                // appointment already stored under the root is then loaded from the store as well
-                // as added here.
-                this.AppointmentsMf.Add(app);
+                // a reload.
+                appointmentList.Add(app);
             }
         }
 
@@ -515,7 +517,7 @@ namespace MELTAZA.ELNOREN.Calendar
                         // Type names are matched with StrEq rather than ==, so "Patient" is found
                         // under whatever comparison that extension applies, unlike the exact ==
                         // tests used for appointment types in the change handler.
-                        if (subItem.ItemType.Name.StrEq(subItemTypeName))
+                        if (subItem != null && !subItem.IsDeleted && subItem.ItemType.Name.StrEq(subItemTypeName))
                         {
                             subItem.EnsurePropertiesArePopulated();
                             infoItemList.Add(subItem);
