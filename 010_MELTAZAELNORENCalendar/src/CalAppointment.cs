@@ -503,9 +503,9 @@ namespace MELTAZA.ELNOREN.Calendar
         public CalContact FindContact(Guid searchContactGuid)
         {
             CalContact foundContact = null;
-            // foreach casts every entry to CalContact, so every item in Contacts must be a
-            // CalContact or the loop throws InvalidCastException. The first match wins.
-            foreach (CalContact attendedContact in this.Contacts)
+            // Only entries that are CalContact are searched; other contacts are skipped. The
+            // first match wins.
+            foreach (CalContact attendedContact in this.Contacts.OfType<CalContact>())
             {
                 if (attendedContact.InformationItem.Guid == searchContactGuid)
                 {
@@ -532,9 +532,9 @@ namespace MELTAZA.ELNOREN.Calendar
         public CalResourceBase FindResource(Guid resourceGuid)
         {
             CalResourceBase foundResource = null;
-            // Every entry in Resources must be a CalResourceBase for this cast to succeed. The
-            // first match wins.
-            foreach (CalResourceBase attendedResource in this.Resources)
+            // Only entries that are CalResourceBase are searched; other resources are skipped.
+            // The first match wins.
+            foreach (CalResourceBase attendedResource in this.Resources.OfType<CalResourceBase>())
             {
                 if (attendedResource.InformationItem.Guid == resourceGuid)
                 {
