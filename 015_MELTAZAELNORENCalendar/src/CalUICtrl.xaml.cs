@@ -1294,7 +1294,7 @@ namespace MELTAZA.ELNOREN.Calendar
             resourceViewSettings.MiddleTimelineSettings.Unit = TimeUnit.Day;
             resourceViewSettings.MiddleTimelineSettings.UnitCount = 1;
             resourceViewSettings.MiddleTimelineSettings.Format = "HH:mm";
-            resourceViewSettings.BottomTimelineSettings.Unit = TimeUnit.Hour;
+            resourceViewSettings.BottomTimelineSettings.Unit = TimeUnit.Minute;
             resourceViewSettings.BottomTimelineSettings.UnitCount = 30;
             resourceViewSettings.BottomTimelineSettings.Format = "mm";
             resourceViewSettings.ViewStyle = ResourceViewStyle.Flat;
@@ -1934,7 +1934,7 @@ namespace MELTAZA.ELNOREN.Calendar
                     this.calView.VScrollPos = vscrollFactor;
                 }
                 else if ((this.calView.CurrentView == CalendarView.ResourceView)
-                    && (this.calView.ResourceViewSettings.BottomTimelineSettings.Unit == TimeUnit.Hour)
+                    && (this.calView.ResourceViewSettings.BottomTimelineSettings.Unit == TimeUnit.Minute)
                     )
                 {
                     // For example, hour 8 with UnitCount 30 gives 8 * 60 / 30 = 16.
