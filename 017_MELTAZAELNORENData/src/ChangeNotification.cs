@@ -299,7 +299,7 @@ namespace MELTAZA.ELNOREN.Data
                                 {
                                     us.LastUserLookup = lastUserLookup;
                                 }
-                                if (lastUserUpdate > DateTime.MinValue)
+                                if (lastUserUpdate > us.LastUserUpdate)
                                 {
                                     us.LastUserUpdate = lastUserUpdate;
                                 }
@@ -430,7 +430,10 @@ namespace MELTAZA.ELNOREN.Data
 
                 result = da.QueryDT(cmd, true);
                 // The name lets consumers recognise the table among other DataTables.
-                result.TableName = "sys.dm_db_index_usage_stats";
+                if (result != null)
+                {
+                    result.TableName = "sys.dm_db_index_usage_stats";
+                }
             }
 
             return result;
@@ -522,23 +525,28 @@ namespace MELTAZA.ELNOREN.Data
             //recursion :)
             notificationTimer.Stop();
 
-            //check.now
-            List<DataTable> dtChanges = CheckForChanges();
-            // Both GUID lists are built from the same change tables, and an item can appear in
-            // both.
-            IList<Guid> changedInformationItemGuiDs = GetChangedInformationItemGUIDs(dtChanges);
-            IList<Guid> informationItemsWithChangedSubItemsGuids = GetInformationItemsWithChangedSubItemsGUIDs(dtChanges);
-
-            //if changes new, notify
-            if (dtChanges.Count > 0)
+            try
             {
-                // Handlers run synchronously on the checking thread before the timer is restarted.
-                // An exception thrown by a handler leaves the timer stopped.
-                OnNotify(dtChanges, changedInformationItemGuiDs, informationItemsWithChangedSubItemsGuids);
-            }
+                //check.now
+                List<DataTable> dtChanges = CheckForChanges();
+                // Both GUID lists are built from the same change tables, and an item can appear in
+                // both.
+                IList<Guid> changedInformationItemGuiDs = GetChangedInformationItemGUIDs(dtChanges);
+                IList<Guid> informationItemsWithChangedSubItemsGuids = GetInformationItemsWithChangedSubItemsGUIDs(dtChanges);
 
-            //restart timer for next check
-            notificationTimer.Start();
+                //if changes new, notify
+                if (dtChanges.Count > 0)
+                {
+                    // Handlers run synchronously on the checking thread before the timer is restarted.
+                    // The timer is restarted even when the check or a handler throws.
+                    OnNotify(dtChanges, changedInformationItemGuiDs, informationItemsWithChangedSubItemsGuids);
+                }
+            }
+            finally
+            {
+                //restart timer for next check
+                notificationTimer.Start();
+            }
         }
 
         /// <summary>
@@ -635,6 +643,7 @@ namespace MELTAZA.ELNOREN.Data
         {
             List<DataTable> result = new List<DataTable>();
 
+            byte[] nextTimeStamp = CurrentTimeStampValue(DataAdapter);
             Dictionary<int, IndexUsage> currentUsageStats = TableIndexUsageStats(DataAdapter);
 
             if (indexUsageStats != null && currentUsageStats != null)
@@ -663,6 +672,11 @@ namespace MELTAZA.ELNOREN.Data
                 }
             }
 
+            if (nextTimeStamp != null)
+            {
+                timeStamp = nextTimeStamp;
+            }
+
             return result;
         }
 
@@ -688,9 +702,8 @@ namespace MELTAZA.ELNOREN.Data
                     // SessionID are left out, so a client is not told about its own writes.
                     cmd.CommandText =  "SELECT * from " + ts.TableName + " where " + colName + " >= @ts AND SessionID != @SessionID";
 
-                    // timeStamp is set only once, in InitChangeNotification. Every call therefore
-                    // returns all matching rows written since construction, not only those since
-                    // the previous check.
+                    // timeStamp is advanced by CheckForChanges after each check, so a call
+                    // returns the matching rows written since the previous check began.
                     cmd.Parameters.AddWithValue("@ts", timeStamp);
                     // If SessionID was never set it is Guid.Empty, and rows carrying Guid.Empty
                     // are excluded. Rows whose SessionID is NULL are also excluded, because NULL
@@ -698,7 +711,10 @@ namespace MELTAZA.ELNOREN.Data
                     cmd.Parameters.AddWithValue("@SessionID", SessionID);
 
                     DataTable dt = da.QueryDT(cmd, true);
-                    dt.TableName = ts.TableName;
+                    if (dt != null)
+                    {
+                        dt.TableName = ts.TableName;
+                    }
 
                     // An empty result is turned into null, so CheckForChanges lists no table whose
                     // new rows all came from this session.
