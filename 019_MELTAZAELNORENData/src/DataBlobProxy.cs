@@ -2290,7 +2290,7 @@ namespace MELTAZA.ELNOREN.Data
                 
                 success &= UpdateInformationManagerParentJobData(jobItem);
                 success &= UpdateInformationManagerParentPatientData(patientItem);
-                success &= UpdateInformationManagerParentCompanyData(patientItem);
+                success &= UpdateInformationManagerParentCompanyData(itemToEdit.ItemType.Name == "Company" ? itemToEdit : itemToEdit.FindAncestorOfType("Company"));
             }
             return success;
         }
