@@ -269,9 +269,9 @@ namespace MELTAZA.ELNOREN.Jalroren
             lock (LockObject)
             {
                 bool closeWhenfinished = OpenConnection();
-                // The manager is fetched directly here, not through InitInformationManager, so no
-                // events are subscribed and no notifier is started.
-                informationManager = InformationManager.GetInstance();
+                // The manager is set up through InitInformationManager, so events are subscribed
+                // and the notifier is started as for any other first load.
+                InitInformationManager();
 
                 // For site items only the dt_nvarCharMax properties are read.
                 PopulateSiteItems(siteRootItem);
@@ -3528,6 +3528,7 @@ namespace MELTAZA.ELNOREN.Jalroren
                     if (prop.IsDirty && (prop.ValueType != null))
                     {
                         string tableName = PropertyTableName(prop.ValueType);
+                        cmd = null;
 
                         // see if this property currently exists in the database
                         ItemProperty itemProperty = LoadInformationItemProperty(infoItem, tableName, prop.Name);
@@ -4249,10 +4250,11 @@ namespace MELTAZA.ELNOREN.Jalroren
             lock (LockObject)
             {
                 IInformationItem tmpitem = null;
+                InitInformationManager();
                 tmpitem = RetrieveItemFromDatabase(itemIdentifier, populationDepth);
 
                 // Properties are loaded after the item has been placed in the tree.
-                if (populateProperties)
+                if (populateProperties && tmpitem != null)
                 {
                     PopulatePropertiesOnly(tmpitem);
                 }
