@@ -460,7 +460,7 @@ namespace MELTAZA.ELNOREN.Editors
 			}
 
 			// in this case we should always select all the items, because some structure may have been added since we last selected this item
-			SelectPath(itemPath, false);
+			SelectPath(itemPath, true);
 
 			return true;
 		}
