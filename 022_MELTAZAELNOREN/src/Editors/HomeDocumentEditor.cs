@@ -740,11 +740,11 @@ namespace MELTAZA.ELNOREN.Editors
 			if (!e.Cancel)
 			{
 				OBLogger.WriteOBLog("BackgroundLoader", "Populating smart groups", LogSeverityLevels.Debug);
-				PopulateSmartGroups();
+				this.Dispatcher.Invoke(new Action(PopulateSmartGroups));
 				OBLogger.WriteOBLog("BackgroundLoader", "Populating smart groups - completed.", LogSeverityLevels.Debug);
 
 				OBLogger.WriteOBLog("BackgroundLoader", "Preloading smart group data", LogSeverityLevels.Debug);
-				PreloadSmartGroupContent();
+				this.Dispatcher.Invoke(new Action(PreloadSmartGroupContent));
 				OBLogger.WriteOBLog("BackgroundLoader", "Preloading smart group data - completed.", LogSeverityLevels.Debug);
 			}
 
