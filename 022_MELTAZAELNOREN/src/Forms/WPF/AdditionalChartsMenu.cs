@@ -92,6 +92,9 @@ namespace MELTAZA.ELNOREN.Forms.WPF
 
         public void PopulateAdditionalChartsMnuWPF(MenuItem mnuAC)
         {
+            if (string.IsNullOrEmpty(_rootChartPath))
+                return;
+
             AddFoldersToMenu(mnuAC, _rootChartPath);
 
             AddFilesToMenu(mnuAC, _rootChartPath);
@@ -100,6 +103,9 @@ namespace MELTAZA.ELNOREN.Forms.WPF
         public void PopulateAdditionalChartsMnuWPFEditor(MergableMenuItem mmAC)
         {
             var mnuAC = mmAC as System.Windows.Controls.MenuItem;
+            if (string.IsNullOrEmpty(_rootChartPath))
+                return;
+
             AddFoldersToMenu(mnuAC, _rootChartPath);
 
             AddFilesToMenu(mnuAC, _rootChartPath);
