@@ -52,7 +52,7 @@ namespace MELTAZA.ELNOREN.Forms.WPF
             base.OnClosing(e);
             // The base handlers run first. The close is then cancelled whenever the plugin manager
             // reports that the home plugin could not be saved and closed.
-            if (!FrameworkManager.CheckSaveAndClosePlugin(calendarPluginManager, calendarPluginManager.HomePlugin, "Plugin"))
+            if (CalendarPlugin != null && !FrameworkManager.CheckSaveAndClosePlugin(calendarPluginManager, calendarPluginManager.HomePlugin, "Plugin"))
             {
                 e.Cancel = true;
             }
@@ -89,6 +89,7 @@ namespace MELTAZA.ELNOREN.Forms.WPF
             FrameworkManager.AddStandardPluginManagerEventHandlers(calendarPluginManager);
 
             //Now add each Plugin to the plugin DocomentEditorPluginManager
+            if (CalendarPlugin == null) return;
             CalendarPlugin.ID = "CalendarPlugin";
             calendarPluginManager.AddPlugin(CalendarPlugin);
             // The home plugin is the one checked when the window closes.
@@ -147,9 +148,9 @@ namespace MELTAZA.ELNOREN.Forms.WPF
 
         private void RefreshViewCmdCanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
-            // CanExecute is only ever set to true here. Until the framework manager and its
-            // information manager exist, the command stays disabled.
-            if (FrameworkManager != null && FrameworkManager.InformationManager != null)
+            // CanExecute is only ever set to true here. Until the framework manager, its
+            // information manager and the calendar plugin exist, the command stays disabled.
+            if (FrameworkManager != null && FrameworkManager.InformationManager != null && CalendarPlugin != null)
             {
                 e.CanExecute = true;
             }
