@@ -534,6 +534,16 @@ namespace MELTAZA.ELNOREN.Forms.WPF
 			return result;
 		}
 
+		private static byte[] ReadAllBytesShared(string path)
+		{
+			using (var stream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete))
+			using (var memory = new MemoryStream())
+			{
+				stream.CopyTo(memory);
+				return memory.ToArray();
+			}
+		}
+
 		/// <summary>
 		/// This attaches every *.log file under the versioned DataStation folder and the MelriRex
 		/// folder, including subfolders, and the *.obz files directly in the temp OBInfo folder.
@@ -552,7 +562,7 @@ namespace MELTAZA.ELNOREN.Forms.WPF
 			{
 				foreach (string item in Directory.GetFiles(generalDataDirectory, "*.log", SearchOption.AllDirectories))
 				{
-					byte[] input = File.ReadAllBytes(item);
+					byte[] input = ReadAllBytesShared(item);
 					Attachment attached = new Attachment(input, input.GetType().FullName, item, ".log")
 					{
 						FileSize = FileLoader.FileSize(item)
@@ -570,7 +580,7 @@ namespace MELTAZA.ELNOREN.Forms.WPF
 			{
 				foreach (string item in Directory.GetFiles(generalComDataDirectory, "*.log", SearchOption.AllDirectories))
 				{
-					byte[] input = File.ReadAllBytes(item);
+					byte[] input = ReadAllBytesShared(item);
 
 					// Empty files are skipped only for this folder. The other two folders attach
 					// files whatever their size.
