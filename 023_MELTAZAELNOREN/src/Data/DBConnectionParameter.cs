@@ -89,7 +89,7 @@ namespace MELTAZA.ELNOREN.Data
                 // Only system 1 uses the stored server name; any other value derives it from the
                 // compact file path.
                 if (databaseSystem == 1) { return serverName; }
-                else { return Path.GetDirectoryName(sqlCeFilename); }
+                else { return string.IsNullOrEmpty(sqlCeFilename) ? sqlCeFilename : Path.GetDirectoryName(sqlCeFilename); }
             }
             set
             {
