@@ -13,8 +13,8 @@ namespace MELTAZA.ELNOREN.Data
 
         public DatabaseNotSpecifiedException(string serverName, string dbName)
         {
-            m_serverName = serverName;
-            m_dbName = dbName;
+            m_serverName = serverName ?? "";
+            m_dbName = dbName ?? "";
         }
 
         /// <summary>
@@ -36,8 +36,8 @@ namespace MELTAZA.ELNOREN.Data
             }
             else
             {
-                // A null server or database name from the two-string constructor makes this line
-                // throw instead of returning a message.
+                // A null server or database name from the two-string constructor is stored as empty
+                // and reported as not specified.
                 if (m_serverName.Length == 0 && m_dbName.Length == 0)
                     return "Server name and database name not specified.";
                 else if (m_serverName.Length == 0)
