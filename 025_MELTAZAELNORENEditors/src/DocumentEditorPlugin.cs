@@ -911,7 +911,11 @@ namespace MELTAZA.ELNOREN.Editors
         {
             get
             {
-                return this.DocumentEditor.DisplayName;
+                if (this.DocumentEditor != null)
+                {
+                    return this.DocumentEditor.DisplayName;
+                }
+                return "";
             }
         }
 
