@@ -35,7 +35,7 @@ namespace MELTAZA.ELNOREN.Data
     {
         public DS6ComponentsList() { }
         /// <summary>
-        /// Failures are printed rather than rethrown, so callers cannot tell whether the file was
+        /// Failures are printed and then rethrown, so callers can tell whether the file was
         /// written.
         /// </summary>
         public static void SaveList(DS6ComponentsList componentsList, String fileName)
@@ -51,6 +51,7 @@ namespace MELTAZA.ELNOREN.Data
             catch (Exception ex)
             {
                 Console.WriteLine(ex.Message);
+                throw;
             }
         }
     }
