@@ -36,7 +36,7 @@ namespace MELTAZA.ELNOREN.Data {
 
             if (filesFound != null) {
                 foreach (string file in filesFound) {
-                    if (FileExists(file) && new DS6DbImportCheck(file, clientGuid).DatabaseGuid != clientGuid) {
+                    if ((FileExists(file) || file.Contains("::")) && new DS6DbImportCheck(file, clientGuid).DatabaseGuid != clientGuid) {
                         // if item hasn't yet been imported, add it to the collection
 
                         DataBaseFile db = new DataBaseFile(file);
