@@ -215,6 +215,10 @@ namespace MELTAZA.ELNOREN.Data {
                         this.ImportedItems = this.ImportLegacyDatabases(selectedCompanyGuid);   // perform the import
                         OBLogger.WriteOBLog("Legacy Database Import", "Finished database import.", 1);
                     }
+                    catch (Exception ex) {
+                        this.TextMessage.Text += ex.Message + Environment.NewLine;
+                        return;
+                    }
                     finally {
                         this.isImporting = false;
                     }
@@ -388,6 +392,7 @@ namespace MELTAZA.ELNOREN.Data {
             }
             catch (Exception ex) {
                 OBLogger.WriteOBLog("Legacy Database Import", ex.ToString(), 1);
+                throw;
             }
 
             return items;
