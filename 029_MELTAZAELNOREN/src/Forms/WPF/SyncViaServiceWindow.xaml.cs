@@ -413,7 +413,7 @@ namespace MELTAZA.ELNOREN.Forms.WPF
 
                 // Checked after the main block because a broken connection can surface at any
                 // step. This result overrides any success message shown earlier.
-                if (zendaTecServiceDataLayer.ConnectionBroken)
+                if ((zendaTecServiceDataLayer != null) && (zendaTecServiceDataLayer.ConnectionBroken))
                 {
                     Output("Service connection problem: " + zendaTecServiceDataLayer.LastError, 2);
                     ShowResult(GetTranslation(99623, "Synchronisation failed"), ResultIcon.Error);
@@ -468,10 +468,9 @@ namespace MELTAZA.ELNOREN.Forms.WPF
             {
                 DataTable accessLogData = FrameworkManager.DataLayer.GetLogData(0);
 
-                Output("Uploading access log - " + accessLogData.Rows.Count + " entries.");
-
                 if (accessLogData != null)
                 {
+                    Output("Uploading access log - " + accessLogData.Rows.Count + " entries.");
                     bool success = true;
                     int item = 0;
                     int max = accessLogData.Rows.Count;
@@ -673,6 +672,12 @@ namespace MELTAZA.ELNOREN.Forms.WPF
 
             IInformationItem serviceSyncMetadata = serviceInformationManager.SiteRootItem.GetItem("SyncData", "SyncData", false);
             IInformationItem localSyncMetadata = localInformationManager.SiteRootItem.GetItem("SyncData", "SyncData", false);
+
+            if (serviceSyncMetadata == null)
+            {
+                Output("SyncMode: None (server syncing not initialised)");
+                return SyncType.None;
+            }
 
             Guid localGuid = serviceSyncMetadata.GetValueAsGuid("LocalGuid", Guid.Empty);
             Guid serviceGuid = localSyncMetadata.GetValueAsGuid("ServiceGuid", Guid.Empty);
@@ -1695,7 +1700,7 @@ namespace MELTAZA.ELNOREN.Forms.WPF
 
             if (this.zendaTecServiceDataLayer.CanSync())
             {
-                IInformationItem settingsItem = serviceInformationManager.SiteRootItem.GetItemByPath("SiteLocalisationSettings:" + IT_SITE_LOCALISATION_SETTINGS + "\\SiteLocalisationSettings:Preferences\\SiteLocalisationSettings:General", false);
+                IInformationItem settingsItem = (serviceInformationManager.SiteRootItem == null) ? null : serviceInformationManager.SiteRootItem.GetItemByPath("SiteLocalisationSettings:" + IT_SITE_LOCALISATION_SETTINGS + "\\SiteLocalisationSettings:Preferences\\SiteLocalisationSettings:General", false);
 
                 if (settingsItem != null)
                 {
