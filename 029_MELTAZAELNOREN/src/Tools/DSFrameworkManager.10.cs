@@ -603,8 +603,8 @@ namespace MELTAZA.ELNOREN.Tools
         private void DoEmailOrderReply(IDSPluginAction action)
         {
             IOrder order = (IOrder)action.GetActionDataValue("Order");
-            // order.JobGUID is read before the null check on order below.
-            IInformationItem jobItem = this.InformationManager.GetItem(order.JobGUID);
+            // order.JobGUID is read only when an order was passed.
+            IInformationItem jobItem = order != null ? this.InformationManager.GetItem(order.JobGUID) : null;
             // Translations must exist before OrderSending is constructed with them.
             if (this.Translations == null)
             {
