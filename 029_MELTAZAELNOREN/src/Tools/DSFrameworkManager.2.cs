@@ -290,7 +290,7 @@ namespace MELTAZA.ELNOREN.Tools
         {
             int count = 0;
             IInformationItem siteSettingsRootItem = InformationManager.SiteRootItem.GetItem("SiteSettings", "SiteLocalisationSettings");
-            IInformationItem orderSendFailedRootItem = siteSettingsRootItem.GetItem("OrderSendFailed", "SiteLocalisationSettings");
+            IInformationItem orderSendFailedRootItem = siteSettingsRootItem?.GetItem("OrderSendFailed", "SiteLocalisationSettings");
 
             if (orderSendFailedRootItem != null)
             {
