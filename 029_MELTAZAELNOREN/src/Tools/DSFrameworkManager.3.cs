@@ -145,7 +145,7 @@ namespace MELTAZA.ELNOREN.Tools
                 IInformationItem defaultCompanyItem = DefaultCompanyItem(companies);
 
                 if (defaultCompanyItem != null && defaultCompanyItem.FindMatchingItems(null, "Patient").Count == 0
-                    && legacyHomeCompanyGuid != Guid.Empty)
+                    && legacyHomeCompanyGuid != Guid.Empty && InformationManager.GetItem(legacyHomeCompanyGuid) != null)
                 {
                     UpdateLegacyCompanyDetails(legacyHomeCompanyGuid, defaultCompanyItem);
                     // The home setting is switched before the default company is deleted, so the
@@ -160,9 +160,8 @@ namespace MELTAZA.ELNOREN.Tools
                     CompaniesRootItem.DeleteItem(defaultCompanyItem.Guid, true);
                     SaveData(CompaniesRootItem, true);
 
-                    // The GUID came from the company list in LegacyHomeCompanyGuid, so the lookup
-                    // is expected to succeed. newHomeCompany.ID is dereferenced without a null
-                    // check.
+                    // The lookup was checked before this block, so newHomeCompany.ID is read
+                    // without a null check.
                     IInformationItem newHomeCompany = InformationManager.GetItem(legacyHomeCompanyGuid);
                     OBLogger.WriteOBLog("Deleted default company", defaultCompanyItem.ID, 0);
                     OBLogger.WriteOBLog("Set new home company", newHomeCompany.ID, 0);
