@@ -505,7 +505,7 @@ namespace MELTAZA.ELNOREN.Tools
 						// SaveInformationItems runs, which sets it again on the same lists.
 						SetSavedDateProperty(itemsToSaveSuppressingChildren);
 
-						SaveResult saveResult = SaveInformationItems(whichPluginManager, itemsToSave, itemsToSaveSuppressingChildren, excludeLegacyEditors);
+						SaveResult saveResult = SaveInformationItems(whichPluginManager, itemsToSave, itemsToSaveSuppressingChildren, false, excludeLegacyEditors);
 
 						if (saveResult == SaveResult.Success)
 						{
@@ -737,7 +737,7 @@ namespace MELTAZA.ELNOREN.Tools
 
 		SaveResult SaveInformationItems(DSPluginManager whichPluginManager, IList<IInformationItem> itemsToSave, IList<IInformationItem> itemsToSaveSuppressingChildren, bool suppressValidityCheck, bool excludeLegacyEditorsFromValidityChecks)
 		{
-			return (SaveInformationItems(whichPluginManager, itemsToSave, itemsToSaveSuppressingChildren, suppressValidityCheck, false, false));
+			return (SaveInformationItems(whichPluginManager, itemsToSave, itemsToSaveSuppressingChildren, suppressValidityCheck, excludeLegacyEditorsFromValidityChecks, false));
 		}
 
 		SaveResult SaveInformationItems(DSPluginManager whichPluginManager, IList<IInformationItem> itemsToSave, IList<IInformationItem> itemsToSaveSuppressingChildren, bool suppressValidityCheck, bool excludeLegacyEditorsFromValidityChecks, bool suppressModificationDateChanges)
