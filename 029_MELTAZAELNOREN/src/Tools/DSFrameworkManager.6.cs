@@ -784,9 +784,8 @@ namespace MELTAZA.ELNOREN.Tools
             {
                 PrepareLegacyPluginForSaveAttempt(plugin, saveScope, true);
 
-                // Checks validity on the manager's active plugin rather than on the plugin passed
-                // in.
-                bool allowSaveUsingLegacyData = whichPluginManager.CheckPluginValidityAcceptableToUser(whichPluginManager.GetActivePlugin(), false, saveAs);
+                // Checks validity on the plugin passed in.
+                bool allowSaveUsingLegacyData = whichPluginManager.CheckPluginValidityAcceptableToUser(plugin, false, saveAs);
                 cancelSaving = !allowSaveUsingLegacyData;
 
                 if (allowSaveUsingLegacyData)
