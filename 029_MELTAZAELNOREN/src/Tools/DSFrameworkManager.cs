@@ -762,6 +762,7 @@ namespace MELTAZA.ELNOREN.Tools
                         // 30-minute cleanup interval. A value of 0 gives TimeSpan.Zero.
                         double value = Convert.ToDouble(arg.Substring(17, arg.Length - 17), System.Globalization.CultureInfo.InvariantCulture);
                         InformationManager.CleanupInterval = TimeSpan.FromMinutes(value);
+                        autoCleanup = true;
 
                         if (value == 0)
                         {
