@@ -319,7 +319,16 @@ namespace MELTAZA.ELNOREN.Tools
                 // The resend runs on a worker thread via DoResendOrderAsync, so the caller's
                 // thread is released while the upload is in progress; UploadProgress events may be
                 // raised from that worker thread.
-                bool success = await DoResendOrderAsync(os, action.GetActionDataValue("OrderFileName") as string);
+                bool success;
+                try
+                {
+                    success = await DoResendOrderAsync(os, action.GetActionDataValue("OrderFileName") as string);
+                }
+                catch (Exception ex)
+                {
+                    OBLogger.WriteOBLog("Resend Order", "Resend failed: " + ex.Message);
+                    success = false;
+                }
              
                 action.Response.SetResponseDataValue("Success", success);
                 action.Response.SetResponseDataValue("OrderingService", "connected");
