@@ -5,6 +5,7 @@ namespace MELTAZA.ELNOREN.Editors
     using System;
     using System.Collections.ObjectModel;
     using System.ComponentModel;
+    using System.Linq;
     using System.Windows;
     using System.Windows.Controls;
 
@@ -115,8 +116,8 @@ namespace MELTAZA.ELNOREN.Editors
         {
             if (RelatedSourceMenuItems.Contains(mergableMenuItem))
             {
-                // The merged state is not refreshed after removal, so the target keeps the state
-                // it had until another linked source changes.
+                // The merged state is refreshed after removal, so the target reflects only the
+                // sources that remain linked.
                 RelatedSourceMenuItems.Remove(mergableMenuItem);
                 mergableMenuItem.UnlinkFromTargetItem(this);
 
@@ -130,6 +131,7 @@ namespace MELTAZA.ELNOREN.Editors
                     sourceItem.Checked -= new RoutedEventHandler(sourceMenuItem_Checked);
                     sourceItem.Unchecked -= new RoutedEventHandler(sourceMenuItem_Unchecked);
                 }
+                RefreshMergedPropertyValues();
             }
         }
 
@@ -183,9 +185,8 @@ namespace MELTAZA.ELNOREN.Editors
             bool isEnabled = false;
             bool isChecked = false;
 
-            // Casting every entry to MenuItem throws InvalidCastException if a source that is not
-            // a MenuItem, such as a separator, was linked.
-            foreach (MenuItem mItem in RelatedSourceMenuItems)
+            // Only MenuItem sources are merged; other sources, such as separators, are skipped.
+            foreach (MenuItem mItem in RelatedSourceMenuItems.OfType<MenuItem>())
             {
                 // Each property is ORed over the sources: one visible, enabled or checked source
                 // is enough. An empty list collapses, disables and unchecks the target.
