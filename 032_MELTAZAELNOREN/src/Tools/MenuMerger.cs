@@ -39,9 +39,9 @@ namespace MELTAZA.ELNOREN.Tools
         /// <param name="sourceContextMenu">Source menu to merge into target menu.</param>
         public void MergeSourceContextMenu(ContextMenu sourceContextMenu)
         {
-            // Every top-level item of the context menu is cast to MergableMenuItem, so any other
-            // item type throws an InvalidCastException.
-            foreach (MergableMenuItem mergableMenuItem in sourceContextMenu.Items)
+            // Every top-level item of the context menu that is mergeable is merged; other item
+            // types are skipped.
+            foreach (IMergableMenuItem mergableMenuItem in sourceContextMenu.Items.OfType<IMergableMenuItem>())
             {
                 MergeMenuItem(mergableMenuItem);
             }
@@ -53,7 +53,7 @@ namespace MELTAZA.ELNOREN.Tools
         /// <param name="sourceContextMenu">Source menu to un-merge.</param>
         public void UnMergeSourceContextMenu(ContextMenu sourceContextMenu)
         {
-            foreach (MergableMenuItem mergableMenuItem in sourceContextMenu.Items)
+            foreach (IMergableMenuItem mergableMenuItem in sourceContextMenu.Items.OfType<IMergableMenuItem>())
             {
                 UnMergeMenuItem(mergableMenuItem);
             }
@@ -254,8 +254,23 @@ namespace MELTAZA.ELNOREN.Tools
                 newMergeTargetMenuItem.Visibility = sourceMenuItem.Visibility;
                 newMergeTargetMenuItem.IsEnabled = sourceMenuItem.IsEnabled;
                 newMergeTargetMenuItem.IsCheckable = sourceMenuItem.IsCheckable;
-                // The Icon is assigned by reference, unlike the Header image.
-                newMergeTargetMenuItem.Icon = sourceMenuItem.Icon;
+                // An Icon image is copied like the Header image; other Icon values are assigned by reference.
+                if (sourceMenuItem.Icon is Image)
+                {
+                    Image sourceIcon = sourceMenuItem.Icon as Image;
+                    newMergeTargetMenuItem.Icon = new Image()
+                        {
+                            Source = sourceIcon.Source,
+                            Height = sourceIcon.Height,
+                            Width = sourceIcon.Width,
+                            Stretch = sourceIcon.Stretch,
+                            StretchDirection = sourceIcon.StretchDirection
+                        };
+                }
+                else
+                {
+                    newMergeTargetMenuItem.Icon = sourceMenuItem.Icon;
+                }
                 newMergeTargetMenuItem.InputGestureText = sourceMenuItem.InputGestureText;
                 newMergeTargetMenuItem.MergePosition = menuItemToMerge.MergePosition;
 
