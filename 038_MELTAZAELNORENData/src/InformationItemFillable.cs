@@ -99,6 +99,15 @@ namespace MELTAZA.ELNOREN.Data
                 System.Console.Write("a");
             }
 
+            // detach from any item we were previously wrapping
+            if (InformationItem != null)
+            {
+                InformationItem.InformationItemAdded -= new EventHandler<InformationItemAddedEventArgs>(InformationItem_InformationItemAdded);
+                InformationItem.InformationItemDeleted -= new EventHandler<InformationItemDeletedEventArgs>(InformationItem_InformationItemDeleted);
+                InformationItem.PropertyChanged -= new PropertyChangedEventHandler(InformationItem_PropertyChanged);
+                ClearBoundProperties(GetBindableWrapperForItem());
+            }
+
             // set the information item
             InformationItem = sourceInformationItem;
 
@@ -164,6 +173,7 @@ namespace MELTAZA.ELNOREN.Data
 
                 // handle item add/remove
                 InformationItem.InformationItemAdded += new EventHandler<InformationItemAddedEventArgs>(InformationItem_InformationItemAdded);
+                InformationItem.InformationItemDeleted += new EventHandler<InformationItemDeletedEventArgs>(InformationItem_InformationItemDeleted);
 
                 // wire up the property changed event
                 InformationItem.PropertyChanged += new PropertyChangedEventHandler(InformationItem_PropertyChanged);
