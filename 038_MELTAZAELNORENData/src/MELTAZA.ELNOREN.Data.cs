@@ -721,6 +721,10 @@ namespace MELTAZA.ELNOREN.Data {
                             UseContentAsPreview = true;
                             Preview = null;
                         }//endif preview smaller than content
+                    } else {
+                        // no preview could be made for this content, so drop any earlier preview
+                        UseContentAsPreview = false;
+                        Preview = null;
                     }
                 }//endif autogenerate preview
                 
