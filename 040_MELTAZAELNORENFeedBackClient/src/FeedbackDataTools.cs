@@ -69,7 +69,7 @@ namespace MELTAZA.ELNOREN.FeedBackClient
                         // determine the key
                         string key;
                         string filename = System.IO.Path.GetFileName(o.FileName);
-                        if (!string.IsNullOrEmpty(filename))
+                        if (!string.IsNullOrEmpty(filename) && !item.FeedbackItems.ContainsKey(filename))
                         {
                             key = filename;
                         }
@@ -101,8 +101,7 @@ namespace MELTAZA.ELNOREN.FeedBackClient
             }
             else
             {
-                attachment.CompressedData = FileLoader.CompressByteArray(attachment.Data);
-                info.InfoValue = attachment.CompressedData;
+                throw new System.InvalidOperationException("Feedback attachment could not be encrypted.");
             }
         }
         #endregion
