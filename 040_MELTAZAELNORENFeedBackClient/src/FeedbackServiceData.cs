@@ -55,6 +55,10 @@ namespace MELTAZA.ELNOREN.FeedBackClient
                     {
                         result = ok && (errors & SslPolicyErrors.RemoteCertificateNameMismatch) == 0;
                     }
+                    else
+                    {
+                        result = errors == SslPolicyErrors.None;
+                    }
                     // if test environment is active, any certificate the platform accepts is allowed
                     if (IsTestingEnvironment(cert2))
                     {
