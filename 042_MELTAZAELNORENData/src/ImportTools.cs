@@ -185,6 +185,7 @@ namespace MELTAZA.ELNOREN.Data
             if (!string.IsNullOrEmpty(str))
             {
                 string s1 = str.Trim();
+                s = s1;
                 if (StrEq("%%", s1))
                 {
                     s = string.Empty;
