@@ -159,13 +159,13 @@ namespace MELTAZA.ELNOREN.Editors
 		/// </summary>
 		public bool OfflineData_LoadFromDataBlob()
 		{
-			// The flag and the settings are cleared before any check, so every early return leaves
-			// "no offline data" and default settings.
-			_bOfflineDataAvailable = false;
-			_oSettings.Initialize();
-
 			if (_bOfflineDataCurrentlyLoading) // don't mess up with another activity of this function
 				return false;
+
+			// The flag and the settings are cleared before the remaining checks, so every later early
+			// return leaves "no offline data" and default settings.
+			_bOfflineDataAvailable = false;
+			_oSettings.Initialize();
  
 			if (_ICallback == null)
 			   return false;
@@ -261,7 +261,15 @@ namespace MELTAZA.ELNOREN.Editors
 			_bOfflineDataAvailable = true;
 			
 			// Transfer to UI
-			_ICallback.TransferOfflineData2UIvalues(_oSettings);
+			_bOfflineDataCurrentlyLoading = true;
+			try
+			{
+				_ICallback.TransferOfflineData2UIvalues(_oSettings);
+			}
+			finally
+			{
+				_bOfflineDataCurrentlyLoading = false;
+			}
 			return true;
 		}
 
