@@ -33,10 +33,10 @@ namespace MELTAZA.ELNOREN.Editors
 			// Recursive call!
 			++_nMaxSubMnus;
 
-			// The loop casts every item to ToolStripMenuItem, so a separator or other item type in
-			// the collection throws.
-			foreach(ToolStripMenuItem oTSMIn in oTSIC)
+			// Items in the collection that are not a ToolStripMenuItem, such as separators, are skipped.
+			foreach(ToolStripItem oTSIIn in oTSIC)
 			{
+				ToolStripMenuItem oTSMIn = oTSIIn as ToolStripMenuItem;
 				if (oTSMIn != null)
 				{
 					// The search goes depth first and returns the first match, so for duplicate
