@@ -317,7 +317,7 @@ namespace MELTAZA.Galmevia.Forms
                 }
                 else if (!this.m_bAttentionDlgMode)
                 {
-                    num3 = (this.m_oBottomBtn.Top - 8) - 0x1f;
+                    num3 = ((cy - 8) - 0x1f) - this.m_oChkLastDevice.Height;
                 }
                 else
                 {
@@ -340,18 +340,18 @@ namespace MELTAZA.Galmevia.Forms
         /// </summary>
         private void ElbWizardDlg_Paint(object sender, PaintEventArgs e)
         {
-            base.CreateGraphics();
+            base.CreateGraphics().Dispose();
             SolidBrush brush = new SolidBrush(DRARIVEL.ClrOrange);
             e.Graphics.FillRectangle(brush, e.ClipRectangle);
             SolidBrush brush2 = new SolidBrush(DRARIVEL.ClrOrangeDark);
-            Rectangle clipRectangle = e.ClipRectangle;
+            Rectangle clipRectangle = base.ClientRectangle;
             clipRectangle.Y = 1;
             clipRectangle.Height = 0x1f;
             if (!this.m_bAttentionDlgMode)
             {
                 e.Graphics.FillRectangle(brush2, clipRectangle);
             }
-            Rectangle rectangle = e.ClipRectangle;
+            Rectangle rectangle = base.ClientRectangle;
             // The footer band ends one pixel above the bottom edge. With a height of 222 it spans
             // rows 190..220, leaving row 221 for the white border line.
             clipRectangle.Y = (rectangle.Height - 1) - clipRectangle.Height;
@@ -360,37 +360,37 @@ namespace MELTAZA.Galmevia.Forms
                 e.Graphics.FillRectangle(brush2, clipRectangle);
             }
             SolidBrush brush3 = new SolidBrush(Color.White);
-            clipRectangle = e.ClipRectangle;
+            clipRectangle = base.ClientRectangle;
             clipRectangle.Height = 1;
             e.Graphics.FillRectangle(brush3, clipRectangle);
-            Rectangle rectangle2 = e.ClipRectangle;
+            Rectangle rectangle2 = base.ClientRectangle;
             clipRectangle.Y = rectangle2.Height - 1;
             e.Graphics.FillRectangle(brush3, clipRectangle);
-            clipRectangle = e.ClipRectangle;
+            clipRectangle = base.ClientRectangle;
             clipRectangle.Width = 1;
             e.Graphics.FillRectangle(brush3, clipRectangle);
-            clipRectangle.X = e.ClipRectangle.Width - 1;
+            clipRectangle.X = base.ClientRectangle.Width - 1;
             e.Graphics.FillRectangle(brush3, clipRectangle);
             SolidBrush brush4 = new SolidBrush(Color.White);
-            clipRectangle = e.ClipRectangle;
+            clipRectangle = base.ClientRectangle;
             // The corners are cut in two passes for each of the four corners. The white runs come
             // first and the lime runs go over them, shorter. Lime is the form's TransparencyKey,
             // so the lime pixels become see-through and the white pixels left over form a rounded
             // outline. Example: row 0 gets white 0..5 and lime 0..4, which leaves pixel 5 white.
             // Row 3 gets white 0..3 and lime 0, which leaves pixels 1..3 white. Row 5 gets white
             // 0..1 with no lime.
-            this.LUERD(e.Graphics, e.ClipRectangle, brush4, 0, 0, 6);
-            this.LUERD(e.Graphics, e.ClipRectangle, brush4, 0, 1, 6);
-            this.LUERD(e.Graphics, e.ClipRectangle, brush4, 0, 2, 4);
-            this.LUERD(e.Graphics, e.ClipRectangle, brush4, 0, 3, 4);
-            this.LUERD(e.Graphics, e.ClipRectangle, brush4, 0, 4, 2);
-            this.LUERD(e.Graphics, e.ClipRectangle, brush4, 0, 5, 2);
+            this.LUERD(e.Graphics, base.ClientRectangle, brush4, 0, 0, 6);
+            this.LUERD(e.Graphics, base.ClientRectangle, brush4, 0, 1, 6);
+            this.LUERD(e.Graphics, base.ClientRectangle, brush4, 0, 2, 4);
+            this.LUERD(e.Graphics, base.ClientRectangle, brush4, 0, 3, 4);
+            this.LUERD(e.Graphics, base.ClientRectangle, brush4, 0, 4, 2);
+            this.LUERD(e.Graphics, base.ClientRectangle, brush4, 0, 5, 2);
             SolidBrush brush5 = new SolidBrush(Color.Lime);
-            this.LUERD(e.Graphics, e.ClipRectangle, brush5, 0, 0, 5);
-            this.LUERD(e.Graphics, e.ClipRectangle, brush5, 0, 1, 3);
-            this.LUERD(e.Graphics, e.ClipRectangle, brush5, 0, 2, 3);
-            this.LUERD(e.Graphics, e.ClipRectangle, brush5, 0, 3, 1);
-            this.LUERD(e.Graphics, e.ClipRectangle, brush5, 0, 4, 1);
+            this.LUERD(e.Graphics, base.ClientRectangle, brush5, 0, 0, 5);
+            this.LUERD(e.Graphics, base.ClientRectangle, brush5, 0, 1, 3);
+            this.LUERD(e.Graphics, base.ClientRectangle, brush5, 0, 2, 3);
+            this.LUERD(e.Graphics, base.ClientRectangle, brush5, 0, 3, 1);
+            this.LUERD(e.Graphics, base.ClientRectangle, brush5, 0, 4, 1);
         }
 
         /// <summary>
