@@ -32,6 +32,10 @@ namespace MELTAZA.ELNOREN.Data
         {
             string ds5SubFolders = string.Empty;
             DirectoryInfo dir = new DirectoryInfo(ConfigRootFolder());
+            if (!dir.Exists)
+            {
+                return ds5SubFolders;
+            }
             DirectoryInfo[] ds5Dirs = dir.GetDirectories("5.*", SearchOption.TopDirectoryOnly);
             if (ds5Dirs.Length > 0)
             {
