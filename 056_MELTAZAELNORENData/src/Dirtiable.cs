@@ -129,10 +129,10 @@ namespace MELTAZA.ELNOREN.Data
 		/// </summary>
 		public virtual void RejectLocalChanges()
 		{
-			// The fields are written directly, so no PropertyChanged event is raised here.
-			isChanged = false;
-			isAdded = false;
-			isDeleted = false;
+			// Going through the properties raises events only for flags that were set.
+			IsChanged = false;
+			IsAdded = false;
+			IsDeleted = false;
 		}
 		#endregion
 
