@@ -1347,6 +1347,11 @@ namespace MELTAZA.ELNOREN.Data
                 }
 
                 // Recursive clone of signable sets
+                result.signableSets = new ObservableCollection<ISignableSet>();
+                foreach (var sourceSet in signableSets)
+                {
+                    result.signableSets.Add((ISignableSet)sourceSet.Clone(true, false));
+                }
                 foreach (var set in result.SignableSets)
                 {
                     if (generateNewItemGuids)
@@ -1370,9 +1375,14 @@ namespace MELTAZA.ELNOREN.Data
                 }
 
                 // Recursive clone of associated users
-                foreach (var association in result.AssociatedUsers.Values)
+                result.AssociatedUsers = new Dictionary<Guid, IAssociatedUser>();
+                foreach (var sourceAssociation in AssociatedUsers.Values)
                 {
+                    var association = new AssociatedUser(sourceAssociation.UserGuid);
+                    association.IsDeleted = sourceAssociation.IsDeleted;
                     association.IsAdded = true;
+                    association.PropertyChanged += result.association_PropertyChanged;
+                    result.AssociatedUsers.Add(sourceAssociation.UserGuid, association);
                 }
             }
             return result;
@@ -1837,6 +1847,8 @@ namespace MELTAZA.ELNOREN.Data
                 if (!SuppressPopulationRequests)
                 {
                     SuppressPopulationRequests = true;
+                    try
+                    {
 
                     // Other things like virtual parameters might need to handle property 
                     // population - it is not limited to database read operations.
@@ -1872,9 +1884,12 @@ namespace MELTAZA.ELNOREN.Data
                         }
                     }
 
-                    // Reset without try/finally. If a handler throws, the flag stays true and
-                    // later population requests on this kind of thread are ignored.
-                    SuppressPopulationRequests = false;
+                    }
+                    finally
+                    {
+                        // Reset even if a handler throws, so later population requests are not ignored.
+                        SuppressPopulationRequests = false;
+                    }
                 }
                 else
                 {
