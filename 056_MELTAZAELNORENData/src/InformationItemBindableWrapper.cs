@@ -77,6 +77,10 @@ namespace MELTAZA.ELNOREN.Data
                         signableSetsView.View.MoveCurrentTo(CurrentlyActiveSignableSet);
                         signableSetsView.Filter += signableSetsView_Filter;
                     }
+                    else
+                    {
+                        signableSetsView.View.Refresh();
+                    }
                     OnPropertyChanged("SignableSetFilter");
                     OnPropertyChanged("CurrentlyActiveSignableSet");
                 }
