@@ -456,7 +456,7 @@ namespace MELTAZA.ELNOREN.Data
                         legacyApplicationDefinition.ImportableJobTypesStr = applicationDefinitionDataRow["importableJobTypes"] as string;
                     }
 
-                    if (table.Columns.Contains("allowsOrdering"))
+                    if (table.Columns.Contains("allowsOrdering") && !applicationDefinitionDataRow.IsNull("allowsOrdering"))
                     {
                         legacyApplicationDefinition.AllowsOrdering = Convert.ToBoolean(applicationDefinitionDataRow["allowsOrdering"]);
                     }
