@@ -133,7 +133,7 @@ namespace MELTAZA.ELNOREN.Plugins
                 }
                 if (rbCosmeticEndo.IsChecked == true)
                 {
-                    DeviceTypeParameters.Add("CosmeticExo");
+                    DeviceTypeParameters.Add("CosmeticEndo");
                 }
             }
 
