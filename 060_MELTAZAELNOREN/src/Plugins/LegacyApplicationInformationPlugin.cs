@@ -1829,11 +1829,11 @@ namespace MELTAZA.ELNOREN.Plugins {
                         documentInfoItem.SetValue(PropertyStrings.AppName, ApplicationName);
                         documentInfoItem.SetValue(PropertyStrings.LegacyDeviceType, "DS5_" + legacyApplicationDefinition.AppName);
 
-                        string iconID = GetIconIDForLegacyDeviceType(deviceType, deviceTypeParameters);
+                        string iconID = GetIconIDForLegacyDeviceType("DS5_" + legacyApplicationDefinition.AppName, deviceTypeParameters);
                         if (!String.IsNullOrEmpty(iconID)) {
                             documentInfoItem.SetValue(PropertyStrings.IconID, iconID);
                         }
-                        documentInfoItem.SetValue(PropertyStrings.IsCustom, CheckDeviceIsCustom(deviceType, deviceTypeParameters));
+                        documentInfoItem.SetValue(PropertyStrings.IsCustom, CheckDeviceIsCustom("DS5_" + legacyApplicationDefinition.AppName, deviceTypeParameters));
 
                         SetDeviceTypeParams(documentInfoItem, deviceTypeParameters);
 
