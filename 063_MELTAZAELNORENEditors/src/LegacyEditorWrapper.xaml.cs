@@ -647,13 +647,15 @@ namespace MELTAZA.ELNOREN.Editors
             {
                 //Clear all cross referencing
                 ClearLegacyMenuMappings();
-                return cachedMenusForMerging;
+                IList<ContextMenu> menusToUnmerge = cachedMenusForMerging;
+                cachedMenusForMerging = null;
+                return menusToUnmerge;
             }
             else
             {
-                // The merged menus are built once and then reused. Unmerging clears the legacy
-                // mappings but keeps this cache, so a later merge hands back the same menu
-                // objects.
+                // The merged menus are built once and then reused until they are unmerged.
+                // Unmerging clears the legacy mappings and this cache, so a later merge builds
+                // new menu objects with fresh mappings.
                 if (cachedMenusForMerging != null)
                 {
                     return cachedMenusForMerging;
@@ -1398,7 +1400,7 @@ namespace MELTAZA.ELNOREN.Editors
         {
             bool orderSent = false;
             IDataBlobOrderSection mostRecentOrder = e.JobDataBlob.GetMostRecentOrder();
-            if (DateSentCheck(mostRecentOrder, e.JobDataBlob))
+            if (mostRecentOrder != null && DateSentCheck(mostRecentOrder, e.JobDataBlob))
             {
                 orderSent = true;
             }
@@ -1415,7 +1417,7 @@ namespace MELTAZA.ELNOREN.Editors
                     Guid.TryParse(orderGUIDString, out orderGUID);
                     previousOrder.Guid = orderGUID;
                     IInformationItem previousOrderInformationItem = InformationManager.GetItem(orderGUID);
-                    IOrder orderFromInfoItem = RequestOrderInstance();
+                    IOrder orderFromInfoItem = previousOrder;
                     orderFromInfoItem.GetOrderValuesFromInfoItem(previousOrderInformationItem);
 
                     //Get the parts from our own order
