@@ -178,7 +178,7 @@ namespace MELTAZA.ELNOREN.Editors
 
             IList<CategoryWrapper> availableCategories = null;
 
-            string noteOwnerType = BindableItem_NoteOwner.InformationItem.ItemType.Name;
+            string noteOwnerType = (BindableItem_NoteOwner != null && BindableItem_NoteOwner.InformationItem != null) ? BindableItem_NoteOwner.InformationItem.ItemType.Name : null;
 
             if (noteOwnerType == "Job")
                 availableCategories = ProvidedJobCategories;
@@ -195,7 +195,7 @@ namespace MELTAZA.ELNOREN.Editors
         {
             IInformationItem categoryItem = null;
 
-            string noteOwnerType = BindableItem_NoteOwner.InformationItem.ItemType.Name;
+            string noteOwnerType = (BindableItem_NoteOwner != null && BindableItem_NoteOwner.InformationItem != null) ? BindableItem_NoteOwner.InformationItem.ItemType.Name : null;
 
             if (noteOwnerType == "Job")
                 categoryItem = InformationManager.SiteRootItem.GetItemByPath(@"SiteLocalisationSettings:SiteSettings\SiteLocalisationSettings:Categories\Categories:Job Notes");
