@@ -68,11 +68,13 @@ namespace MELTAZA.ELNOREN.Editors
         }
 
         /// <summary>
-        /// Unlike the other handlers this does not call EnsureDocumentEditorInstanceCreated, so it
-        /// relies on the editor already existing.
+        /// Like the other handlers this calls EnsureDocumentEditorInstanceCreated before setting
+        /// the property.
         /// </summary>
         private void DoForceShowAttachments(IDSPluginAction action, IDSPluginActionResponse response)
         {
+            EnsureDocumentEditorInstanceCreated();
+
             // A missing "ForceShow" value defaults to false, which turns forced display off rather
             // than leaving it unchanged.
             bool toForceShow = (bool)action.GetActionDataValue("ForceShow", false);
@@ -186,9 +188,19 @@ namespace MELTAZA.ELNOREN.Editors
         /// <param name="response">response to populate</param>
         private void DoGetNoteOwner(IDSPluginAction action, IDSPluginActionResponse response)
         {
-            // This reads through BindableItem_NoteOwner and its InformationItem without creating
-            // the editor first or checking for null, so it expects a note to be loaded already.
-            response.SetResponseDataValue("NoteOwner", ((NoteEditor)DocumentEditor).BindableItem_NoteOwner.InformationItem.Guid);
+            // This reads through BindableItem_NoteOwner and its InformationItem after creating
+            // the editor; if no owner is loaded the action reports Failed.
+            EnsureDocumentEditorInstanceCreated();
+
+            var noteOwner = ((NoteEditor)DocumentEditor).BindableItem_NoteOwner;
+            if (noteOwner == null || noteOwner.InformationItem == null)
+            {
+                response.Result = ActionResult.Failed;
+                response.ResponseDetail = "No note owner loaded for editor.";
+                return;
+            }
+
+            response.SetResponseDataValue("NoteOwner", noteOwner.InformationItem.Guid);
 
             response.Result = ActionResult.Performed;
         }
