@@ -1,5 +1,6 @@
 using System;
 using System.Windows.Forms;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.IO;
 using System.Collections;
@@ -90,6 +91,7 @@ namespace MELTAZA.Galmevia.ARCHIVE
                 if (data is byte[])
                 {
                     BinaryFormatter dataFromter = new BinaryFormatter();
+                    dataFromter.Binder = new InfoBinder();
                     MemoryStream ms = new MemoryStream((byte[])data);
                     targetData = dataFromter.Deserialize(ms);
                     if (targetData is Hashtable)
@@ -99,6 +101,23 @@ namespace MELTAZA.Galmevia.ARCHIVE
             catch (Exception extend)
             {
                 MessageBox.Show(extend.ToString());
+            }
+        }
+
+        /// <summary> limits the types read from stored info to simple data and program types </summary>
+        private sealed class InfoBinder : SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = Type.GetType(typeName + ", " + assemblyName);
+                Type element = type;
+                while (element != null && element.HasElementType)
+                    element = element.GetElementType();
+                if (element != null && (element.IsPrimitive || element == typeof(string) || element == typeof(decimal)
+                    || element == typeof(DateTime) || element == typeof(Hashtable) || element == typeof(object)
+                    || (element.Namespace != null && element.Namespace.StartsWith("MELTAZA."))))
+                    return type;
+                throw new SerializationException(typeName);
             }
         }
 
