@@ -118,8 +118,9 @@ namespace MELTAZA.Galmevia.MelriRex.Common
 						byte[] data = Encoding.ASCII.GetBytes(oldReader.ReadToEnd());
 						oldStream.Close();
 
+						int keep = Math.Min(data.Length, STD_LOG_FILE_SIZE_KB);
 						FileStream newStream = new FileStream(this.filename, FileMode.Create);
-						newStream.Write(data, data.Length - STD_LOG_FILE_SIZE_KB, STD_LOG_FILE_SIZE_KB);
+						newStream.Write(data, data.Length - keep, keep);
 						newStream.Close();
 					}
                     catch (UnauthorizedAccessException)
