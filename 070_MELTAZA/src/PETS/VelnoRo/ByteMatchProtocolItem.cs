@@ -42,10 +42,24 @@ namespace MELTAZA.PETS.VelnoRo
             }
             else
             {
-                // A mismatch restarts the comparison at the first match byte.
-                iTruthCount = 0;
+                // A mismatch falls back to the longest partial match that still ends with this byte.
+                iTruthCount = FallBack(data);
             }
             return ProtocolControl.None;
+        }
+
+        private int FallBack(byte data)
+        {
+            for (int len = iTruthCount; len > 0; len--)
+            {
+                int start = iTruthCount - len + 1;
+                bool ok = matchBytes[len - 1] == data;
+                for (int i = 0; ok && i < len - 1; i++)
+                    ok = matchBytes[start + i] == matchBytes[i];
+                if (ok)
+                    return len;
+            }
+            return 0;
         }
 
         public override void Reset()
