@@ -412,6 +412,10 @@ namespace MELTAZA.PETS.VelnoRo
                                         data = (byte[])dataList.ToArray(typeof(byte));
                                         lastPosition =-1;
                                     }
+                                    else
+                                    {
+                                        lastPosition = datPos;
+                                    }
                                     bReset = true;
                                     Source.ProtocolTimeout = false;
                                 }
