@@ -342,7 +342,8 @@ namespace MELTAZA.PETS.VelnoRo
                         channel.WaitTillStopped();
                     }
                 }
-                // Accepted names are appended to the existing list.
+                // The list is rebuilt from the accepted channels.
+                this.listAcceptedNames.Clear();
                 if (this.listAcceptedNames.Count != NumberOfDevicesToSearchFor)
                 {
                     foreach (Channel channel in Channels)
