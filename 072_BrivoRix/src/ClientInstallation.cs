@@ -70,15 +70,14 @@ namespace BrivoRix
 
         public ProductInfoList EnumProducts()
         {
-            // Both calls use the same filter, so every matching MSI product appears twice in the
-            // combined list.
+            // A single enumeration covers the filter, so every matching MSI product appears once in
+            // the combined list.
             var msi = EnumProducts(@"EVVODOR");
-            var msiNew = EnumProducts(@"EVVODOR");
+            var msiNew = new ProductInfoList();
 
             // Append adds entries without removing duplicates.
             msi.Append(msiNew);
-            // Find matches any product name that contains "Data Station", ignoring case. A null
-            // ProductName in the list throws there.
+            // Find matches any product name that contains "Data Station", ignoring case.
             var ds = msi.Find("Data Station");
             // The registry lookup runs only when no MSI product matched, so an MSI entry is never
             // joined by a registry duplicate.
