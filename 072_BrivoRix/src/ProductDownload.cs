@@ -103,7 +103,13 @@ namespace BrivoRix
                                 if (target.StartsWith(destination, StringComparison.OrdinalIgnoreCase))
                                 {
                                     // ExtractToFile without overwrite throws if the target exists.
-                                    // A directory entry (empty name) also throws.
+                                    // A directory entry (empty name) is created as a folder.
+                                    if (string.IsNullOrEmpty(entry.Name))
+                                    {
+                                        Directory.CreateDirectory(target);
+                                        continue;
+                                    }
+                                    Directory.CreateDirectory(Path.GetDirectoryName(target));
                                     entry.ExtractToFile(target);
                                 }
                             }
