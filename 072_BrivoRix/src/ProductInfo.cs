@@ -81,7 +81,7 @@ namespace BrivoRix
             ProductInfo result = null;
             if (ProductInfos != null)
             {
-                result = ProductInfos.Find(x => x.ProductName.IndexOf(productName, StringComparison.OrdinalIgnoreCase) >= 0);
+                result = ProductInfos.Find(x => x.ProductName != null && x.ProductName.IndexOf(productName, StringComparison.OrdinalIgnoreCase) >= 0);
             }
             return result;
         }
