@@ -139,13 +139,8 @@ namespace MELTAZA.Galmevia.MelriRex
                 case 0: 
                     if (!aquire)
                     {
-                        // While idle, a byte of 2 or less cannot begin a frame, since the length
-                        // must exceed the CRC width; it is skipped without selecting the
-                        // transaction.
-                        if (data <= 2)
-                        {
-                            return StreamControl.NonSel;
-                        }
+                        // While idle, any byte may begin a frame, since it is only the first byte
+                        // of the two-byte length; it selects the transaction.
                         res=StreamControl.SelectTransaction;
                         aquire = true;
 
@@ -322,6 +317,7 @@ namespace MELTAZA.Galmevia.MelriRex
             if (!syncEvent.WaitOne((int)timeout, true))
             {
                 syncCmdRequested = false;
+                syncRaw = false;
                 return null;
             }
 
