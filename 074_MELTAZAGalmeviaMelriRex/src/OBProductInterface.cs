@@ -190,6 +190,12 @@ namespace MELTAZA.Galmevia.MelriRex
 				this.stop_timeout();
 				this.timeout_timer.Dispose();				
 			}
+			if (this.com != null)
+			{
+				this.com.ProtocolReceived -= new MELTAZA.Galmevia.MelriRex.ProtocolReceivedEventHandler(this.com_ProtocolReceived);
+				this.com.ElbowDumpProtocolReceived -= new MELTAZA.Galmevia.MelriRex.ProtocolReceivedEventHandler(com_ElbowDumpProtocolReceived);
+				this.com.HandDumpParotocolReceived -= new MELTAZA.Galmevia.MelriRex.ProtocolReceivedEventHandler(com_HandDumpParotocolReceived);
+			}
 			GC.SuppressFinalize(this);
 		}
 
