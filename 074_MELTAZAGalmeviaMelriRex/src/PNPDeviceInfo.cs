@@ -278,7 +278,9 @@ namespace MELTAZA.Galmevia.MelriRex
 		private void writeString(BinaryWriter writer, string s, int len)
 		{			
 			// Writes s.Length bytes and pads up to len; a string longer than len is not cut and
-			// shifts every later field, and a null string throws.
+			// shifts every later field, and a null string is written as padding only.
+			if (s == null)
+				s = string.Empty;
 			writer.Write(Encoding.ASCII.GetBytes(s), 0, s.Length);
 			for (int i = s.Length; i < len; ++i)
 				 writer.Write((byte) 0);
