@@ -408,7 +408,8 @@ namespace MELTAZA.Galmevia.MelriRex.Common
                 FileStream fs = new FileStream(filename, FileMode.Create);
                 // Keeps only the newest STD_LOG_FILE_SIZE_KB bytes. For example, with 6000000
                 // bytes the write starts at offset 757120 of the content.
-                fs.Write(bytes, bytes.Length - STD_LOG_FILE_SIZE_KB, STD_LOG_FILE_SIZE_KB);
+                int keep = Math.Min(bytes.Length, STD_LOG_FILE_SIZE_KB);
+                fs.Write(bytes, bytes.Length - keep, keep);
                 fs.Close();
             }
         }
