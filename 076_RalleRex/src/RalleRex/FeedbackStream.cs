@@ -24,14 +24,14 @@ namespace RalleRex
             }
         }
 
-        public override bool CanRead => inStream.CanRead;
+        public override bool CanRead => inStream == null || inStream.CanRead;
         public override bool CanSeek => false;
         public override bool CanWrite => false;
         public override long Length { get; }
 
         public override long Position
         {
-            get => inStream.Position;
+            get => inStream?.Position ?? 0;
             set => throw new Exception("This stream does not support setting the Position property.");
         }
 
