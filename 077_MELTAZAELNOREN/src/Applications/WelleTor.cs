@@ -415,7 +415,7 @@ namespace MELTAZA.ELNOREN.Applications
 			prm = sqlCmd.Parameters.Add("@Owner", SqlDbType.NVarChar, 50);
 			prm.Value = this.owner;
 			prm = sqlCmd.Parameters.Add("@Image", SqlDbType.Image);
-			prm.Value = this.image;
+			prm.Value = (this.image != null) ? (object)this.image : DBNull.Value;
 			prm = sqlCmd.Parameters.Add("@Name", SqlDbType.NVarChar, 50);
 			prm.Value = this.name;
 			prm = sqlCmd.Parameters.Add("@ImageID", SqlDbType.Int);
