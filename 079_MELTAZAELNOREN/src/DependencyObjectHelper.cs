@@ -15,12 +15,15 @@ public static class DependencyObjectHelper
     {
         List<DependencyProperty> dependencyProperties = DependencyObjectHelper.GetDependencyProperties(root);
         // A property that is both a plain and an attached property appears twice in the list, so
-        // the same element can be added twice to sources.
+        // the loop stops at the first match.
         dependencyProperties.AddRange((IEnumerable<DependencyProperty>)DependencyObjectHelper.GetAttachedProperties(root));
         foreach (DependencyProperty dependencyProperty in dependencyProperties)
         {
             if (dependencyProperty != (DependencyProperty)null && dependencyProperty.Name == propertyName)
+            {
                 sources.Add((object)root);
+                break;
+            }
         }
 
         // The list is built only for its count. The children are then fetched by index through
@@ -48,7 +51,10 @@ public static class DependencyObjectHelper
         foreach (DependencyProperty dependencyProperty in dependencyProperties)
         {
             if (dependencyProperty != (DependencyProperty)null && dependencyProperty.Name == propertyName)
+            {
                 sources.Add((object)root);
+                break;
+            }
         }
 
         if (((IEnumerable<DependencyObject>)root.EnumerateLogicalChildren()).ToList<DependencyObject>().Count > 0)
