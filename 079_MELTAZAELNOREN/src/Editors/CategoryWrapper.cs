@@ -188,8 +188,14 @@ namespace MELTAZA.ELNOREN.Editors
                     foreach (LanguageTextPair textPair in e.NewItems)
                     {
                         //add new text
-                        this.InformationItem.SetValue("DisplayName_Undefined", "");
-                        textPair.TextProperty = this.InformationItem.Properties["DisplayName_Undefined"];
+                        string newName = "DisplayName_Undefined";
+                        int suffix = 1;
+                        while (this.InformationItem.Properties.ContainsKey(newName))
+                        {
+                            newName = "DisplayName_Undefined" + suffix++;
+                        }
+                        this.InformationItem.SetValue(newName, "");
+                        textPair.TextProperty = this.InformationItem.Properties[newName];
                     }
                     break;
                 case System.Collections.Specialized.NotifyCollectionChangedAction.Remove:
@@ -200,12 +206,14 @@ namespace MELTAZA.ELNOREN.Editors
                     }
                     break;
                 case System.Collections.Specialized.NotifyCollectionChangedAction.Replace:
-                    // Writes the old pairs' text under their own language. The new items are not
-                    // read here.
-                    foreach (LanguageTextPair textPair in e.OldItems)
+                    // Writes the new pairs' text under their own language and binds each pair to
+                    // the item's property.
+                    foreach (LanguageTextPair textPair in e.NewItems)
                     {
                         // update text
-                        this.InformationItem.SetValue("DisplayName_" + textPair.Language, textPair.Text);
+                        string replaceName = "DisplayName_" + textPair.Language;
+                        this.InformationItem.SetValue(replaceName, textPair.Text);
+                        textPair.TextProperty = this.InformationItem.Properties[replaceName];
                     }
                     break;
                 case System.Collections.Specialized.NotifyCollectionChangedAction.Reset:
