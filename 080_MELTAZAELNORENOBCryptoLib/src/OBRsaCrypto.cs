@@ -32,6 +32,7 @@ namespace MELTAZA.ELNOREN.OBCryptoLib
             {
                 Console.WriteLine("Exception decrypting file! More info:");
                 Console.WriteLine(ex.Message);
+                throw;
             }
             finally
             {
@@ -110,6 +111,7 @@ namespace MELTAZA.ELNOREN.OBCryptoLib
             {
                 Console.WriteLine("Exception generating a new key pair! More info:");
                 Console.WriteLine(ex.Message);
+                throw;
             }
         }
     }
