@@ -93,6 +93,8 @@ namespace MELTAZA.ELNOREN.Tools
                 // abort if thread still exists
                 if (myThread.IsAlive)
                     Abort();
+
+                myThread = null;
             }
         }
 
