@@ -28,7 +28,7 @@ namespace MELTAZA.ELNOREN.RenreBex
             CspParameters cspInfo = new CspParameters
             {
                 KeyContainerName = containerName,
-                Flags = CspProviderFlags.UseDefaultKeyContainer | CspProviderFlags.NoPrompt
+                Flags = CspProviderFlags.NoPrompt
             };
             rsa = new RSACryptoServiceProvider(cspInfo) { PersistKeyInCsp = true };
         }
