@@ -75,15 +75,18 @@ namespace MELTAZA.ELNOREN.RenreBex
                     // Create an EncryptedKey object.
                     var encryptedKey = new EncryptedKey();
 
-                    // When set, this key pair replaces the one held by rsa before the session key
-                    // is wrapped.
+                    // When set, this key pair is used instead of the one held by rsa to wrap
+                    // the session key.
+                    RSA wrapKey = rsa.Rsa;
                     if(!string.IsNullOrEmpty(XmlEncKey))
                     {
-                        rsa.Rsa.FromXmlString(XmlEncKey);
+                        wrapKey = new RSACryptoServiceProvider();
+                        wrapKey.FromXmlString(XmlEncKey);
                     }
 
                     // Encrypt the session key and add it to an EncryptedKey element.
-                    byte[] encryptedKeyBytes = EncryptedXml.EncryptKey(aes.Key, rsa.Rsa, false);
+                    byte[] encryptedKeyBytes = EncryptedXml.EncryptKey(aes.Key, wrapKey, false);
+                    if (!ReferenceEquals(wrapKey, rsa.Rsa)) wrapKey.Clear();
 
                     encryptedKey.CipherData = new CipherData(encryptedKeyBytes);
                     encryptedKey.EncryptionMethod = new EncryptionMethod(EncryptedXml.XmlEncRSA15Url);
