@@ -171,7 +171,7 @@ namespace MELTAZA.ELNOREN.GalleRo {
 
             // A non-empty DialogTitle replaces the computed title. This happens even when
             // Translations is null.
-            var customTitle = this.action.GetActionDataValue("DialogTitle") as string;
+            var customTitle = this.action != null ? this.action.GetActionDataValue("DialogTitle") as string : null;
 
             if (!string.IsNullOrEmpty(customTitle)) {
                 this.Title = customTitle;
