@@ -11,6 +11,15 @@ namespace MELTAZA.ELNOREN.GalleRo
         public LogonComboBox() : base()
         {
         }
+        public override void OnApplyTemplate()
+        {
+            base.OnApplyTemplate();
+            TextBox textBox = GetTemplateChild("PART_EditableTextBox") as TextBox;
+            if (textBox != null && _maxLength > 0)
+            {
+                textBox.MaxLength = _maxLength;
+            }
+        }
         public int MaxLength
         {
             get
@@ -24,11 +33,14 @@ namespace MELTAZA.ELNOREN.GalleRo
                 {
                     System.Windows.Automation.Peers.ComboBoxAutomationPeer com = new System.Windows.Automation.Peers.ComboBoxAutomationPeer(this);
                     List<System.Windows.Automation.Peers.AutomationPeer> lst = com.GetChildren();
-                    if (lst != null && lst.Count == 1)
+                    if (lst != null)
                     {
-                        if (lst[0] is System.Windows.Automation.Peers.TextBoxAutomationPeer)
+                        foreach (System.Windows.Automation.Peers.AutomationPeer peer in lst)
                         {
-                            ((System.Windows.Controls.TextBox) ((System.Windows.Automation.Peers.TextBoxAutomationPeer) lst[0]).Owner).MaxLength = _maxLength;
+                            if (peer is System.Windows.Automation.Peers.TextBoxAutomationPeer)
+                            {
+                                ((System.Windows.Controls.TextBox) ((System.Windows.Automation.Peers.TextBoxAutomationPeer) peer).Owner).MaxLength = _maxLength;
+                            }
                         }
                     }
                 }
