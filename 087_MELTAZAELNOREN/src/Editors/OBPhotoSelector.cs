@@ -52,6 +52,8 @@ namespace MELTAZA.ELNOREN.Editors
     private string[] jpgFileNames;
     private Image threadSafeThumbnail;
     private int threadSafeThumbnailIndex;
+    private Thread threadSafeThumbnailOwner;
+    private readonly object threadSafeThumbnailLock = new object();
     private delegate void ImageListThumbnailsAddThreadSafeThumbnailDelegate();
     private delegate void ListViewThumbnailsRefreshDelegate();
     private Thread threadCreateThumbnails;
@@ -582,6 +584,11 @@ namespace MELTAZA.ELNOREN.Editors
     {
       // This replaces the placeholder at the index prepared by CreateDummyThumbnails, which keeps
       // each thumbnail matched to its list item.
+      if (threadSafeThumbnailOwner != threadCreateThumbnails)
+      {
+        return;
+      }
+
       imageListThumbnails.Images[threadSafeThumbnailIndex] = threadSafeThumbnail;
     }
 
@@ -634,6 +641,7 @@ namespace MELTAZA.ELNOREN.Editors
         // load the jpeg fileNames
         try
         {
+          img.Dispose();
           img = (Bitmap)Bitmap.FromFile(jpgFileName);
           jpegOk = true;
         }
@@ -685,6 +693,7 @@ namespace MELTAZA.ELNOREN.Editors
         if (jpegOk)
         {
           thumbnailCanvasDrawer.DrawImage(thumb, (int)Math.Round((thumbnailWidth - tbW) / 2.0), (int)Math.Round((thumbnailHeight - tbH) / 2.0), tbW, tbH);
+          thumb.Dispose();
           thumbnailCanvasDrawer.DrawRectangle(new Pen(OBColor.SilverGray50, 1), 0, 0, thumbnailWidth - 1, thumbnailHeight - 1);
         }
         else
@@ -712,31 +721,43 @@ namespace MELTAZA.ELNOREN.Editors
         }
 
         // hand the thumbnail over to the UI thread for adding it to imageListThumbnails
-        threadSafeThumbnail      = thumbnailCanvas;
-        threadSafeThumbnailIndex = imgIndex;
+        lock (threadSafeThumbnailLock)
+        {
+          // SelectDirectory sets this flag to stop the loop before a new folder is listed.
+          // PopulateListView clears it again before it starts a new thread. A worker that is no
+          // longer the current thumbnail thread also stops.
+          if (killThreadCreateThumbnails || threadCreateThumbnails != Thread.CurrentThread)
+          {
+            break;
+          }
 
-        // SelectDirectory sets this flag to stop the loop before a new folder is listed.
-        // PopulateListView clears it again before it starts a new thread.
-        if (killThreadCreateThumbnails)
-        {
-          break;
-        }
+          threadSafeThumbnail      = thumbnailCanvas;
+          threadSafeThumbnailIndex = imgIndex;
+          threadSafeThumbnailOwner = Thread.CurrentThread;
 
-        try
-        {
-          // The thumbnail is added on the UI thread. Invoke throws once the control's handle is
-          // gone, and the loop then ends.
-          this.Invoke(new ImageListThumbnailsAddThreadSafeThumbnailDelegate(ImageListThumbnailsAddThreadSafeThumbnail));
-        }
-        catch
-        {
-          break;
+          try
+          {
+            // The thumbnail is added on the UI thread. Invoke throws once the control's handle is
+            // gone, and the loop then ends.
+            this.Invoke(new ImageListThumbnailsAddThreadSafeThumbnailDelegate(ImageListThumbnailsAddThreadSafeThumbnail));
+          }
+          catch
+          {
+            break;
+          }
         }
 
         // The list view is only repainted while the parent is visible.
         if (this.Parent != null && this.Parent.Visible)
         {
-          this.Invoke(new ListViewThumbnailsRefreshDelegate(ListViewThumbnailsRefresh));
+          try
+          {
+            this.Invoke(new ListViewThumbnailsRefreshDelegate(ListViewThumbnailsRefresh));
+          }
+          catch
+          {
+            break;
+          }
         }
 
         imgIndex++;
