@@ -114,7 +114,8 @@ namespace MELTAZA.ELNOREN.FenveNor
 
         /// <summary>
         /// Returns null when Connection is null. Returns an empty table, named after tableName,
-        /// when the name fails validation or the fill throws; both cases only write to the console.
+        /// when the name fails validation, which only writes to the console. An exception from the
+        /// fill is written to the console and rethrown.
         /// </summary>
         public DataTable InformationItemChangedData(string tableName, long lastSynchronizationVersion)
         {
@@ -155,6 +156,11 @@ namespace MELTAZA.ELNOREN.FenveNor
                     catch (Exception ex)
                     {
                         System.Console.WriteLine(ex.Message);
+                        if (stateWhenMethodStarted == ConnectionState.Closed)
+                        {
+                            this.Connection.Close();
+                        }
+                        throw;
                     }
 
                     if (stateWhenMethodStarted == ConnectionState.Closed)
