@@ -215,9 +215,9 @@ namespace MELTAZA.ELNOREN.Data
             if (WorkerCompleted != null)
             {
                 // The completed event comes back on the thread that started the worker, which is
-                // the UI thread when called from WPF. If DoWork threw, reading Result throws here
-                // instead of raising the event.
-                WorkerCompleted(this, new WorkCompletedEventArgs(e.Result));
+                // the UI thread when called from WPF. If DoWork threw, the event is raised with a
+                // null list.
+                WorkerCompleted(this, new WorkCompletedEventArgs(e.Error == null && !e.Cancelled ? e.Result : null));
             }
         }
 
