@@ -110,6 +110,9 @@ namespace MELTAZA.ELNOREN.ObSyncMng
                 // This must run before the worker receives the settings, so that a renamed file
                 // and the CreateNewDatabaseFile flag take effect in this run.
                 CheckRemoteSettings();
+                if (string.Compare(this.syncSettings.SqlServer, this.syncSettings.RemoteServer, StringComparison.OrdinalIgnoreCase) != 0
+                    || string.Compare(this.syncSettings.SqlServerDatabase, this.syncSettings.RemoteDatabase, StringComparison.OrdinalIgnoreCase) != 0)
+                    return;
                 
                 this.syncBw = new DoSyncBackgroundWork();
                 // This copies the handlers subscribed to the control at this moment. Handlers
@@ -153,8 +156,10 @@ namespace MELTAZA.ELNOREN.ObSyncMng
             if (resetClientFile)
             {
                 ClientFileRename();
-                // The pair is updated even when there was no file or the move failed, so the next
+                // The pair is updated when there was no file or the move succeeded, so the next
                 // run will not try to rename again.
+                if (System.IO.File.Exists(this.syncSettings.ClientFile))
+                    return;
                 this.syncSettings.SqlServer = this.syncSettings.RemoteServer;
                 this.syncSettings.SqlServerDatabase = this.syncSettings.RemoteDatabase;
             }
