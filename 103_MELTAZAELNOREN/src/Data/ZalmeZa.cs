@@ -192,6 +192,7 @@ namespace MELTAZA.ELNOREN.Data
 
                 // Make a new binary formatter
                 BinaryFormatter formatter = new BinaryFormatter(null, new System.Runtime.Serialization.StreamingContext(System.Runtime.Serialization.StreamingContextStates.File));
+                formatter.Binder = new TranslationSetBinder();
                 using (StreamReader readStream = new StreamReader(crpStream))
                 {
                     // Deserialize the encrypted dataset from the crypto stram
@@ -213,6 +214,20 @@ namespace MELTAZA.ELNOREN.Data
 
             // Return the newly deserialized dataset
             return tempDS;
+        }
+
+        /// <summary>
+        /// Limits the types that may be created while reading the translation file to those a DataSet needs.
+        /// </summary>
+        private sealed class TranslationSetBinder : System.Runtime.Serialization.SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = Type.GetType(typeName + ", " + assemblyName, false);
+                if (type != null && (type == typeof(DataSet) || type == typeof(SerializationFormat) || type == typeof(PropertyCollection) || type == typeof(Version) || type == typeof(string) || type.IsPrimitive))
+                    return type;
+                throw new System.Runtime.Serialization.SerializationException("Unexpected type in translation file: " + typeName);
+            }
         }
 
 
