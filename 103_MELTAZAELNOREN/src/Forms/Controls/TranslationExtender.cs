@@ -241,13 +241,14 @@ namespace MELTAZA.ELNOREN.Forms.Controls
                             if (String.IsNullOrEmpty(defVal))
                                 defVal = control.Text;
 
-                            if (tInfo.TargetControlProperty != "Text")
+                            if (!String.IsNullOrEmpty(tInfo.TargetControlProperty) && tInfo.TargetControlProperty != "Text")
                             {
                                 Type controlType = control.GetType();
                                 PropertyInfo pInfo = controlType.GetProperty(tInfo.TargetControlProperty);
 
                                 string translation = Translator.GetTranslation(tInfo.TranslationID, defVal);
-                                pInfo.SetValue(control, translation, null);
+                                if (pInfo != null)
+                                    pInfo.SetValue(control, translation, null);
                             }
                             else
                                 control.Text = Translator.GetTranslation(tInfo.TranslationID, defVal);
