@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data.Entity;
 using System.Data.Entity.Infrastructure;
 using System.Linq;
@@ -114,9 +115,9 @@ namespace ObUpdateCheckerQueryServiceLib
                 pk = cd.Pk
             };
 
-            // Skips reports whose key is already stored, but this only sees saved rows, so the
-            // same key added twice before SaveData is not caught here.
-            if (_updateCheckerEntities.ClientDetails.Where(x => x.pk == cd.Pk).Any())
+            // Skips reports whose key is already stored or already queued for the next SaveData.
+            if (_updateCheckerEntities.ClientDetails.Where(x => x.pk == cd.Pk).Any()
+                || _updateCheckerEntities.ClientDetails.Local.Any(x => x.pk == cd.Pk))
             {
                 return;
             }
@@ -155,7 +156,7 @@ namespace ObUpdateCheckerQueryServiceLib
                     UserLanguage = userLanguage
                 };
 
-                _updateCheckerEntities.OperatingSystems.Add(operatingSystem);
+                List<ProductInfo> infos = new List<ProductInfo>();
 
                 if (dalteRex.ObProductInfo != null)
                 {
@@ -167,21 +168,25 @@ namespace ObUpdateCheckerQueryServiceLib
                             continue;
                         }
 
+                        Guid productCode;
                         ProductInfo info = new ProductInfo
                         {
                             ClientDetailsPK = clientDetail.pk,
                             InstallDate = InstallDateToDateTime(productInfo.InstallDate),
                             InstallLocation = productInfo.InstallLocation,
                             Language = productInfo.Language,
-                            ProductCode = Guid.Parse(productInfo.ProductCode),
+                            ProductCode = Guid.TryParse(productInfo.ProductCode, out productCode) ? productCode : (Guid?)null,
                             ProductName = productInfo.ProductName,
                             ProductVersion = productInfo.ProductVersion,
                             Publisher = productInfo.Publisher
                         };
 
-                        _updateCheckerEntities.ProductInfos.Add(info);
+                        infos.Add(info);
                     }
                 }
+
+                _updateCheckerEntities.OperatingSystems.Add(operatingSystem);
+                _updateCheckerEntities.ProductInfos.AddRange(infos);
             }
 
             // Added after the child rows, so the client row is only queued when all parsing above
