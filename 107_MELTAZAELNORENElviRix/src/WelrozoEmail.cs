@@ -58,12 +58,13 @@ namespace MELTAZA.ELNOREN.ElviRix
             {
                 try
                 {
-                    var email = new MailMessage(FromAddress, ToAddress)
+                    using (var email = new MailMessage(FromAddress, ToAddress)
                                     {
                                         BodyEncoding = System.Text.Encoding.Unicode,
                                         Subject = EmailSubject,
                                         Body = EmailBody
-                                    };
+                                    })
+                    {
 
                     // A missing attachment path or file is skipped silently and the message goes
                     // out without it.
@@ -75,13 +76,15 @@ namespace MELTAZA.ELNOREN.ElviRix
                         email.Attachments.Add(attach);
                     }
 
-                    var client = new SmtpClient(EmailSmtpClient);
-
-                    // The current Windows user's credentials are sent to the server, so the send
-                    // depends on that account being allowed to relay.
-                    client.Credentials = (ICredentialsByHost)CredentialCache.DefaultNetworkCredentials;
-                    client.Send(email);
-                    result = true;
+                    using (var client = new SmtpClient(EmailSmtpClient))
+                    {
+                        // The current Windows user's credentials are sent to the server, so the send
+                        // depends on that account being allowed to relay.
+                        client.Credentials = (ICredentialsByHost)CredentialCache.DefaultNetworkCredentials;
+                        client.Send(email);
+                        result = true;
+                    }
+                    }
                 }
                 catch (System.Exception ex)
                 {
