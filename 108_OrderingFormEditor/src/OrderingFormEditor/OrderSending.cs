@@ -225,9 +225,9 @@ namespace OrderingFormEditor
                 }
                 else
                 {
-                    // Only DateSent is reset on failure, even when forwarding set DateForwarded;
-                    // InternalOrder.DateSent keeps the time set above.
-                    orderToSend.SetValue("DateSent", DateTime.MinValue); // reset it as we didn't send it yet
+                    // The stored date set above is reset on failure; the InternalOrder date
+                    // keeps the time set above.
+                    orderToSend.SetValue(forwarding ? "DateForwarded" : "DateSent", DateTime.MinValue); // reset it as we didn't send it yet
                     if (UploadProgressCompleted != null)
                     {
                         UploadProgressCompleted(this, new RunWorkerCompletedEventArgs(false, null, false));
@@ -413,8 +413,8 @@ namespace OrderingFormEditor
             MAPI mapiClient = new MAPI();
             try
             {
-                // With an empty contact first name nothing is sent, yet the method still reports
-                // success. A null first name throws and is logged as an error.
+                // With an empty contact first name nothing is sent and the method reports
+                // failure. A null first name throws and is logged as an error.
                 if (orderItem.ContactPersonFirstName.Length > 0)
                 {
                     // To Email Address
@@ -442,9 +442,8 @@ namespace OrderingFormEditor
                     // SendMailPopup opens the mail client for the user to review and send, so
                     // success means the popup was launched, not that the mail went out.
                     mapiClient.SendMailPopup("Order Ref " + orderItem.Reference, orderItem.OrderNote);
+                    success = true;
                 }
-
-                success = true;
             }
             catch (Exception exception)
             {
