@@ -23,15 +23,17 @@ namespace WpfClientApp
                     foreach (HtmlNode link in links)
                     {
                         HtmlAttribute att = link.Attributes["href"];
-                        // Every href is parsed as an absolute URI; a relative link makes the
-                        // constructor throw, and the exception leaves this method.
-                        var uri = new Uri(att.Value);
-                        // Only the host is compared with the list, and the comparison ignores
-                        // case; the first link whose host is not listed ends the scan.
-                        if (string.IsNullOrEmpty(Validlinks.Find(x => string.Compare(x, uri.Host, StringComparison.OrdinalIgnoreCase) == 0)))
+                        // Every href is parsed as an absolute or relative URI; an href that
+                        // cannot be parsed counts as an invalid link.
+                        Uri uri;
+                        var parsed = Uri.TryCreate(att.Value, UriKind.RelativeOrAbsolute, out uri);
+                        var host = !parsed ? att.Value : (uri.IsAbsoluteUri ? uri.Host : uri.OriginalString);
+                        // The host of an absolute link, or the text of a relative link, is compared
+                        // with the list, and the comparison ignores case; the first link not listed ends the scan.
+                        if (!parsed || string.IsNullOrEmpty(Validlinks.Find(x => string.Compare(x, host, StringComparison.OrdinalIgnoreCase) == 0)))
                         {
                             valid = false;
-                            OBLogger.WriteOBLog("Page contains invalid link", string.Format("{0}", uri.Host), 0);
+                            OBLogger.WriteOBLog("Page contains invalid link", string.Format("{0}", host), 0);
                             break;
                         }
                     }
@@ -66,8 +68,8 @@ namespace WpfClientApp
         }
 
         /// <summary>
-        /// Entries are matched against URI hosts only, so each entry counts only where a link's
-        /// host equals it exactly.
+        /// Entries are matched against the host of absolute links and the text of relative links,
+        /// so each entry counts only where that value equals it exactly.
         /// </summary>
         private static readonly List<string> Validlinks = new List<string> { "www.evvodor.com", "startpage.html" };
     }
