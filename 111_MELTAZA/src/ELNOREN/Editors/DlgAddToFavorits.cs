@@ -299,7 +299,7 @@ namespace MELTAZA.ELNOREN.Editors
             int num1 = this.ListViewSelection(ref text2);
             if (num1 > 0)
             {
-                this.btnDelete.Enabled = false;
+                this.btnDelete.Enabled = true;
                 return;
             }
 
