@@ -251,6 +251,7 @@ namespace MELTAZA.ELNOREN.Jalroren
         /// <returns></returns>
         public string BuildSqlQuery(string databaseType)
         {
+            sql = string.Empty;
             foreach (string[] fields in this.fieldList)
             {
                 if (sql.Length == 0)
