@@ -44,12 +44,12 @@ namespace MELTAZA.ELNOREN.Jalroren
 
         #region Public Methods
         /// <summary>
-        /// Only a boxed Int32 converts. Null, DBNull, decimal or long all give -1.
+        /// Null or DBNull gives -1. Any other value is converted to Int32.
         /// </summary>
         private static int ConvertToInt(object obj)
         {
             int id = -1;
-            if (obj != null && obj is Int32)
+            if (obj != null && obj != DBNull.Value)
             {
                 id = Convert.ToInt32(obj, CultureInfo.InvariantCulture);
             }
@@ -75,7 +75,7 @@ namespace MELTAZA.ELNOREN.Jalroren
         {
             if (e.Status == UpdateStatus.Continue && e.StatementType == StatementType.Insert)
             {
-                // Any result that is not a boxed Int32 gives -1, and the row keeps its client-side
+                // A null or DBNull result gives -1, and the row keeps its client-side
                 // key.
                 int insertID = (int)ConvertToInt(getIdentity.ExecuteScalar());
                 if (insertID >= 0)
@@ -215,8 +215,8 @@ namespace MELTAZA.ELNOREN.Jalroren
                     {
                         if (Open())
                         {
-                            dr = cmd.ExecuteReader();
-                            Close();
+                            cmd.Connection = Connection;
+                            dr = cmd.ExecuteReader(CommandBehavior.CloseConnection);
                         }
                     }
                 }
