@@ -139,6 +139,19 @@ namespace MELTAZA.ELNOREN.Jalroren
             }
             if (columnName.Length > 0)
             {
+                if (primaryKeys.Length > 1)
+                {
+                    string keyNames = string.Empty;
+                    foreach (DataColumn key in primaryKeys)
+                    {
+                        if (keyNames.Length > 0)
+                        {
+                            keyNames += ",";
+                        }
+                        keyNames += "[" + key.ColumnName + "]";
+                    }
+                    columnName += ", PRIMARY KEY (" + keyNames + ")";
+                }
                 createQuery += " (" + columnName + ")";
             }
             else
@@ -295,7 +308,7 @@ namespace MELTAZA.ELNOREN.Jalroren
             foreach (DataColumn dc in priKey)
             {
                 // Key membership is matched by column name, not by object reference.
-                if (dc.ColumnName == col.ColumnName)
+                if (priKey.Length == 1 && dc.ColumnName == col.ColumnName)
                 {
                     primary = " PRIMARY KEY ";
                     break;
@@ -346,7 +359,7 @@ namespace MELTAZA.ELNOREN.Jalroren
 
                     break;
                 case "System.DateTime":
-                    cmdText = SqlDbType.SmallDateTime.ToString();
+                    cmdText = SqlDbType.DateTime.ToString();
                     break;
                 case "System.Decimal":
                     cmdText = SqlDbType.Decimal.ToString();
@@ -371,8 +384,8 @@ namespace MELTAZA.ELNOREN.Jalroren
                     break;
             }
             // Example: a non-null, auto-increment Int32 key column gives "Int NOT NULL
-            // IDENTITY(1,1)  PRIMARY KEY ". Every column listed in the table's PrimaryKey gets its
-            // own PRIMARY KEY clause.
+            // IDENTITY(1,1)  PRIMARY KEY ". Only a single-column key gets a PRIMARY KEY clause here;
+            // a multi-column key is declared once by BuildSQLCommand.
             return cmdText + nullSpring + identity + primary;
         }
 
@@ -512,7 +525,7 @@ namespace MELTAZA.ELNOREN.Jalroren
                     {
                         columns += ", ";
                     }
-                    columns += col.ColumnName;
+                    columns += "[" + col.ColumnName + "]";
                 }
 
                 foreach (DataColumn col in parentCol)
@@ -521,17 +534,17 @@ namespace MELTAZA.ELNOREN.Jalroren
                     {
                         fKeys += ", ";
                     }
-                    fKeys += col.ColumnName;
+                    fKeys += "[" + col.ColumnName + "]";
                 }
 
                 // The constraint name joins the child and parent tables' string forms. The delete
-                // and update Rule enum names are inserted as written.
+                // and update rules are mapped to their SQL actions.
                 string cmdText = "ALTER TABLE  [" + child.TableName +
                 "]  ADD CONSTRAINT [" + child + parent +
-                "] FOREIGN KEY ([" + columns +
-                "] ) REFERENCES [" + parent.TableName + "] ([" +
-                fKeys + "]) ON UPDATE " + updRule.ToString()
-                + " ON DELETE " + delRule.ToString();
+                "] FOREIGN KEY (" + columns +
+                " ) REFERENCES [" + parent.TableName + "] (" +
+                fKeys + ") ON UPDATE " + RuleToSql(updRule)
+                + " ON DELETE " + RuleToSql(delRule);
 
                 //Execution part
                 if (dbConnection.State == ConnectionState.Open)
@@ -541,6 +554,21 @@ namespace MELTAZA.ELNOREN.Jalroren
                 }
             }
             return res;
+        }
+
+        private static string RuleToSql(System.Data.Rule rule)
+        {
+            switch (rule)
+            {
+                case System.Data.Rule.Cascade:
+                    return "CASCADE";
+                case System.Data.Rule.SetNull:
+                    return "SET NULL";
+                case System.Data.Rule.SetDefault:
+                    return "SET DEFAULT";
+                default:
+                    return "NO ACTION";
+            }
         }
 
         /// <summary>
@@ -1144,6 +1172,11 @@ namespace MELTAZA.ELNOREN.Jalroren
         #endregion
 
         #region Router related Methods
+        private static string QuoteConnValue(string value)
+        {
+            return "\"" + value.Replace("\"", "\"\"") + "\"";
+        }
+
         /// <summary>
         /// Initializes the connection.
         /// </summary>
@@ -1154,7 +1187,7 @@ namespace MELTAZA.ELNOREN.Jalroren
             mConnection = string.Empty;
             string dbName = Path.Combine(dataDirectory, dataFile);
             mConnection = "Data Source=" + dataSource + ";AttachDbFilename=" + dbName +
-                ";Integrated Security=True; User Instance=True; ProviderName=\"System.Data.SqlClient\"";
+                ";Integrated Security=True; User Instance=True";
 
             if (dbConnection == null)
             {
@@ -1181,7 +1214,7 @@ namespace MELTAZA.ELNOREN.Jalroren
             {
                 //Try SQL authentication to obtain database state information
                 mConnection = "workstation id=" + hostName +
-                    ";packet size=4096;Trusted_Connection=no;User ID=" + mUser + ";Password=" + mPassword +
+                    ";packet size=4096;Trusted_Connection=no;User ID=" + QuoteConnValue(mUser) + ";Password=" + QuoteConnValue(mPassword) +
               ";Connect Timeout=" + this.ConnectionTimeout.ToString() + ";data source=" + mServer +
                     ";persist security info=no;Pooling=true;initial catalog=" + mDatabase;
             }
@@ -1401,9 +1434,9 @@ namespace MELTAZA.ELNOREN.Jalroren
             }
             catch (Exception exc)
             {
-                // Errors only reach the console. The caller gets the empty "Result" DataSet, and
-                // lastError is not set.
-                System.Console.WriteLine(exc.Message);
+                // The error is kept in lastError, and the caller gets null.
+                lastError = exc.Message;
+                ds = null;
             }
             finally
             {
@@ -1435,7 +1468,7 @@ namespace MELTAZA.ELNOREN.Jalroren
             }
             catch (Exception exc)
             {
-                // Unlike FillDataSet, the error is kept in LastError. An empty or partly filled
+                // As in FillDataSet, the error is kept in LastError, but an empty or partly filled
                 // table is still returned.
                 this.LastError = exc.Message;
             }
