@@ -100,7 +100,8 @@ namespace MELTAZA.ELNOREN.Data
             // Stopping first keeps a slow query from overlapping the next tick; because Start runs
             // afterwards, a manual check also leaves the timer enabled even if it was stopped.
             notificationTimer.Stop();
-
+            try
+            {
             IList<Guid> changedInformationItemGuids;
             IList<Guid> informationItemsWithChangedSubItemsGuids;
 
@@ -112,8 +113,11 @@ namespace MELTAZA.ELNOREN.Data
             {
                 OnNotify(changedInformationItemGuids, informationItemsWithChangedSubItemsGuids);
             }
-
+            }
+            finally
+            {
             notificationTimer.Start();
+            }
         }
 
         private void OnNotify(IList<Guid> changedInformationItemGuids, IList<Guid> informationItemsWithChangedSubItemsGuids)
