@@ -962,9 +962,9 @@ namespace MELTAZA.ELNOREN.Jalroren
 
             try
             {
-                // NoTruncate moves pages toward the front of each file but leaves the file sizes
-                // as they are.
-                dbSmo.Shrink(percent, ShrinkMethod.NoTruncate);
+                // Default moves pages toward the front of each file and then releases the unused
+                // space at the end.
+                dbSmo.Shrink(percent, ShrinkMethod.Default);
                 success = true;
             }
             catch (Exception ex)
