@@ -844,7 +844,7 @@ namespace MELTAZA.ELNOREN.Editors
             {
                 _backupCeFolder = win.CeBackupFolder;
                 _restoreCeFolder = win.CeRestoreFolder;
-                if (!string.IsNullOrEmpty(win.SqlCeRestoreFile))
+                if (!string.IsNullOrEmpty(win.SqlCeRestoreFile) && BindableItem_ApplicationState != null)
                 {
                     BindableItem_ApplicationState.PropertiesCollection.SetValue("CloseCEConnectionAndRestart", true);
                     BindableItem_ApplicationState.PropertiesCollection.SetValue("SqlCeRestoreFile", win.SqlCeRestoreFile);
