@@ -145,7 +145,7 @@ namespace MELTAZA.ELNOREN.Editors
             string appearanceValue;
             // Appearance is read from the ClassicMode state item, not from the "Appearance" value
             // in the config file. Both radio buttons are set explicitly.
-            if (this.BindableItem_ApplicationState.InformationItem.GetValueAsBool("ClassicMode", false)) appearanceValue = "classic"; else appearanceValue = "standard";
+            if (this.BindableItem_ApplicationState != null && this.BindableItem_ApplicationState.InformationItem.GetValueAsBool("ClassicMode", false)) appearanceValue = "classic"; else appearanceValue = "standard";
             if (appearanceValue == "classic")
             {
                 this.rbAppearanceStandard.IsChecked = false;
@@ -187,7 +187,7 @@ namespace MELTAZA.ELNOREN.Editors
             }
 
             this.chkRememberLastSelection.IsChecked = (bool)GetSetting("RememberLastSelection", false);
-            bool isClassicMode = BindableItem_ApplicationState.InformationItem.GetValueAsBool("ClassicMode", false);
+            bool isClassicMode = BindableItem_ApplicationState != null && BindableItem_ApplicationState.InformationItem.GetValueAsBool("ClassicMode", false);
             bool defaultShowNewDevice = false;
             if (isClassicMode)
             {
@@ -273,12 +273,14 @@ namespace MELTAZA.ELNOREN.Editors
             if (!Authoriser.IsAuthorisedTo("Allow-ShowAllReminderTasks") & remEnable)
             {
                 chkEnableReminder.IsChecked = false;
-                BindableItem_ApplicationState.InformationItem.SetValue("EnableReminder", false);
+                if (BindableItem_ApplicationState != null)
+                    BindableItem_ApplicationState.InformationItem.SetValue("EnableReminder", false);
                 SetSetting("EnableReminder", false, SettingSource.LocationSettings);
                 if (!remOwn)
                 {
                     SetSetting("EnableReminderOwnTasks", true, SettingSource.LocationSettings);
-                    BindableItem_ApplicationState.InformationItem.SetValue("EnableReminderOwnTasks", true);
+                    if (BindableItem_ApplicationState != null)
+                        BindableItem_ApplicationState.InformationItem.SetValue("EnableReminderOwnTasks", true);
 
                     chkEnableReminderOwnTasks.IsChecked = true;
                 }
