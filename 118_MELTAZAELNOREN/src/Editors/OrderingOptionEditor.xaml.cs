@@ -882,6 +882,7 @@ namespace MELTAZA.ELNOREN.Editors
                                 item.SendByEmail = window.SendByEmail;
                                 item.SendByFax = window.SendByFax;
                                 item.IsCustomEdit = true;
+                                modifiedFromDefaultOrderEmails[item.OrderGroupID] = item;
                             }
                         }
                     }
@@ -1315,7 +1316,7 @@ namespace MELTAZA.ELNOREN.Editors
 
         /// <summary>
         /// The dialog edits copies of the values. They are written to the contact only when the new
-        /// first and last name match no contact in ACListContacts.
+        /// first and last name are its own or match no contact in ACListContacts.
         /// </summary>
         private void NameChange(IInformationItem contact)
         {
@@ -1330,7 +1331,9 @@ namespace MELTAZA.ELNOREN.Editors
                 testItem.SetValue("FirstName", window.FirstName);
                 testItem.SetValue("LastName", window.LastName);
                 testItem.SetValue("Email", window.Email);
-                if (!IInformationItemContactListContains(testItem, ACListContacts))
+                bool sameName = string.Equals(window.FirstName, contact.GetValue("FirstName").ToString()) &&
+                    string.Equals(window.LastName, contact.GetValue("LastName").ToString());
+                if (sameName || !IInformationItemContactListContains(testItem, ACListContacts))
                 {         
                     contact.SetValue("FirstName", window.FirstName);
                     contact.SetValue("LastName", window.LastName);
