@@ -186,7 +186,7 @@ namespace MELTAZA.ELNOREN.Data
             set
             {
                 this.ownerId = value;
-                this.OnPropertyChanged("OwnerID");
+                this.OnPropertyChanged("OwnerId");
             }
         }
 
