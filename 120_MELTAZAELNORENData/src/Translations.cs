@@ -298,7 +298,12 @@ namespace MELTAZA.ELNOREN.Data
 
         public string[] GetAvailableLanguages()
         {
-            return OpenEncryptedXml().Tables[0].Columns.Cast<DataColumn>()
+            var ds = this.translationSet ?? OpenEncryptedXml();
+            if (ds == null)
+            {
+                return new string[0];
+            }
+            return ds.Tables[0].Columns.Cast<DataColumn>()
                 .Select(currentCol => new { currentCol, ColumnName = currentCol.ColumnName })
                 .Where(q => String.Compare("textid", q.ColumnName, StringComparison.InvariantCultureIgnoreCase) != 0 &&
                             String.Compare("glossaryid", q.ColumnName, StringComparison.InvariantCultureIgnoreCase) != 0 &&
