@@ -42,6 +42,7 @@ namespace MELTAZA.ELNOREN.Tools.Undo
                 {
                     OnUndoableCommandExecution();
                     commandHistory.Push(cmd);
+                    commandFuture.Clear();
                 }
             }
         }
