@@ -143,7 +143,7 @@ namespace MELTAZA.ELNOREN.Forms.Controls.WPF
         /// </summary>
         public static string FormatLASARContent(string boxValue)
         {
-            if (!string.IsNullOrEmpty(boxValue) && CheckLASARContent(boxValue))
+            if (!string.IsNullOrEmpty(boxValue) && boxValue.Replace(" ", "").Length > 0 && CheckLASARContent(boxValue))
             {
                 boxValue = boxValue.Replace(" ", "");
                 boxValue = boxValue.ToUpper();
