@@ -173,7 +173,10 @@ namespace MELTAZA.ELNOREN.Forms.Controls.WPF
 
 		public void Close()
 		{
-			simpleSplashWindow.Close();
+			if (simpleSplashWindow != null)
+			{
+				simpleSplashWindow.Close();
+			}
 			simpleSplashWindow = null;
 		}
 
