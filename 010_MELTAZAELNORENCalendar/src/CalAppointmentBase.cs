@@ -2,6 +2,7 @@ using System;
 using System.Text;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using MindFusion.Scheduling;
 using MELTAZA.ELNOREN.Data;
 using MELTAZA.ELNOREN.Extensions;
@@ -437,9 +438,8 @@ namespace MELTAZA.ELNOREN.Calendar
         protected string PatientContacts()
         {
             StringBuilder sb = new StringBuilder();
-            // The foreach casts every contact to CalContact, so any other Contact type throws
-            // InvalidCastException.
-            foreach (CalContact cont in Contacts)
+            // Only entries that are CalContact are listed; other contacts are skipped.
+            foreach (CalContact cont in Contacts.OfType<CalContact>())
             {
                 if (StringUtilities.StrEq(cont.InformationItem.ItemType.Name, "Patient"))
                 {
@@ -514,7 +514,7 @@ namespace MELTAZA.ELNOREN.Calendar
         protected string StaffMembers()
         {
             StringBuilder sb = new StringBuilder();
-            foreach (CalContact cont in Contacts)
+            foreach (CalContact cont in Contacts.OfType<CalContact>())
             {
                 // Staff are recognised by the item type names CpoType, TechnicianType and
                 // StaffMember. Contacts of other types are left out.
