@@ -2191,7 +2191,7 @@ namespace MELTAZA.ELNOREN.Jalroren
         /// <summary>
         /// Initializes the information manager.
         /// </summary>
-        private void InitInformationManager()
+        protected void InitInformationManager()
         {
             // The events are subscribed and the notifier started only on the first call.
             // NotificationInterval must therefore be set before the first load or save; later

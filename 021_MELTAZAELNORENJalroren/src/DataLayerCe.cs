@@ -74,8 +74,9 @@ namespace MELTAZA.ELNOREN.Jalroren
 
         public override IInformationItem InformationItemByGuid(Guid itemIdentifier, bool populateProperties, int populationDepth)
         {
+            this.InitInformationManager();
             var item = this.RetrieveItemFromDatabase(itemIdentifier, populationDepth);
-            if (populateProperties)
+            if (populateProperties && item != null)
                 this.PopulatePropertiesOnly(item);
             return item;
         }
