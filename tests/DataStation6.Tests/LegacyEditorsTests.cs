@@ -49,6 +49,26 @@ namespace DataStation6.Tests
         }
 
         [Fact]
+        public void WizardWithoutSubscriberShowsTheStepAndItsBottomButton()
+        {
+            using (var owner = new Form { Width = 400, Height = 400 })
+            using (var dlg = new TelroDexDlg())
+            {
+                owner.Show();
+                dlg.oFrmCompatibility = owner;
+                dlg.currentChapter = TelroDexDlg.WizzardState.Auswahl;
+                dlg.currentSection = TelroDexDlg.WizzardSection.Schritt2;
+                dlg.Show();
+                Assert.Equal(dlg.WizardTexts[(int)TelroDexDlg.WizzardState.Auswahl, 6 + 1 * 3], dlg.TextTitle);
+                // a caption given after a layout without one shows the button
+                dlg.BottomBtn = "Connect";
+                Application.DoEvents();
+                Control btn = (Control)typeof(TelroDexDlg).GetField("m_oBottomBtn", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dlg);
+                Assert.True(btn.Visible);
+            }
+        }
+
+        [Fact]
         public void EmgDialogTakesHandSideAndElectrodeSettings()
         {
             using (var dlg = new EMGDlg())
