@@ -95,6 +95,18 @@ namespace DataStation6.Tests
         }
 
         [Fact]
+        public void PatientRemovedFromTheViewIsNoLongerListed()
+        {
+            InformationManager im;
+            var site = NewSite(out im);
+            var company = im.AddItem(site, "C-1", "Company");
+            var kept = im.AddItem(company, "P-1", "Patient");
+            // removing a patient only marks its item deleted
+            im.AddItem(company, "P-2", "Patient").IsDeleted = true;
+            Assert.Equal(new[] { kept.Guid }, new CalManager(im, site).Patients.Select(p => p.Guid).ToArray());
+        }
+
+        [Fact]
         public void MovedOccurrenceOfAWeeklySeriesSurvivesTheStore()
         {
             var start = new DateTime(2026, 1, 1, 9, 30, 0); // a Thursday
