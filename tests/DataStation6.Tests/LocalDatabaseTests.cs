@@ -154,6 +154,25 @@ namespace DataStation6.Tests
         }
 
         [Fact]
+        public void ItemByGuidAsTheFirstCallFindsTheItemOrNothing()
+        {
+            string dir;
+            DataLayerCe writer = NewDatabase(out dir);
+            InformationManager manager = InformationManager.GetNewInstance();
+            IInformationItem company = manager.CreateNewItem(Guid.NewGuid(), "C-1", "Company");
+            manager.AddItem(manager.RootItem, company);
+            company.SetValue("Name", "Acme");
+            Assert.True(writer.SaveData(company, manager.RootItem.Guid));
+            writer.Close();
+
+            InformationManager.GetNewInstance();
+            var reader = new DataLayerCe(dir, "ds.sdf");
+            Assert.True(reader.Open());
+            Assert.Equal("Acme", reader.InformationItemByGuid(company.Guid, true, 0).GetValue("Name"));
+            Assert.Null(reader.InformationItemByGuid(Guid.NewGuid(), true, 0));
+        }
+
+        [Fact]
         public void BatchSaveWritesNewItems()
         {
             string dir;
@@ -255,6 +274,47 @@ namespace DataStation6.Tests
                 notifier.StopTimer();
                 Assert.Equal(new[] { company.Guid }, changed);
                 Assert.False(readerManager.GetItem(company.Guid).PropertiesPopulated);
+            }
+            finally
+            {
+                InformationManager.SetActiveInstanceKey("");
+            }
+        }
+
+        [Fact]
+        public void ChangeNotificationReportsOnlyTheNewChangeOfASecondCheck()
+        {
+            string dir;
+            DataLayerCe writer = NewDatabase(out dir);
+            try
+            {
+                InformationManager.SetActiveInstanceKey("writer");
+                InformationManager writerManager = InformationManager.GetNewInstance();
+                IInformationItem first = writerManager.CreateNewItem(Guid.NewGuid(), "C-1", "Company");
+                IInformationItem second = writerManager.CreateNewItem(Guid.NewGuid(), "C-2", "Company");
+                writerManager.AddItem(writerManager.RootItem, first);
+                writerManager.AddItem(writerManager.RootItem, second);
+                writer.SaveData(first, writerManager.RootItem.Guid);
+                writer.SaveData(second, writerManager.RootItem.Guid);
+
+                InformationManager.SetActiveInstanceKey("reader");
+                InformationManager readerManager = InformationManager.GetNewInstance();
+                var reader = new DataLayerCe(dir, "ds.sdf") { NotificationInterval = 3600000 };
+                reader.LoadDataOfItem(readerManager.RootItem, 2);
+                var notifier = (ChangeNotification)readerManager.ChangeNotifier;
+                var changed = new List<Guid>();
+                readerManager.InformationItemChangedExternally += (sender, e) => changed.AddRange(e.ChangedItems.Select(i => i.Guid));
+
+                first.SetValue("Name", "Acme");
+                writer.SaveData(first, writerManager.RootItem.Guid);
+                notifier.CheckNow();
+                changed.Clear();
+                // the next check reports the second company only, not the first one again
+                second.SetValue("Name", "Bolt");
+                writer.SaveData(second, writerManager.RootItem.Guid);
+                notifier.CheckNow();
+                notifier.StopTimer();
+                Assert.Equal(new[] { second.Guid }, changed);
             }
             finally
             {
