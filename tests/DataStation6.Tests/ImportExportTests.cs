@@ -93,6 +93,20 @@ namespace DataStation6.Tests
         }
 
         [Fact]
+        public void ComponentListExportThatCannotWriteItsFileFails()
+        {
+            InformationManager manager = InformationManager.GetNewInstance();
+            IInformationItem job = manager.AddItem(manager.RootItem, "J-1", "Job");
+            IInformationItem component = manager.AddItem(manager.AddItem(job, "Components", "ComponentSelectionList"), "C-1", "Component");
+            component.SetValue("Quantity", 2);
+            component.SetValue("ArticleName", "Liner");
+
+            // as DSFrameworkManager.ExportComponentItems does, to a file whose folder is missing
+            string file = Path.Combine(NewFolder(), "missing", "J-1.xml");
+            Assert.ThrowsAny<IOException>(() => new DS6DataExportDS().SerializeComponentList(job, file));
+        }
+
+        [Fact]
         public void FileTypeComesFromTheFileHeader()
         {
             string dir = NewFolder();
