@@ -41,8 +41,8 @@ namespace MELTAZA.ELNOREN.Data
         }
 
         /// <summary>
-        /// Only a value that is "%%" after trimming becomes empty. Anything else, including null,
-        /// is returned unchanged and untrimmed.
+        /// A value that is "%%" after trimming becomes empty. Anything else is returned trimmed,
+        /// and null stays null.
         /// </summary>
         public static String TrimString(String str)
         {
@@ -50,6 +50,7 @@ namespace MELTAZA.ELNOREN.Data
             if (!string.IsNullOrEmpty(str))
             {
                 string s1 = str.Trim();
+                s = s1;
                 if (StrEq("%%", s1))
                 {
                     s = string.Empty;
