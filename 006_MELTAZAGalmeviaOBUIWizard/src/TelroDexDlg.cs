@@ -706,47 +706,47 @@ namespace MELTAZA.Galmevia.OBUIWizard
             e.Graphics.FillRectangle(brushMyo, e.ClipRectangle);
             //Hintergrund der Navigationsleiste
             SolidBrush brushBackNavBar = new SolidBrush(Color.FromArgb(255, 255, 74, 35));
-            Rectangle r = e.ClipRectangle;
+            Rectangle r = ClientRectangle;
 
             r.Y = 1; r.Height = DRHTABH;
             if(!m_bAttentionDlgMode)
                 e.Graphics.FillRectangle(brushBackNavBar, r);
-            // These positions are worked out from the clip rectangle rather than from the client
-            // size. This assumes the clip covers the whole form.
-            r.Y = e.ClipRectangle.Height - 1 - r.Height;
+            // These positions are worked out from the client size rather than from the clip
+            // rectangle, so a partial repaint draws them in place.
+            r.Y = ClientRectangle.Height - 1 - r.Height;
             if (!m_bAttentionDlgMode)
                 e.Graphics.FillRectangle(brushBackNavBar, r);
 
             //Rahmen um Fenster
             SolidBrush brush = new SolidBrush(Color.FromArgb(255, 255, 255, 255));
-            r = e.ClipRectangle;
+            r = ClientRectangle;
             r.Height = 1;
             e.Graphics.FillRectangle(brush, r);
-            r.Y = e.ClipRectangle.Height - 1;
+            r.Y = ClientRectangle.Height - 1;
             e.Graphics.FillRectangle(brush, r);
-            r = e.ClipRectangle;
+            r = ClientRectangle;
             r.Width = 1;
             e.Graphics.FillRectangle(brush, r);
-            r.X = e.ClipRectangle.Width - 1;
+            r.X = ClientRectangle.Width - 1;
             e.Graphics.FillRectangle(brush, r);
 
             // Ecken
             SolidBrush WzrdDlgBackClrWhite = new SolidBrush(Color.FromArgb(255, 255, 255, 255));
-            r = e.ClipRectangle;
-            LUERD(e.Graphics, e.ClipRectangle, WzrdDlgBackClrWhite, 0, 0, 6);
-            LUERD(e.Graphics, e.ClipRectangle, WzrdDlgBackClrWhite, 0, 1, 6);
-            LUERD(e.Graphics, e.ClipRectangle, WzrdDlgBackClrWhite, 0, 2, 4);
-            LUERD(e.Graphics, e.ClipRectangle, WzrdDlgBackClrWhite, 0, 3, 4);
-            LUERD(e.Graphics, e.ClipRectangle, WzrdDlgBackClrWhite, 0, 4, 2);
-            LUERD(e.Graphics, e.ClipRectangle, WzrdDlgBackClrWhite, 0, 5, 2);
+            r = ClientRectangle;
+            LUERD(e.Graphics, ClientRectangle, WzrdDlgBackClrWhite, 0, 0, 6);
+            LUERD(e.Graphics, ClientRectangle, WzrdDlgBackClrWhite, 0, 1, 6);
+            LUERD(e.Graphics, ClientRectangle, WzrdDlgBackClrWhite, 0, 2, 4);
+            LUERD(e.Graphics, ClientRectangle, WzrdDlgBackClrWhite, 0, 3, 4);
+            LUERD(e.Graphics, ClientRectangle, WzrdDlgBackClrWhite, 0, 4, 2);
+            LUERD(e.Graphics, ClientRectangle, WzrdDlgBackClrWhite, 0, 5, 2);
 
             // Ecken transparent
             SolidBrush brushMyo2 = new SolidBrush(Color.FromArgb(255, 0, 255, 0));
-            LUERD(e.Graphics, e.ClipRectangle, brushMyo2, 0, 0, 5);
-            LUERD(e.Graphics, e.ClipRectangle, brushMyo2, 0, 1, 3);
-            LUERD(e.Graphics, e.ClipRectangle, brushMyo2, 0, 2, 3);
-            LUERD(e.Graphics, e.ClipRectangle, brushMyo2, 0, 3, 1);
-            LUERD(e.Graphics, e.ClipRectangle, brushMyo2, 0, 4, 1);
+            LUERD(e.Graphics, ClientRectangle, brushMyo2, 0, 0, 5);
+            LUERD(e.Graphics, ClientRectangle, brushMyo2, 0, 1, 3);
+            LUERD(e.Graphics, ClientRectangle, brushMyo2, 0, 2, 3);
+            LUERD(e.Graphics, ClientRectangle, brushMyo2, 0, 3, 1);
+            LUERD(e.Graphics, ClientRectangle, brushMyo2, 0, 4, 1);
 
             base.OnPaint(e);
         }
