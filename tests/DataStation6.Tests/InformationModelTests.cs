@@ -124,6 +124,49 @@ namespace DataStation6.Tests
         }
 
         [Fact]
+        public void PopulationThatFailsIsAskedForAgain()
+        {
+            var im = InformationManager.GetNewInstance();
+            var sites = im.CreateNewItem(Guid.NewGuid(), "Sites", "Sites");
+            sites.PropertiesPopulated = false;
+            sites.SubItemsPopulated = false;
+            im.AddItem(null, sites);
+            int requests = 0;
+            im.RequestPopulation += (s, e) =>
+            {
+                if (++requests == 1)
+                    throw new IOException("database not reachable");
+                e.TargetItem.SetValue("DefaultSite", "Main");
+                e.TargetItem.PropertiesPopulated = true;
+                e.TargetItem.SubItemsPopulated = true;
+            };
+
+            Assert.Throws<IOException>(() => sites.EnsurePropertiesArePopulated());
+            Assert.Equal("Main", sites.GetValueAsString("DefaultSite", ""));
+            Assert.Equal(2, requests);
+        }
+
+        [Fact]
+        public void DeepCopyLeavesTheSetsAndUsersOfTheSourceAsTheyWere()
+        {
+            var im = InformationManager.GetNewInstance();
+            IInformationItem job;
+            BuildTree(im, out job);
+            ISignableSet set = job.CreateAndAddSignableSet("Order");
+            Guid setGuid = set.Guid;
+            job.AddAssociatedUser(Guid.NewGuid());
+            job.AcceptChanges();
+            Assert.False(job.IsDirty);
+
+            var copy = (IInformationItem)job.Clone(true);
+
+            Assert.NotSame(set, Assert.Single(copy.SignableSets));
+            Assert.Same(set, Assert.Single(job.SignableSets));
+            Assert.Equal(setGuid, set.Guid);
+            Assert.False(job.IsDirty);
+        }
+
+        [Fact]
         public void DataBlobProxyJobValueIsWrittenToTheJobItem()
         {
             var im = InformationManager.GetNewInstance();
