@@ -106,6 +106,19 @@ namespace DataStation6.Tests
         }
 
         [Fact]
+        public void PackageWhereOnlySomeAppsAllowOrderingIsRead()
+        {
+            var reader = WriteLegacyRoot();
+            File.WriteAllText(Path.Combine(reader.PKDRootPath, "LegacyDefinitions", "Paula3.1.pkd"),
+                "<Package><Application id=\"Paula\" version=\"3.1\" allowsOrdering=\"true\" /><Application id=\"Ted\" version=\"3.1\" /></Package>");
+
+            var apps = reader.GetLegacyApplicationDefinitions();
+
+            Assert.True(apps.Single(x => x.AppName == "Paula").AllowsOrdering);
+            Assert.False(apps.Single(x => x.AppName == "Ted").AllowsOrdering);
+        }
+
+        [Fact]
         public void BlobSynchronisationCopiesJobAndPatientValuesBothWays()
         {
             var im = InformationManager.GetNewInstance();
