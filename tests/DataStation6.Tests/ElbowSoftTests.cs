@@ -305,5 +305,34 @@ namespace DataStation6.Tests
             Assert.False((bool)offlineData.GetType().GetProperty("OfflineDataAvailable").GetValue(offlineData));
             Assert.Null(editor.Shown);
         }
+
+        // an editor whose value-changed handler saves while loaded values are being shown
+        class SavingEditor : IOfflineData
+        {
+            public IDataAccessible Blob;
+            public object OfflineData;
+            public bool? SavedWhileShown;
+            public IDataAccessible MyDataBlobEx { get { return Blob; } }
+            public bool TransferUIvalues2OfflineData(ref DynamicArmSettings oSettings) { oSettings = new DynamicArmSettings(); return true; }
+            public void TransferOfflineData2UIvalues(DynamicArmSettings oSettings) { SavedWhileShown = Call(OfflineData, "OfflineData_SaveToDataBlob"); }
+            public bool LogEnabled { get { return false; } }
+            public void Log(string strMsg) { }
+        }
+
+        [Fact]
+        public void ValuesBeingShownByALoadAreNotSavedBack()
+        {
+            var im = InformationManager.GetNewInstance();
+            var blob = JobBlob(im, Job(im));
+            var settings = new DynamicArmSettings();
+            settings._sOffDat.s.byElbowSpeed = 200;
+            Assert.True(Call(OfflineData(new Editor { Blob = blob, Shown = settings }), "OfflineData_SaveToDataBlob"));
+
+            var editor = new SavingEditor { Blob = blob };
+            editor.OfflineData = Activator.CreateInstance(typeof(DynamicArmSettings).Assembly.GetType("MELTAZA.ELNOREN.Editors.OfflineData"), editor);
+            Assert.True(Call(editor.OfflineData, "OfflineData_LoadFromDataBlob"));
+            Assert.False(editor.SavedWhileShown);
+            Assert.Equal((byte)200, blob.GetJobValue("ESOffDat_SPEEDELB"));
+        }
     }
 }
