@@ -105,6 +105,19 @@ namespace DataStation6.Tests
         }
 
         [Fact]
+        public void AttachmentsOfOneNameFromTwoFoldersAreBothPacked()
+        {
+            IFeedbackData feedback = new FeedbackData { Description = "two logs", Email = "ann@example.com" };
+            feedback.Attachments.Add(new Attachment(new byte[] { 1 }, typeof(byte[]).FullName, Path.Combine("first", "app.log"), ".log"));
+            feedback.Attachments.Add(new Attachment(new byte[] { 2 }, typeof(byte[]).FullName, Path.Combine("second", "app.log"), ".log"));
+
+            var item = FeedbackDataTools.FeedbackDataToFeedbackItem(feedback);
+
+            Assert.Equal(2, item.FeedbackItems.Count);
+            Assert.Contains("app.log", item.FeedbackItems.Keys);
+        }
+
+        [Fact]
         public void EmptyDescriptionIsSentAsGivenButNoFeedbackSendsNothing()
         {
             using (StartService())
