@@ -279,6 +279,7 @@ namespace MELTAZA.Galmevia.MelriRex
 			if (syncEvent.WaitOne((int)timeout, true) == false)
 			{
 				syncCmdRequested = false;
+				syncRaw = false;
 				return null;
 			}
 			return syncCmdReply;
