@@ -115,6 +115,10 @@ namespace DataStation6.Tests
             List<string> got = Receive(new BasicProtocol(), 3,
                 BasicFrame("hello", true, true), BasicFrame("wrong", true, false), BasicFrame("skip", false, true), BasicFrame("world", true, true));
             Assert.Equal(new[] { "hello", "checksum error", "world" }, got);
+
+            // a length whose low byte is 0 (256) starts a frame too
+            string long254 = new string('x', 254);
+            Assert.Equal(new[] { long254, "world" }, Receive(new BasicProtocol(), 2, BasicFrame(long254, true, true), BasicFrame("world", true, true)));
         }
 
         [Fact]
