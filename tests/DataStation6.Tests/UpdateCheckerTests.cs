@@ -121,7 +121,7 @@ namespace DataStation6.Tests
             var zip = new MemoryStream();
             using (var archive = new ZipArchive(zip, ZipArchiveMode.Create, true))
             {
-                foreach (var name in new[] { "DataStation6.msi", "../outside.msi" })
+                foreach (var name in new[] { "DataStation6.msi", "../outside.msi", "docs/readme.txt" })
                 {
                     using (var writer = new StreamWriter(archive.CreateEntry(name).Open()))
                     {
@@ -150,6 +150,7 @@ namespace DataStation6.Tests
 
                 Assert.Equal("DataStation6.zip", fileName);
                 Assert.Equal("version 6.1", File.ReadAllText(Path.Combine(folder, "DataStation6.msi")));
+                Assert.Equal("version 6.1", File.ReadAllText(Path.Combine(folder, "docs", "readme.txt")));
                 // an entry that would land outside the download folder is skipped
                 Assert.False(File.Exists(Path.Combine(folder, "..", "outside.msi")));
             }
