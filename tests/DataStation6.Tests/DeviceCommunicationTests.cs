@@ -143,6 +143,21 @@ namespace DataStation6.Tests
                 com.Dispose();
             }
 
+            // a remembered port that is gone: the search finds the device and remembers only its port
+            OBComModul again = new OBComModul();
+            again.DataSources = new IVirtualDataSource[] { new StandInPort("USB Serial Port (COM4)", new StandInDevice("", "", "v001-1 cable")) };
+            again.Driver.ChannelContainer.ListAcceptedNames.Add("USB Serial Port (COM9)");
+            try
+            {
+                Assert.Equal(OBComModul.ErrorCode.NO_ERROR, again.Connect());
+                Assert.True(PumpUntil(() => again.ConnectionState == ConnectionState.Connected, 10000));
+                Assert.Equal(new[] { "USB Serial Port (COM4)" }, again.Driver.ChannelContainer.ListAcceptedNames.Cast<string>());
+            }
+            finally
+            {
+                again.Dispose();
+            }
+
             // with no port to search, nothing starts
             OBComModul none = new OBComModul();
             none.DataSources = new IVirtualDataSource[0];
