@@ -7,6 +7,7 @@ using System.Xml.Linq;
 using FeedbackDetails;
 using FeedbackService.StandIn;
 using MELTAZA.ELNOREN.FeedBackClient;
+using MELTAZA.ELNOREN.RenreBex;
 using Xunit;
 
 namespace DataStation6.Tests
@@ -128,6 +129,22 @@ namespace DataStation6.Tests
 
                 Assert.Equal(string.Empty, submit.Submit("client-3", null));
                 Assert.Single(Directory.GetFiles(store, "*.xml"));
+            }
+        }
+
+        [Fact]
+        public void NamedKeyContainersHoldTheirOwnKeys()
+        {
+            var first = new RsaEncryption("test-" + Guid.NewGuid());
+            var second = new RsaEncryption("test-" + Guid.NewGuid());
+            try
+            {
+                Assert.NotEqual(first.KeyPublicXmlString, second.KeyPublicXmlString);
+            }
+            finally
+            {
+                first.DeleteKeyFromContainer(null);
+                second.DeleteKeyFromContainer(null);
             }
         }
     }
