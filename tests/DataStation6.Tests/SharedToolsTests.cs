@@ -60,6 +60,14 @@ namespace DataStation6.Tests
             Assert.Null(OBDesCrypto.DecryptDataSet(file, "Import"));
         }
 
+        [Fact]
+        public void RsaKeyPairThatCannotBeWrittenOrReadFails()
+        {
+            string missing = Path.Combine(TempDir(), "missing");
+            Assert.ThrowsAny<IOException>(() => OBRsaCrypto.KeyGenerator(Path.Combine(missing, "public.xml"), Path.Combine(missing, "private.xml")));
+            Assert.ThrowsAny<IOException>(() => OBRsaCrypto.DecryptText(Path.Combine(missing, "private.xml"), new byte[] { 1, 2, 3 }));
+        }
+
         static string WriteTextDatabase()
         {
             var ds = new DataSet("Texts");
