@@ -194,6 +194,11 @@ namespace DataStation6.Tests
                 order.CCEmailAddress = "office@example.com";
                 ExportOrder(orderItem, file);
                 var emailOrder = typeof(OrderSending).GetMethod("EmailOrder", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+                // with an empty contact first name nothing reaches the mail program, so the order is not reported as sent
+                order.ContactPersonFirstName = "";
+                Assert.False((bool)emailOrder.Invoke(new OrderSending(null), new object[] { order, Path.GetDirectoryName(file), Path.GetFileName(file) }));
+                Assert.False(Directory.Exists(outbox));
+                order.ContactPersonFirstName = "Tom";
                 Assert.True((bool)emailOrder.Invoke(new OrderSending(null), new object[] { order, Path.GetDirectoryName(file), Path.GetFileName(file) }));
                 File.Delete(file);
 
