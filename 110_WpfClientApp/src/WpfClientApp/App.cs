@@ -64,7 +64,11 @@ namespace WpfClientApp
             var doc = new HtmlDocument();
             doc.LoadHtml(page);
             var links = doc.DocumentNode.SelectNodes("//a[@href]");
-            var uri = links == null ? null : new Uri(links[0].Attributes["href"].Value);
+            Uri uri = null;
+            if (links != null)
+            {
+                Uri.TryCreate(links[0].Attributes["href"].Value, UriKind.Absolute, out uri);
+            }
             return UpdateCheckerSecurity.HostChecked(uri) ? uri : null;
         }
 
