@@ -108,6 +108,13 @@ namespace DataStation6.Tests
             // a language the database lacks answers "#id: default"
             Assert.Equal("#100: Patient", translations.GetTranslation(100, "Patient", "Klingon", out found));
             Assert.Equal(new[] { "English", "Deutsch" }, translations.GetAvailableLanguages());
+
+            // built from a loaded data set, the languages come from that set
+            var loaded = new DataSet("Texts");
+            DataTable texts = loaded.Tables.Add("Texts");
+            texts.Columns.Add("TextID", typeof(long));
+            texts.Columns.Add("English");
+            Assert.Equal(new[] { "English" }, new Translations(loaded).GetAvailableLanguages());
         }
 
         static string CompileLibrary(string folder, string fileVersion)
