@@ -202,6 +202,15 @@ namespace DataStation6.Tests
                 manager.Clear();
                 manager.ExecuteCommand(new ComboValidateCommand(combo));
                 Assert.Equal(1, executed);
+
+                // a new edit after an undo leaves the undone one nothing to redo
+                combo.SelectedItem = "Right";
+                manager.ExecuteCommand(new ComboValidateCommand(combo));
+                manager.Undo();
+                combo.SelectedItem = "Both";
+                manager.ExecuteCommand(new ComboValidateCommand(combo));
+                manager.Redo();
+                Assert.Equal("Both", combo.SelectedItem);
             }
         }
 
