@@ -119,6 +119,15 @@ namespace DataStation6.Tests
             Assert.True(mngr.FavoritDelete(mngr.FavoritGetByName("Anna's grip")._ulUID));
             Assert.Null(host.Stored.Single().GetValue("FAVORIT_1"));
             Assert.Contains("Tom's pinch", (string)host.Stored.Single().GetValue("FAVORIT_0"));
+
+            // the favourites dialog offers delete once a favourite is selected
+            using (var dlg = new DlgAddToFavorits())
+            {
+                dlg.Show();
+                dlg.ListViewCtrl_PopulateWithItem("Tom's pinch", "");
+                ((ListView)typeof(DlgAddToFavorits).GetField("listViewProgs", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dlg)).Items[0].Selected = true;
+                Assert.True(((Button)typeof(DlgAddToFavorits).GetField("btnDelete", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dlg)).Enabled);
+            }
         }
 
         [Fact]
