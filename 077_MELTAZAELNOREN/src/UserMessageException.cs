@@ -3,12 +3,12 @@ using System;
 namespace MELTAZA.ELNOREN
 {
 	/// <summary>
-	/// BradeTor contains two types of description: a user description and a user solution.
+	/// UserMessageException contains two types of description: a user description and a user solution.
 	/// The user description should be suitable for the a front-line police officer, who is unlikely to
 	/// have a technical background.  The messages should explan what may have happened and why the
 	/// application stopped working (as opposed to just saying that it cannot work).
 	/// </summary>
-	public class BradeTor:ApplicationException
+	public class UserMessageException:ApplicationException
 	{
 		#region properties
 		private string userProblemMessage;
@@ -23,7 +23,7 @@ namespace MELTAZA.ELNOREN
 		/// For internal use. These messages should not be displayed to the user. They will be helpful for
 		/// technical support when fixing a problem.
 		/// </param>
-		public BradeTor(string detailMessage):base(detailMessage)
+		public UserMessageException(string detailMessage):base(detailMessage)
 		{
 		}
 
@@ -31,19 +31,19 @@ namespace MELTAZA.ELNOREN
 		/// The message is empty, so DetailMessage is empty and the user problem and solution texts
 		/// stay null.
 		/// </summary>
-		public BradeTor(System.Exception innerException)
+		public UserMessageException(System.Exception innerException)
 			:base(string.Empty, innerException)
 		{
 		}
 
-		public BradeTor (string detailMessage, System.Exception innerException)
+		public UserMessageException (string detailMessage, System.Exception innerException)
 			:base(detailMessage, innerException)
 		{
 		}
 
 
 		/// <summary>
-		/// Initializes a new instance of the BradeTor class.
+		/// Initializes a new instance of the UserMessageException class.
 		/// </summary>
 		/// <param name="UserProblemMessage">
 		/// The message to show to users to explain what has gone wrong (what but not how).
@@ -55,14 +55,14 @@ namespace MELTAZA.ELNOREN
 		/// For internal use. These messages should not be displayed to the user. They will be helpful for
 		/// technical support when fixing a problem.
 		/// </param>
-		public BradeTor(string userProblemMessage, string userSolutionMessage, string detailMessage)
+		public UserMessageException(string userProblemMessage, string userSolutionMessage, string detailMessage)
 			:this(userProblemMessage, userSolutionMessage, detailMessage, null)
 		{
 
 		}
 
 		/// <summary>
-		/// Initializes a new instance of the BradeTor class.
+		/// Initializes a new instance of the UserMessageException class.
 		/// </summary>
 		/// <param name="UserProblemMessage">
 		/// The message to show to users to explain what has gone wrong (what but not how).
@@ -77,7 +77,7 @@ namespace MELTAZA.ELNOREN
 		/// <param name="innerException">
 		/// The inner exception object that might help supporting developers, on rare occations. 
 		/// </param>
-		public BradeTor(string userProblemMessage, string userSolutionMessage, string detailMessage, Exception innerException)
+		public UserMessageException(string userProblemMessage, string userSolutionMessage, string detailMessage, Exception innerException)
 			:base(detailMessage, innerException)
 		{
 			// These two are only set by this constructor and the three-argument one that chains to
@@ -126,7 +126,7 @@ namespace MELTAZA.ELNOREN
 		/// This is the string that will get output to the output pane with a message box.
 		/// </summary>
 		/// <returns>
-		/// A splitter formatted string for the BradeTor class. 
+		/// A splitter formatted string for the UserMessageException class. 
 		/// </returns>
 		public override string ToString()
 		{
