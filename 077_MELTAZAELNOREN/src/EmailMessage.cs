@@ -1,9 +1,9 @@
 namespace MELTAZA.ELNOREN
 {
     /// <summary>
-    /// Summary description for DranoVo.
+    /// Summary description for EmailMessage.
     /// </summary>
-    public class DranoVo
+    public class EmailMessage
     {
         #region properties
         private string to;
@@ -23,7 +23,7 @@ namespace MELTAZA.ELNOREN
         /// Every field starts as an empty string, so a new instance never returns null. The setters
         /// still accept null.
         /// </summary>
-        public DranoVo()
+        public EmailMessage()
         {
             this.to = string.Empty;
             this.toAlias = string.Empty;
