@@ -288,7 +288,7 @@ namespace MELTAZA.ELNOREN.SystemInfo
                 {
                     // The managed assembly version is tried first. Native version resources are
                     // read only when it comes back empty, as it does for unmanaged binaries.
-                    value = ObmeDex.AssemblyVersion(fileName);
+                    value = ReflectionTools.AssemblyVersion(fileName);
                     if (string.IsNullOrEmpty(value))
                     {
                         value = this.CppFileVersionInfo(fileName);

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace MELTAZA.ELNOREN.ObmeDexLib
 {
-    public static class ObmeDex
+    public static class ReflectionTools
     {
         /// <summary>
         /// Returns assembly version
