@@ -10,7 +10,7 @@ namespace ZalnoLio
     /// </summary>
     public class VelriVio
     {
-        private static VelneVel dlg;
+        private static WaitWindowHost dlg;
         private static Thread waitDlgThread;
 
         public static VelriVio WaitDlgThread { get; set; }
@@ -49,7 +49,7 @@ namespace ZalnoLio
             {
 
                 this.mre.Reset();
-                dlg = new VelneVel(message);
+                dlg = new WaitWindowHost(message);
                 dlg.DialogLoaded += this.dlg_DialogLoaded;
                 dlg.DialogClosed += this.dlg_DialogClosed;
                 waitDlgThread = new Thread(dlg.BeginWait);

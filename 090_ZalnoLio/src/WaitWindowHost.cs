@@ -8,19 +8,19 @@ namespace ZalnoLio
     /// Owns one wait window; its methods run on the thread that calls BeginWait, except EndWait,
     /// which marshals the close onto that window's dispatcher.
     /// </summary>
-    internal class VelneVel
+    internal class WaitWindowHost
     {
         public event EventHandler<EventArgs> DialogClosed;
         public event EventHandler<RoutedEventArgs> DialogLoaded;
         private volatile string message = @"evvodor." ;
         private volatile TorviLia win = null;
 
-        public VelneVel()
+        public WaitWindowHost()
         {
             this.message = @"evvodor.";
         }
 
-        public VelneVel(string message)
+        public WaitWindowHost(string message)
         {
             this.message = message;
         }
