@@ -155,24 +155,24 @@ namespace MELTAZA.Galmevia.OBUIWizard
                 // step 2 the title sits at 6 + 2*3 = 12. This only works because nSections also
                 // equals the three columns each step takes, so changing m_nSections would shift
                 // every lookup.
-                TextTitle = WizardTexts[(int)m_currentChapter, (int)section.title + ((int)m_currentSection) * (int)nSections];
+                TextTitle = WizardTexts[(int)m_currentChapter, (int)section.title + ((int)m_currentSection) * nSections];
                 
                 TopArrBtnLeftToolTipText = WizardTexts[(int)m_currentChapter, (int)section.tooltipLeftArrBrtn];
                 TopArrBtnRightToolTipText = WizardTexts[(int)m_currentChapter, (int)section.tooltipRigntArrBrtn];
                 // Flag strings are read by character position using the flag enum order, so
                 // position 4 is LeftArrbtn. Every flag string must be at least 8 characters long,
                 // or the index throws.
-                TopArrBtnLeftEnabled = WizardTexts[(int)m_currentChapter, (int)section.flags + ((int)m_currentSection) * (int)nSections][(int)flag.LeftArrbtn] == '1';
-                TopArrBtnRightEnabled = WizardTexts[(int)m_currentChapter, (int)section.flags + ((int)m_currentSection) * (int)nSections][(int)flag.RightArrbtn] == '1';
+                TopArrBtnLeftEnabled = WizardTexts[(int)m_currentChapter, (int)section.flags + ((int)m_currentSection) * nSections][(int)flag.LeftArrbtn] == '1';
+                TopArrBtnRightEnabled = WizardTexts[(int)m_currentChapter, (int)section.flags + ((int)m_currentSection) * nSections][(int)flag.RightArrbtn] == '1';
                 
-                CancelBtnEnabled = WizardTexts[(int)m_currentChapter, (int)section.flags + ((int)m_currentSection) * (int)nSections][(int)flag.cancelbtn] == '1';
+                CancelBtnEnabled = WizardTexts[(int)m_currentChapter, (int)section.flags + ((int)m_currentSection) * nSections][(int)flag.cancelbtn] == '1';
                 
-                ProgressBarEnabled = WizardTexts[(int)m_currentChapter, (int)section.flags + ((int)m_currentSection) * (int)nSections][(int)flag.progressbar] == '1';
-                BottomBtnEnabled = WizardTexts[(int)m_currentChapter, (int)section.flags + ((int)m_currentSection) * (int)nSections][(int)flag.bottombutton] == '1';
-                AttentionDlgMode = WizardTexts[(int)m_currentChapter, (int)section.flags + ((int)m_currentSection) * (int)nSections][(int)flag.attentionmode] == '1';
+                ProgressBarEnabled = WizardTexts[(int)m_currentChapter, (int)section.flags + ((int)m_currentSection) * nSections][(int)flag.progressbar] == '1';
+                BottomBtnEnabled = WizardTexts[(int)m_currentChapter, (int)section.flags + ((int)m_currentSection) * nSections][(int)flag.bottombutton] == '1';
+                AttentionDlgMode = WizardTexts[(int)m_currentChapter, (int)section.flags + ((int)m_currentSection) * nSections][(int)flag.attentionmode] == '1';
                 
-                adapt2titlewidth = WizardTexts[(int)m_currentChapter, (int)section.flags + ((int)m_currentSection) * (int)nSections][(int)flag.adapttotitlewidth] == '1';
-                dimWizard = WizardTexts[(int)m_currentChapter, (int)section.flags + ((int)m_currentSection) * (int)nSections][(int)flag.dimWizard] == '1';
+                adapt2titlewidth = WizardTexts[(int)m_currentChapter, (int)section.flags + ((int)m_currentSection) * nSections][(int)flag.adapttotitlewidth] == '1';
+                dimWizard = WizardTexts[(int)m_currentChapter, (int)section.flags + ((int)m_currentSection) * nSections][(int)flag.dimWizard] == '1';
                 // The opacity is copied back onto the wheel (on a 0–100 scale) so the hidden wheel
                 // and the form stay in step.
                 wheelCtrl.Value = this.Opacity * 100;
@@ -182,10 +182,10 @@ namespace MELTAZA.Galmevia.OBUIWizard
                 else 
                     BottomBtn = "";
                 BottomBtnToolTipText = WizardTexts[(int)currentChapter, (int)section.buttontooltip];
-                TextBody = WizardTexts[(int)m_currentChapter, (int)section.text + ((int)m_currentSection) * (int)nSections];
+                TextBody = WizardTexts[(int)m_currentChapter, (int)section.text + ((int)m_currentSection) * nSections];
                 // This builds the step counter text, for example "2 / 3" for the second step of a
                 // chapter whose column 0 is "3".
-                TextBottom = ((int)m_currentSection + 1).ToString() + " / " + WizardTexts[(int)m_currentChapter, (int)0];
+                TextBottom = ((int)m_currentSection + 1).ToString() + " / " + WizardTexts[(int)m_currentChapter, 0];
                 this.ResumeLayout();
             } 
         }
