@@ -51,7 +51,7 @@ namespace MELTAZA.ELNOREN.Data
                     var orderItems = this.InformationItem.FindMatchingItems(null, "Order", false);
                     if (null != orderItems && orderItems.Count == 1)
                     {
-                        orderNote = (string)orderItems[0].GetValueAsString("OrderNote", null);
+                        orderNote = orderItems[0].GetValueAsString("OrderNote", null);
                     }
                 }
 
@@ -72,7 +72,7 @@ namespace MELTAZA.ELNOREN.Data
                     // sent order among several is enough; orderItems is not null-checked here.
                     foreach (var orderItem in orderItems)
                     {
-                        DateTime dateSent = (DateTime)orderItem.GetValueAsDateTime("DateSent", DateTime.MinValue);
+                        DateTime dateSent = orderItem.GetValueAsDateTime("DateSent", DateTime.MinValue);
                         // A stored date counts as set only when it is later than the SQL Server
                         // minimum, so both DateTime.MinValue and the database's own floor read as
                         // "not sent".
@@ -98,7 +98,7 @@ namespace MELTAZA.ELNOREN.Data
                     var orderItems = this.InformationItem.FindMatchingItems(null, "Order", false);
                     if (null != orderItems && orderItems.Count == 1)
                     {
-                        orderReference = (string)orderItems[0].GetValueAsString("Reference", null);
+                        orderReference = orderItems[0].GetValueAsString("Reference", null);
                     }
                 }
                 return orderReference;
@@ -116,7 +116,7 @@ namespace MELTAZA.ELNOREN.Data
                     var orderItems = this.InformationItem.FindMatchingItems(null, "Order", false);
                     if (null != orderItems && orderItems.Count == 1)
                     {
-                        DateTime dateClosed = (DateTime)orderItems[0].GetValueAsDateTime("DateClosed", DateTime.MinValue);
+                        DateTime dateClosed = orderItems[0].GetValueAsDateTime("DateClosed", DateTime.MinValue);
                         if (dateClosed > dateClosed.MinValueSqlServer())
                         {
                             orderClosed = true;
@@ -138,7 +138,7 @@ namespace MELTAZA.ELNOREN.Data
                     var orderItems = this.InformationItem.FindMatchingItems(null, "Order", false);
                     if (null != orderItems && orderItems.Count == 1)
                     {
-                        DateTime manufactureDate = (DateTime)orderItems[0].GetValueAsDateTime("ManufactureDate", DateTime.MinValue);
+                        DateTime manufactureDate = orderItems[0].GetValueAsDateTime("ManufactureDate", DateTime.MinValue);
                         if (manufactureDate > manufactureDate.MinValueSqlServer())
                         {
                             orderManufactured = true;

@@ -95,7 +95,7 @@ namespace MELTAZA.ELNOREN.Data {
         /// </summary>
         public string Name {
             get { return (string)GetInformationItemValue("Name", ""); }
-            set { SetInformationItemValue("Name", (string)value); }
+            set { SetInformationItemValue("Name", value); }
         }
 
         /// <summary>
@@ -103,12 +103,12 @@ namespace MELTAZA.ELNOREN.Data {
         /// </summary>
         public string Email {
             get { return (string)GetInformationItemValue("Email", ""); }
-            set { SetInformationItemValue("Email", (string)value); }
+            set { SetInformationItemValue("Email", value); }
         }
         
         public string ProductionRemarks {
             get { return (string)GetInformationItemValue("ProductionRemarks", ""); }
-            set { SetInformationItemValue("ProductionRemarks", (string)value); }
+            set { SetInformationItemValue("ProductionRemarks", value); }
         }
         
         public bool HasProductionRemarks {
@@ -303,7 +303,7 @@ namespace MELTAZA.ELNOREN.Data {
         /// </summary>
         public string ContactName {
             get { return (string)GetInformationItemValue("ContactName", ""); }
-            set { SetInformationItemValue("ContactName", (string)value); }
+            set { SetInformationItemValue("ContactName", value); }
         }
         
         /// <summary>
@@ -311,7 +311,7 @@ namespace MELTAZA.ELNOREN.Data {
         /// </summary>
         public string AddressLine1 {
             get { return (string)GetInformationItemValue("AddressLine1", ""); }
-            set { SetInformationItemValue("AddressLine1", (string)value); }
+            set { SetInformationItemValue("AddressLine1", value); }
         }
 
         /// <summary>
@@ -319,7 +319,7 @@ namespace MELTAZA.ELNOREN.Data {
         /// </summary>
         public string AddressLine2 {
             get { return (string)GetInformationItemValue("AddressLine2", ""); }
-            set { SetInformationItemValue("AddressLine2", (string)value); }
+            set { SetInformationItemValue("AddressLine2", value); }
         }
 
         /// <summary>
@@ -327,7 +327,7 @@ namespace MELTAZA.ELNOREN.Data {
         /// </summary>
         public string City {
             get { return (string)GetInformationItemValue("City", ""); }
-            set { SetInformationItemValue("City", (string)value); }
+            set { SetInformationItemValue("City", value); }
         }
 
         /// <summary>
@@ -335,7 +335,7 @@ namespace MELTAZA.ELNOREN.Data {
         /// </summary>
         public string StateCounty {
             get { return (string)GetInformationItemValue("StateCounty", ""); }
-            set { SetInformationItemValue("StateCounty", (string)value); }
+            set { SetInformationItemValue("StateCounty", value); }
         }
 
         /// <summary>
@@ -343,7 +343,7 @@ namespace MELTAZA.ELNOREN.Data {
         /// </summary>
         public string PostcodeZIP {
             get { return (string)GetInformationItemValue("PostcodeZIP", ""); }
-            set { SetInformationItemValue("PostcodeZIP", (string)value); }
+            set { SetInformationItemValue("PostcodeZIP", value); }
         }
 
         /// <summary>
@@ -351,7 +351,7 @@ namespace MELTAZA.ELNOREN.Data {
         /// </summary>
         public string Country {
             get { return (string)GetInformationItemValue("Country", ""); }
-            set { SetInformationItemValue("Country", (string)value); }
+            set { SetInformationItemValue("Country", value); }
         }
 
         /// <summary>
@@ -359,7 +359,7 @@ namespace MELTAZA.ELNOREN.Data {
         /// </summary>
         public string CountryID {
             get { return (string)GetInformationItemValue("CountryID", ""); }
-            set { SetInformationItemValue("CountryID", (string)value); }
+            set { SetInformationItemValue("CountryID", value); }
         }
         #endregion
         

@@ -77,7 +77,7 @@ namespace MELTAZA.ELNOREN.Jalroren
             {
                 // A null or DBNull result gives -1, and the row keeps its client-side
                 // key.
-                int insertID = (int)ConvertToInt(getIdentity.ExecuteScalar());
+                int insertID = ConvertToInt(getIdentity.ExecuteScalar());
                 if (insertID >= 0)
                 {
                     e.Row[0] = insertID;
