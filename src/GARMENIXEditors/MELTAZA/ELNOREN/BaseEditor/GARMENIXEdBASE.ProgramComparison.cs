@@ -279,7 +279,7 @@ namespace MELTAZA.ELNOREN.BaseEditor
                 // b, so both must share the same shape.
                 for (int i = 0; i < a.GetLength(0); i++)
                     for (int j = 0; j < b.GetLength(1); j++)
-                        if ((int)a[i, j] == (int)b[i, j])
+                        if (a[i, j] == b[i, j])
                             blueCount++;
                         else
                             AreGreenAttributesTheSame = false;
@@ -416,7 +416,7 @@ namespace MELTAZA.ELNOREN.BaseEditor
                 // number of matching cells before that point, not the total number of matches.
                 for (int i = 0; i < a.GetLength(0) && AreGreenAttributesTheSame; i++)
                     for (int j = 0; j < b.GetLength(1); j++)
-                        if ((int)a[i, j] == (int)b[i, j])
+                        if (a[i, j] == b[i, j])
                             blueCount++;
                         else
                         {
@@ -545,14 +545,14 @@ namespace MELTAZA.ELNOREN.BaseEditor
             int[,] a = new int[7, 2];
             // The arrays are not cloned here; a and b refer directly to the programs' matrices.
             // They are only read, so neither program is modified.
-            a = (int[,])TEMP_PROG.TransitionMatrix;
+            a = TEMP_PROG.TransitionMatrix;
 
             int[,] b = new int[7, 2];
-            b = (int[,])ACTIVE_PROG.TransitionMatrix;
+            b = ACTIVE_PROG.TransitionMatrix;
 
             for (int i = 0; i < a.GetLength(0); i++)
                 for (int j = 0; j < b.GetLength(1); j++)
-                    if ((int)a[i, j] == (int)b[i, j])
+                    if (a[i, j] == b[i, j])
                         blueCount--;
                     else
                     {

@@ -1063,7 +1063,7 @@ namespace MELTAZA.ELNOREN.Editors
 				string str = "";
 				if (oPrg._nStandardProgramNo <= 0)	sender["ProgrName"] = str = oPrg.InternalProgramName;
 				else str = _IMyEditor.Editor.ProgrMngr.StandardProgramNameGet(oPrg._nStandardProgramNo);
-				sender["ProgramNameDisplAtDlg"] = (string)str;
+				sender["ProgramNameDisplAtDlg"] = str;
 			}
 		}
 
