@@ -123,8 +123,7 @@ namespace BrivoRix
             var reg = new RegistryTools();
             reg.DsVersion(ref dsVersion, ref installCount);
 
-            var result = new DsVersion(dsVersion, installCount);
-            return result;
+            return new DsVersion(dsVersion, installCount);
         }
 
         /// <summary>

@@ -51,8 +51,7 @@ namespace BrivoRix
         private static IntPtr GetDc()
         {
             Graphics g = Graphics.FromHwnd(IntPtr.Zero);
-            var hdc = g.GetHdc();
-            return hdc;
+            return g.GetHdc();
         }
     }
 }

@@ -259,8 +259,7 @@ namespace MELTAZA.ELNOREN.Applications
 		private static System.Drawing.Bitmap GetBitmap(byte[] photo)
 		{
 			System.IO.MemoryStream m = new System.IO.MemoryStream(photo);
-			System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(m);
-			return bmp;
+			return new System.Drawing.Bitmap(m);
 		}
 		private static byte[] GetPhoto(System.Drawing.Bitmap bmp)
 		{

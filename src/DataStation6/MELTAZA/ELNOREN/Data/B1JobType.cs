@@ -51,15 +51,13 @@ namespace MELTAZA.ELNOREN.Data
 		{
 			get
 			{
-				bool bEmpty = ( string.IsNullOrEmpty(B1CosmesisSupply ) &&
+				return ( string.IsNullOrEmpty(B1CosmesisSupply ) &&
 					string.IsNullOrEmpty(B1JobTypeCode ) &&
 					string.IsNullOrEmpty(B1Level ) &&
 					string.IsNullOrEmpty(B1SeatingSupply ) &&
 					string.IsNullOrEmpty(B1SocketSupply ) &&
 					string.IsNullOrEmpty(B1SystemType ) 
 					);
-
-				return bEmpty;
 			}
 		}
 

@@ -955,8 +955,7 @@ namespace MELTAZA.ELNOREN.Data
 		{
 			DataBlobOrderSection tOrder = (DataBlobOrderSection) GetOrderSection(orderID);
 			BlobDataSet tDS = tOrder.OrderData;
-			object val = tDS.getValue(propertyName);
-			return val;
+			return tDS.getValue(propertyName);
 		}
 
 		/// <summary>
@@ -967,8 +966,7 @@ namespace MELTAZA.ELNOREN.Data
 		{
 			DataBlobOrderSection tOrder = (DataBlobOrderSection) GetOrderSection(orderID);
 			BlobDataSet tDS = tOrder.OrderData;
-			object val = tDS.getValue(propertyName, versionLabel, timestamp, package);
-			return val;
+			return tDS.getValue(propertyName, versionLabel, timestamp, package);
 		}
 
 		/// <summary>
@@ -1018,8 +1016,7 @@ namespace MELTAZA.ELNOREN.Data
 		{
 			DataBlobOrderSection tOrder = (DataBlobOrderSection) GetOrderSection(orderID);
 			BlobDataSet tDS = tOrder.OrderData;
-			object val = tDS.getValue(propertyName, "", DateTime.MinValue, package);
-			return val;
+			return tDS.getValue(propertyName, "", DateTime.MinValue, package);
 		}
 
 		/// <summary>
@@ -3137,9 +3134,7 @@ namespace MELTAZA.ELNOREN.Data
             private Assembly CurrentDomain_AssemblyResolve(Object sender, ResolveEventArgs args)
             {
                 Console.WriteLine("Unresolved name: " + args.Name);
-                Assembly retVal = (Assembly) typeAssemblies[args.Name];
-
-                return retVal;
+                return (Assembly) typeAssemblies[args.Name];
             }
 
             #endregion

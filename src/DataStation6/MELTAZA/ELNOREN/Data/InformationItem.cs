@@ -980,8 +980,7 @@ namespace MELTAZA.ELNOREN.Data
             var versionNumber = GetNextVersionNumberForSet(setName);
 
 
-            var set = new SignableSet { ID = setName, Version = versionNumber};
-            return set;
+            return new SignableSet { ID = setName, Version = versionNumber};
         }
 
         /// <summary>

@@ -100,8 +100,7 @@ namespace MELTAZA.ELNOREN.Data
 		/// <returns></returns>
 		public static IPackage GetPackage(string packageGroupName, string packageName)
 		{
-			PropertyPackage package = new PropertyPackage(packageGroupName, packageName);
-			return package;
+			return new PropertyPackage(packageGroupName, packageName);
 		}
 		
 		public bool SetValue(string key, object value)

@@ -25,14 +25,12 @@ namespace MELTAZA.ELNOREN.Data
 
         public static IObTasklistItemState NewObTasklistItemState(IObTasklistItemState oldState, IOBAuth authoriser)
         {
-            IObTasklistItemState stateItem = NewStateItem(oldState, authoriser);
-            return stateItem;
+            return NewStateItem(oldState, authoriser);
         }
 
         public static IObTasklistItemState NewObTasklistItemState(IObTasklistItemState oldState)
         {
-            IObTasklistItemState stateItem = NewStateItem(oldState, null);
-            return stateItem;
+            return NewStateItem(oldState, null);
         }
 
         public static void SaveObTasklistItem(IObTasklistItem taskListItem, IInformationItem activeSite)

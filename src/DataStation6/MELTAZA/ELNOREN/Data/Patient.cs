@@ -32,8 +32,7 @@ namespace MELTAZA.ELNOREN.Data
             get
             {
                 // A copy, so changing the returned list does not change SubItems.
-                var devices = new List<IInformationItemFillable>(this.SubItems.Values);                
-                return devices;
+                return new List<IInformationItemFillable>(this.SubItems.Values);                
             }
         }
 

@@ -60,8 +60,7 @@ namespace MELTAZA.ELNOREN.Data
             // Splits with StringSplitOptions.None, so empty entries are kept: "a;;b" gives three
             // fields and a trailing ";" adds an empty last field.
             string[] s = { separatorString };
-            var fileNames = txt1.Split(s, StringSplitOptions.None);
-            return fileNames;
+            return txt1.Split(s, StringSplitOptions.None);
         }
 
         private bool FieldNamesCheck(string[] availableFields, List<string> fieldNames)

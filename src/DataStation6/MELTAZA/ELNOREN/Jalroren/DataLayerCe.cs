@@ -41,8 +41,7 @@ namespace MELTAZA.ELNOREN.Jalroren
         {
             var scc = new SqlCeCreate();
             var dbName = Path.Combine(this.DataAdapter.DbSource, this.DataAdapter.DbName);
-            bool created = scc.NewDatabase(dbName, MY_CE_CENNECTION_PW, true);
-            return created;
+            return scc.NewDatabase(dbName, MY_CE_CENNECTION_PW, true);
         }
 
         /// <summary>

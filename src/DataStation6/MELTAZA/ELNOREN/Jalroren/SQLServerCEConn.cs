@@ -145,13 +145,12 @@ namespace MELTAZA.ELNOREN.Jalroren
 
         private SqlCeCommand NewCommand(string cmdText)
         {
-            SqlCeCommand cmd = new SqlCeCommand
+            return new SqlCeCommand
             {
                 CommandText = cmdText,
                 CommandType = CommandType.Text,
                 Connection = dbConnection
             };
-            return cmd;
         }
 
         /// <summary>

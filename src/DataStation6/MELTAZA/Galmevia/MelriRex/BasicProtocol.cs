@@ -361,8 +361,7 @@ namespace MELTAZA.Galmevia.MelriRex
             BinaryReader br = new BinaryReader(ms);
             // Rewinds the stream so the whole content is read, whatever position the caller left.
             br.BaseStream.Position = 0;
-            byte[] res = br.ReadBytes((int)ms.Length);
-            return res;
+            return br.ReadBytes((int)ms.Length);
         }
 
         #region statics
