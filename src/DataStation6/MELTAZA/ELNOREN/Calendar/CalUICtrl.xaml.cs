@@ -609,8 +609,7 @@ namespace MELTAZA.ELNOREN.Calendar
         {
             Guid guid = Guid.NewGuid();
 
-            string newAppointmentId = "APP" + guid.ToString("D");
-            return newAppointmentId;
+            return "APP" + guid.ToString("D");
         }
 
         private static void StaffMemberGrouping(CollectionView staffView)

@@ -85,8 +85,7 @@ namespace MELTAZA.ELNOREN.DSSearch
         {
             get
             {
-                Data.IInformationItem patientItem = InformationItem.FindAncestorOfType("Patient");
-                return patientItem;
+                return InformationItem.FindAncestorOfType("Patient");
             }
         }
 

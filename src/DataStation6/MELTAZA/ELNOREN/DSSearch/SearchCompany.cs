@@ -85,8 +85,7 @@ namespace MELTAZA.ELNOREN.DSSearch
             IList<SearchFieldItem> siList =  SearchFields();
             // The default is the first entry, "Company name"; reordering the list changes the
             // default.
-            SearchFieldItem sfItem = siList[0];
-            return sfItem;
+            return siList[0];
         }
 
         public static IList<SearchFieldItem> SearchFields()

@@ -192,8 +192,7 @@ namespace MELTAZA.ELNOREN.DSSearch
 
         public static SearchFieldItem DefaultSearchField()
         {
-            SearchFieldItem item = new SearchFieldItem("currently used components", 10426, "System.String", "CurrentComponentList");
-            return item;
+            return new SearchFieldItem("currently used components", 10426, "System.String", "CurrentComponentList");
         }
 
         /// <summary>

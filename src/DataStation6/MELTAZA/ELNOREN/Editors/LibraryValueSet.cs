@@ -67,9 +67,7 @@ namespace MELTAZA.ELNOREN.Editors
 			Console.WriteLine("Unresolved name: " + args.Name);
 
 			// Fetch the assemblies
-			System.Reflection.Assembly assembly = (System.Reflection.Assembly)this.typeAssemblies[args.Name];
-			   
-			return assembly;
+			return (System.Reflection.Assembly)this.typeAssemblies[args.Name];
 		}
 	}
 }

@@ -2921,9 +2921,7 @@ namespace MELTAZA.ELNOREN.Editors
 
         public override bool SetActive(IDSPlugin previousActivePlugin)
         {
-            bool ret = base.SetActive(previousActivePlugin);
-
-            return ret;
+            return base.SetActive(previousActivePlugin);
         }
 
         protected override void DelayedSelectCurrentItem()

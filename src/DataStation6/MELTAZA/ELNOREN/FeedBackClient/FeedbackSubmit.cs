@@ -35,8 +35,7 @@ namespace MELTAZA.ELNOREN.FeedBackClient
         private static string ServiceConfig()
         {
             string fileName = "FeedBackService.config";
-            string serviceConfig = System.IO.Path.Combine(System.Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), @"EvvoDor\DataStation\" + fileName);
-            return serviceConfig;
+            return System.IO.Path.Combine(System.Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), @"EvvoDor\DataStation\" + fileName);
         }
 
         #endregion

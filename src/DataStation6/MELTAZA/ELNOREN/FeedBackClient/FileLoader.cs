@@ -25,9 +25,7 @@ namespace MELTAZA.ELNOREN.FeedBackClient
 
 			string appCommonDataPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
 
-			string fullFileName = System.IO.Path.Combine(appCommonDataPath, string.Format("EvvoDor\\DataStation\\{0}", cfgName));
-
-			return fullFileName;
+			return System.IO.Path.Combine(appCommonDataPath, string.Format("EvvoDor\\DataStation\\{0}", cfgName));
 		}
 
 

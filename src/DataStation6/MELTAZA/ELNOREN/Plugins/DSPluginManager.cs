@@ -87,8 +87,7 @@ namespace MELTAZA.ELNOREN.Plugins
                 // The ordering is deferred and rebuilt on every read. Add/Remove calls made after
                 // a query is created are seen the next time it is enumerated. Plugins with equal
                 // PluginIndex keep their registration order, because OrderBy is stable.
-                IOrderedEnumerable<IDSPlugin> result = from x in this.Plugins orderby x.PluginIndex select x;
-                return result;
+                return from x in this.Plugins orderby x.PluginIndex select x;
             }
         }
 
@@ -1535,9 +1534,7 @@ namespace MELTAZA.ELNOREN.Plugins
 
         public virtual MELTAZA.ELNOREN.Data.ValidityStatus ValidatePlugin(IDSPlugin plugin, IUserMessages userMessages, bool excludeLegacyEditors, bool validateForSaveAs)
         {
-            var result = MELTAZA.ELNOREN.Data.ValidityStatus.NotValidated;
-
-            return result;
+            return MELTAZA.ELNOREN.Data.ValidityStatus.NotValidated;
         }
 
         /// <summary>

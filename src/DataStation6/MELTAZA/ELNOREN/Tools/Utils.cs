@@ -180,8 +180,7 @@ namespace MELTAZA.ELNOREN.Tools
         public static DateTime MinValueSqlServer(this DateTime valueDateTime)
         {
             // This always returns 1 January 1800, whatever DateTime it is called on.
-            DateTime dt = new DateTime(1800, 1, 1);
-            return dt;
+            return new DateTime(1800, 1, 1);
         }
     }
 

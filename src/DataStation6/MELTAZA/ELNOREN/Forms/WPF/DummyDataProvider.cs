@@ -130,9 +130,7 @@ namespace MELTAZA.ELNOREN.Forms.WPF
                 wrappedCompanies.Add(anotherCompanyVI);
             }
 
-            GroupCollectionViewableItem companyGroup = new GroupCollectionViewableItem(wrappedCompanies);
-
-            return companyGroup;
+            return new GroupCollectionViewableItem(wrappedCompanies);
         }
 
         /// <summary>
