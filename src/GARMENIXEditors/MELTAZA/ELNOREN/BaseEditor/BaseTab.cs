@@ -335,8 +335,7 @@ namespace MELTAZA.ELNOREN.BaseEditor
 
 		public override bool SetDataBlob(MELTAZA.ELNOREN.Data.IDataAccessible whichDataBlob)
 		{
-			bool ret=base.SetDataBlob (whichDataBlob);
-			return ret;
+			return base.SetDataBlob (whichDataBlob);
 		}
 
 		public virtual bool Dump

@@ -817,8 +817,7 @@ namespace MELTAZA.ELNOREN.BaseEditor
             m_oLog.LogWithTime(s);
             // Returns null when the name is not in typeAssemblies, which lets the normal load
             // failure go ahead.
-            Assembly myAssembly = (Assembly)typeAssemblies[args.Name];
-            return myAssembly;
+            return (Assembly)typeAssemblies[args.Name];
         }
 
         /// <summary>

@@ -28,8 +28,7 @@ namespace MELTAZA.ELNOREN.BaseEditor
             // The cast truncates toward zero, so 0.0015 * 1024 = 1.536 becomes 1, and -0.0015
             // becomes -1 rather than -2. Inputs outside about -32.0..+31.999 exceed the Int16
             // range; in the default unchecked context they wrap instead of clamping.
-            Int16 t = (Int16)(value * 1024.0);
-            return t;
+            return (Int16)(value * 1024.0);
         }
 
 
@@ -704,16 +703,14 @@ namespace MELTAZA.ELNOREN.BaseEditor
             // changes its state for every other caller as well.
             Programs.LibraryValueSetType = "OBFavoriteProgramGARMENIXType";
             String valKey = prg;
-            Object val = Programs.GetValue(valKey);
-            return val;
+            return Programs.GetValue(valKey);
         }
 
         public object GetGlobalSettingsFromLibrary()
         {
             Programs.LibraryValueSetType = "OBGlobalSettingsGARMENIXType";
             String valKey = "OBSettings";
-            Object val = Programs.GetValue(valKey);
-            return val;
+            return Programs.GetValue(valKey);
         }
 
         public bool AddNewProgramsToLibrary(int prgnum)

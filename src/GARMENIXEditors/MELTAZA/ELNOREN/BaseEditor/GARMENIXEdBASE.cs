@@ -736,8 +736,7 @@ namespace MELTAZA.ELNOREN.BaseEditor
         public Form GetParentControl()
         {
             // This returns null when no owner form is stored under that key.
-            Form owner = GetStateValue("CompatibilityOwnerForm") as System.Windows.Forms.Form;
-            return owner;
+            return GetStateValue("CompatibilityOwnerForm") as System.Windows.Forms.Form;
         }
 
         /// <summary>
@@ -1243,8 +1242,7 @@ namespace MELTAZA.ELNOREN.BaseEditor
             // ScanTMEMString ignores them only when they come after the sixth '\0'.
             StringBufTMEM += System.Text.Encoding.UTF8.GetString(byReadTMEMArray);
 
-            bool ret = ScanTMEMString(StringBufTMEM, out UserName, out CompanyName, out ProgKey, out Datetime, out ProgramName);
-            return ret;
+            return ScanTMEMString(StringBufTMEM, out UserName, out CompanyName, out ProgKey, out Datetime, out ProgramName);
         }
 
 
@@ -1260,8 +1258,7 @@ namespace MELTAZA.ELNOREN.BaseEditor
             // field and the check fails.
             StringBufTMEM += System.Text.Encoding.UTF8.GetString(byReadTMEMArray);
 
-            bool ret = ScanTMEMString(StringBufTMEM, out UserName, out CompanyName, out ProgKey, out Datetime, out ProgramName);
-            return ret;
+            return ScanTMEMString(StringBufTMEM, out UserName, out CompanyName, out ProgKey, out Datetime, out ProgramName);
         }
 
 

@@ -384,8 +384,7 @@ namespace MELTAZA.Galmevia.GARMENIX
                 translation = base.GetTranslation(id);
             }
             // Stored texts use bare newlines; Windows Forms controls need CRLF to break lines.
-            String s = translation.Replace("\n", "\r\n");
-            return s;
+            return translation.Replace("\n", "\r\n");
         }
         protected override void TranslateUI()
         {

@@ -115,8 +115,7 @@ namespace MELTAZA.Galmevia.Details
     {
       string strTranslation = GetTranslationEx(_oTransApp, 190, "Pediatric Child System (PHS)");
       // The version is fixed here, so a translation "Foo" yields "Foo 1.0".
-      string strTitle = string.Format("{0} {1:1}.{2}", strTranslation, 1, 0);
-      return strTitle;
+      return string.Format("{0} {1:1}.{2}", strTranslation, 1, 0);
     }
 
     public UserControl ProvidedUserControl
@@ -161,9 +160,7 @@ namespace MELTAZA.Galmevia.Details
     /// </summary>
     public string GetTranslationEx(ZalmeZa oTransApp, int nCode, string strDefault)
     {
-      string strRetText = GetTranslation(oTransApp, nCode, strDefault);
-
-      return strRetText;
+      return GetTranslation(oTransApp, nCode, strDefault);
     }
 
     public void Dispose()

@@ -735,14 +735,12 @@ namespace MELTAZA.ELNOREN.Editors
 		public int ConvertPercentageTo1For1024(int nPercentage100)
 		{
 			float fltTmp = (float)nPercentage100 / 100.0f;
-			int nRes = (int)(fltTmp * 1024.0f);
-			return nRes;
+			return (int)(fltTmp * 1024.0f);
 		}//ConvertPercentageTo1For1024
 		public uint ConvertPercentageFrom1For1024(uint unValue1For1024)
 		{
 			float fltT = (float)unValue1For1024 / 1024 * 100.0f;
-			uint unT = (uint)Math.Round(fltT, MidpointRounding.AwayFromZero);
-			return unT;
+			return (uint)Math.Round(fltT, MidpointRounding.AwayFromZero);
 		}
 
 		void _obBoostCtrl1_ToolTipLoading(OBBoostCtrl.eSliderSide eSide, int nValue, ref string strToolTipText)
@@ -755,29 +753,25 @@ namespace MELTAZA.ELNOREN.Editors
 		public uint ConvertRSVfrom1For1024(uint unValue1For1024)
 		{
 			float fltT = (float)unValue1For1024 / 1024.0f * 255.0f;
-			uint unT = (uint)Math.Round(fltT, MidpointRounding.AwayFromZero);
-			return unT;
+			return (uint)Math.Round(fltT, MidpointRounding.AwayFromZero);
 		}//ConvertRSVfrom1For1024
 
 		public int ConvertRSVto1For1024(int nValueRSV)
 		{
 			float fltTmp = (float)nValueRSV / 255.0f;
-			int nRes = (int)(fltTmp * 1024);
-			return nRes;
+			return (int)(fltTmp * 1024);
 		}//ConvertRSVto1For1024
 
 		public uint ConvertRSVfromPercentage(uint unValuePercentage)
 		{
 			float fltT = (float)unValuePercentage / 100.0f * 255.0f;
-			uint unT = (uint)Math.Round(fltT, MidpointRounding.AwayFromZero);
-			return unT;
+			return (uint)Math.Round(fltT, MidpointRounding.AwayFromZero);
 		}//ConvertRSVfromPercentage
 
 		public int ConvertRSVtoPercentage(int nValueRSV)
 		{
 			float fltTmp = (float)nValueRSV / 255.0f;
-			int nRes = (int)(fltTmp * 100f);
-			return nRes;
+			return (int)(fltTmp * 100f);
 		}//ConvertRSVtoPercentage
 
 		public OBStdSlider GripForce

@@ -5,8 +5,7 @@ namespace MELTAZA.ELNOREN.Editors
 {
 	internal class TemporaryTranslation {
 		public static bool translate ( int nCode, ref string str) {
-			bool ok = false;
-			return ok;
+			return false;
 		}
 	}
 	public class TranslationBuffer {

@@ -1573,9 +1573,7 @@ namespace MELTAZA.ELNOREN.Editors
 
         public Control GetParentControl()
         {
-            Form oDataStationForm = base.GetStateValue("CompatibilityOwnerForm") as Form;
-
-            return oDataStationForm;
+            return base.GetStateValue("CompatibilityOwnerForm") as Form;
         }
 
         public bool TabOpen(int nTabCode)

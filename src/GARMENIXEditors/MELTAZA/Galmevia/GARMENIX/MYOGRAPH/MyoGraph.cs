@@ -37,8 +37,7 @@ namespace MELTAZA.Galmevia.GARMENIX.MYOGRAPH
                 // A path with no backslash, or one at index 0, yields no icon.
                 if (i > 0)
                 {
-                    Image img = Image.FromFile(path.Substring(0, i + 1) + "Images\\icon.bmp");
-                    return img;
+                    return Image.FromFile(path.Substring(0, i + 1) + "Images\\icon.bmp");
                 }
             }
             catch (Exception)
