@@ -1285,9 +1285,7 @@ namespace MELTAZA.ELNOREN.Plugins
             // Assembly.LoadFile loads by exact path and throws if the file is missing. A matched
             // version without its patch folder therefore fails resolution with an exception
             // instead of falling back to the base result.
-            var assembly = Assembly.LoadFile(folder);
-
-            return assembly;
+            return Assembly.LoadFile(folder);
         }
 
         /// <summary>
@@ -1298,9 +1296,7 @@ namespace MELTAZA.ELNOREN.Plugins
             var folder = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
             folder = Path.Combine(folder, dirName, dllName);
             OBLogger.WriteOBLog("Assembly Resolve", "Explicit handling for " + targetAssemblyName + " -- Firmware fix -- loading from: " + folder);
-            var assembly = Assembly.LoadFile(folder);
-
-            return assembly;
+            return Assembly.LoadFile(folder);
         }
 
         /// <summary>

@@ -76,9 +76,7 @@ namespace MELTAZA.ELNOREN.Plugins {
         }
 
         protected override bool CheckLegacyEditorRequiresRealDataBlob(IEditor legacyEditor) {
-            bool result = base.CheckLegacyEditorRequiresRealDataBlob(legacyEditor);
-
-            return result;
+            return base.CheckLegacyEditorRequiresRealDataBlob(legacyEditor);
         }
 
         protected override bool CheckQuickCreateSupport() {

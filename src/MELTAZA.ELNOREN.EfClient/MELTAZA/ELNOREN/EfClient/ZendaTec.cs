@@ -97,8 +97,7 @@ namespace MELTAZA.ELNOREN.EfClient
 
             // string.Format ignores the unused second argument when the no-password template lacks
             // {1}.
-            var retVal = string.Format(connectionString, databaseName, password);
-            return retVal;
+            return string.Format(connectionString, databaseName, password);
         }
 
         /// <summary>
