@@ -185,7 +185,7 @@ namespace MELTAZA.Galmevia.OBUIWizard
                 TextBody = WizardTexts[(int)m_currentChapter, (int)section.text + ((int)m_currentSection) * nSections];
                 // This builds the step counter text, for example "2 / 3" for the second step of a
                 // chapter whose column 0 is "3".
-                TextBottom = ((int)m_currentSection + 1).ToString() + " / " + WizardTexts[(int)m_currentChapter, 0];
+                TextBottom = ((int)m_currentSection + 1).ToString() + " / " + WizardTexts[(int)m_currentChapter, (int)section.schritte];
                 this.ResumeLayout();
             } 
         }
@@ -505,7 +505,7 @@ namespace MELTAZA.Galmevia.OBUIWizard
                 // If column 0 is not a number, nSectsum becomes 0. The current section is then
                 // always treated as the last step, so the click advances the chapter or closes the
                 // dialog.
-                Int32.TryParse(WizardTexts[(int)currentChapter, 0], out nSectsum);
+                Int32.TryParse(WizardTexts[(int)currentChapter, (int)section.schritte], out nSectsum);
                 if ((int)currentSection + 1 > nSectsum - 1)  //transition from last step to next chapter
                 {
                    // Going past the last step of the last chapter closes the dialog.
@@ -536,7 +536,7 @@ namespace MELTAZA.Galmevia.OBUIWizard
             try
             {
                 int nSectsum;
-                Int32.TryParse(WizardTexts[(int)currentChapter, 0], out nSectsum);
+                Int32.TryParse(WizardTexts[(int)currentChapter, (int)section.schritte], out nSectsum);
                 // Stepping back from step 1 moves to the previous chapter's first step, not its
                 // last step. Step 1 of chapter 0 stays where it is, but LeftBtnClicked still
                 // fires.
