@@ -527,7 +527,7 @@ namespace MELTAZA.ELNOREN.BaseEditor
         /// oder nur teilweise hier eigetragen wird, muss die LOCKmatrix auch zwingend geöffnet sein 
         /// und wird auch geöffnet.
         /// </summary>
-        public static byte[,] dOutputMatrix = new byte[2, 13];
+        public static byte[,] dOutputMatrix = new byte[2, nSwitches];
 
 
         //Tabelle: (Der Kanal ist belegt oder frei.) 			
@@ -601,7 +601,7 @@ namespace MELTAZA.ELNOREN.BaseEditor
         /// This size has to stay in step with MAX_STANDARD_PROGS, which is the count passed to the
         /// standard comparison.
         /// </summary>
-        public static OBProgram[] STANDARD_PROGS = new OBProgram[5];
+        public static OBProgram[] STANDARD_PROGS = new OBProgram[MAX_STANDARD_PROGS];
 
         /// <summary>
         /// Holds up to 256 favourites. FuzzyCompareProgram2ActiveProgram is called with
