@@ -297,10 +297,10 @@ namespace MELTAZA.ELNOREN.DSSearch
 
         private void CloseWaitDialog()
         {
-            if (VelriVio.WaitDlgThread != null)
+            if (WaitDialogThread.WaitDlgThread != null)
             {
-                VelriVio.WaitDlgThread.End();
-                VelriVio.WaitDlgThread = null;
+                WaitDialogThread.WaitDlgThread.End();
+                WaitDialogThread.WaitDlgThread = null;
             }
         }
 
@@ -643,16 +643,16 @@ namespace MELTAZA.ELNOREN.DSSearch
 
         /// <summary>
         /// Any wait dialog that is still open is ended first, so only one is ever held in the
-        /// shared static VelriVio.WaitDlgThread.
+        /// shared static WaitDialogThread.WaitDlgThread.
         /// </summary>
         private void OpenWaitDialog(string message)
         {
             CloseWaitDialog();
 
-            if (VelriVio.WaitDlgThread == null)
+            if (WaitDialogThread.WaitDlgThread == null)
             {
-                VelriVio.WaitDlgThread = new VelriVio();
-                VelriVio.WaitDlgThread.Start(message);
+                WaitDialogThread.WaitDlgThread = new WaitDialogThread();
+                WaitDialogThread.WaitDlgThread.Start(message);
             }
         }
 

@@ -26,7 +26,7 @@ namespace MELTAZA.ELNOREN.Editors
 {
 	public class HomeDocumentEditor : DocumentEditor
 	{
-		protected VelriVio WaitThread = null;
+		protected WaitDialogThread WaitThread = null;
 		ReminderDlg reminderDlg;
 		protected Point mouseMoveStartPoint = new Point();
 		IViewableItem backgroundLoadingViewableItems = null;
@@ -4136,7 +4136,7 @@ namespace MELTAZA.ELNOREN.Editors
             CloseWaitDialog();
             if (WaitThread == null)
             {
-                WaitThread = new ZalnoLio.VelriVio();
+                WaitThread = new ZalnoLio.WaitDialogThread();
                 WaitThread.Start(message);
             }
 		}

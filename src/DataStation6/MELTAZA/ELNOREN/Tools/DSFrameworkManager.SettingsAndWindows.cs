@@ -27,7 +27,7 @@ namespace MELTAZA.ELNOREN.Tools
     {
         private const string SettingsFileName = "DSFrameworkManager.config";
         private ApplicationSettings machineUserSettings;
-        private ZalnoLio.VelriVio waitThread;
+        private ZalnoLio.WaitDialogThread waitThread;
 
         /// <summary>
         /// When true the main window hides instead of closing (set by DSService for a service session).
@@ -328,7 +328,7 @@ namespace MELTAZA.ELNOREN.Tools
         public void OpenWaitDialog(string message)
         {
             CloseWaitDialog();
-            waitThread = new ZalnoLio.VelriVio();
+            waitThread = new ZalnoLio.WaitDialogThread();
             waitThread.Start(message);
         }
 

@@ -653,7 +653,7 @@ namespace MELTAZA.ELNOREN.Tools
             {
                 // A running wait dialog is closed so it does not sit over the modal selector. It
                 // is reopened afterwards with the "Loading Data" text, not its earlier text.
-                bool doCloseAndOpenWaitDlg = ZalnoLio.VelriVio.WaitDlgThread != null;
+                bool doCloseAndOpenWaitDlg = ZalnoLio.WaitDialogThread.WaitDlgThread != null;
 
                 if(doCloseAndOpenWaitDlg)
                 {

@@ -32,7 +32,7 @@ namespace MELTAZA.ELNOREN.Forms.WPF
         public IList<CategoryWrapper> AvailableGeneralCategories { get; set; }
 
         private IInformationManager informationManager;
-        private VelriVio waitThread;
+        private WaitDialogThread waitThread;
         private bool loadingNotes;
         private IInformationItem cachedStateInfoItem;
 
@@ -1635,7 +1635,7 @@ namespace MELTAZA.ELNOREN.Forms.WPF
 
             if (waitThread == null)
             {
-                waitThread = new VelriVio();
+                waitThread = new WaitDialogThread();
                 waitThread.Start(message);
             }
         }

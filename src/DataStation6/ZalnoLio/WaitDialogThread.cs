@@ -8,16 +8,16 @@ namespace ZalnoLio
     /// <summary>
     /// At most one wait dialog exists per process, since the dialog and its thread are static.
     /// </summary>
-    public class VelriVio
+    public class WaitDialogThread
     {
         private static WaitWindowHost dlg;
         private static Thread waitDlgThread;
 
-        public static VelriVio WaitDlgThread { get; set; }
+        public static WaitDialogThread WaitDlgThread { get; set; }
 
         private readonly ManualResetEvent mre;
 
-        public VelriVio()
+        public WaitDialogThread()
         {
             this.mre = new ManualResetEvent(false);
         }
