@@ -13,7 +13,7 @@ namespace ZalnoLio
         public event EventHandler<EventArgs> DialogClosed;
         public event EventHandler<RoutedEventArgs> DialogLoaded;
         private volatile string message = @"evvodor." ;
-        private volatile TorviLia win = null;
+        private volatile WaitWindow win = null;
 
         public WaitWindowHost()
         {
@@ -29,7 +29,7 @@ namespace ZalnoLio
         {
             try
             {
-                this.win = new TorviLia(this.message)
+                this.win = new WaitWindow(this.message)
                 {
                     WindowStartupLocation = WindowStartupLocation.CenterScreen,
                     Topmost = true

@@ -5,16 +5,16 @@ using System.Windows.Input;
 namespace ZalnoLio
 {
     /// <summary>
-    /// Логика взаимодействия для TorviLia.xaml
+    /// Логика взаимодействия для WaitWindow.xaml
     /// </summary>
-    public partial class TorviLia : Window
+    public partial class WaitWindow : Window
     {
-        public TorviLia()
+        public WaitWindow()
         {
             InitializeComponent();
         }
 
-        public TorviLia(string message)
+        public WaitWindow(string message)
             : this()
         {
             // Safe only because this() has already run InitializeComponent; before that,
