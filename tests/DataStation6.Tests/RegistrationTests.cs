@@ -76,7 +76,7 @@ namespace DataStation6.Tests
             var im = InformationManager.GetNewInstance();
             im.SiteRootItem = im.AddItem(null, "Site", "Site");
             im.AddItem(im.SiteRootItem, "SiteSettings", "SiteLocalisationSettings");
-            var logon = new NorviNex(im, "AB12");
+            var logon = new MedicalDeviceLoginManager(im, "AB12");
             logon.AddUser("MyolinoSoft", "AB12", "alice", "1234567", "personal1");
 
             Assert.Equal(PasswordCheckResult.Invalid, logon.CheckPassword("MyolinoSoft", "AB12", "alice", "personal2"));

@@ -20,7 +20,7 @@ namespace MELTAZA.ELNOREN.GalleRo {
         
         private readonly MELTAZA.ELNOREN.Plugins.IDSPluginActionResponse response;
         
-        private NorviNex norviNex;
+        private MedicalDeviceLoginManager medicalDeviceLoginManager;
         
         private MELTAZA.ELNOREN.Data.TranslationsBindableWrapper translations;
         
@@ -60,12 +60,12 @@ namespace MELTAZA.ELNOREN.GalleRo {
             base.OnInitialized(e);
 
             // The parameterless constructor leaves action null. In that case no user list is
-            // loaded and norviNex is never created.
+            // loaded and medicalDeviceLoginManager is never created.
             if (this.action != null) {
                 var protectedPluginId = this.action.GetActionDataValue("ProtectedPluginID") as string;
-                this.norviNex = new NorviNex(this.informationManager, protectedPluginId);
+                this.medicalDeviceLoginManager = new MedicalDeviceLoginManager(this.informationManager, protectedPluginId);
 
-                var listViewable = this.norviNex.UserItemsNoDuplicates;
+                var listViewable = this.medicalDeviceLoginManager.UserItemsNoDuplicates;
 
                 this.CboUsername.ItemsSource = listViewable;
 
@@ -90,20 +90,20 @@ namespace MELTAZA.ELNOREN.GalleRo {
             var protectedPluginId = this.action.GetActionDataValue("ProtectedPluginID") as string;
             var applicationName = this.action.GetActionDataValue("ApplicationName") as string;
 
-            // NorviNex gets the current translations before CheckPassword runs.
-            this.norviNex.Translations = this.Translations;
+            // MedicalDeviceLoginManager gets the current translations before CheckPassword runs.
+            this.medicalDeviceLoginManager.Translations = this.Translations;
 
-            if (NorviNex.Characters0_255Check(this.CboUsername.Text)) {
+            if (MedicalDeviceLoginManager.Characters0_255Check(this.CboUsername.Text)) {
                 // The typed Text is checked, not SelectedItem, so a name that is not in the list
                 // can still log on.
-                var passwordCheckResult = this.norviNex.CheckPassword(applicationName, protectedPluginId,
+                var passwordCheckResult = this.medicalDeviceLoginManager.CheckPassword(applicationName, protectedPluginId,
                         this.CboUsername.Text, this.TextPassword.Password);
 
                 if (passwordCheckResult == PasswordCheckResult.Valid) {
-                    this.response.SetResponseDataValue("SecurityLevel", this.norviNex.SecurityLevel);
-                    this.response.SetResponseDataValue("ProgKey", this.norviNex.ProgKey);
+                    this.response.SetResponseDataValue("SecurityLevel", this.medicalDeviceLoginManager.SecurityLevel);
+                    this.response.SetResponseDataValue("ProgKey", this.medicalDeviceLoginManager.ProgKey);
                     this.response.SetResponseDataValue("LoggedOnUser", this.CboUsername.Text);
-                    this.response.SetResponseDataValue("TrainingPassword", this.norviNex.TrainingPassword);
+                    this.response.SetResponseDataValue("TrainingPassword", this.medicalDeviceLoginManager.TrainingPassword);
 
 
                     // Setting DialogResult on a window shown with ShowDialog closes it, so no

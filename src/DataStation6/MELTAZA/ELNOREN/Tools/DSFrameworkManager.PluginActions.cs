@@ -145,7 +145,7 @@ namespace MELTAZA.ELNOREN.Tools
             // The training password arrives encrypted and must be decrypted with the same text
             // encoding, Unicode, that was used to encrypt it.
             string tp = OBAesCrypto.DecryptString(encryptedTP, Encoding.Unicode);
-            var logonHelper = new NorviNex(this.InformationManager, protectedPluginId);
+            var logonHelper = new MedicalDeviceLoginManager(this.InformationManager, protectedPluginId);
             var mdUserViewable = logonHelper.CheckWithTrainingPassword(applicationName, protectedPluginId, logonName, tp);
 
             if (mdUserViewable != null)

@@ -16,7 +16,7 @@ namespace MELTAZA.ELNOREN.GalleRo
         DuplicateUser
     };
 
-    public class NorviNex
+    public class MedicalDeviceLoginManager
     {
         public TranslationsBindableWrapper Translations { get; set; } 
 
@@ -63,7 +63,7 @@ namespace MELTAZA.ELNOREN.GalleRo
         /// <summary>
         /// Constructor
         /// </summary>
-        public NorviNex()
+        public MedicalDeviceLoginManager()
         {
             OBAesCrypto.AesKeyGenerator("<aes-key-passphrase>", "<aes-key-salt>");
         }
@@ -71,7 +71,7 @@ namespace MELTAZA.ELNOREN.GalleRo
         /// <summary>
         /// Constructor
         /// </summary>
-        public NorviNex(IInformationManager informationManager, string progKey):this()
+        public MedicalDeviceLoginManager(IInformationManager informationManager, string progKey):this()
         {
             ProgKey = progKey;
 
