@@ -3,7 +3,7 @@ namespace MELTAZA.Galmevia.MelriRex.Common
   /// <summary>
   /// Specifies the communication channel BAUD rate.
   /// </summary>
-  public enum BaudeRates 
+  public enum BaudRates 
   {
      Baud_9600     = 9600,
      Baud_19200    = 19200, 

@@ -6,7 +6,7 @@ using Microsoft.Win32;
 
 namespace MELTAZA.Galmevia.MelriRex.Common
 {
-    public enum BaudeRates
+    public enum BaudRates
     {
         Baud_9600 = 9600,
         Baud_19200 = 19200,
