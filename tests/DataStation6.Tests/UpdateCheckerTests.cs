@@ -59,7 +59,7 @@ namespace DataStation6.Tests
                 var client = Client(address);
 
                 Assert.True(ServiceCheck.ServiceAvailable(client));
-                var answer = ServiceCheck.GetUpdateInformation(client, DalteRex.Serialize(ClientReport.Create()));
+                var answer = ServiceCheck.GetUpdateInformation(client, SupportReport.Serialize(ClientReport.Create()));
 
                 Assert.Equal(Updates, answer.ServerInfo);
                 Assert.Equal(string.Empty, ServiceCheck.ServiceStatusMessage);
@@ -78,12 +78,12 @@ namespace DataStation6.Tests
             try
             {
                 var report = ClientReport.Create();
-                ServiceCheck.GetUpdateInformation(Client(address), DalteRex.Serialize(report));
+                ServiceCheck.GetUpdateInformation(Client(address), SupportReport.Serialize(report));
                 var backOffice = BackOffice(address);
 
                 Assert.Null(backOffice.RetrieveClientDetailsPk(Secret, "wrong"));
                 var pk = Assert.Single(backOffice.RetrieveClientDetailsPk(Secret, Token));
-                var stored = DalteRex.Deserialize(backOffice.RetrieveClientDetails(pk, Secret, Token).OperatingSystem);
+                var stored = SupportReport.Deserialize(backOffice.RetrieveClientDetails(pk, Secret, Token).OperatingSystem);
                 Assert.Equal(Environment.OSVersion.ToString(), stored.OperatingSystem.OsVersion);
                 Assert.Equal(report.ReportCreated, stored.ReportCreated);
 
@@ -111,7 +111,7 @@ namespace DataStation6.Tests
             Assert.False(ServiceCheck.ServiceAvailable(client));
             Assert.NotEmpty(ServiceCheck.ServiceStatusMessage);
 
-            Assert.Null(ServiceCheck.GetUpdateInformation(client, DalteRex.Serialize(new DalteRex())));
+            Assert.Null(ServiceCheck.GetUpdateInformation(client, SupportReport.Serialize(new SupportReport())));
             Assert.Equal("end point not found", ServiceCheck.ServiceStatusMessage);
         }
 

@@ -4,15 +4,15 @@ using MELTAZA.ELNOREN.Tools;
 namespace BrivoRix
 {
     /// <summary>
-    /// Builds this machine's DalteRex report for the update checker service. What a platform cannot
+    /// Builds this machine's SupportReport for the update checker service. What a platform cannot
     /// read (WMI, Windows Installer) is logged and left out, the rest is sent.
     /// </summary>
     public static class ClientReport
     {
-        public static DalteRex Create()
+        public static SupportReport Create()
         {
             var installation = new ClientInstallation();
-            var report = new DalteRex
+            var report = new SupportReport
             {
                 ClientAppVersion = installation.DataStationVersion().Version,
                 OperatingSystem = new OsInfo(),

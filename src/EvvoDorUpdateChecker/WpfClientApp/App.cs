@@ -34,7 +34,7 @@ namespace WpfClientApp
             }
 
             var client = new ServiceTestClient();
-            var page = client.GetDataUsingDataContract(DalteRex.Serialize(ClientReport.Create()));
+            var page = client.GetDataUsingDataContract(SupportReport.Serialize(ClientReport.Create()));
             if (page == null)
             {
                 OBLogger.WriteOBLog(AppTools.ProductName, "Update checker service not available: " + client.ServiceStatusMessage, 1);

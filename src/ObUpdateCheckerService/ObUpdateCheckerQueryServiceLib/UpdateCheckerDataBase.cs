@@ -124,21 +124,21 @@ namespace ObUpdateCheckerQueryServiceLib
 
             // A null result still stores the client row, just without operating system or product
             // rows.
-            DalteRex dalteRex = DalteRex.Deserialize(clientDetail.OperatingSystem);
+            SupportReport supportReport = SupportReport.Deserialize(clientDetail.OperatingSystem);
 
-            if (dalteRex != null)
+            if (supportReport != null)
             {
-                string hdSize = dalteRex.OperatingSystem.HdSize;
-                string clientAppVersion = dalteRex.OperatingSystem.ClientAppVersion;
-                string device = dalteRex.OperatingSystem.Device;
-                bool is64BitOs = dalteRex.OperatingSystem.Is64BitOs;
-                string netFramework = dalteRex.OperatingSystem.NetFramework;
-                string obGuid = dalteRex.OperatingSystem.ObGuid;
-                string osVersion = dalteRex.OperatingSystem.OsVersion;
-                string ram = dalteRex.OperatingSystem.Ram;
-                string screen = dalteRex.OperatingSystem.Screen;
-                string systemLanguage = dalteRex.OperatingSystem.SystemLanguage;
-                string userLanguage = dalteRex.OperatingSystem.UserLanguage;
+                string hdSize = supportReport.OperatingSystem.HdSize;
+                string clientAppVersion = supportReport.OperatingSystem.ClientAppVersion;
+                string device = supportReport.OperatingSystem.Device;
+                bool is64BitOs = supportReport.OperatingSystem.Is64BitOs;
+                string netFramework = supportReport.OperatingSystem.NetFramework;
+                string obGuid = supportReport.OperatingSystem.ObGuid;
+                string osVersion = supportReport.OperatingSystem.OsVersion;
+                string ram = supportReport.OperatingSystem.Ram;
+                string screen = supportReport.OperatingSystem.Screen;
+                string systemLanguage = supportReport.OperatingSystem.SystemLanguage;
+                string userLanguage = supportReport.OperatingSystem.UserLanguage;
 
                 OperatingSystem operatingSystem = new OperatingSystem
                 {
@@ -158,10 +158,10 @@ namespace ObUpdateCheckerQueryServiceLib
 
                 List<ProductInfo> infos = new List<ProductInfo>();
 
-                if (dalteRex.ObProductInfo != null)
+                if (supportReport.ObProductInfo != null)
                 {
                     // Null entries are skipped, but a null list would throw here.
-                    foreach (BrivoRix.ProductInfo productInfo in dalteRex.ObProductInfo.ProductInfos)
+                    foreach (BrivoRix.ProductInfo productInfo in supportReport.ObProductInfo.ProductInfos)
                     {
                         if (productInfo == null)
                         {

@@ -11,7 +11,7 @@ using ObUpdateCheckerQueryServiceLib;
 namespace ObUpdateCheckerService
 {
     /// <summary>
-    /// The update checker service: clients send their report (DalteRex XML) through
+    /// The update checker service: clients send their report (SupportReport, XML root DalteRex) through
     /// IObUpdateCheckerService and get the programmed update information back; the back office
     /// reads the stored reports and programs the updates through IObUpdateCheckerQueryService.
     /// Reports are kept as ClientDetailInformation files in the data folder, "pending" until the
@@ -54,11 +54,11 @@ namespace ObUpdateCheckerService
 
         /// <summary>
         /// Stores the report and answers with the updates the back office programmed (empty when
-        /// none are). A report that is no DalteRex is not stored.
+        /// none are). A report that is no SupportReport is not stored.
         /// </summary>
         public UpdateInformation GetUpdateInformation(UpdateInformation composite)
         {
-            var report = composite == null || string.IsNullOrEmpty(composite.ClientInfo) ? null : DalteRex.Deserialize(composite.ClientInfo);
+            var report = composite == null || string.IsNullOrEmpty(composite.ClientInfo) ? null : SupportReport.Deserialize(composite.ClientInfo);
             if (report == null)
             {
                 throw new FaultException("no client report");

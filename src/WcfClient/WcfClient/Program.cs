@@ -14,7 +14,7 @@ namespace WcfClient
         private static int Main(string[] args)
         {
             var client = new ServiceTestClient();
-            var updateInformation = client.GetDataUsingDataContract(DalteRex.Serialize(ClientReport.Create()));
+            var updateInformation = client.GetDataUsingDataContract(SupportReport.Serialize(ClientReport.Create()));
             if (updateInformation == null)
             {
                 Console.WriteLine("Update checker service not available: {0}", client.ServiceStatusMessage);

@@ -10,9 +10,9 @@ namespace BrivoRix
     /// </summary>
     [Serializable]
     [XmlRoot("DalteRex")]
-    public class DalteRex
+    public class SupportReport
     {
-        public DalteRex()
+        public SupportReport()
         {
             // Uses invariant format so the timestamp reads the same on every locale, for example
             // "05/31/2024 14:02:11".
@@ -27,13 +27,13 @@ namespace BrivoRix
 
         public string ReportCreated { get; set; }
 
-        public static string Serialize(DalteRex info)
+        public static string Serialize(SupportReport info)
         {
             string xml = string.Empty;
             if (info != null)
             {
                 Type[] types = new Type[] { typeof(ProductInfo), typeof(OsInfo), typeof(ProductInfoList) };
-                var serializer = new XmlSerializer(typeof(DalteRex), types);
+                var serializer = new XmlSerializer(typeof(SupportReport), types);
                 var writer = new StringWriter();
                 serializer.Serialize(writer, info);
                 xml = writer.ToString();
@@ -45,15 +45,15 @@ namespace BrivoRix
         /// Doubled quotes are collapsed before parsing, which also changes any legitimate "" inside
         /// values. Returns null on malformed XML; a null data argument throws.
         /// </summary>
-        public static DalteRex Deserialize(string data)
+        public static SupportReport Deserialize(string data)
         {
             data = data.Replace("\"\"", "\"");
             Type[] types = new Type[] { typeof(ProductInfo), typeof(OsInfo), typeof(ProductInfoList) };
-            var serializer = new XmlSerializer(typeof(DalteRex), types);
+            var serializer = new XmlSerializer(typeof(SupportReport), types);
             var reader = new StringReader(data);
             try
             {
-                return (serializer.Deserialize(reader) as DalteRex);
+                return (serializer.Deserialize(reader) as SupportReport);
             }
             catch (Exception ex)
             {
