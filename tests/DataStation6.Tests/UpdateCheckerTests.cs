@@ -169,7 +169,7 @@ namespace DataStation6.Tests
             File.Copy(typeof(ProductDownload).Assembly.Location, assembly);
             File.WriteAllText(Path.Combine(root, "readme.txt"), "text");
 
-            var lines = new MELTAZA.ELNOREN.SystemInfo.DalteRex(root).EvvoDorFrameworkInfo.ToString().Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
+            var lines = new MELTAZA.ELNOREN.SystemInfo.DiagnosticsReport(root).EvvoDorFrameworkInfo.ToString().Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
 
             Assert.Equal(2, lines.Length);
             Assert.Contains(lines, l => l.StartsWith(assembly + "|" + typeof(ProductDownload).Assembly.GetName().Version + "|"));

@@ -279,7 +279,7 @@ namespace MELTAZA.ELNOREN.Forms.WPF
 
 	    private void btnCopySysinfo_Click(object sender, RoutedEventArgs e)
 	    {
-	        DalteRex si = new DalteRex();
+	        DiagnosticsReport si = new DiagnosticsReport();
 	        si.CopyInfoToClipboard();
             MessageBox.Show("System Information copied to clipboard.");
 	    }

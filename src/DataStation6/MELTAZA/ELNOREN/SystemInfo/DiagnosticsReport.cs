@@ -15,7 +15,7 @@ namespace MELTAZA.ELNOREN.SystemInfo
     /// Builds the diagnostics report in three lazily built sections: environment, installed files
     /// under the root folder, and configuration files.
     /// </summary>
-    public class DalteRex
+    public class DiagnosticsReport
     {
         private StringBuilder configuration;
         private StringBuilder environmentInfo;
@@ -40,12 +40,12 @@ namespace MELTAZA.ELNOREN.SystemInfo
         private static extern bool VerifyVersionInfo([In] ref OsVersionInfoEx lpVersionInfo,
             uint dwTypeMask, ulong dwlConditionMask);
 
-        public DalteRex()
+        public DiagnosticsReport()
         {
-            this.OBRootFolder = DalteRex.EvvoDorRootFolder();
+            this.OBRootFolder = DiagnosticsReport.EvvoDorRootFolder();
         }
 
-        public DalteRex(string obRootFolder)
+        public DiagnosticsReport(string obRootFolder)
         {
             this.OBRootFolder = obRootFolder;
         }
@@ -84,7 +84,7 @@ namespace MELTAZA.ELNOREN.SystemInfo
                 // resets it.
                 if (string.IsNullOrEmpty(this.obRootFolder))
                 {
-                    this.obRootFolder = DalteRex.EvvoDorRootFolder();
+                    this.obRootFolder = DiagnosticsReport.EvvoDorRootFolder();
                 }
                 return this.obRootFolder;
             }
@@ -214,8 +214,8 @@ namespace MELTAZA.ELNOREN.SystemInfo
             // Type bits 2, 1 and 32 are major version, minor version and service pack major, and
             // the same bits are passed as the type mask below. A field left out of the mask would
             // be ignored in the check.
-            ulong mask = DalteRex.VerSetConditionMask(DalteRex.VerSetConditionMask(DalteRex.VerSetConditionMask(0, 2, 3), 1, 3), 32, 3);
-            result = DalteRex.VerifyVersionInfo(ref osVersionInfo, 2 | 1 | 32, mask);
+            ulong mask = DiagnosticsReport.VerSetConditionMask(DiagnosticsReport.VerSetConditionMask(DiagnosticsReport.VerSetConditionMask(0, 2, 3), 1, 3), 32, 3);
+            result = DiagnosticsReport.VerifyVersionInfo(ref osVersionInfo, 2 | 1 | 32, mask);
 
             return result;
         }
@@ -226,7 +226,7 @@ namespace MELTAZA.ELNOREN.SystemInfo
             try
             {
                 uint dummy;
-                uint vSize = DalteRex.GetFileVersionInfoSize(fileName, out dummy);
+                uint vSize = DiagnosticsReport.GetFileVersionInfoSize(fileName, out dummy);
                 if (vSize > 0)
                 {
                     // Temporary staging buffer - no need to zero-init.
@@ -235,8 +235,8 @@ namespace MELTAZA.ELNOREN.SystemInfo
                     {
                         IntPtr verInfo;
                         int verInfoLen;
-                        if (DalteRex.GetFileVersionInfo(fileName, dummy, vSize, info) &&
-                            DalteRex.VerQueryValue(info, @"\", out verInfo, out verInfoLen))
+                        if (DiagnosticsReport.GetFileVersionInfo(fileName, dummy, vSize, info) &&
+                            DiagnosticsReport.VerQueryValue(info, @"\", out verInfo, out verInfoLen))
                         {
                             int signature = Marshal.ReadInt32(verInfo, 8);
                             uint dwFileVersionLo = (uint)Marshal.ReadInt32(verInfo, 12);
@@ -396,7 +396,7 @@ namespace MELTAZA.ELNOREN.SystemInfo
             information.AppendLine("Version: " + Environment.Version);
             information.AppendLine("WorkingSet: " + Environment.WorkingSet);
             information.AppendLine("CommandLine: " + Environment.SystemDirectory);
-            information.AppendLine("OS Name: " + DalteRex.WindowsVersionInfo());
+            information.AppendLine("OS Name: " + DiagnosticsReport.WindowsVersionInfo());
             information.AppendLine("OS Version: " + Environment.OSVersion.VersionString);
 
             return information;
