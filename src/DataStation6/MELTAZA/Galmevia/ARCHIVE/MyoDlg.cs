@@ -104,8 +104,8 @@ namespace MELTAZA.Galmevia.ARCHIVE
             }
         }
 
-        /// <summary> limits the types read from stored info to simple data and program types </summary>
-        private sealed class InfoBinder : SerializationBinder
+        /// <summary> limits the types read from stored info and imported archives to simple data and program types </summary>
+        public sealed class InfoBinder : SerializationBinder
         {
             public override Type BindToType(string assemblyName, string typeName)
             {

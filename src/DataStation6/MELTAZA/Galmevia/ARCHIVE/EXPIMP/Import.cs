@@ -3,7 +3,6 @@ using System.Collections;
 using System.IO;
 
 using System.Windows.Forms;
-using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 
 namespace MELTAZA.Galmevia.ARCHIVE.EXPIMP
@@ -19,22 +18,6 @@ namespace MELTAZA.Galmevia.ARCHIVE.EXPIMP
 
         public Import(MYOGRAPH.OBMyoGraph ctrl) : base(ArchiveType.Import, ctrl)
         {
-        }
-
-        private sealed class ImportBinder : SerializationBinder
-        {
-            public override Type BindToType(string assemblyName, string typeName)
-            {
-                Type t = Type.GetType(typeName + ", " + assemblyName, false);
-                Type e = t;
-                while (e != null && e.IsArray)
-                    e = e.GetElementType();
-                if (e != null && (e.IsPrimitive || e == typeof(string) || e == typeof(object) ||
-                    e == typeof(decimal) || e == typeof(DateTime) || e == typeof(Hashtable) ||
-                    (e.Namespace != null && e.Namespace.StartsWith("MELTAZA."))))
-                    return t;
-                throw new SerializationException("Type not allowed: " + typeName);
-            }
         }
 
         public override object this[string key]
@@ -68,7 +51,7 @@ namespace MELTAZA.Galmevia.ARCHIVE.EXPIMP
             try
             {
                 b = new BinaryFormatter();
-                b.Binder = new ImportBinder();
+                b.Binder = new MyoDlg.InfoBinder();
                 m = new MemoryStream(tmp);
                 data = b.Deserialize(m);
 
