@@ -133,6 +133,17 @@ namespace DataStation6.Tests
         }
 
         [Fact]
+        public void GenderCodesMeanTheSameWhateverTheColumnType()
+        {
+            // 1 is female and 2 male, as PatientGender numbers them
+            foreach (object female in new object[] { 1, (short)1, (byte)1, "1", "Female", PatientGender.female })
+                Assert.Equal(PatientGender.female, DS6DataImportTools.ConvertToGender(female));
+            foreach (object male in new object[] { 2, (short)2, (byte)2, "2", "male", PatientGender.male })
+                Assert.Equal(PatientGender.male, DS6DataImportTools.ConvertToGender(male));
+            Assert.Equal(PatientGender.notKnown, DS6DataImportTools.ConvertToGender((byte)3));
+        }
+
+        [Fact]
         public void Bd4FileImportsItsJobWithPatientAndCompany()
         {
             Guid companyGuid = Guid.NewGuid(), patientGuid = Guid.NewGuid(), jobGuid = Guid.NewGuid();

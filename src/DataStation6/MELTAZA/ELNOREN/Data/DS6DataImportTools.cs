@@ -131,9 +131,9 @@ namespace MELTAZA.ELNOREN.Data
         {
           byte byteVal = (byte)val;
           if (byteVal == 1)
-            gender = PatientGender.male;
-          else if (byteVal == 2)
             gender = PatientGender.female;
+          else if (byteVal == 2)
+            gender = PatientGender.male;
         }
         else if (val is string)
         {
