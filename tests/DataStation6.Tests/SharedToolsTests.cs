@@ -1,5 +1,6 @@
 using System;
 using System.CodeDom.Compiler;
+using System.Collections.Generic;
 using System.Data;
 using System.Diagnostics;
 using System.IO;
@@ -238,25 +239,29 @@ namespace DataStation6.Tests
 
             // DataStation names the pipe after the user's SID, which Mono does not give: a unique name stands in
             string pipeName = Guid.NewGuid().ToString("N");
-            string received = null;
-            var done = new ManualResetEventSlim();
+            var received = new List<string>();
+            var done = new SemaphoreSlim(0);
             using (var server = new OBPipeServer())
             {
-                server.NewMessage += (s, e) => { received = e.Message; done.Set(); };
+                server.NewMessage += (s, e) => { received.Add(e.Message); done.Release(); };
                 server.StartServer(pipeName);
 
-                var start = new ProcessStartInfo("mono", "\"" + options.OutputAssembly + "\" " + Process.GetCurrentProcess().Id + " " + pipeName + " -open patient.bd6")
+                // a second start later sends its command line to the same running instance
+                foreach (string file in new[] { "patient.bd6", "job.bd6" })
                 {
-                    UseShellExecute = false
-                };
-                start.EnvironmentVariables["MONO_PATH"] = Path.GetDirectoryName(dll);
-                using (Process p = Process.Start(start))
-                {
-                    Assert.True(p.WaitForExit(30000));
+                    var start = new ProcessStartInfo("mono", "\"" + options.OutputAssembly + "\" " + Process.GetCurrentProcess().Id + " " + pipeName + " -open " + file)
+                    {
+                        UseShellExecute = false
+                    };
+                    start.EnvironmentVariables["MONO_PATH"] = Path.GetDirectoryName(dll);
+                    using (Process p = Process.Start(start))
+                    {
+                        Assert.True(p.WaitForExit(30000));
+                    }
+                    Assert.True(done.Wait(10000));
                 }
-                Assert.True(done.Wait(10000));
             }
-            Assert.Equal("-open" + Environment.NewLine + "patient.bd6" + Environment.NewLine, received);
+            Assert.Equal(new[] { "-open" + Environment.NewLine + "patient.bd6" + Environment.NewLine, "-open" + Environment.NewLine + "job.bd6" + Environment.NewLine }, received);
         }
 
         class HoverBox : System.Windows.Forms.TextBox

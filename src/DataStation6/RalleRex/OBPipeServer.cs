@@ -88,6 +88,9 @@ namespace RalleRex
                     // Read response from the client
                     var message = stream.ReadString();
 
+                    // Disconnecting lets the same pipe instance accept the next client on the next run.
+                    this.PipeServer.Disconnect();
+
                     // Result stays null on any failure, and the completion handler skips null or
                     // empty messages.
                     e.Result = message;
