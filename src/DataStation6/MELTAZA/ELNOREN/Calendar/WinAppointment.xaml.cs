@@ -2107,9 +2107,9 @@ namespace MELTAZA.ELNOREN.Calendar
                 Recurrence.RecurrenceStartTime = Appointment.StartTime;
                 Recurrence.RecurrenceEndTime = Appointment.EndTime;
             }
-            else
+            else if (recForm.Recurrence == null)
             {
-                // Any result other than OK clears the edited pattern.
+                // Remove leaves the form no pattern and clears the edited one; Cancel keeps it.
                 Recurrence.Recurrence = null;
             }
         }
