@@ -105,6 +105,23 @@ namespace DataStation6.Tests
             }
         }
 
+        /// <summary>Feedback of a type the program does not write.</summary>
+        [Serializable]
+        class OtherFeedback : FeedbackData
+        {
+        }
+
+        [Fact]
+        public void FeedbackBytesHoldOnlyTheProgramsFeedbackTypes()
+        {
+            var handling = new FeedbackDataHandling();
+            IFeedbackData feedback = new FeedbackData { Description = "crash on start", FeedbackItemGuid = Guid.NewGuid() };
+            Assert.Empty(feedback.Attachments);
+            Assert.Equal("crash on start", handling.DeserializeFeedbackData(handling.SerializeFeedbackData(feedback)).Description);
+
+            Assert.Null(handling.DeserializeFeedbackData(handling.SerializeFeedbackData(new OtherFeedback { Description = "other" })));
+        }
+
         [Fact]
         public void AttachmentsOfOneNameFromTwoFoldersAreBothPacked()
         {

@@ -1,5 +1,9 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using FeedbackDetails;
@@ -21,6 +25,7 @@ namespace MELTAZA.ELNOREN.FeedBackClient
         {
             IFeedbackData feedback = null;
             BinaryFormatter formatter = new BinaryFormatter();
+            formatter.Binder = new FeedbackBinder();
             MemoryStream memStream = new MemoryStream();
             memStream.Write(feedbackBytes, 0, feedbackBytes.Length);
             memStream.Position = 0;
@@ -112,5 +117,20 @@ namespace MELTAZA.ELNOREN.FeedBackClient
 
         #endregion
         #endregion
+
+        /// <summary>
+        /// Limits the types read back to those SerializeFeedbackData writes: the feedback, its attachment list and attachments.
+        /// </summary>
+        private sealed class FeedbackBinder : SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = Type.GetType(typeName + ", " + assemblyName, false);
+                if (type != null && (type == typeof(FeedbackData) || type == typeof(Attachments) || type == typeof(Attachment) || type == typeof(List<Attachment>) || type == typeof(Guid)
+                    || (type.DeclaringType == typeof(ObservableCollection<>) && type.GetGenericArguments().SequenceEqual(new[] { typeof(Attachment) }))))
+                    return type;
+                throw new SerializationException("Unexpected type in feedback data: " + typeName);
+            }
+        }
     }
 }
