@@ -123,6 +123,18 @@ namespace DataStation6.Tests
         }
 
         [Fact]
+        public void FeedbackFilesHoldOnlyTheProgramsFeedbackTypes()
+        {
+            var handling = new FeedbackDataHandling();
+            Directory.CreateDirectory(store);
+            IFeedbackData feedback = new FeedbackData { Description = "crash on start", FeedbackItemGuid = Guid.NewGuid() };
+            Assert.Empty(feedback.Attachments);
+            Assert.Equal("crash on start", handling.DeserializeFeedbackData(handling.SerializeFeedbackData(feedback, store)).Description);
+
+            Assert.Null(handling.DeserializeFeedbackData(handling.SerializeFeedbackData(new OtherFeedback { Description = "other", FeedbackItemGuid = Guid.NewGuid() }, store)));
+        }
+
+        [Fact]
         public void AttachmentsOfOneNameFromTwoFoldersAreBothPacked()
         {
             IFeedbackData feedback = new FeedbackData { Description = "two logs", Email = "ann@example.com" };

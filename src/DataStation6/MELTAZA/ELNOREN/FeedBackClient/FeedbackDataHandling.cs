@@ -48,6 +48,7 @@ namespace MELTAZA.ELNOREN.FeedBackClient
         {
             IFeedbackData feedback = null;
             BinaryFormatter formatter = new BinaryFormatter();
+            formatter.Binder = new FeedbackBinder();
             FileStream fileStream = new FileStream(fileName, FileMode.Open);
             try
             {
