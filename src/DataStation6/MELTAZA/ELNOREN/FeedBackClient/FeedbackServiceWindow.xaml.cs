@@ -717,17 +717,22 @@ namespace MELTAZA.ELNOREN.FeedBackClient
                         // Results of several items are joined with ", ", so two sends give "id1,
                         // id2". The completion handler then treats the whole joined string as one
                         // value.
+                        var sent = client.SendItemX(clientId, argument);
                         if (rValue.Length == 0)
                         {
-                            rValue.Append(client.SendItemX(clientId, argument));
+                            rValue.Append(sent);
                         }
                         else
                         {
-                            rValue.Append($", {client.SendItemX(clientId, argument)}");
+                            rValue.Append($", {sent}");
                         }
-                        // Runs once the send call has returned, whatever it returned. The file
-                        // name comes from BuildFileName over the temp feedback folder.
-                        DeleteFile(argument);
+                        // Runs only when the send returned something (an item id or the oversize
+                        // marker); an empty result keeps the stored file for the next try. The
+                        // file name comes from BuildFileName over the temp feedback folder.
+                        if (!string.IsNullOrEmpty(sent))
+                        {
+                            DeleteFile(argument);
+                        }
                     }
 
                     e.Result = rValue.ToString();
