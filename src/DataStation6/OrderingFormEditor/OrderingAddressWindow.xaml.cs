@@ -82,11 +82,8 @@ namespace OrderingFormEditor
 
             // bind orderaddress
             this.FormAddress = NewAddressCtrl.GetInfoAsOrderAddress();
-            // bind address info
-            this.AddressInfoItem = NewAddressCtrl.GetInfoAsInfoItem(this.AddressInfoItem);
-            // The check runs after AddressInfoItem has already been replaced, so a failed check
-            // still leaves the record updated while the dialog stays open. Line two and
-            // state/county may be empty.
+            // The check runs before the record is written, so a failed check leaves the record
+            // as it was while the dialog stays open. Line two and state/county may be empty.
             if(string.IsNullOrEmpty(this.FormAddress.AddressLine1) || 
                 string.IsNullOrEmpty(this.FormAddress.City) || 
                 string.IsNullOrEmpty(this.FormAddress.PostcodeZIP) ||
@@ -95,6 +92,8 @@ namespace OrderingFormEditor
                 MessageBox.Show("Please enter Valid address information");
                 return;
             }
+            // bind address info
+            this.AddressInfoItem = NewAddressCtrl.GetInfoAsInfoItem(this.AddressInfoItem);
             // Setting DialogResult closes the dialog and makes ShowDialog return true; callers
             // should read FormAddress and AddressInfoItem only then.
             this.DialogResult = true;
