@@ -131,6 +131,20 @@ namespace DataStation6.Tests
         }
 
         [Fact]
+        public void StoredFavouriteOfAnotherTypeIsNotRead()
+        {
+            var host = new LibraryHost();
+            var mngr = new ProgrMngr(host, 1);
+            // a favourite value in the shared database that is no program the editor writes (here a list of names), SOAP as the editor writes
+            var set = new LibraryValueSet { LibraryValueSetType = phsLibraryValueSet.LVSTYPE, LibraryValueSetName = phsLibraryValueSet.LVSNAME };
+            set.SetValue("FAVORIT_0", typeof(phsLibraryValueSet).GetMethod("SerialiseObject", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(mngr, new object[] { new System.Collections.Specialized.StringCollection { "Anna's grip" } }));
+            host.Stored.Add(set);
+            // the SOAP reader admits only simple data and program types: the value is skipped, not created
+            Assert.Equal(0, mngr.FavoritsQueryFromDB());
+            Assert.Equal(0, mngr.Favorits.Count);
+        }
+
+        [Fact]
         public void TMEMSectionsCarryUserCompanyAndProgram()
         {
             var written = new phsTMEM(null, null) { StandardProgramNo = 3, ProgramName = "AutoControl", UserName = "Ann Tech", CompanyName = "Ortho Werkstatt Müller", BluetoothID = "PHS-0042" };

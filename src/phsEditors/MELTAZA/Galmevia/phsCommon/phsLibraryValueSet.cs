@@ -168,6 +168,7 @@ namespace MELTAZA.Galmevia.phsCommon
 			System.IO.MemoryStream					stream		= new System.IO.MemoryStream();
 			System.IO.StreamWriter					sw			= new System.IO.StreamWriter(stream);
 			System.Runtime.Serialization.Formatters.Soap.SoapFormatter fmt		= new SoapFormatter();
+			fmt.Binder = new MELTAZA.Galmevia.ARCHIVE.MyoDlg.InfoBinder();	// only simple data and program types, as LVS_FavoritAdd writes
 
 			sw.AutoFlush = true;
 			sw.Write(soap);
