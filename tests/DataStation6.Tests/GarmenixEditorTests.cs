@@ -175,6 +175,51 @@ namespace DataStation6.Tests
         }
 
         [Fact]
+        public void FactoryResetIsSentAfterTheTmemRecordAndItsWaitEndsAlsoWithoutAnswer()
+        {
+            StandInDevice hand = Hand();
+            hand.FactoryValues[Tuple.Create((byte)eFAPICommands.DirectGripSingleActivationGet, (byte)eDeviceCode.OBU1)] = 1024;
+            string file = BlobFile();
+            DataBlobProxy blob = Host.LoadBlob(file);
+            IList<IEditor> editors = Editors(blob, typeof(GARMENIX_Conn));
+            GARMENIX_Conn conn = (GARMENIX_Conn)editors[0];
+            using (Form form = Host.HostForm(editors, blob, file))
+            {
+                form.Show();
+                Connect(conn, hand);
+                bool waitEndedByTest = false;
+                DateTime start = DateTime.Now;
+                // the user confirms the safety dialog; a wait still running after 20 s is ended here
+                var user = new System.Windows.Forms.Timer { Interval = 100 };
+                user.Tick += (s, e) =>
+                {
+                    foreach (Form open in Application.OpenForms.Cast<Form>().ToArray())
+                        if (open is OBUIClasses.FrmSafetyCritical) open.DialogResult = DialogResult.OK;
+                    if (DateTime.Now - start > TimeSpan.FromSeconds(20) && GARMENIXEdBASE.FactoryResetPending > 1)
+                    {
+                        waitEndedByTest = true;
+                        GARMENIXEdBASE.FactoryResetPending = 0;
+                    }
+                };
+                user.Start();
+                // the hand answers: the reset goes out after the TMEM record, and its answer ends the wait
+                conn.btnSetFactoryDefaults_Click(null, EventArgs.Empty);
+                Assert.Equal(new[] { 'T', 'f' }, hand.FapiCommands.Skip(hand.FapiCommands.Count - 2).Select(c => (char)c[0]));
+                Assert.Equal((ushort)1024, hand.GetValue((byte)eFAPICommands.DirectGripSingleActivationGet, (byte)eDeviceCode.OBU1));
+                Assert.Equal(1, GARMENIXEdBASE.FactoryResetPending);
+                // a hand that does not answer the reset: the wait ends by its own time-out
+                hand.Silent = true;
+                start = DateTime.Now;
+                conn.btnSetFactoryDefaults_Click(null, EventArgs.Empty);
+                user.Stop();
+                Assert.False(waitEndedByTest);
+                GARMENIXEdBASE._oAPScom.Disconnect();
+                form.Close();
+            }
+            File.Delete(file);
+        }
+
+        [Fact]
         public void BluetoothDeviceOfTheJobIsKeptThroughASessionWithoutConnectionAndTriedFirst()
         {
             string file = BlobFile();

@@ -208,6 +208,20 @@ namespace MELTAZA.ELNOREN.BaseEditor
             RunWhenFree(eKindOfCmdStack.eStackTMEMwrite, -1);
         }
 
+        /// <summary>
+        /// Loads the hand's factory settings once the stack running (e.g. the TMEM write before it) has
+        /// ended; the answer goes to the editor's OnWriteCommandFinished, which ends its wait.
+        /// </summary>
+        public new void ResetToFactoryDefaults()
+        {
+            StackAdd("FactoryReset", (int)eFAPICommands.DefaultParameterLoad, () => new byte[] { (byte)'f' }, (nErr, bya) =>
+            {
+                _oEditor.OnWriteCommandFinished(nErr, eFAPICommands.DefaultParameterLoad);
+                return true;
+            });
+            RunWhenFree(eKindOfCmdStack.FACTORY_RESET, -1);
+        }
+
         private void StackAddTMEMwrite(byte byOffset, byte[] byaData, byte byFill)
         {
             byte bySection = (byte)(byOffset / TMEM_BLOCK);

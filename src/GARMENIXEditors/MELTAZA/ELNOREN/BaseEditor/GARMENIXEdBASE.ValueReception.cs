@@ -775,7 +775,7 @@ namespace MELTAZA.ELNOREN.BaseEditor
                 if (eFAPICommands.TMEMWriteGet == eCmd)
                     WriteTMEMPending = false;
                 // Setting the value to 1 ends the wait loop in btnSetFactoryDefaults_Click. A
-                // failed reset command leaves that loop waiting.
+                // failed reset command leaves that loop waiting until it times out.
                 if (eFAPICommands.DefaultParameterLoad == eCmd)
                     FactoryResetPending = 1;
             }
@@ -821,10 +821,16 @@ namespace MELTAZA.ELNOREN.BaseEditor
                 // from this moment no communication with prothesis may be performed, 
                 // because you have to wait for the connection to become reestablished
                 FactoryResetPending = 2;
+                int nWaitTimeOut = 100;     // passes of at least 50 ms: 5 s for the answer
                 while (FactoryResetPending > 1)
                 {
                     Application.DoEvents();
                     Thread.Sleep(50);
+                    if (0 > --nWaitTimeOut)
+                    {
+                        m_oLog.LogWithTime("Factory reset timed out!", eLogLevel.eLL_ALL);
+                        return;
+                    }
                 }
                 //reset values so that the software will read the matrix from the prosthesis, once it is connected
                IsCustomizedSteuermethode = false;
