@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using System.IO;
 using MELTAZA.ELNOREN.Data;
 using MELTAZA.ELNOREN.Jalroren;
@@ -201,6 +202,26 @@ namespace DataStation6.Tests
             Assert.Equal("Acme Orthotics", blob.GetParentValue(ParentDataLevel.Account, "CompanyName", ""));
             // a column the parent data does not hold is refused
             Assert.False(blob.SetParentValue(ParentDataLevel.Job, "NoSuchColumn", 1));
+        }
+
+        [Fact]
+        public void OrderAddressValueOfAnOrderWithoutAddressGoesIntoANewAddressRow()
+        {
+            var blob = new DataBlob();
+            DataSet parent = blob.CreateParentDataSet();
+            parent.Tables["AddressDetails"].Columns.Add("City", typeof(string));
+            parent.Tables["AddressDetails"].Rows.Add(3, "York");
+            parent.Tables["Companies"].Rows.Add(1, 3);
+            parent.Tables["Patients"].Rows.Add(1, 1, 3);
+            parent.Tables["JobIndex"].Rows.Add(1, 1);
+            parent.Tables["Orders"].Rows.Add(1, 5);
+            blob.SetParentDataView(parent);
+
+            Assert.True(blob.SetParentAddressValue("City", ParentDataLevel.Order, 5, "Leeds"));
+            Assert.Equal("Leeds", blob.GetParentAddressValue("City", ParentDataLevel.Order, 5, null));
+            // the new address takes the ID below the lowest one there, and the company keeps its own
+            Assert.Equal(2, parent.Tables["Orders"].Rows[0]["AddressID"]);
+            Assert.Equal("York", blob.GetParentAddressValue("City", ParentDataLevel.Company, null));
         }
 
         [Fact]

@@ -576,7 +576,7 @@ namespace MELTAZA.ELNOREN.Data
 					//with the server-side address table too).
 					int useAddressID = -1;
 					DataSet dSet = parentData.Table.DataSet;
-					DataRow[] rows = dSet.Tables[parentDataAddressTableName].Select(parentDataAddressIDFieldName, parentDataAddressIDFieldName + " ASC");
+					DataRow[] rows = dSet.Tables[parentDataAddressTableName].Select("", parentDataAddressIDFieldName + " ASC");
 					if (rows.Length > 0 )
 					{
 						useAddressID = (int) rows[0][parentDataAddressIDFieldName] - 1;
@@ -585,6 +585,7 @@ namespace MELTAZA.ELNOREN.Data
 					//create a new row in the address data table
 					addRow = dSet.Tables[parentDataAddressTableName].NewRow();
 					addRow[parentDataAddressIDFieldName] = useAddressID;
+					addRow[key] = value;
 					System.Console.WriteLine("Creating new address entry automatically: " + useAddressID);
 					dSet.Tables[parentDataAddressTableName].Rows.Add(addRow);
 
