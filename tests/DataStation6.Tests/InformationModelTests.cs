@@ -191,6 +191,20 @@ namespace DataStation6.Tests
         }
 
         [Fact]
+        public void JobDataSetWithAllValuesSerialisedTwiceKeepsTheValues()
+        {
+            var blob = new DataBlob();
+            blob.SetJobValue("Sizes", new[] { 3, 4 }, Category.Device, "Test");
+            blob.SetJobValue("Side", "L", Category.Device, "Test");
+
+            blob.GetJobDataSet(SerialiseMode.smSerialiseAllElements);
+            blob.GetJobDataSet(SerialiseMode.smSerialiseAllElements);
+
+            Assert.Equal(new[] { 3, 4 }, blob.GetJobValue("Sizes"));
+            Assert.Equal("L", blob.GetJobValue("Side"));
+        }
+
+        [Fact]
         public void ParentDataFromTheEmbeddedResourceLinksJobToPatientAndCompany()
         {
             var blob = new DataBlob();

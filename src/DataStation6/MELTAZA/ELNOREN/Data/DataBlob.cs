@@ -2789,8 +2789,8 @@ namespace MELTAZA.ELNOREN.Data
 					{
 						object obj = row[BlobColumn_Value];
 
-						if (sMode == SerialiseMode.smSerialiseAllElements || (obj.GetType().IsClass &&
-							obj.GetType() != typeof(string) && obj.GetType().IsSerializable))
+						if (!(bool)row[BlobColumn_IsSerialised] && (sMode == SerialiseMode.smSerialiseAllElements || (obj.GetType().IsClass &&
+							obj.GetType() != typeof(string) && obj.GetType().IsSerializable)))
 						{
 							soap = SerialiseObject(obj);
 							row[BlobColumn_IsSerialised] = true;
