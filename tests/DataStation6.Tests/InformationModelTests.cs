@@ -205,6 +205,25 @@ namespace DataStation6.Tests
         }
 
         [Fact]
+        public void JobDataSetFromOutsideReadsOnlyTheTypesTheBlobWrites()
+        {
+            var blob = new DataBlob();
+            blob.SetJobValue("UserData", new byte[] { 1, 2, 3 }, Category.Device, "Test");
+            blob.SetJobValue("Sizes", new[] { 3, 4 }, Category.Device, "Test");
+            blob.SetJobValue("Note", null, Category.Device, "Test");
+            blob.SetJobValue("Home", new Uri("http://example.org/"), Category.Device, "Test");
+            DataSet data = blob.GetJobDataSet();
+
+            var reader = new DataBlob();
+            reader.SetJobDataSet(data.Copy());
+            Assert.Equal(new byte[] { 1, 2, 3 }, reader.GetJobValue("UserData"));
+            Assert.Equal(new[] { 3, 4 }, reader.GetJobValue("Sizes"));
+            Assert.Same(DBNull.Value, reader.GetJobValue("Note"));
+            // a serialised value of a type that no blob writer stores is not created
+            Assert.Throws<System.Runtime.Serialization.SerializationException>(() => reader.GetJobValue("Home"));
+        }
+
+        [Fact]
         public void ParentDataFromTheEmbeddedResourceLinksJobToPatientAndCompany()
         {
             var blob = new DataBlob();

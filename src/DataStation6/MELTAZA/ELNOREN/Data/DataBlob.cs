@@ -3,6 +3,7 @@ using System;
 using System.Data;
 using System.Collections;
 using System.Reflection;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Soap;
 
 namespace MELTAZA.ELNOREN.Data
@@ -2247,6 +2248,21 @@ namespace MELTAZA.ELNOREN.Data
 		}
 		#endregion
 
+        /// <summary>
+        /// Limits the types read from serialised blob values to those the blob writes: the simple data and
+        /// program types of <see cref="MELTAZA.Galmevia.ARCHIVE.MyoDlg.InfoBinder"/>, and DBNull (a value set
+        /// to null), which is written as a System.UnitySerializationHolder.
+        /// </summary>
+        internal sealed class ValueBinder : SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                if (typeName == "System.UnitySerializationHolder")
+                    return typeof(DBNull).Assembly.GetType(typeName);
+                return new MELTAZA.Galmevia.ARCHIVE.MyoDlg.InfoBinder().BindToType(assemblyName, typeName);
+            }
+        }
+
         #region DataBlob Nested BlobDataSet Class
         [Serializable]
 		internal class BlobDataSet
@@ -2576,6 +2592,7 @@ namespace MELTAZA.ELNOREN.Data
 
                 System.IO.StreamWriter stream = new System.IO.StreamWriter(m);
                 SoapFormatter formatter = new SoapFormatter();
+                formatter.Binder = new ValueBinder();
 				
 				stream.AutoFlush = true;
 				stream.Write(soap);
