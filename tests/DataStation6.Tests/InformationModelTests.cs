@@ -224,6 +224,30 @@ namespace DataStation6.Tests
         }
 
         [Fact]
+        public void DataBlobProxyReadsOnlyTheSerialisedTypesTheBlobWrites()
+        {
+            var im = InformationManager.GetNewInstance();
+            IInformationItem job;
+            BuildTree(im, out job);
+            var proxy = new DataBlobProxy { InformationManager = im, RelatedInformationItem = job };
+            Assert.True(proxy.Initialise());
+            Assert.True(proxy.SetJobValue("UserData", new byte[] { 1, 2, 3 }, Category.Device, "Test"));
+            Assert.True(proxy.UpdateInformationManager());
+
+            var reader = new DataBlobProxy { InformationManager = im, RelatedInformationItem = job };
+            Assert.True(reader.Initialise());
+            Assert.True(reader.UpdateFromInformationManager());
+            Assert.Equal(new byte[] { 1, 2, 3 }, reader.GetJobValue("UserData"));
+
+            // a serialised value of a type that no blob writer stores is not created
+            Assert.True(proxy.SetJobValue("Home", new Uri("http://example.org/"), Category.Device, "Test"));
+            Assert.True(proxy.UpdateInformationManager());
+            var second = new DataBlobProxy { InformationManager = im, RelatedInformationItem = job };
+            Assert.True(second.Initialise());
+            Assert.Throws<System.Runtime.Serialization.SerializationException>(() => second.UpdateFromInformationManager());
+        }
+
+        [Fact]
         public void ParentDataFromTheEmbeddedResourceLinksJobToPatientAndCompany()
         {
             var blob = new DataBlob();

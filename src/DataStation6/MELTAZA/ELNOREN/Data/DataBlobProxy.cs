@@ -1584,6 +1584,7 @@ namespace MELTAZA.ELNOREN.Data
             MemoryStream memoryStream = new MemoryStream();
             StreamWriter stream = new StreamWriter(memoryStream);
             SoapFormatter fmt = new SoapFormatter();
+            fmt.Binder = new DataBlob.ValueBinder();
 
             //prepare the input stream for deserialisation
             stream.AutoFlush = true;
