@@ -112,26 +112,18 @@ namespace DataStation6.Tests
         }
 
         [Fact]
-        public void FeedbackBytesHoldOnlyTheProgramsFeedbackTypes()
-        {
-            var handling = new FeedbackDataHandling();
-            IFeedbackData feedback = new FeedbackData { Description = "crash on start", FeedbackItemGuid = Guid.NewGuid() };
-            Assert.Empty(feedback.Attachments);
-            Assert.Equal("crash on start", handling.DeserializeFeedbackData(handling.SerializeFeedbackData(feedback)).Description);
-
-            Assert.Null(handling.DeserializeFeedbackData(handling.SerializeFeedbackData(new OtherFeedback { Description = "other" })));
-        }
-
-        [Fact]
-        public void FeedbackFilesHoldOnlyTheProgramsFeedbackTypes()
+        public void FeedbackBytesAndFilesHoldOnlyTheProgramsFeedbackTypes()
         {
             var handling = new FeedbackDataHandling();
             Directory.CreateDirectory(store);
             IFeedbackData feedback = new FeedbackData { Description = "crash on start", FeedbackItemGuid = Guid.NewGuid() };
             Assert.Empty(feedback.Attachments);
+            Assert.Equal("crash on start", handling.DeserializeFeedbackData(handling.SerializeFeedbackData(feedback)).Description);
             Assert.Equal("crash on start", handling.DeserializeFeedbackData(handling.SerializeFeedbackData(feedback, store)).Description);
 
-            Assert.Null(handling.DeserializeFeedbackData(handling.SerializeFeedbackData(new OtherFeedback { Description = "other", FeedbackItemGuid = Guid.NewGuid() }, store)));
+            IFeedbackData other = new OtherFeedback { Description = "other", FeedbackItemGuid = Guid.NewGuid() };
+            Assert.Null(handling.DeserializeFeedbackData(handling.SerializeFeedbackData(other)));
+            Assert.Null(handling.DeserializeFeedbackData(handling.SerializeFeedbackData(other, store)));
         }
 
         [Fact]
