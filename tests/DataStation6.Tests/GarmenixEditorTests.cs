@@ -57,6 +57,24 @@ namespace DataStation6.Tests
             Assert.True(DeviceCommunicationTests.PumpUntil(() => conn.MyDataBlob.JobValueExists("ACTIVE_PROG") && !GARMENIXEdBASE._oAPScom.StackProcessing, 20000), conn.lblStackInfo.Text);
         }
 
+        /// <summary>Runs <paramref name="run"/> on a hosted Conn editor connected to the hand, then disconnects and closes.</summary>
+        static void WithConnectedConn(StandInDevice hand, Action<GARMENIX_Conn> run)
+        {
+            string file = BlobFile();
+            DataBlobProxy blob = Host.LoadBlob(file);
+            IList<IEditor> editors = Editors(blob, typeof(GARMENIX_Conn));
+            GARMENIX_Conn conn = (GARMENIX_Conn)editors[0];
+            using (Form form = Host.HostForm(editors, blob, file))
+            {
+                form.Show();
+                Connect(conn, hand);
+                run(conn);
+                GARMENIXEdBASE._oAPScom.Disconnect();
+                form.Close();
+            }
+            File.Delete(file);
+        }
+
         static string BlobFile()
         {
             return Path.Combine(Path.GetTempPath(), "garmenix-job-" + Guid.NewGuid().ToString("N") + ".xml");
@@ -155,20 +173,11 @@ namespace DataStation6.Tests
 
             // more than one 64-byte block, written to the hand and read back
             StandInDevice hand = Hand();
-            string file = BlobFile();
-            DataBlobProxy blob = Host.LoadBlob(file);
-            IList<IEditor> editors = Editors(blob, typeof(GARMENIX_Conn));
-            GARMENIX_Conn conn = (GARMENIX_Conn)editors[0];
-            using (Form form = Host.HostForm(editors, blob, file))
+            WithConnectedConn(hand, conn =>
             {
-                form.Show();
-                Connect(conn, hand);
                 Assert.True(conn.WriteUnicodeStringToTMEM("Meier", "Orthopedics Ltd", "Prog1", "12/14/2026 02:00:00", program));
                 Assert.True(conn.ReadUnicodeStringFromTMEM(out user, out company, out key, out time, out prog));
-                GARMENIXEdBASE._oAPScom.Disconnect();
-                form.Close();
-            }
-            File.Delete(file);
+            });
             Assert.Equal(program, prog);
             Assert.Equal("Meier", user);
             Assert.Equal(text, Encoding.UTF8.GetString(hand.Tmem, 0, Encoding.UTF8.GetByteCount(text)));
@@ -179,14 +188,8 @@ namespace DataStation6.Tests
         {
             StandInDevice hand = Hand();
             hand.FactoryValues[Tuple.Create((byte)eFAPICommands.DirectGripSingleActivationGet, (byte)eDeviceCode.OBU1)] = 1024;
-            string file = BlobFile();
-            DataBlobProxy blob = Host.LoadBlob(file);
-            IList<IEditor> editors = Editors(blob, typeof(GARMENIX_Conn));
-            GARMENIX_Conn conn = (GARMENIX_Conn)editors[0];
-            using (Form form = Host.HostForm(editors, blob, file))
+            WithConnectedConn(hand, conn =>
             {
-                form.Show();
-                Connect(conn, hand);
                 bool waitEndedByTest = false;
                 DateTime start = DateTime.Now;
                 // the user confirms the safety dialog; a wait still running after 20 s is ended here
@@ -213,10 +216,7 @@ namespace DataStation6.Tests
                 conn.btnSetFactoryDefaults_Click(null, EventArgs.Empty);
                 user.Stop();
                 Assert.False(waitEndedByTest);
-                GARMENIXEdBASE._oAPScom.Disconnect();
-                form.Close();
-            }
-            File.Delete(file);
+            });
         }
 
         [Fact]
