@@ -282,6 +282,23 @@ namespace DataStation6.Tests
         }
 
         [Fact]
+        public void OrdersOfTheBlobAreThoseOfItsJob()
+        {
+            DataSet parent = new DataBlob().CreateParentDataSet();
+            parent.Tables["AddressDetails"].Columns.Add("City", typeof(string));
+            parent.Tables["Companies"].Rows.Add(1);
+            parent.Tables["Patients"].Rows.Add(1, 1);
+            parent.Tables["JobIndex"].Rows.Add(1, 1);
+            parent.Tables["JobIndex"].Rows.Add(1, 2);
+            parent.Tables["Orders"].Rows.Add(1, 5);
+            parent.Tables["Orders"].Rows.Add(2, 6);
+
+            var blob = new DataBlob();
+            blob.SetParentDataView(parent, 1);
+            Assert.Equal(5, ((IDataBlobOrderSection)Assert.Single(blob.GetAllOrderSections())).OrderID);
+        }
+
+        [Fact]
         public void UserSettingsWinOverMachineSettingsAfterRereading()
         {
             string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());

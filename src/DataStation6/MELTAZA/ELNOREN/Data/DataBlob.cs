@@ -833,12 +833,12 @@ namespace MELTAZA.ELNOREN.Data
 		/// </summary>
 		private void UpdateAvailableOrders()
 		{
-			if (parentData != null)
+			if (parentData != null && parentData.Count > 0)
 			{
 				
 				if (parentData.Table.ChildRelations.Contains(parentDataJobOrderRelationshipName))
 				{
-					foreach (DataRow orderRow in parentData.Table.ChildRelations[parentDataJobOrderRelationshipName].ChildTable.Rows)
+					foreach (DataRow orderRow in parentData[0].Row.GetChildRows(parentDataJobOrderRelationshipName))
 					{
 						//Add an ID to the orderCollection if it doesn't already exist
 						if (orderRow["orderID"] != null && orderRow["orderID"] != System.DBNull.Value)
