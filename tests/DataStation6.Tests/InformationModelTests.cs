@@ -299,6 +299,24 @@ namespace DataStation6.Tests
         }
 
         [Fact]
+        public void AdditionalValueWithoutRowIdIsThatOfTheFirstRow()
+        {
+            var data = new DataSet();
+            DataTable fittings = data.Tables.Add("Fittings");
+            fittings.Columns.Add("FittingID", typeof(int));
+            fittings.Columns.Add("Size", typeof(string));
+            fittings.PrimaryKey = new[] { fittings.Columns["FittingID"] };
+            fittings.Rows.Add(1, "S");
+            var blob = new DataBlob();
+            blob.SetAdditionalDataSet(data);
+
+            object noRowID = null;
+            Assert.True(blob.SetAdditionalValue(noRowID, "Fittings", "Size", "L"));
+            Assert.Equal("L", blob.GetAdditionalValue(noRowID, "Fittings", "Size", "M"));
+            Assert.Single(fittings.Rows);
+        }
+
+        [Fact]
         public void UserSettingsWinOverMachineSettingsAfterRereading()
         {
             string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());

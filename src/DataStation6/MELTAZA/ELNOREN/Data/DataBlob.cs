@@ -1498,7 +1498,7 @@ namespace MELTAZA.ELNOREN.Data
             }
             else
             {
-                object[] rowIDArr = new object[] { rowID };
+                object[] rowIDArr = rowID != null ? new object[] { rowID } : null;
                 return SetAdditionalValue(rowIDArr, tableName, key, value);
             }
         }
