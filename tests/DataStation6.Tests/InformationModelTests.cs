@@ -314,6 +314,9 @@ namespace DataStation6.Tests
             Assert.True(blob.SetAdditionalValue(noRowID, "Fittings", "Size", "L"));
             Assert.Equal("L", blob.GetAdditionalValue(noRowID, "Fittings", "Size", "M"));
             Assert.Single(fittings.Rows);
+            // an empty cell gives the default value
+            Assert.True(blob.SetAdditionalValue("Fittings", "Size", DBNull.Value));
+            Assert.Equal("M", blob.GetAdditionalValue("Fittings", "Size", "M"));
         }
 
         [Fact]

@@ -371,7 +371,7 @@ namespace MELTAZA.ELNOREN.Data
                 else throw new ArgumentException("Additional data table [" + tableName + "] does not exist", "tableName");
             }else throw new NullReferenceException("No Additional data in datablob.  Can't retrieve value " + tableName + ":" + key);
 
-            if (obj == null)
+            if (obj == null || obj is System.DBNull)
             {
                 obj = defaultValue;
             }
