@@ -290,12 +290,19 @@ namespace DataStation6.Tests
             parent.Tables["Patients"].Rows.Add(1, 1);
             parent.Tables["JobIndex"].Rows.Add(1, 1);
             parent.Tables["JobIndex"].Rows.Add(1, 2);
+            parent.Tables["JobIndex"].Rows.Add(1, 3);
             parent.Tables["Orders"].Rows.Add(1, 5);
             parent.Tables["Orders"].Rows.Add(2, 6);
 
             var blob = new DataBlob();
             blob.SetParentDataView(parent, 1);
             Assert.Equal(5, ((IDataBlobOrderSection)Assert.Single(blob.GetAllOrderSections())).OrderID);
+
+            // a job without orders has no order address to read or set
+            var noOrders = new DataBlob();
+            noOrders.SetParentDataView(parent, 3);
+            Assert.Equal("none", noOrders.GetParentAddressValue("City", ParentDataLevel.Order, "none"));
+            Assert.False(noOrders.SetParentAddressValue("City", ParentDataLevel.Order, "Leeds"));
         }
 
         [Fact]

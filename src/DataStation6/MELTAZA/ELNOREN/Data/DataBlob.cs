@@ -486,7 +486,8 @@ namespace MELTAZA.ELNOREN.Data
 		{
 			if (whichAddressLevel == ParentDataLevel.pdlOrder)
 			{
-				return GetParentAddressValue(key, whichAddressLevel, GetMostRecentOrder().OrderID, defaultValue);
+				IDataBlobOrderSection mostRecent = GetMostRecentOrder();
+				return mostRecent == null ? defaultValue : GetParentAddressValue(key, whichAddressLevel, mostRecent.OrderID, defaultValue);
 			}
 			else
 			{
@@ -537,7 +538,8 @@ namespace MELTAZA.ELNOREN.Data
 		{
 			if (whichAddressLevel == ParentDataLevel.pdlOrder)
 			{
-				return SetParentAddressValue(key, whichAddressLevel, GetMostRecentOrder().OrderID, value);
+				IDataBlobOrderSection mostRecent = GetMostRecentOrder();
+				return mostRecent != null && SetParentAddressValue(key, whichAddressLevel, mostRecent.OrderID, value);
 			}
 			else
 			{
