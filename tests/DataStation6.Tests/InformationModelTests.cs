@@ -306,6 +306,18 @@ namespace DataStation6.Tests
         }
 
         [Fact]
+        public void ParentValuesOfAJobWithoutPatientAreEmpty()
+        {
+            var blob = new DataBlob();
+            DataSet parent = blob.CreateParentDataSet();
+            parent.Tables["JobIndex"].Rows.Add(null, 1);
+            blob.SetParentDataView(parent);
+
+            Assert.Null(blob.GetParentValue(ParentDataLevel.Company, "CompanyID"));
+            Assert.False(blob.SetParentValue(ParentDataLevel.Company, "CompanyID", 1));
+        }
+
+        [Fact]
         public void AdditionalValueWithoutRowIdIsThatOfTheFirstRow()
         {
             var data = new DataSet();

@@ -1865,7 +1865,7 @@ namespace MELTAZA.ELNOREN.Data
                             retVal = parentData[0].Row.GetParentRow(parentDataPatientJobRelationshipName);
                             break;
                         case ParentDataLevel.pdlCompany:
-                            retVal = parentData[0].Row.GetParentRow(parentDataPatientJobRelationshipName).GetParentRow(parentDataCompanyPatientRelationshipName);
+                            retVal = parentData[0].Row.GetParentRow(parentDataPatientJobRelationshipName)?.GetParentRow(parentDataCompanyPatientRelationshipName);
                             break;
                         case ParentDataLevel.pdlOrder:
                             System.Data.DataRow[] orderRows = parentData[0].Row.GetChildRows(parentDataJobOrderRelationshipName);
