@@ -306,15 +306,18 @@ namespace DataStation6.Tests
         }
 
         [Fact]
-        public void ParentValuesOfAJobWithoutPatientAreEmpty()
+        public void ParentValuesOfAJobWithoutPatientOrDatesAreEmpty()
         {
             var blob = new DataBlob();
             DataSet parent = blob.CreateParentDataSet();
+            parent.Tables["JobIndex"].Columns.Add("DateCreated", typeof(DateTime));
+            parent.Tables["JobIndex"].Columns.Add("CustomersJobRef", typeof(string));
             parent.Tables["JobIndex"].Rows.Add(null, 1);
             blob.SetParentDataView(parent);
 
             Assert.Null(blob.GetParentValue(ParentDataLevel.Company, "CompanyID"));
             Assert.False(blob.SetParentValue(ParentDataLevel.Company, "CompanyID", 1));
+            Assert.Equal("", blob.SummaryString);
         }
 
         [Fact]

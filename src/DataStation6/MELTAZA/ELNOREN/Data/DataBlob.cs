@@ -740,12 +740,12 @@ namespace MELTAZA.ELNOREN.Data
 			{
 				string retVal = "";
 				
-				object dateCal = GetParentValue(ParentDataLevel.pdlJob, "DateCreated");
+				object dateCal = GetParentValue(ParentDataLevel.pdlJob, "DateCreated", null);
 				if (dateCal != null)
 				{
                     retVal = ((DateTime)dateCal).ToShortDateString() + " " + ((DateTime)dateCal).ToShortTimeString() + " - ";
 				}
-				string custJobRef = (string) GetParentValue(ParentDataLevel.pdlJob, "CustomersJobRef");
+				string custJobRef = (string) GetParentValue(ParentDataLevel.pdlJob, "CustomersJobRef", null);
 				if (custJobRef != null && custJobRef.Length > 0)
 				{
 					retVal += custJobRef;
