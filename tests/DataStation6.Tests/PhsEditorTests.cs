@@ -8,6 +8,7 @@ using MELTAZA.ELNOREN.Data;
 using MELTAZA.ELNOREN.Editors;
 using MELTAZA.ELNOREN.Tools;
 using MELTAZA.Galmevia.Details;
+using MELTAZA.Galmevia.FAPIComLayer;
 using MELTAZA.Galmevia.OBAppCtrl;
 using MELTAZA.Galmevia.phsCommon;
 using MELTAZA.Galmevia.RalleRex;
@@ -72,8 +73,34 @@ namespace DataStation6.Tests
             // the stand-in answers "not registered" (0x80100216): a failed check, not an expired licence
             Assert.Equal("The license check of MyolinoSoft failed. Please contact the EvvoDor Support to solve this problem. ErrorCode= 0x80100216.", refusal.UserMessage);
             // the half-built editor (kept in the editors' list) is disposed as its finalizer does it, without an exception
+            HalfBuiltEditor().Dispose();
+        }
+
+        /// <summary>The first tab as far as it is built before its licence check refuses it (kept in the editors' list).</summary>
+        static phsEdBASE HalfBuiltEditor()
+        {
             var built = (phsEditors)typeof(phsEdBASE).GetField("m_oEditors", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            ((phsEdBASE)Assert.Single(built.m_aData.ToArray())).Dispose();
+            return (phsEdBASE)Assert.Single(built.m_aData.ToArray());
+        }
+
+        [Fact]
+        public void StackFinishedWhileNoTabIsActiveLeavesTheTabsAlone()
+        {
+            // the refused first tab has its communication hooked up: its stack handler runs as the com layer calls it
+            Assert.Throws<TargetInvocationException>(() => Host.CreatePackageEditors(GarmenixEditorTests.LegacyRoot, "MyolinoSoft", new DataBlobProxy()));
+            var editor = HalfBuiltEditor();
+            MethodInfo finished = typeof(phsEdBASE).GetMethod("_oPHScom_OnStackFinished", BindingFlags.NonPublic | BindingFlags.Instance);
+            try
+            {
+                // no tab is active (none shown yet, or the job's tabs left): a ReadAll and a program write end well
+                Assert.Equal(0, editor.TabCodeCurrentTab);
+                foreach (eKindOfCmdStack stack in new[] { eKindOfCmdStack.eStackReadAll, eKindOfCmdStack.eStackProgramWrite })
+                    finished.Invoke(editor, new object[] { null, new OnStackFinishedEventArgs((int)stack, 3, 3, 0) });
+            }
+            finally
+            {
+                editor.Dispose();
+            }
         }
 
         [Fact]

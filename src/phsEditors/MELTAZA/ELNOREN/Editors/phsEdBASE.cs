@@ -2286,10 +2286,12 @@ namespace MELTAZA.ELNOREN.Editors
                     // stale values.
                     SynchronizationState = eConnectionState.eConnState_Synchronized;
                     // TabCodeCurrentTab is 0 while no tab is active, and EditorByTabCodeGet
-                    // returns null for 0. This dereference therefore relies on a tab being open
-                    // when the stack finishes.
+                    // returns null for 0; then there is no shown tab to refresh.
                     phsEdBASE curEd = EditorByTabCodeGet(TabCodeCurrentTab);
-                    curEd.Refresh();
+                    if (curEd != null)
+                    {
+                        curEd.Refresh();
+                    }
                     break;
 
                 case eKindOfCmdStack.eStackProgramWrite:
@@ -2328,7 +2330,10 @@ namespace MELTAZA.ELNOREN.Editors
                         }
                     }
                     phsEdBASE curEd3 = EditorByTabCodeGet(TabCodeCurrentTab);
-                    curEd3.Refresh();
+                    if (curEd3 != null)
+                    {
+                        curEd3.Refresh();
+                    }
                     break;
 
                 case eKindOfCmdStack.eStackDatalog:
