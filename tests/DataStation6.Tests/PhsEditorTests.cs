@@ -72,8 +72,15 @@ namespace DataStation6.Tests
             var refusal = Assert.IsType<OBEditorLoadException>(ex.InnerException);
             // the stand-in answers "not registered" (0x80100216): a failed check, not an expired licence
             Assert.Equal("The license check of MyolinoSoft failed. Please contact the EvvoDor Support to solve this problem. ErrorCode= 0x80100216.", refusal.UserMessage);
-            // the half-built editor (kept in the editors' list) is disposed as its finalizer does it, without an exception
-            HalfBuiltEditor().Dispose();
+            var first = HalfBuiltEditor();
+            // the job opened again builds a new first tab and its shared objects; the first, never disposed, is finalised
+            Assert.Throws<TargetInvocationException>(() => Host.CreatePackageEditors(GarmenixEditorTests.LegacyRoot, "MyolinoSoft", new DataBlobProxy()));
+            var second = HalfBuiltEditor();
+            typeof(phsEdBASE).GetMethod("Dispose", BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(bool) }, null).Invoke(first, new object[] { false });
+            GC.SuppressFinalize(first);
+            // the half-built editor (kept in the editors' list) is disposed without an exception, also twice
+            second.Dispose();
+            second.Dispose();
         }
 
         /// <summary>The first tab as far as it is built before its licence check refuses it (kept in the editors' list).</summary>

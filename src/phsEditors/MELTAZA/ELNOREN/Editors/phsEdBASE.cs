@@ -3759,9 +3759,9 @@ namespace MELTAZA.ELNOREN.Editors
             {
                 components.Dispose();
             }
-            // DisposeEx runs on every Dispose call, including from the finalizer path with
-            // disposing false.
-            this.DisposeEx();
+            // DisposeEx runs on the first Dispose call only, not from the finalizer path with
+            // disposing false: by then a newer tab 1 may own the shared statics.
+            if (disposing && !IsDisposed) this.DisposeEx();
             base.Dispose(disposing);
         }
 
