@@ -99,8 +99,12 @@ namespace RalleRex
                 {
                     Console.Write(ex.Message);
                     // Disconnecting after an I/O failure lets the same pipe instance accept a new
-                    // client on the next run.
-                    this.PipeServer.Disconnect();
+                    // client on the next run; a pipe not connected (the failure came while waiting
+                    // for a client) has nothing to disconnect, and Disconnect would throw.
+                    if (this.PipeServer.IsConnected)
+                    {
+                        this.PipeServer.Disconnect();
+                    }
                 }
                 catch (Exception ex)
                 {
