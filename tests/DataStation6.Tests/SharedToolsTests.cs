@@ -262,6 +262,23 @@ namespace DataStation6.Tests
                 }
             }
             Assert.Equal(new[] { "-open" + Environment.NewLine + "patient.bd6" + Environment.NewLine, "-open" + Environment.NewLine + "job.bd6" + Environment.NewLine }, received);
+
+            // a server that names itself otherwise gets no message, and the client lets it go
+            string otherPipe = Guid.NewGuid().ToString("N");
+            using (var other = new System.IO.Pipes.NamedPipeServerStream(otherPipe))
+            using (var c = new OBPipeClient("WelrozoPipeServer", Process.GetCurrentProcess().ProcessName, otherPipe))
+            {
+                var reply = System.Threading.Tasks.Task.Run(() =>
+                {
+                    other.WaitForConnection();
+                    var stream = new StreamString(other);
+                    stream.WriteString("OtherServer");
+                    return stream.ReadString();
+                });
+                c.SendMessage("-open patient.bd6");
+                Assert.True(reply.Wait(10000));
+                Assert.Equal("", reply.Result);
+            }
         }
 
         class HoverBox : System.Windows.Forms.TextBox

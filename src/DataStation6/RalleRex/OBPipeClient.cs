@@ -66,11 +66,12 @@ namespace RalleRex
                     if (String.Compare(stream.ReadString(), serverIdentification, StringComparison.OrdinalIgnoreCase) == 0)
                     {
                         stream.WriteString(message);
-                        // The server reads one message per connection, so the client is closed and
-                        // cleared, and the next Connect creates a fresh stream.
-                        this.PipeClient.Close();
-                        this.PipeClient = null;
                     }
+                    // The server reads one message per connection, so the client is closed and
+                    // cleared, also after another server answered, and the next Connect creates a
+                    // fresh stream.
+                    this.PipeClient.Close();
+                    this.PipeClient = null;
                 }
             }
         }
