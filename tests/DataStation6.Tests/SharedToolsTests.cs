@@ -241,10 +241,12 @@ namespace DataStation6.Tests
             string pipeName = Guid.NewGuid().ToString("N");
             var received = new List<string>();
             var done = new SemaphoreSlim(0);
+            System.ComponentModel.BackgroundWorker worker;
             using (var server = new OBPipeServer())
             {
                 server.NewMessage += (s, e) => { received.Add(e.Message); done.Release(); };
                 server.StartServer(pipeName);
+                worker = (System.ComponentModel.BackgroundWorker)typeof(OBPipeServer).GetField("pipeWorker", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(server);
 
                 // a second start later sends its command line to the same running instance
                 foreach (string file in new[] { "patient.bd6", "job.bd6" })
@@ -262,6 +264,10 @@ namespace DataStation6.Tests
                 }
             }
             Assert.Equal(new[] { "-open" + Environment.NewLine + "patient.bd6" + Environment.NewLine, "-open" + Environment.NewLine + "job.bd6" + Environment.NewLine }, received);
+            // the disposed server's worker ends and does not start again
+            Assert.True(SpinWait.SpinUntil(() => !worker.IsBusy, 5000));
+            Thread.Sleep(200);
+            Assert.False(worker.IsBusy);
 
             // a server that names itself otherwise gets no message, and the client lets it go
             string otherPipe = Guid.NewGuid().ToString("N");

@@ -63,8 +63,12 @@ namespace RalleRex
             }
 
             // Restarting from the completion handler keeps the server waiting for the next client
-            // for as long as it lives.
-            this.pipeWorker.RunWorkerAsync();
+            // for as long as it lives; once disposed, its closed pipe fails at once, so the worker
+            // is not started again.
+            if (!this.disposed)
+            {
+                this.pipeWorker.RunWorkerAsync();
+            }
         }
 
         private void pipeWorker_DoWork(object sender, DoWorkEventArgs e)
