@@ -127,16 +127,18 @@ namespace DataStation6.Tests
             return options.OutputAssembly;
         }
 
-        // the index reads its configuration beside the entry assembly, so it runs in a domain
-        // started from a program, as in DataStation
+        // the index reads its configuration (exclusions.xml) beside the entry assembly, so it runs
+        // in a domain started from a program in the root, as in DataStation; args[1] holds the
+        // machine settings as name=value;...
         const string Indexer = @"
             class Indexer {
                 static void Main(string[] args) {
                     var settings = new MELTAZA.ELNOREN.Tools.ApplicationSettings(args[0], args[0], ""DSFrameworkManager.config"");
-                    settings.SetMachineSetting(""UseLatestDll"", args[1]);
+                    foreach (string setting in args[1].Split(';')) settings.SetMachineSetting(setting.Split('=')[0], setting.Split('=')[1]);
                     var manager = new MELTAZA.ELNOREN.Tools.DllIndexManager(settings, new System.IO.DirectoryInfo(args[0]), null);
                     manager.StartIndexer();
                     while (manager.IsExecuting) System.Threading.Thread.Sleep(20);
+                    manager.DllIndexer.LoadIndex();
                     var found = new string[(args.Length - 2) / 2];
                     for (int i = 0; i < found.Length; i++) found[i] = manager.DllIndexer.GetFileName(args[2 + 2 * i], args[3 + 2 * i]);
                     System.AppDomain.CurrentDomain.SetData(""found"", found);
@@ -146,7 +148,7 @@ namespace DataStation6.Tests
         static string[] RunIndexer(params string[] args)
         {
             string dll = typeof(DllIndexManager).Assembly.Location;
-            var options = new CompilerParameters(new[] { "System.dll", dll }, Path.Combine(TempDir(), "indexer.exe")) { GenerateExecutable = true };
+            var options = new CompilerParameters(new[] { "System.dll", "System.Data.dll", "System.Xml.dll", dll }, Path.Combine(args[0], "indexer.exe")) { GenerateExecutable = true };
             Assert.False(new CSharpCodeProvider().CompileAssemblyFromSource(options, Indexer).Errors.HasErrors);
             AppDomain domain = AppDomain.CreateDomain("indexer", null, new AppDomainSetup { ApplicationBase = Path.GetDirectoryName(dll) });
             try
@@ -170,9 +172,12 @@ namespace DataStation6.Tests
 
             // no version that high: the newest; the exact version asked; else the next higher one
             Assert.Equal(new[] { v2, v1, v3, "" },
-                RunIndexer(root, "false", "Orthosis.dll", "2.0.0.0", "Orthosis.dll", "1.2.0.0", "Orthosis.dll", "1.9", "Missing.dll", "1.0.0.0"));
+                RunIndexer(root, "UseLatestDll=false", "Orthosis.dll", "2.0.0.0", "Orthosis.dll", "1.2.0.0", "Orthosis.dll", "1.9", "Missing.dll", "1.0.0.0"));
             // the machine setting UseLatestDll always gives the newest
-            Assert.Equal(new[] { v2 }, RunIndexer(root, "true", "Orthosis.dll", "1.2.0.0"));
+            Assert.Equal(new[] { v2 }, RunIndexer(root, "UseLatestDll=true", "Orthosis.dll", "1.2.0.0"));
+            // an excluded name gives the path of its exclusion, also with the session cache on
+            File.WriteAllText(Path.Combine(root, "exclusions.xml"), "<Exclusions><Dll><OriginalFileName>Orthosis.dll</OriginalFileName><Path>" + v3 + "</Path></Dll></Exclusions>");
+            Assert.Equal(new[] { v3, v3 }, RunIndexer(root, "UseExclusions=true;UseSessionCache=true;WriteIndexToFile=true", "Orthosis.dll", "2.0.0.0", "Orthosis.dll", "2.0.0.0"));
         }
 
         [Fact]

@@ -752,8 +752,8 @@ namespace MELTAZA.ELNOREN.Tools
 
         /// <summary>
         /// The cache key is the name only, so once a name resolves, every later request for it gets
-        /// the same path whatever the version. Values are never empty and entries are added only on
-        /// a miss, so Add never meets an existing key.
+        /// the same path whatever the version. Values are never empty. An excluded name is not
+        /// looked up in the cache, so its path is stored again on each request.
         /// </summary>
         private void AddToSessionCache(string originalName, string fileName, bool foundInCache)
         {
@@ -761,7 +761,7 @@ namespace MELTAZA.ELNOREN.Tools
             {
                 if (!foundInCache)
                 {
-                    sessionDLLs.Add(originalName, fileName);
+                    sessionDLLs[originalName] = fileName;
                 }
             }
         }
@@ -997,7 +997,7 @@ namespace MELTAZA.ELNOREN.Tools
                             {
                                 fileName = this.FindInExclusionList(originalName);
                             }
-                            if ((this.useSessionCache && this.sessionDLLs != null))
+                            if ((this.useSessionCache && this.sessionDLLs != null && string.IsNullOrEmpty(fileName)))
                             {
                                 fileName = this.FindInSessionCache(originalName);
                                 if ((!string.IsNullOrEmpty(fileName)))
