@@ -69,6 +69,15 @@ namespace DataStation6.Tests
             Assert.ThrowsAny<IOException>(() => OBRsaCrypto.DecryptText(Path.Combine(missing, "private.xml"), new byte[] { 1, 2, 3 }));
         }
 
+        [Fact]
+        public void Md5HashOfNoTextFails()
+        {
+            // the stored form of a personal password stays the same
+            Assert.Equal("5F4DCC3B5AA765D61D8327DEB882CF99", OBHash.CalcMD5HashAsHex("password"));
+            // no text gives no empty hash, which would match an empty stored value
+            Assert.Throws<ArgumentNullException>(() => OBHash.CalcMD5HashAsHex(null));
+        }
+
         static string WriteTextDatabase()
         {
             var ds = new DataSet("Texts");

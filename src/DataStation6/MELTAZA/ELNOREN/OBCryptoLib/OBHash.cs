@@ -81,6 +81,7 @@ namespace MELTAZA.ELNOREN.OBCryptoLib
             catch (Exception e)
             {
                 var message = e.Message;
+                throw;
             }
             return result;
         }
