@@ -753,9 +753,9 @@ namespace MELTAZA.ELNOREN.FeedBackClient
         void Worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             // Reset first, so a failed or oversize result never leaves an id from an earlier
-            // upload.
+            // upload. A send that threw in the worker has no result and counts as failed.
             FeedbackItemId = string.Empty;
-            var result = e.Result as string;
+            var result = e.Error == null ? e.Result as string : null;
             if (!string.IsNullOrEmpty(result))
             {
                 // The oversize case is recognised only by this marker text inside the result,
