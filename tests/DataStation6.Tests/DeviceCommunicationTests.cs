@@ -164,6 +164,40 @@ namespace DataStation6.Tests
             Assert.Equal(OBComModul.ErrorCode.ERR_FOUND_THE_DEVICE, none.Connect());
         }
 
+        class PortInUse : StandInPeer
+        {
+            public bool Tried;
+            public override void OnOpen() { Tried = true; throw new System.IO.IOException("The port is in use."); }
+            public override void Receive(byte[] data) { }
+        }
+
+        [Fact]
+        public void BluetoothPortThatFailedToOpenIsClosedAndOpenedAgain()
+        {
+            // a Bluetooth COM port, manual connection method: the port fails to open
+            PortInUse busy = new PortInUse();
+            OBComModul com = new OBComModul();
+            com.PortSettings.ConnectionType = MELTAZA.Galmevia.MelriRex.Common.ConnectionType.Bluetooth;
+            com.DataSources = new IVirtualDataSource[] { new StandInPort("Bluetooth Link (COM7)", busy) };
+            try
+            {
+                Assert.Equal(OBComModul.ErrorCode.NO_ERROR, com.Connect());
+                Assert.True(PumpUntil(() => busy.Tried, 5000));
+                PumpUntil(() => false, 200);
+
+                // disconnecting closes the connection, and the next connect opens the port
+                com.Disconnect();
+                Assert.Equal(ConnectionState.Disconnecting, com.ConnectionState);
+                com.DataSources = new IVirtualDataSource[] { new StandInPort("Bluetooth Link (COM7)", new StandInDevice("", "", "v001-1 hand")) };
+                Assert.Equal(OBComModul.ErrorCode.NO_ERROR, com.Connect());
+                Assert.True(PumpUntil(() => com.ConnectionState == ConnectionState.Connected, 10000));
+            }
+            finally
+            {
+                com.Dispose();
+            }
+        }
+
         static OBComModul ConnectViaDongle(StandInDongle dongle, List<ConnectionState> states)
         {
             StandInPort other = new StandInPort("Serial Port (COM1)", new StandInDevice("none", "00:00:00:00:00:01", "v001-1 other"));

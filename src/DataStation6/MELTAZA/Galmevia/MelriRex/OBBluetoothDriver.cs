@@ -1854,11 +1854,13 @@ namespace MELTAZA.Galmevia.MelriRex
 
 		private void HandlePortStatusChange(MELTAZA.PETS.VelnoRo.Channel channel, MELTAZA.PETS.VelnoRo.Channel.ChannelStatusChange status)
 		{
+			// A port that failed to open is no longer opening, whatever the connection method.
+			if (status.SourceStatus == DataSourceStatus.InternalError)
+				openingPortForAnyCom = false;
 			if (PortSettings.ConnectionMethod == Common.ConnectionMethod.Automatic || ConnectingViaDongle)
 			{
 				if (status.SourceStatus == DataSourceStatus.InternalError)
 				{
-					openingPortForAnyCom = false;
 					if (PortOpenFailed != null)
 					{
 						PortOpenFailed(channel, new PortOpenFailedEventArgs(ExtractPortShortName(status.Source.Name)));
