@@ -37,7 +37,7 @@ namespace MELTAZA.ELNOREN.Editors
 	public partial class LegacyEditorWrapper : DocumentEditor
 	{
         [System.Runtime.InteropServices.DllImport("gdi32")]
-        private static extern int DeleteObject(IntPtr o);
+        internal static extern int DeleteObject(IntPtr o);
 
         public override void HandleSaveAsComplete()
         {

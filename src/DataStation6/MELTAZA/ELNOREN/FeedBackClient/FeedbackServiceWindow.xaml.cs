@@ -15,7 +15,6 @@ using System.Web.Script.Serialization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using System.Windows.Interop;
 using System.Windows.Media.Imaging;
 using System.Windows.Navigation;
 // ReSharper disable LocalizableElement
@@ -122,12 +121,9 @@ namespace MELTAZA.ELNOREN.FeedBackClient
                     // size.
                     graphics.CopyFromScreen(0, 0, 0, 0, bmp.Size);
                     // Creates a WPF BitmapSource from the GDI bitmap's pixels before the GDI+
-                    // Bitmap is disposed by the using blocks.
-                    return Imaging.CreateBitmapSourceFromHBitmap(
-                            bmp.GetHbitmap(),
-                            IntPtr.Zero,
-                            Int32Rect.Empty,
-                            BitmapSizeOptions.FromEmptyOptions());
+                    // Bitmap is disposed by the using blocks. The helper deletes the GDI bitmap it
+                    // makes for the conversion.
+                    return Printing.DSPrintTools.BitmapSource(bmp);
                 }
             }
         }

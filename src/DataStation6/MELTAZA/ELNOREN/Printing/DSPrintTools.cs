@@ -110,15 +110,24 @@ namespace MELTAZA.ELNOREN.Printing
 			}
 		}
 		
-		private static BitmapSource BitmapSource(System.Drawing.Bitmap bitmap)
+		internal static BitmapSource BitmapSource(System.Drawing.Bitmap bitmap)
 		{
 			// The whole bitmap is converted with no palette, because of the zero handle and the
-			// empty rectangle.
-			return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
-					bitmap.GetHbitmap(),
-					IntPtr.Zero,
-					Int32Rect.Empty,
-					BitmapSizeOptions.FromEmptyOptions());
+			// empty rectangle. The GDI bitmap is not owned by the managed Bitmap, so it is
+			// deleted here even when the conversion throws.
+			IntPtr hBitmap = bitmap.GetHbitmap();
+			try
+			{
+				return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
+						hBitmap,
+						IntPtr.Zero,
+						Int32Rect.Empty,
+						BitmapSizeOptions.FromEmptyOptions());
+			}
+			finally
+			{
+				Editors.LegacyEditorWrapper.DeleteObject(hBitmap);
+			}
 		}
 		
 		public static void SetSideSelector(FrameworkElement template, string elementName, Side side)
