@@ -362,7 +362,9 @@ namespace MELTAZA.ELNOREN.Jalroren
                     cmdText = SqlDbType.DateTime.ToString();
                     break;
                 case "System.Decimal":
-                    cmdText = SqlDbType.Decimal.ToString();
+                    // A bare Decimal is Decimal(18,0) and would drop the fraction. 38 digits with 10
+                    // after the point keep 28 before it, close to the range of System.Decimal.
+                    cmdText = SqlDbType.Decimal.ToString() + "(38,10)";
                     break;
                 case "System.Single":
                     cmdText = SqlDbType.Real.ToString();
